@@ -1,0 +1,13 @@
+/// <summary>
+/// アクセサリー一覧でのソート順
+/// </summary>
+public enum AcceSortOrderType {
+	/// <summary>
+	/// 昇順
+	/// </summary>
+	Ascending = 0,
+	/// <summary>
+	/// 降順
+	/// </summary>
+	Descending,
+}

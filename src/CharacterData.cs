@@ -1,0 +1,22 @@
+using UnityEngine;
+using CardGameDef;
+using Wizard;
+using System;
+using Wizard.Master;
+
+/// <summary>
+/// Required so Unity serializes these public fields.
+/// </summary>
+[Serializable]
+public class CharacterData
+{
+	public int pk;
+	public int id;
+	public string name;
+	public int rare;
+	/// <summary>
+	/// Nothing links this to evolution_str; keep both in step.
+	/// </summary>
+	public int evolution;
+	public string evolution_str;
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// アイテム一覧でのソート順
+/// </summary>
+public enum ItemSortOrderType {
+	/// <summary>
+	/// 昇順
+	/// </summary>
+	Ascending = 0,
+	/// <summary>
+	/// 降順
+	/// </summary>
+	Descending,
+}
