@@ -1,0 +1,227 @@
+// Stand-in for Photon PUN's PhotonNetwork (no network here). One in-process "cloud" holds the rooms
+// created in this process. Connecting, creating and joining take effect on a later frame, and then the
+// callbacks (OnJoinedLobby, OnCreatedRoom, OnJoinedRoom, OnPhotonJoinRoomFailed, OnLeftRoom,
+// OnDisconnectedFromPhoton, ...) are sent, as PUN sends them, to every active MonoBehaviour that
+// defines them. Offline mode keeps a local room that no one else sees. Engine.Reset starts afresh.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+public static class PhotonNetwork
+{
+	class Session
+	{
+		public LaterDriver driver;
+		public readonly List<Room> cloud = new List<Room>();
+		public readonly PhotonPlayer player = new PhotonPlayer();
+		public bool offline, connected, connecting, inLobby;
+		public Room room;
+		public int epoch;
+	}
+	static Session session;
+	static readonly Dictionary<(Type, string), MethodInfo> callbacks = new Dictionary<(Type, string), MethodInfo>();
+
+	static Session S
+	{
+		get {
+			LaterDriver d = LaterDriver.Current;
+			if (session == null || session.driver != d) session = new Session { driver = d };
+			return session;
+		}
+	}
+
+	public static ServerSettings PhotonServerSettings = new ServerSettings();
+	public static float BackgroundTimeout = 60f;
+	public static bool autoCleanUpPlayerObjects = true;
+
+	#region state
+	public static bool offlineMode
+	{
+		get { return S.offline; }
+		set {
+			Session s = S;
+			if (value == s.offline) return;
+			if (value && (s.connected || s.connecting)) { Debug.LogError("Can't start OFFLINE mode while connected!"); return; }
+			s.offline = value;
+			s.room = null;
+			s.player.ID = -1;
+		}
+	}
+	public static bool connected { get { return S.offline || S.connected; } }
+	public static bool insideLobby { get { return S.inLobby; } }
+	public static bool inRoom { get { return S.room != null; } }
+	public static Room room { get { return S.room; } }
+	public static PhotonPlayer player { get { return S.player; } }
+	public static PhotonPlayer[] playerList { get { Session s = S; return s.room != null ? s.room.players.ToArray() : new[] { s.player }; } }
+	public static bool isMasterClient { get { Session s = S; return s.offline || s.room != null && s.room.masterId == s.player.ID; } }
+	public static string playerName { get { return S.player.NickName; } set { S.player.NickName = value ?? ""; } }
+
+	public static void SetPlayerCustomProperties(Hashtable customProperties) { S.player.props.MergeFrom(customProperties); }
+
+	/// <summary>The rooms of the cloud, as the lobby lists them (empty outside the lobby).</summary>
+	public static RoomInfo[] GetRoomList()
+	{
+		Session s = S;
+		if (!s.inLobby) return new RoomInfo[0];
+		Prune(s);
+		return s.cloud.Where(r => r.IsVisible).Select(r => new RoomInfo(r)).ToArray();
+	}
+	#endregion
+
+	#region operations
+	public static bool ConnectUsingSettings(string gameVersion)
+	{
+		Session s = S;
+		if (s.connected || s.connecting) { Debug.LogWarning("ConnectUsingSettings() failed: already connected."); return false; }
+		s.offline = false;
+		s.room = null;
+		s.connecting = true;
+		Later(s, () => { s.connecting = false; s.connected = true; s.inLobby = true; Send("OnJoinedLobby"); });
+		return true;
+	}
+
+	public static void Disconnect()
+	{
+		Session s = S;
+		bool was = s.offline || s.connected || s.connecting;
+		s.epoch++;
+		if (s.room != null) { LeaveNow(s); SendLater("OnLeftRoom"); }
+		s.offline = s.connected = s.connecting = s.inLobby = false;
+		if (was) SendLater("OnDisconnectedFromPhoton");
+	}
+
+	public static bool CreateRoom(string roomName) { return CreateRoom(roomName, null, null); }
+	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+	{
+		Session s = S;
+		if (!CanEnter(s, "CreateRoom")) return false;
+		Later(s, () => {
+			string name = roomName ?? Guid.NewGuid().ToString();
+			if (!s.offline) {
+				Prune(s);
+				if (s.cloud.Any(r => r.Name == name)) { Failed("OnPhotonCreateRoomFailed", 32766, "A game with the specified id already exist."); return; }
+			}
+			var created = new Room(name, roomOptions);
+			if (!s.offline) s.cloud.Add(created);
+			Enter(s, created);
+			Send("OnCreatedRoom");
+			Send("OnJoinedRoom");
+		});
+		return true;
+	}
+
+	public static bool JoinRoom(string roomName)
+	{
+		Session s = S;
+		if (!CanEnter(s, "JoinRoom")) return false;
+		Later(s, () => {
+			if (s.offline) { Enter(s, new Room(roomName, null)); Send("OnJoinedRoom"); return; }
+			Prune(s);
+			Room r = s.cloud.FirstOrDefault(x => x.Name == roomName);
+			if (r == null) Failed("OnPhotonJoinRoomFailed", 32758, "Game does not exist");
+			else if (!r.IsOpen) Failed("OnPhotonJoinRoomFailed", 32764, "Game closed");
+			else if (r.Full) Failed("OnPhotonJoinRoomFailed", 32765, "Game full");
+			else { Enter(s, r); Send("OnJoinedRoom"); }
+		});
+		return true;
+	}
+
+	/// <summary>Joins an open, visible, not full room whose properties hold every expected value.</summary>
+	public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
+	{
+		Session s = S;
+		if (!CanEnter(s, "JoinRandomRoom")) return false;
+		Later(s, () => {
+			if (s.offline) { Enter(s, new Room(null, null)); Send("OnJoinedRoom"); return; }
+			Prune(s);
+			Room r = s.cloud.FirstOrDefault(x => x.IsOpen && x.IsVisible && !x.Full
+				&& (expectedMaxPlayers == 0 || x.MaxPlayers == expectedMaxPlayers)
+				&& (expectedCustomRoomProperties == null || expectedCustomRoomProperties.All(e => Equals(x.CustomProperties[e.Key], e.Value))));
+			if (r == null) Failed("OnPhotonRandomJoinFailed", 32760, "No match found");
+			else { Enter(s, r); Send("OnJoinedRoom"); }
+		});
+		return true;
+	}
+
+	/// <summary>Leaves the room now; OnLeftRoom follows, and online the lobby is joined again.</summary>
+	public static bool LeaveRoom()
+	{
+		Session s = S;
+		if (s.room == null) { Debug.LogWarning("PhotonNetwork.LeaveRoom() failed: not in a room."); return false; }
+		LeaveNow(s);
+		SendLater("OnLeftRoom");
+		if (!s.offline) Later(s, () => { if (s.connected && s.room == null) { s.inLobby = true; Send("OnJoinedLobby"); } });
+		return true;
+	}
+	#endregion
+
+	#region cloud
+	static bool CanEnter(Session s, string op)
+	{
+		if (s.room != null) { Debug.LogError(op + " failed: the client is already in a room."); return false; }
+		if (!s.offline && !s.connected) { Debug.LogError(op + " failed: the client is not connected."); return false; }
+		return true;
+	}
+
+	static void Enter(Session s, Room r)
+	{
+		r.Add(s.player);
+		s.room = r;
+		s.inLobby = false;
+	}
+
+	static void LeaveNow(Session s)
+	{
+		s.room.Remove(s.player);
+		s.room = null;
+		s.player.ID = -1;
+		Prune(s);
+	}
+
+	/// <summary>An empty room stays for its EmptyRoomTtl (milliseconds), then is gone.</summary>
+	static void Prune(Session s)
+	{
+		s.cloud.RemoveAll(r => r.PlayerCount == 0 && Time.time - r.emptySince >= r.emptyTtl / 1000f);
+	}
+
+	/// <summary>Runs an operation's answer on a later frame, unless a Disconnect came in between.</summary>
+	static void Later(Session s, Action answer)
+	{
+		int epoch = s.epoch;
+		LaterDriver.Run(() => { if (session == s && s.epoch == epoch) answer(); });
+	}
+	#endregion
+
+	#region callbacks
+	static void Failed(string callback, short code, string message) { Send(callback, new object[] { new object[] { code, message } }); }
+
+	internal static void SendLater(string method, params object[] args) { LaterDriver.Run(() => Send(method, args)); }
+
+	/// <summary>Calls the method on every active MonoBehaviour that defines it, as PUN's callbacks reach them.</summary>
+	internal static void Send(string method, params object[] args)
+	{
+		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) {
+			if (mb == null) continue;
+			MethodInfo m = FindCallback(mb.GetType(), method);
+			int n = m == null ? -1 : m.GetParameters().Length;
+			if (n < 0 || n > 0 && n != args.Length) continue;
+			try {
+				object r = m.Invoke(mb, n == 0 ? null : args);
+				if (r is IEnumerator e) mb.StartCoroutine(e);
+			} catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		}
+	}
+
+	static MethodInfo FindCallback(Type type, string name)
+	{
+		if (callbacks.TryGetValue((type, name), out MethodInfo m)) return m;
+		for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name);
+		return callbacks[(type, name)] = m;
+	}
+	#endregion
+}
