@@ -25,8 +25,9 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 		public static float unscaledDeltaTime { get; internal set; } = Engine.FrameStep;
 		public static float deltaTime { get { return unscaledDeltaTime * timeScale; } }
-		public static float time { get; internal set; }
-		public static float unscaledTime { get; internal set; }
+		internal static double clock, unscaledClock;
+		public static float time { get { return (float)clock; } }
+		public static float unscaledTime { get { return (float)unscaledClock; } }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
 		public static int frameCount { get; internal set; }

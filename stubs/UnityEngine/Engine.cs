@@ -40,7 +40,7 @@ namespace UnityEngine
 			foreach (GameObject go in Live.ToArray()) go.destroyed = true;
 			Live.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOps.Clear(); activeScene = "";
-			Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
+			Time.clock = 0; Time.unscaledClock = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
 		}
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -56,8 +56,8 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameStep;
-			Time.unscaledTime += FrameStep;
-			Time.time += FrameStep * Time.timeScale;
+			Time.unscaledClock += 1.0 / 30;
+			Time.clock += 1.0 / 30 * Time.timeScale;
 
 			RunStarts();
 			foreach (MonoBehaviour mb in behaviours.ToArray())
