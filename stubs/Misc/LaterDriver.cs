@@ -14,7 +14,7 @@ internal class LaterDriver : MonoBehaviour
 	internal static LaterDriver Current
 	{
 		get {
-			if (current == null) {
+			if (current == null || current.gameObject == null) {
 				var go = new GameObject("LibraryStandIns");
 				DontDestroyOnLoad(go);
 				current = go.AddComponent<LaterDriver>();
