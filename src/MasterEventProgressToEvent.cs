@@ -1,0 +1,19 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+//イベント進行→イベントマスター
+public class MasterEventProgressToEvent : ScriptableObject
+{
+	public List<Param> param = new List<Param>();
+
+	[Serializable]
+	public class Param
+	{
+		public int id;
+		public int event_id;
+		public int world_id;
+		public int dungeon_id;
+		public int quest_id;
+	}
+}
