@@ -205,7 +205,7 @@ public static class PhotonNetwork
 	internal static void Send(string method, params object[] args)
 	{
 		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) {
-			if (mb == null) continue;
+			if (mb == null || !mb.isActiveAndEnabled) continue;
 			MethodInfo m = FindCallback(mb.GetType(), method);
 			int n = m == null ? -1 : m.GetParameters().Length;
 			if (n < 0 || n > 0 && n != args.Length) continue;
