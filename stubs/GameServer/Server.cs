@@ -73,7 +73,7 @@ namespace GameServer
 			} catch (Exception e) {
 				Console.Error.WriteLine("GameServer: " + e);
 				code = 500;
-				body = Encoding.UTF8.GetBytes(Error(100, e.Message).ToString());
+				body = Json(Error(100, e.Message));
 			}
 			try {
 				ctx.Response.StatusCode = code;
@@ -97,8 +97,11 @@ namespace GameServer
 				return Json(Error(100, "unknown path " + route));
 			}
 			JObject req = string.IsNullOrWhiteSpace(text) || !text.TrimStart().StartsWith("{") ? new JObject() : JObject.Parse(text);
-			JObject res = handler(req);
-			if (res["error"] != null) code = 400;
+			// A call that fails or answers an error leaves the player as it was.
+			var before = (JObject)state.DeepClone();
+			JObject res;
+			try { res = handler(req); } catch (Exception) { state = before; throw; }
+			if (res["error"] != null) { code = 400; state = before; }
 			else { res["status"] ??= 0; SaveState(); }
 			return Json(res);
 		}

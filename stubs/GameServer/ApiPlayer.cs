@@ -1,0 +1,232 @@
+// Stand-in for the game's server: sign-in, registration, the player's info and settings (nickname,
+// tutorial flags, locks, equipment, parties, battle items, notices, missions, data transfer).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		static JObject Ok() { return new JObject { ["status"] = 0 }; }
+
+		void RegisterApi()
+		{
+			RegisterPlayer();
+			RegisterUnits();
+			RegisterShop();
+			RegisterBattle();
+		}
+
+		void RegisterPlayer()
+		{
+			// A new device: the one player's id with fresh tokens, and the unit of the tutorial draw.
+			api["authenticate/create"] = req => {
+				state["guid"] = S(req, "guid");
+				NewTokens();
+				return new JObject { ["status"] = 0, ["user_id"] = UserId, ["token"] = state["token"], ["refresh_token"] = state["refresh_token"],
+					["unit_id"] = I(state, "tutorial_unit_id"), ["tutorial"] = S(state, "tutorial") };
+			};
+			api["authenticate/update"] = req => {
+				NewTokens();
+				return new JObject { ["status"] = 0, ["user_id"] = UserId, ["token"] = state["token"], ["refresh_token"] = state["refresh_token"] };
+			};
+			api["regist/user"] = req => {
+				User["nickname"] = S(req, "nickname");
+				User["tutorial_end"] = true;
+				state["registered"] = true;
+				state["tutorial"] = S(req, "tutorial");
+				// item: the cure aids the tutorial battle left in the first battle-item slot.
+				JObject slot = List(Info, "battle_item").OfType<JObject>().FirstOrDefault();
+				if (slot != null && I(slot, "item_id") != 0) slot["item_count"] = I(req, "item");
+				return new JObject { ["status"] = 0, ["nickname"] = S(req, "nickname"), ["user_id"] = UserId, ["exist_user"] = 0 };
+			};
+			api["player/info"] = req => PlayerInfo();
+			api["player/check_and_regist"] = req => Ok();
+			api["version/update_newest_version"] = req => Ok();
+			api["player/event_period"] = req => {
+				var res = Ok();
+				if (S(Info, "event_period") != "") res["event_period"] = Info["event_period"];
+				return res;
+			};
+			api["player/nickname_comment"] = req => {
+				User["nickname"] = S(req, "nickname");
+				User["comment"] = S(req, "comment");
+				return Ok();
+			};
+			// tutorial_status: 1 arena, 2 multi; the flags add up (3 both).
+			api["player/tutorial_status"] = req => {
+				User["tutorial_status"] = I(User, "tutorial_status") | I(req, "tutorial_status");
+				return new JObject { ["status"] = 0, ["tutorial_status"] = User["tutorial_status"] };
+			};
+			api["authenticate/change/show"] = req => {
+				state["transfer_code"] = Guid.NewGuid().ToString("N").Substring(0, 8);
+				string limit = DateTimeOffset.UtcNow.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
+				return new JObject { ["status"] = 0, ["code"] = state["transfer_code"], ["limit_at"] = limit };
+			};
+			api["authenticate/change/execute"] = req => {
+				if ((uint)I(req, "user_id") != UserId || S(req, "code") == "" || S(req, "code") != S(state, "transfer_code"))
+					return Error(102, "ID or code does not match");
+				state["guid"] = S(req, "guid");
+				state["transfer_code"] = "";
+				NewTokens();
+				return new JObject { ["status"] = 0, ["user_id"] = UserId, ["token"] = state["token"], ["refresh_token"] = state["refresh_token"] };
+			};
+			// Notices: the master's notices, "id,read" each.
+			api["info/list"] = req => {
+				var read = List(state, "info_read").Select(t => (int)t).ToList();
+				return new JObject { ["status"] = 0, ["list"] = Join(Table("MasterInfo"), r => I(r, "id") + "," + (read.Contains(I(r, "id")) ? 1 : 0)) };
+			};
+			api["info/read"] = req => {
+				var read = (JArray)(state["info_read"] ??= new JArray());
+				foreach (JToken id in List(req, "info_ids")) if (!read.Any(t => (int)t == (int)id)) read.Add(id);
+				return Ok();
+			};
+			api["mission/done"] = req => new JObject { ["status"] = 0, ["new_missions"] = "", ["ng_missions"] = "",
+				["received_reward_missions"] = string.Join(",", List(req, "missions").Select(t => (string)t)) };
+
+			api["lock/unit"] = req => {
+				foreach (JToken l in List(req, "locker")) { JObject u = Unit(I(l, "unique_unit_id")); if (u != null) u["unit_lock_flag"] = I(l, "is_lock"); }
+				return Ok();
+			};
+			api["lock/accessory"] = req => {
+				foreach (JToken l in List(req, "locker")) { JObject a = Accessory(I(l, "unique_accessory_id")); if (a != null) a["unit_lock_flag"] = I(l, "is_lock"); }
+				return Ok();
+			};
+			api["set_accessory/set"] = req => SetAccessory(req, "");
+			api["set_accessory/set_for_arena"] = req => SetAccessory(req, "_for_arena");
+			api["set_ability/set"] = req => SetAbility(req, "");
+			api["set_ability/set_for_arena"] = req => SetAbility(req, "_for_arena");
+			api["party/edit"] = PartyEdit;
+			api["battle_item_format/edit"] = BattleItemEdit;
+			api["room/create"] = req => {
+				state["room_id"] = I(state, "room_id") + 1;
+				return new JObject { ["status"] = 0, ["room_id"] = state["room_id"] };
+			};
+		}
+
+		void NewTokens()
+		{
+			state["token"] = Guid.NewGuid().ToString("N");
+			state["refresh_token"] = Guid.NewGuid().ToString("N");
+		}
+
+		/// <summary>The full PlayerInfo: the state's info with the packed strings the client parses.</summary>
+		JObject PlayerInfo()
+		{
+			RefillLp();
+			var res = (JObject)Info.DeepClone();
+			res["status"] = 0;
+			res["server_at"] = Now().ToString();
+			res["user"]["user_id"] = UserId;
+			res["user_unit"] = Join(Units, UnitStr);
+			res["user_accessory"] = Join(Accessories, AccessoryStr);
+			res["item_box_info"] = Join(Items, ItemStr);
+			res["user_quest"] = Join(List(Info, "user_quest"), QuestStr);
+			foreach (JObject g in ((JArray)res["edit_group"]).OfType<JObject>()) {
+				g["user_id"] = UserId;
+				g["unit_id"] = I(Unit(I(g, "unique_unit_id")), "unit_id");
+			}
+			foreach (JObject b in ((JArray)res["battle_item"]).OfType<JObject>()) b["user_id"] = UserId;
+			res["enable_gacha_ids"] = EnabledGachas();
+			res["execute_time_by_gacha_id"] = GachaTimes();
+			var read = List(state, "info_read").Select(t => (int)t).ToList();
+			res["notification_num_of_info"] = Table("MasterInfo").Count(r => !read.Contains(I(r, "id")));
+			return res;
+		}
+
+		/// <summary>One accessory per unit: set puts it on the unit, unset takes it off.</summary>
+		JObject SetAccessory(JObject req, string kind)
+		{
+			foreach (JToken e in List(req, "edit")) {
+				int unit = I(e, "unique_unit_id"), acc = I(e, "unique_accessory_id");
+				if (I(e, "is_set") == 1) SetEquip(kind, unit, new List<int> { acc });
+				else {
+					int i = ((JArray)Info["setting_accessory_keys" + kind]).Select(k => (int)k).ToList().IndexOf(unit);
+					if (i >= 0 && List(Info["setting_accessory_values" + kind][i], "unique_accessory_ids").Any(t => (int)t == acc)) SetEquip(kind, unit, null);
+				}
+			}
+			return Ok();
+		}
+
+		/// <summary>
+		/// Abilities set in slots no (1..4) of a unit, kept as setting_skill_keys (unit) and _values {no,
+		/// unique_ability_ids, ability_types, ability_ids} (kind "" or "_for_arena"), type and id from skill_box_info.
+		/// </summary>
+		JObject SetAbility(JObject req, string kind)
+		{
+			var keys = (JArray)Info["setting_skill_keys" + kind];
+			var values = (JArray)Info["setting_skill_values" + kind];
+			foreach (JToken e in List(req, "edit")) {
+				int unit = I(e, "unique_unit_id"), ability = I(e, "unique_ability_id");
+				int i = keys.Select(k => (int)k).ToList().IndexOf(unit);
+				if (i < 0) {
+					keys.Add(unit);
+					values.Add(new JObject { ["no"] = new JArray(), ["unique_ability_ids"] = new JArray(), ["ability_types"] = new JArray(), ["ability_ids"] = new JArray() });
+					i = keys.Count - 1;
+				}
+				var v = (JObject)values[i];
+				int at = v["unique_ability_ids"].Select(t => (int)t).ToList().IndexOf(ability);
+				if (I(e, "is_set") == 0 && at < 0) continue;
+				if (I(e, "is_set") == 1) {
+					at = v["no"].Select(t => (int)t).ToList().IndexOf(I(e, "no"));
+					JToken box = List(Info, "skill_box_info").FirstOrDefault(b => I(b, "unique_id") == ability);
+					if (at < 0) {
+						foreach (string f in new[] { "no", "unique_ability_ids", "ability_types", "ability_ids" }) ((JArray)v[f]).Add(0);
+						at = v["no"].Count() - 1;
+					}
+					v["no"][at] = I(e, "no");
+					v["unique_ability_ids"][at] = ability;
+					v["ability_types"][at] = I(box, "ability_type");
+					v["ability_ids"][at] = I(box, "ability_id");
+				} else foreach (string f in new[] { "no", "unique_ability_ids", "ability_types", "ability_ids" }) ((JArray)v[f]).RemoveAt(at);
+				if (!v["no"].Any()) { keys.RemoveAt(i); values.RemoveAt(i); }
+			}
+			return Ok();
+		}
+
+		/// <summary>Sets or clears party slots (edit_type, edit_group, no); is_main marks the main party of its type.</summary>
+		JObject PartyEdit(JObject req)
+		{
+			var groups = (JArray)Info["edit_group"];
+			foreach (JToken p in List(req, "party")) {
+				int type = I(p, "edit_type"), group = I(p, "edit_group");
+				if (I(p, "is_main") == 1) state["main_party_" + type] = group;
+				foreach (JToken x in List(p, "exchange")) {
+					var slot = groups.OfType<JObject>().FirstOrDefault(g => I(g, "edit_type") == type && I(g, "group_id") == group && I(g, "no") == I(x, "no"));
+					if (slot == null) {
+						slot = new JObject { ["edit_type"] = type, ["group_id"] = group, ["id"] = groups.Count + 1, ["no"] = I(x, "no") };
+						groups.Add(slot);
+					}
+					bool set = I(x, "is_set") == 1;
+					if (set || I(slot, "unique_unit_id") == I(x, "unique_unit_id")) slot["unique_unit_id"] = set ? I(x, "unique_unit_id") : 0;
+				}
+			}
+			return Ok();
+		}
+
+		/// <summary>
+		/// Battle-item slots no take item_id × item_count out of the item box and give back what they held;
+		/// answers the box records of the items touched (by item id, as the client matches them).
+		/// </summary>
+		JObject BattleItemEdit(JObject req)
+		{
+			const int BattleItemType = 6;
+			var touched = new HashSet<int>();
+			var slots = (JArray)Info["battle_item"];
+			foreach (JToken x in List(req, "exchange")) {
+				int no = I(x, "no");
+				if (no < 1 || no > slots.Count) continue;
+				var slot = (JObject)slots[no - 1];
+				if (I(slot, "item_id") != 0) { AddItem(BattleItemType, I(slot, "item_id"), I(slot, "item_count")); touched.Add(I(slot, "item_id")); }
+				slot["item_id"] = I(x, "item_id");
+				slot["item_count"] = I(x, "item_id") == 0 ? 0 : I(x, "item_count");
+				if (I(x, "item_id") != 0) { AddItem(BattleItemType, I(x, "item_id"), -I(x, "item_count")); touched.Add(I(x, "item_id")); }
+			}
+			string list = string.Join("@", touched.Select(id => ItemStr(Item(BattleItemType, id))));
+			PruneItems();
+			return new JObject { ["status"] = 0, ["itembox_list"] = list };
+		}
+	}
+}

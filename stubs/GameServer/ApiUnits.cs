@@ -1,0 +1,243 @@
+// Stand-in for the game's server: strengthening, evolving and selling units and accessories,
+// selling items and learning sphere cells. Prices and experience come from the request or from the
+// master tables the client prices them with.
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		const int UnitEvoMaterialType = 3, AcceEvoMaterialType = 4, AcceMaterialType = 2, UnitMaterialType = 1;
+
+		void RegisterUnits()
+		{
+			api["upgrade_unit/upgrade"] = UpgradeUnit;
+			api["upgrade_accessory/upgrade"] = UpgradeAccessory;
+			api["evolution_unit/execute"] = EvolveUnit;
+			api["evolution_accessory/execute"] = EvolveAccessory;
+			api["sell_unit/sell"] = req => {
+				foreach (JToken s in List(req, "units")) {
+					JObject u = Unit(I(s, "unique_unit_id"));
+					if (u == null) continue;
+					AddGold(UnitSalePrice(u));
+					RemoveUnit(I(u, "unique_id"));
+				}
+				return Ok();
+			};
+			api["sell_accessory/sell"] = req => {
+				int total = 0;
+				foreach (JToken s in List(req, "accessories")) {
+					JObject a = Accessory(I(s, "unique_accessory_id"));
+					if (a == null) continue;
+					total += AccessorySalePrice(a);
+					RemoveAccessory(I(a, "accessory_unique_id"));
+				}
+				AddGold(total);
+				return new JObject { ["status"] = 0, ["sell_price"] = total, ["item_box"] = "" };
+			};
+			// Answers the sold records with their new counts (0: gone), as ItemBox.UpdateItemData reads them.
+			api["sell_item/sell"] = req => {
+				int total = 0;
+				var sold = new System.Collections.Generic.List<string>();
+				foreach (JToken s in List(req, "items")) {
+					JObject item = Item(I(s, "unique_item_id"));
+					if (item == null) continue;
+					int count = Math.Min(I(s, "count"), I(item, "count"));
+					total += I(Row("MasterCompSaleBasePrice", "item_type", I(item, "item_type")), "base_price") * count;
+					item["count"] = I(item, "count") - count;
+					sold.Add(ItemStr(item));
+				}
+				PruneItems();
+				AddGold(total);
+				return new JObject { ["status"] = 0, ["sell_price"] = total, ["item_box"] = string.Join("@", sold) };
+			};
+			api["sphere_unit/give"] = req => LearnSpheres(req, "unit_sphere", I(req, "unique_unit_id"));
+			api["sphere_accessory/give"] = req => LearnSpheres(req, "accessory_sphere", I(req, "unique_accessory_id"));
+		}
+
+		void AddGold(long value) { User["gold"] = L(User, "gold") + value; }
+
+		/// <summary>The item of the request's unique id loses one (a material); the record goes at 0.</summary>
+		void UseItem(int uniqueId)
+		{
+			JObject item = Item(uniqueId);
+			if (item != null) item["count"] = I(item, "count") - 1;
+		}
+
+		/// <summary>give_exp and need_price are the client's; unit materials go, item materials lose one each.</summary>
+		JObject UpgradeUnit(JObject req)
+		{
+			JObject u = Unit(I(req, "target_unit_id"));
+			if (u == null) return Error(404, "no such unit");
+			foreach (JToken m in List(req, "material_items")) {
+				if (I(m, "item_type") == UnitMaterialType) RemoveUnit(I(m, "unique_item_id"));
+				else UseItem(I(m, "unique_item_id"));
+			}
+			PruneItems();
+			AddGold(-I(req, "need_price"));
+			JObject mu = Row("MasterUnit", "unit_id", I(u, "unit_id"));
+			var log = GainExp(u, I(req, "give_exp"), F(mu, "job_mod"), Math.Max(1, I(mu, "max_level")));
+			log["unique_unit_id"] = u["unique_id"];
+			log["unit_id"] = u["unit_id"];
+			log["remain_required_by_next_unit_level"] = log["remain"];
+			log["achievement_rate_by_next_unit_level"] = log["rate"];
+			log.Remove("remain");
+			log.Remove("rate");
+			return new JObject { ["status"] = 0, ["log"] = log };
+		}
+
+		/// <summary>
+		/// Experience as StrengtheningAccessoryInfo counts it: a material accessory its base value (by
+		/// accessory, else by rarity) × level, an experience item its value; costs level × base price × materials.
+		/// </summary>
+		JObject UpgradeAccessory(JObject req)
+		{
+			JObject a = Accessory(I(req, "target_unique_accessory_id"));
+			if (a == null) return Error(404, "no such accessory");
+			var materials = List(req, "material_items").ToList();
+			int exp = 0;
+			foreach (JToken m in materials) {
+				if (I(m, "item_type") == AcceMaterialType) {
+					JObject ma = Accessory(I(m, "unique_accessory_id"));
+					JObject row = Row("MasterAccessory", "accessory_id", I(ma, "accessory_id"));
+					JObject hm = Row("MasterAccessoryCompHmBaseValue", "accessory_id", I(ma, "accessory_id"));
+					int baseValue = hm != null ? I(hm, "base_value") : I(Row("MasterCompBaseValue", "rarity", I(row, "rarity")), "base_value");
+					exp += baseValue * Math.Max(1, I(ma, "level"));
+					RemoveAccessory(I(m, "unique_accessory_id"));
+				} else {
+					JObject item = Item(I(m, "unique_accessory_id"));
+					exp += I(Row("MasterAccessoryExperienceMaterial", "item_id", I(item, "item_id")), "value");
+					UseItem(I(m, "unique_accessory_id"));
+				}
+			}
+			PruneItems();
+			AddGold(-(long)I(a, "level") * I(Row("MasterCompSaleBasePrice", "item_type", AcceMaterialType), "base_price") * materials.Count);
+			JObject row0 = Row("MasterAccessory", "accessory_id", I(a, "accessory_id"));
+			var log = GainExp(a, exp, F(row0, "job_mod"), AccessoryMaxLevel(a, row0));
+			log["unique_accessory_id"] = a["accessory_unique_id"];
+			log["accessory_id"] = a["accessory_id"];
+			log["remain_required_by_next_accessory_level"] = log["remain"];
+			log["achievement_rate_by_next_accessory_level"] = log["rate"];
+			log.Remove("remain");
+			log.Remove("rate");
+			return new JObject { ["status"] = 0, ["log"] = log };
+		}
+
+		/// <summary>An evolved accessory goes to its max_level, another to its level cap.</summary>
+		int AccessoryMaxLevel(JObject a, JObject row)
+		{
+			if ((bool?)a["evolution_flag"] == true) return Math.Max(1, I(row, "max_level"));
+			JObject cap = Row("MasterAccessoryLevelCap", "level_cap_type", I(row, "level_cap_type"));
+			return Math.Max(1, cap != null ? I(cap, "level_cap") : I(row, "max_level"));
+		}
+
+		/// <summary>Adds experience (capped at the max level's total) and levels up; the log's common fields.</summary>
+		JObject GainExp(JObject o, int exp, float jobMod, int maxLv)
+		{
+			int fromLv = I(o, "level");
+			long fromExp = L(o, "experience");
+			long toExp = Math.Min(fromExp + Math.Max(0, exp), Math.Max(fromExp, TotalExp(maxLv, jobMod)));
+			int toLv = Math.Max(fromLv, LevelOf(toExp, jobMod, maxLv));
+			o["experience"] = toExp;
+			o["level"] = toLv;
+			o["update_time"] = Now();
+			int here = TotalExp(toLv, jobMod), next = TotalExp(toLv + 1, jobMod);
+			bool max = toLv >= maxLv || next <= here;
+			float trust = F(o, "current_trust_cost");
+			return new JObject {
+				["from_level"] = fromLv, ["to_level"] = toLv, ["from_experience"] = fromExp, ["to_experience"] = toExp,
+				["remain"] = max ? 0 : next - toExp, ["rate"] = max ? 100 : (int)((toExp - here) * 100 / (next - here)),
+				["from_trust_per"] = trust, ["to_trust_per"] = trust, ["is_give_trust"] = 0, ["bonus_scale"] = 1f, ["trust"] = new JObject()
+			};
+		}
+
+		/// <summary>To the master's evolution_unit_id at level 1: unit materials go, item materials (MasterEvolutionUnitMaterialMap) are spent, the price paid.</summary>
+		JObject EvolveUnit(JObject req)
+		{
+			JObject u = Unit(I(req, "target_unique_unit_id"));
+			JObject map = Row("MasterEvolutionUnitMap", "unit_id", I(u, "unit_id"));
+			if (u == null || map == null) return Error(404, "unit cannot evolve");
+			foreach (JToken id in List(req, "unit_ids_for_material")) RemoveUnit((int)id);
+			foreach (JObject m in Rows("MasterEvolutionUnitMaterialMap", r => I(r, "unit_id") == I(u, "unit_id") && I(r, "item_type") != UnitMaterialType))
+				AddItem(UnitEvoMaterialType, I(m, "item_id"), -I(m, "item_count"));
+			PruneItems();
+			int evoId = I(map, "evolution_unit_id");
+			AddGold(-I(Row("MasterUnitEvolutionPrice", "rarity", I(Row("MasterUnit", "unit_id", evoId), "rarity")), "price"));
+			u["unit_id"] = evoId;
+			u["level"] = 1;
+			u["experience"] = 0;
+			u["update_time"] = Now();
+			return new JObject { ["status"] = 0, ["unit"] = new JObject {
+				["user_id"] = UserId, ["id"] = u["unique_id"], ["unit_id"] = evoId, ["unique_id"] = u["unique_id"], ["level"] = 1, ["experience"] = 0,
+				["current_trust_cost"] = u["current_trust_cost"], ["lock_flag"] = u["unit_lock_flag"], ["create_time"] = u["create_time"], ["update_time"] = u["update_time"] } };
+		}
+
+		/// <summary>Marks the accessory evolved: accessory materials go, items (MasterEvolutionAccessoryMaterialMap) are spent, the price paid.</summary>
+		JObject EvolveAccessory(JObject req)
+		{
+			JObject a = Accessory(I(req, "target_unique_accessory_id"));
+			if (a == null) return Error(404, "no such accessory");
+			foreach (JToken id in List(req, "accessory_ids_for_material")) RemoveAccessory((int)id);
+			foreach (JObject m in Rows("MasterEvolutionAccessoryMaterialMap", r => I(r, "accessory_id") == I(a, "accessory_id") && I(r, "item_type") != AcceMaterialType))
+				AddItem(AcceEvoMaterialType, I(m, "item_id"), -I(m, "item_count"));
+			PruneItems();
+			AddGold(-I(Row("MasterAccessoryEvolutionPrice", "rarity", I(Row("MasterAccessory", "accessory_id", I(a, "accessory_id")), "rarity")), "price"));
+			a["evolution_flag"] = true;
+			a["update_time"] = Now();
+			return new JObject { ["status"] = 0, ["accessory"] = new JObject {
+				["id"] = a["accessory_unique_id"], ["accessory_id"] = a["accessory_id"], ["user_id"] = UserId, ["level"] = a["level"], ["experience"] = a["experience"],
+				["evolution_flag"] = 1, ["current_trust_cost"] = a["current_trust_cost"], ["lock_flag"] = a["unit_lock_flag"],
+				["create_time"] = a["create_time"], ["update_time"] = a["update_time"] } };
+		}
+
+		/// <summary>As UnitSellSceneState prices it: rarity price × level × type factor, rounded up, unless the unit has a fixed price.</summary>
+		int UnitSalePrice(JObject u)
+		{
+			JObject mu = Row("MasterUnit", "unit_id", I(u, "unit_id"));
+			int fixedPrice = I(Row("MasterUnitSaleByGk", "unit_id", I(u, "unit_id")), "price");
+			if (fixedPrice != 0) return fixedPrice;
+			JObject mod = Row("MasterUnitSaleTypeMod", "unit_type", I(mu, "unit_type"));
+			float typeMod = mod != null ? F(mod, "type_mod") : 1f;
+			return (int)Math.Ceiling(I(Row("MasterUnitSalePrice", "rarity", I(mu, "rarity")), "base_price") * I(u, "level") * typeMod);
+		}
+
+		/// <summary>As AccessorySaleSceneState prices it: rarity price × level × evolution factor, rounded up, unless fixed.</summary>
+		int AccessorySalePrice(JObject a)
+		{
+			int fixedPrice = I(Row("MasterAccessorySaleByHm", "accessory_id", I(a, "accessory_id")), "price");
+			if (fixedPrice != 0) return fixedPrice;
+			JObject ma = Row("MasterAccessory", "accessory_id", I(a, "accessory_id"));
+			JObject evo = (bool?)a["evolution_flag"] == true ? Row("MasterAccessorySaleEvoMod", "id", 1) : null;
+			float evoMod = evo != null ? F(evo, "evo_mod") : 1f;
+			return (int)Math.Ceiling(F(Row("MasterAccessorySalePrice", "rarity", I(ma, "rarity")), "base_price") * I(a, "level") * evoMod);
+		}
+
+		/// <summary>
+		/// Records the learned cells (state key, then the unit's or accessory's unique id); a cell paid
+		/// with stones (use_sg) costs its board row's gold.
+		/// </summary>
+		JObject LearnSpheres(JObject req, string key, int uniqueId)
+		{
+			var learned = (JObject)(state[key] ??= new JObject());
+			var cells = (JArray)(learned[uniqueId.ToString()] ??= new JArray());
+			JObject unit = Unit(uniqueId), acce = Accessory(uniqueId);
+			JObject mu = Row("MasterUnit", "unit_id", I(unit, "unit_id"));
+			foreach (JToken s in List(req, "sphere")) {
+				int honeycomb = I(s, "honeycomb_id");
+				if (cells.Any(c => (int)c == honeycomb)) continue;
+				if (I(s, "use_sg") == 1) {
+					JObject cell = key == "unit_sphere"
+						? Rows("MasterUnitSphereBoard", r => I(r, "unit_group_id") == I(mu, "group_id") && I(r, "honeycomb_id") == honeycomb).FirstOrDefault()
+						: Rows("MasterAccessorySphereBoard", r => I(r, "accessory_id") == I(acce, "accessory_id") && I(r, "honeycomb_id") == honeycomb).FirstOrDefault();
+					PayStones(I(cell, "gold"));
+				}
+				cells.Add(honeycomb);
+			}
+			var res = new JObject { ["status"] = 0, ["sphere"] = "", ["item_box"] = "" };
+			res[key == "unit_sphere" ? "learn_unit_ability" : "learn_accessory_ability"] = "";
+			return res;
+		}
+	}
+}

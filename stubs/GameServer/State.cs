@@ -1,0 +1,223 @@
+// Stand-in for the game's server: the one player's state (seeded from data/player.json, saved to the
+// state file after each call), the master tables it reads (data/master/<Table>.json) and the packed
+// strings the client parses (records split by '@', fields by ',').
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		JObject state;
+		string stateFile;
+		readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();
+		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+		/// <summary>The state file when it exists (a restarted client), else the seed player.</summary>
+		void LoadState(string stateFile)
+		{
+			this.stateFile = stateFile;
+			string file = stateFile != null && File.Exists(stateFile) ? stateFile : Path.Combine(DataDir, "player.json");
+			state = JObject.Parse(File.ReadAllText(file));
+		}
+
+		void SaveState()
+		{
+			if (stateFile == null) return;
+			string dir = Path.GetDirectoryName(Path.GetFullPath(stateFile));
+			Directory.CreateDirectory(dir);
+			string tmp = stateFile + ".tmp";
+			File.WriteAllText(tmp, state.ToString(Formatting.Indented));
+			File.Move(tmp, stateFile, true);
+		}
+
+		#region state
+		JObject Info { get { return (JObject)state["info"]; } }
+		JObject User { get { return (JObject)Info["user"]; } }
+		JArray Units { get { return (JArray)Info["user_unit"]; } }
+		JArray Accessories { get { return (JArray)Info["user_accessory"]; } }
+		JArray Items { get { return (JArray)Info["item_box_info"]; } }
+		uint UserId { get { return (uint)state["user_id"]; } }
+
+		static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		static int I(JToken o, string key) { JToken t = o?[key]; return t == null || t.Type == JTokenType.Null ? 0 : t.Value<int>(); }
+		static long L(JToken o, string key) { JToken t = o?[key]; return t == null || t.Type == JTokenType.Null ? 0 : t.Value<long>(); }
+		static float F(JToken o, string key) { JToken t = o?[key]; return t == null || t.Type == JTokenType.Null ? 0f : t.Value<float>(); }
+		static string S(JToken o, string key) { return (string)o?[key] ?? ""; }
+		static IEnumerable<JToken> List(JToken o, string key) { return o?[key] as JArray ?? new JArray(); }
+
+		int NewUniqueId() { int id = I(state, "next_unique_id"); state["next_unique_id"] = id + 1; return id; }
+
+		JObject Unit(int uniqueId) { return Units.OfType<JObject>().FirstOrDefault(u => I(u, "unique_id") == uniqueId); }
+		JObject Accessory(int uniqueId) { return Accessories.OfType<JObject>().FirstOrDefault(a => I(a, "accessory_unique_id") == uniqueId); }
+		JObject Item(int uniqueId) { return Items.OfType<JObject>().FirstOrDefault(i => I(i, "id") == uniqueId); }
+		JObject Item(int type, int itemId) { return Items.OfType<JObject>().FirstOrDefault(i => I(i, "item_type") == type && I(i, "item_id") == itemId); }
+
+		JObject AddUnit(int unitId)
+		{
+			long now = Now();
+			var u = new JObject { ["unique_id"] = NewUniqueId(), ["unit_id"] = unitId, ["level"] = 1, ["experience"] = 0, ["unit_lock_flag"] = 0,
+				["current_trust_cost"] = 0f, ["abilityFrameCnt"] = 1, ["update_time"] = now, ["create_time"] = now };
+			Units.Add(u);
+			User["current_unit_count"] = Units.Count;
+			return u;
+		}
+
+		JObject AddAccessory(int accessoryId)
+		{
+			long now = Now();
+			var a = new JObject { ["accessory_unique_id"] = NewUniqueId(), ["accessory_id"] = accessoryId, ["level"] = 1, ["experience"] = 0,
+				["unit_lock_flag"] = 0, ["current_trust_cost"] = 0f, ["evolution_flag"] = false, ["create_time"] = now, ["update_time"] = now };
+			Accessories.Add(a);
+			User["current_accessory_count"] = Accessories.Count;
+			return a;
+		}
+
+		void RemoveUnit(int uniqueId)
+		{
+			Unit(uniqueId)?.Remove();
+			User["current_unit_count"] = Units.Count;
+			foreach (JObject slot in List(Info, "edit_group").OfType<JObject>().Where(g => I(g, "unique_unit_id") == uniqueId)) {
+				slot["unique_unit_id"] = 0;
+				slot["unit_id"] = 0;
+			}
+			SetEquip("", uniqueId, null);
+			SetEquip("_for_arena", uniqueId, null);
+		}
+
+		void RemoveAccessory(int uniqueId)
+		{
+			Accessory(uniqueId)?.Remove();
+			User["current_accessory_count"] = Accessories.Count;
+			foreach (string kind in new[] { "", "_for_arena" }) {
+				var keys = (JArray)Info["setting_accessory_keys" + kind];
+				var values = (JArray)Info["setting_accessory_values" + kind];
+				for (int i = keys.Count - 1; i >= 0; i--)
+					if (List(values[i], "unique_accessory_ids").Any(t => (int)t == uniqueId)) SetEquip(kind, (int)keys[i], null);
+			}
+		}
+
+		/// <summary>Adds count of a stackable item (a negative count takes); the record stays at 0 rather than vanish mid-call.</summary>
+		JObject AddItem(int type, int itemId, int count)
+		{
+			JObject item = Item(type, itemId);
+			if (item == null) {
+				item = new JObject { ["id"] = NewUniqueId(), ["item_type"] = type, ["item_id"] = itemId, ["count"] = 0 };
+				Items.Add(item);
+			}
+			item["count"] = Math.Max(0, I(item, "count") + count);
+			return item;
+		}
+
+		/// <summary>Drops the item records that reached 0.</summary>
+		void PruneItems()
+		{
+			foreach (JObject i in Items.OfType<JObject>().Where(i => I(i, "count") <= 0).ToList()) i.Remove();
+			User["current_item_count"] = Items.Count;
+		}
+
+		/// <summary>The accessory list of a unit in setting_accessory_keys/_values (kind "" or "_for_arena"); null removes it.</summary>
+		void SetEquip(string kind, int uniqueUnitId, List<int> accessoryIds)
+		{
+			var keys = (JArray)Info["setting_accessory_keys" + kind];
+			var values = (JArray)Info["setting_accessory_values" + kind];
+			int i = keys.Select(k => (int)k).ToList().IndexOf(uniqueUnitId);
+			if (i >= 0) { keys.RemoveAt(i); values.RemoveAt(i); }
+			if (accessoryIds != null && accessoryIds.Count > 0) {
+				keys.Add(uniqueUnitId);
+				values.Add(new JObject { ["unique_accessory_ids"] = new JArray(accessoryIds) });
+			}
+		}
+
+		/// <summary>Pays from the free stones first, then the paid ones (as User.ConsumptionGold); false when short.</summary>
+		bool PayStones(int value)
+		{
+			int free = I(User, "free_stone_count"), paid = I(User, "stone_count");
+			if (free + paid < value) return false;
+			int fromFree = Math.Min(free, value);
+			User["free_stone_count"] = free - fromFree;
+			User["stone_count"] = paid - (value - fromFree);
+			return true;
+		}
+
+		/// <summary>Stamina refills one point per lp_recovery_interval seconds up to max_lp (kept as the time of the last point).</summary>
+		void RefillLp()
+		{
+			long now = Now(), at = L(state, "lp_at");
+			int step = Math.Max(1, I(state, "lp_recovery_interval")), lp = I(User, "current_lp"), max = I(User, "max_lp");
+			if (lp >= max || at == 0) { state["lp_at"] = now; User["lp_recovery_sec"] = 0; return; }
+			int gain = (int)((now - at) / step);
+			lp = Math.Min(max, lp + gain);
+			at += (long)gain * step;
+			User["current_lp"] = lp;
+			state["lp_at"] = lp >= max ? now : at;
+			User["lp_recovery_sec"] = lp >= max ? 0 : (int)(step - (now - at));
+		}
+
+		/// <summary>Stamina as the client reads it: lp, seconds to the next point, bp, its seconds, raid lp, its seconds.</summary>
+		string Stamina()
+		{
+			RefillLp();
+			return string.Join("\t", I(User, "current_lp"), I(User, "lp_recovery_sec"), I(User, "current_bp"), 0, I(User, "current_raid_lp"), 0);
+		}
+		#endregion
+
+		#region packed strings
+		string UnitStr(JToken u)
+		{
+			return string.Join(",", I(u, "unique_id"), UserId, I(u, "unit_id"), I(u, "level"), L(u, "experience"), I(u, "unit_lock_flag"),
+				F(u, "current_trust_cost").ToString(Inv), I(u, "abilityFrameCnt"), L(u, "update_time"), L(u, "create_time"));
+		}
+
+		string AccessoryStr(JToken a)
+		{
+			return string.Join(",", I(a, "accessory_unique_id"), UserId, I(a, "accessory_id"), I(a, "level"), L(a, "experience"), I(a, "unit_lock_flag"),
+				F(a, "current_trust_cost").ToString(Inv), (bool?)a["evolution_flag"] == true ? "True" : "False", L(a, "create_time"), L(a, "update_time"));
+		}
+
+		string ItemStr(JToken i) { return string.Join(",", I(i, "id"), UserId, I(i, "item_type"), I(i, "item_id"), I(i, "count")); }
+
+		string QuestStr(JToken q)
+		{
+			return string.Join("\t", I(q, "event_id"), I(q, "world_id"), I(q, "dungeon_id"), I(q, "quest_id"), I(q, "challenge_count"), I(q, "clear_count"));
+		}
+
+		static string Join(IEnumerable<JToken> list, Func<JToken, string> f) { return string.Join("@", list.Select(f)); }
+		#endregion
+
+		#region master data
+		/// <summary>The rows of data/master/<table>.json (none when the file is missing).</summary>
+		JArray Table(string table)
+		{
+			if (!tables.TryGetValue(table, out JArray rows)) {
+				string file = Path.Combine(DataDir, "master", table + ".json");
+				rows = File.Exists(file) ? (JArray)JObject.Parse(File.ReadAllText(file))["param"] ?? new JArray() : new JArray();
+				tables[table] = rows;
+			}
+			return rows;
+		}
+
+		IEnumerable<JObject> Rows(string table, Func<JObject, bool> where) { return Table(table).OfType<JObject>().Where(where); }
+		JObject Row(string table, string field, int value) { return Rows(table, r => I(r, field) == value).FirstOrDefault(); }
+
+		/// <summary>Total experience of a level, as UnitData/AccessoryData.MathTotalExp compute it.</summary>
+		static int TotalExp(int lv, float jobMod)
+		{
+			return lv <= 1 ? 0 : (int)Math.Round(Math.Pow(lv + 4, 3.05) * jobMod - 110 * lv * jobMod, MidpointRounding.ToEven);
+		}
+
+		/// <summary>The highest level up to maxLv whose total experience the given experience reaches.</summary>
+		static int LevelOf(long exp, float jobMod, int maxLv)
+		{
+			int lv = 1;
+			while (lv < maxLv && TotalExp(lv + 1, jobMod) <= exp) lv++;
+			return lv;
+		}
+		#endregion
+	}
+}
