@@ -75,13 +75,13 @@ public class BattleSaveDataManager : SingletonMonoBehaviour<BattleSaveDataManage
 	}
 
 	/// <summary>
-	/// ターン開始時の状態を保存する (バトルログも書き出す)
+	/// ターン開始時の状態を保存する (バトルログも書き出す)。開始時の保存が無いバトル (チュートリアル) は保存しない
 	/// </summary>
 	public void BattleDataSave()
 	{
+		if (!IsBattleSaveData()) return;
 		BattleSceneManager bsm = BattleSceneManager.Instance;
 		BattleUnitManager bum = BattleUnitManager.Instance;
-		if (!IsBattleSaveData()) BattleDataInit();
 		Set(6, bsm.wave.ToString());
 		Set(7, bsm.turnCnt.ToString());
 		Set(8, bsm.actionCnt.ToString());

@@ -52,15 +52,15 @@ public class BattleSkillManager : SingletonMonoBehaviour<BattleSkillManager>
 		{
 			if (!skills.ContainsKey(p.skill_id)) skills.Add(p.skill_id, p);
 		}
-		foreach (MasterSkillSettings.Param p in mdm.master_skillsettings.param)
+		foreach (MasterSkillSettings.Param p in mdm.master_skill_settings.param)
 		{
 			if (!settings.ContainsKey(p.skill_id)) settings.Add(p.skill_id, p);
 		}
-		foreach (MasterBurstSkillSettings.Param p in mdm.master_burstskillsettings.param)
+		foreach (MasterBurstSkillSettings.Param p in mdm.master_burst_skill_settings.param)
 		{
 			if (!burstSettings.ContainsKey(p.skill_id)) burstSettings.Add(p.skill_id, p);
 		}
-		foreach (MasterLimitedAbility.Param p in mdm.master_limitedability.param)
+		foreach (MasterLimitedAbility.Param p in mdm.master_limited_ability.param)
 		{
 			if (!dicLimitSkill.ContainsKey(p.ability_id)) dicLimitSkill.Add(p.ability_id, new LimitSkill { limit = p });
 		}

@@ -258,7 +258,7 @@ public class BattleUIManager : SingletonMonoBehaviour<BattleUIManager>
 
 	#region 行動選択
 	/// <summary>
-	/// 行動選択を始める (行動できない味方は選択済み、オートなら自動で決める)
+	/// 行動選択を始める (行動を選べない自分の味方は選択済み、オートなら自動で決める)
 	/// </summary>
 	public void StartCommand()
 	{
@@ -268,7 +268,10 @@ public class BattleUIManager : SingletonMonoBehaviour<BattleUIManager>
 			if (!p.isActive) continue;
 			BtlUiPlayerStatusWindow window = GetWindow(p);
 			if (window != null) window.ResetSelectInfo();
-			if (!IsOwnCommandUnit(p)) p.isActionSelected = true;
+			if (!IsMine(p) || IsOwnCommandUnit(p)) continue;
+			// 混乱中は敵味方かまわず攻撃する
+			if (!p.status.now.isDead && p.status.now.HasStatusEffect(BtlStatusEffect.Kind.Fog)) p.ConstructActionInfoFog();
+			p.isActionSelected = true;
 		}
 		UpdateTargetNum();
 		if (GameDataManager.Instance.battleMode == GameDataManager.BattleMode.Arena && arenaActionTimeBar != null)
@@ -280,11 +283,16 @@ public class BattleUIManager : SingletonMonoBehaviour<BattleUIManager>
 		else NextSelectUnit();
 	}
 
-	// 自分が操作して行動を選ぶユニットか
+	// 自分が操作する味方か (マルチは自分のユニットだけ)
+	private bool IsMine(BtlUnitControl _unit)
+	{
+		return GameDataManager.Instance.battleMode != GameDataManager.BattleMode.Multi || _unit.unitData.userId == GameDataManager.Instance.UserId;
+	}
+
+	// 自分が行動を選ぶユニットか (生きていて睡眠・混乱でない自分の味方)
 	private bool IsOwnCommandUnit(BtlUnitControl _unit)
 	{
-		return _unit.isActive && !_unit.status.now.isDead && !_unit.status.CheckNowAbnormal()
-			&& (GameDataManager.Instance.battleMode != GameDataManager.BattleMode.Multi || _unit.unitData.userId == GameDataManager.Instance.UserId);
+		return _unit.isActive && IsMine(_unit) && !_unit.status.now.isDead && !_unit.status.CheckNowAbnormal();
 	}
 
 	// 行動未選択の次の味方を選択中にする。全員決まったら行動を確定
@@ -295,7 +303,7 @@ public class BattleUIManager : SingletonMonoBehaviour<BattleUIManager>
 		for (int i = 0; i < bum.playerUnits.Count; i++)
 		{
 			BtlUnitControl p = bum.playerUnits[i];
-			if (p.isActive && !p.isActionSelected)
+			if (IsOwnCommandUnit(p) && !p.isActionSelected)
 			{
 				bum.SetSelectUnit(i);
 				BtlUiPlayerStatusWindow window = GetWindow(p);
@@ -469,7 +477,7 @@ public class BattleUIManager : SingletonMonoBehaviour<BattleUIManager>
 		if (!isCommand) return;
 		foreach (BtlUnitControl p in BattleUnitManager.Instance.playerUnits)
 		{
-			if (!p.isActive || p.isActionSelected) continue;
+			if (!IsOwnCommandUnit(p) || p.isActionSelected) continue;
 			p.targetUnitIndex = GetPlayerToEnemyTargetIndex(p.index);
 			p.ConstructActionInfoNormal();
 			p.isActionSelected = true;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using BattleTypes;
 
 /// <summary>
 /// バトルユニットのステータス。now が表示中の値、calc が行動結果計算用の値 (ターン開始時に now から写す)
