@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using LitJson;
+
+/// <summary>
+/// イベント進行状態: the progress id reached in each event, keyed by event id. The main story is
+/// event 1; master is its current MasterEventProgress row. event_progress_status is a JSON array
+/// of {"eventId", "eventProgressId"}.
+/// </summary>
+public class EventProgress
+{
+	const int MainEventId = 1;
+
+	public Dictionary<int, EventProgressData> dataList = new Dictionary<int, EventProgressData>();
+	public MasterEventProgress.Param master;
+
+	public void Construct(string _json)
+	{
+		dataList = new Dictionary<int, EventProgressData>();
+		if (!string.IsNullOrEmpty(_json)) {
+			foreach (EventProgressData data in JsonMapper.ToObject<List<EventProgressData>>(_json)) {
+				dataList[data.eventId] = data;
+			}
+		}
+		UpdateMaster();
+	}
+
+	public void ClearData()
+	{
+		dataList.Clear();
+		master = null;
+	}
+
+	/// <summary>
+	/// The main story moved on to _progressId (battle result).
+	/// </summary>
+	public void Update(int _progressId)
+	{
+		EventProgressData data;
+		if (!dataList.TryGetValue(MainEventId, out data)) {
+			data = new EventProgressData();
+			data.eventId = MainEventId;
+			dataList.Add(MainEventId, data);
+		}
+		data.eventProgressId = _progressId;
+		UpdateMaster();
+	}
+
+	/// <summary>
+	/// Progress id of the main story; 0 before any.
+	/// </summary>
+	public int GetMainProgressId()
+	{
+		EventProgressData data;
+		return dataList.TryGetValue(MainEventId, out data) ? data.eventProgressId : 0;
+	}
+
+	/// <summary>
+	/// Registers the event progress of a newly created user with the server
+	/// (event_progress/entry/), then calls _callback.
+	/// </summary>
+	public void EntryEventProgress(Action _callback)
+	{
+		SingletonMonoBehaviour<NetworkManager>.Instance.PostConnect("event_progress/entry/",
+			() => JsonUtility.ToJson(new ReqUserId() { user_id = SingletonMonoBehaviour<GameDataManager>.Instance.UserId }),
+			(ResStatus _res) => {
+				if (_callback != null) {
+					_callback();
+				}
+			},
+			(ResStatus _error) => { },
+			() => { EntryEventProgress(_callback); }
+		);
+	}
+
+	void UpdateMaster()
+	{
+		int progressId = GetMainProgressId();
+		master = SingletonMonoBehaviour<MasterDataManager>.Instance.master_event_progress.param.Find(p => p.event_id == MainEventId && p.progress_id == progressId);
+	}
+}
+
+/// <summary>
+/// Progress reached in one event.
+/// </summary>
+public class EventProgressData
+{
+	public int eventId;
+	public int eventProgressId;
+}
