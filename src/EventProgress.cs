@@ -6,11 +6,17 @@ using LitJson;
 /// <summary>
 /// イベント進行状態: the progress id reached in each event, keyed by event id. The main story is
 /// event 1; master is its current MasterEventProgress row. event_progress_status is a JSON array
-/// of {"eventId", "eventProgressId"}.
+/// of {"event_id", "progress_id"}.
 /// </summary>
 public class EventProgress
 {
 	const int MainEventId = 1;
+
+	class Row
+	{
+		public int event_id;
+		public int progress_id;
+	}
 
 	public Dictionary<int, EventProgressData> dataList = new Dictionary<int, EventProgressData>();
 	public MasterEventProgress.Param master;
@@ -19,7 +25,10 @@ public class EventProgress
 	{
 		dataList = new Dictionary<int, EventProgressData>();
 		if (!string.IsNullOrEmpty(_json)) {
-			foreach (EventProgressData data in JsonMapper.ToObject<List<EventProgressData>>(_json)) {
+			foreach (Row row in JsonMapper.ToObject<List<Row>>(_json)) {
+				EventProgressData data = new EventProgressData();
+				data.eventId = row.event_id;
+				data.eventProgressId = row.progress_id;
 				dataList[data.eventId] = data;
 			}
 		}

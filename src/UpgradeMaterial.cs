@@ -7,7 +7,7 @@ using System;
 [Serializable]
 public class UpgradeMaterial
 {
-	public int item_type;
+	public byte item_type;
 	public int item_id;
 	public int unique_item_id;
 	public int select_item_index;
