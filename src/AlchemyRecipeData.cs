@@ -1,15 +1,17 @@
+using System;
 using System.Collections.Generic;
-using LitJson;
+using System.Linq;
 
 /// <summary>
-/// 錬金情報: recipe is a JSON array of the recipe ids the user has learned.
+/// 錬金情報: recipe holds the ids of the recipes the user has learned, separated by ','
+/// ("[...]" allowed).
 /// </summary>
 public class AlchemyRecipeData
 {
 	public List<int> recipeIds = new List<int>();
 
-	public void Construct(string _json)
+	public void Construct(string _ids)
 	{
-		recipeIds = string.IsNullOrEmpty(_json) ? new List<int>() : JsonMapper.ToObject<List<int>>(_json);
+		recipeIds = (_ids ?? string.Empty).Trim('[', ']').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
 	}
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using LitJson;
 
 /// <summary>
@@ -21,7 +23,7 @@ public class ArenaData
 	public ArenaResultRankingData friendRanking;
 	public ArenaResultRankingData topRanking;
 	public ArenaResultRankingData classRanking;
-	/// <summary> Classes whose reward was received (JSON array of class ids). </summary>
+	/// <summary> Classes whose reward was received (ids separated by ',', "[...]" allowed). </summary>
 	public List<int> receivedClassRewards = new List<int>();
 	/// <summary> Honor progress by ArenaHonorType (JSON object {"<type>": value}). </summary>
 	public Dictionary<int, int> honorProgress = new Dictionary<int, int>();
@@ -47,9 +49,9 @@ public class ArenaData
 	public void ConstructTopRanking(string _ranking) { topRanking = CreateRanking(_ranking); }
 	public void ConstructClassRanking(string _ranking) { classRanking = CreateRanking(_ranking); }
 
-	public void ConstructReceivedClassReward(string _json)
+	public void ConstructReceivedClassReward(string _ids)
 	{
-		receivedClassRewards = string.IsNullOrEmpty(_json) ? new List<int>() : JsonMapper.ToObject<List<int>>(_json);
+		receivedClassRewards = (_ids ?? string.Empty).Trim('[', ']').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
 	}
 
 	public void ConstructProgress(string _json)

@@ -20,7 +20,7 @@ public class SettingSkillData
 			List<EquipSkill> list = new List<EquipSkill>();
 			for (int j = 0; j < values.unique_ability_ids.Count; j++) {
 				EquipSkill skill = new EquipSkill();
-				skill.no = values.nos[j];
+				skill.no = values.no[j];
 				skill.uniqueId = values.unique_ability_ids[j];
 				skill.type = values.ability_types[j];
 				skill.id = values.ability_ids[j];

@@ -100,13 +100,14 @@ public class UserMission
 	}
 
 	/// <summary>
-	/// Marks the missions whose reward was received: JSON array of mission ids.
+	/// Marks the missions whose reward was received: their ids separated by ',' ("[...]" allowed).
 	/// </summary>
-	public void ReceivedRewardMission(string _json)
+	public void ReceivedRewardMission(string _ids)
 	{
-		if (string.IsNullOrEmpty(_json)) return;
-		foreach (int id in JsonMapper.ToObject<List<int>>(_json)) {
-			Param param = datas.Find(p => p.mission_id == id);
+		if (string.IsNullOrEmpty(_ids)) return;
+		foreach (string id in _ids.Trim('[', ']').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
+			int missionId = int.Parse(id);
+			Param param = datas.Find(p => p.mission_id == missionId);
 			if (param != null) param.is_received = 1;
 		}
 	}
