@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using LitJson;
 
@@ -66,21 +67,20 @@ public class EventProgress
 	}
 
 	/// <summary>
-	/// Registers the event progress of a newly created user with the server
-	/// (event_progress/entry/), then calls _callback.
+	/// Enters a new player at the first progress of the main story, unless one is held, then
+	/// calls _callback.
 	/// </summary>
 	public void EntryEventProgress(Action _callback)
 	{
-		SingletonMonoBehaviour<NetworkManager>.Instance.PostConnect("event_progress/entry/",
-			() => JsonUtility.ToJson(new ReqUserId() { user_id = SingletonMonoBehaviour<GameDataManager>.Instance.UserId }),
-			(ResStatus _res) => {
-				if (_callback != null) {
-					_callback();
-				}
-			},
-			(ResStatus _error) => { },
-			() => { EntryEventProgress(_callback); }
-		);
+		if (GetMainProgressId() == 0) {
+			List<MasterEventProgress.Param> rows = SingletonMonoBehaviour<MasterDataManager>.Instance.master_event_progress.param.FindAll(p => p.event_id == MainEventId);
+			if (rows.Count > 0) {
+				Update(rows.Min(p => p.progress_id));
+			}
+		}
+		if (_callback != null) {
+			_callback();
+		}
 	}
 
 	void UpdateMaster()
