@@ -25,8 +25,9 @@ namespace GameServer
 			api["battle_session/delete"] = req => { state.Remove("battle"); return Ok(); };
 			api["check_battle_session/check"] = req => new JObject { ["status"] = 0, ["is_battling"] = state["battle"] != null };
 
-			api["pvp/top"] = req => new JObject { ["status"] = 0, ["my_ranking"] = "", ["my_around_ranking"] = "", ["friend_ranking"] = "",
-				["top_ranking"] = "", ["class_ranking"] = "", ["arena_status"] = S(Info, "arena_status"),
+			// The one player ranks first everywhere.
+			api["pvp/top"] = req => new JObject { ["status"] = 0, ["my_ranking"] = MyRanking(), ["my_around_ranking"] = MyRanking(), ["friend_ranking"] = "",
+				["top_ranking"] = MyRanking(), ["class_ranking"] = MyRanking(), ["arena_status"] = ArenaStatus(),
 				["arena_received_class_reward"] = S(Info, "arena_received_class_reward") };
 			api["pvp/start"] = req => { User["current_bp"] = Math.Max(0, I(User, "current_bp") - 1); return Ok(); };
 			api["pvp/result"] = ArenaResult;
@@ -38,7 +39,7 @@ namespace GameServer
 			api["friend/battle"] = req => new JObject { ["status"] = 0, ["name"] = new JArray(), ["comment"] = new JArray(),
 				["values"] = "", ["options"] = "", ["unit_sp"] = "", ["accessory_sp"] = "" };
 			api["friend/status"] = req => new JObject { ["status"] = 0, ["friends"] = new JArray() };
-			api["friend/apply"] = req => Error(171, "no such user");
+			api["friend/apply"] = req => (uint)I(req, "friend_id") == UserId ? Error(177, "not to oneself") : Error(176, "no such user");
 			api["friend/accept"] = req => Error(178, "no such request");
 		}
 
@@ -100,7 +101,7 @@ namespace GameServer
 				drops["wave_" + w] = dropList;
 			}
 			var res = new JObject { ["status"] = 0, ["party_member"] = "", ["enemies"] = enemies, ["drop_item"] = drops,
-				["enterable_quest_list"] = S(Info, "enterable_quest_list") };
+				["enterable_quest_list"] = EnterableQuests() };
 			if (withDrops) {
 				JObject mq = Rows("MasterQuest", q => QuestKey(q) == QuestKey(req)).FirstOrDefault();
 				RefillLp();
@@ -179,7 +180,7 @@ namespace GameServer
 					["max_lp"] = User["max_lp"], ["sz"] = User["gold"], ["sg"] = User["stone_count"], ["free_sg"] = User["free_stone_count"],
 					["current_lp"] = User["current_lp"], ["arena_bp"] = User["current_bp"], ["status_tips"] = User["tips_status_for_cond"] },
 				["drop_item"] = dropped, ["battle_item_edit"] = UseBattleItems(S(req, "log")), ["user_unit"] = "", ["event_progress_status"] = progress,
-				["trust"] = new JArray(), ["enterable_quest_list"] = S(Info, "enterable_quest_list"), ["user_quest"] = Join(List(Info, "user_quest"), QuestStr),
+				["trust"] = new JArray(), ["enterable_quest_list"] = EnterableQuests(), ["user_quest"] = Join(List(Info, "user_quest"), QuestStr),
 				["trust_bonus_items"] = new JArray(), ["raid_item"] = new JArray()
 			};
 			if (raid) res["raid"] = new JObject { ["lv"] = 1, ["max_hp"] = 0, ["current_hp"] = 0, ["max_bp"] = 0, ["current_bp"] = 0, ["before_point"] = 0, ["get_point"] = 0, ["point"] = 0 };
@@ -232,6 +233,15 @@ namespace GameServer
 			return new JObject { ["status"] = 0, ["user_quest"] = Join(List(Info, "user_quest"), QuestStr), ["battle_item_edit"] = UseBattleItems(S(req, "log")) };
 		}
 
+		/// <summary>The player's ranking record: user id, rank, nickname, level, leader unit, its rarity, arena point and class (\x01 apart).</summary>
+		string MyRanking()
+		{
+			JToken leader = List(Info, "edit_group").FirstOrDefault(g => I(g, "edit_type") == 2 && I(g, "group_id") == Math.Max(1, I(state, "main_party_2")) && I(g, "no") == 1);
+			int unitId = I(Unit(I(leader, "unique_unit_id")), "unit_id");
+			return string.Join("\u0001", UserId, 1, S(User, "nickname"), I(User, "level"), unitId, I(Row("MasterUnit", "unit_id", unitId), "rarity"),
+				I(User, "arena_point"), Math.Max(1, I(User, "arena_class")));
+		}
+
 		/// <summary>
 		/// Won when every enemy unit is down, lost when every own unit is; the result as BtlArenaResultData
 		/// reads it (bp, win, lose, draw, class before/after, points added/taken, before/after, up, down).
@@ -245,8 +255,8 @@ namespace GameServer
 			bool win = theirs != null && Down(theirs) && !(mine != null && Down(mine)), lose = !win && mine != null && Down(mine);
 			int cls = I(User, "arena_class"), point = I(User, "arena_point");
 			string result = string.Join("@", I(User, "current_bp"), win ? 1 : 0, lose ? 1 : 0, win || lose ? 0 : 1, cls, cls, 0, 0, point, point, 0, 0);
-			return new JObject { ["status"] = 0, ["result"] = result, ["my_ranking"] = "", ["my_around_ranking"] = "", ["friend_ranking"] = "",
-				["top_ranking"] = "", ["class_ranking"] = "", ["class_reward"] = "" };
+			return new JObject { ["status"] = 0, ["result"] = result, ["my_ranking"] = MyRanking(), ["my_around_ranking"] = MyRanking(), ["friend_ranking"] = "",
+				["top_ranking"] = MyRanking(), ["class_ranking"] = MyRanking(), ["class_reward"] = "" };
 		}
 	}
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -45,11 +46,7 @@ namespace GameServer
 			api["player/info"] = req => PlayerInfo();
 			api["player/check_and_regist"] = req => Ok();
 			api["version/update_newest_version"] = req => Ok();
-			api["player/event_period"] = req => {
-				var res = Ok();
-				if (S(Info, "event_period") != "") res["event_period"] = Info["event_period"];
-				return res;
-			};
+			api["player/event_period"] = req => new JObject { ["status"] = 0, ["event_period"] = EventPeriod() };
 			api["player/nickname_comment"] = req => {
 				User["nickname"] = S(req, "nickname");
 				User["comment"] = S(req, "comment");
@@ -131,9 +128,47 @@ namespace GameServer
 			foreach (JObject b in ((JArray)res["battle_item"]).OfType<JObject>()) b["user_id"] = UserId;
 			res["enable_gacha_ids"] = EnabledGachas();
 			res["execute_time_by_gacha_id"] = GachaTimes();
+			res["event_progress_status"] = new JArray { new JObject { ["event_id"] = 1, ["progress_id"] = I(state, "progress_id") } }.ToString(Formatting.None);
+			res["enterable_quest_list"] = EnterableQuests();
+			res["event_period"] = EventPeriod();
+			res["buyable_shop_list"] = new JArray(Table("MasterPackageDeal").Select(r => new JObject { ["package_type"] = r["package_type"], ["package_id"] = r["package_id"] })).ToString(Formatting.None);
+			res["arena_status"] = ArenaStatus();
 			var read = List(state, "info_read").Select(t => (int)t).ToList();
 			res["notification_num_of_info"] = Table("MasterInfo").Count(r => !read.Contains(I(r, "id")));
 			return res;
+		}
+
+		/// <summary>The main story's quests up to the player's progress, and the quests of the other events being held (JSON array).</summary>
+		string EnterableQuests()
+		{
+			long now = Now();
+			var held = Rows("MasterEvent", e => I(e, "event_id") != 1 && Held(e, now)).Select(e => I(e, "event_id")).ToHashSet();
+			var quests = Rows("MasterEventProgress", r => I(r, "event_id") == 1 && I(r, "progress_id") <= I(state, "progress_id") && I(r, "quest_id") > 0)
+				.Concat(Rows("MasterQuest", q => held.Contains(I(q, "event_id"))));
+			var list = new JArray();
+			foreach (JObject q in quests)
+				if (!list.Any(x => QuestKey(x) == QuestKey(q)))
+					list.Add(new JObject { ["event_id"] = I(q, "event_id"), ["world_id"] = I(q, "world_id"), ["dungeon_id"] = I(q, "dungeon_id"), ["quest_id"] = I(q, "quest_id") });
+			return list.ToString(Formatting.None);
+		}
+
+		static bool Held(JObject e, long now)
+		{
+			long.TryParse(S(e, "started_at"), out long start);
+			return long.TryParse(S(e, "closed_at"), out long end) && start <= now && now <= end;
+		}
+
+		/// <summary>The events being held, each open until its closed_at (EventPeriodStatus rows, JSON array).</summary>
+		string EventPeriod()
+		{
+			long now = Now();
+			return new JArray(Rows("MasterEvent", e => Held(e, now)).Select(e => new JObject { ["event_id"] = I(e, "event_id"), ["event_status"] = 1,
+				["is_open_week"] = 0, ["open_time"] = (int)Math.Min(int.MaxValue, long.Parse(S(e, "closed_at")) - now) })).ToString(Formatting.None);
+		}
+
+		string ArenaStatus()
+		{
+			return new JObject { ["bp"] = I(User, "current_bp"), ["bp_recovery_sec"] = 0, ["point"] = I(User, "arena_point"), ["classRank"] = Math.Max(1, I(User, "arena_class")) }.ToString(Formatting.None);
 		}
 
 		/// <summary>One accessory per unit: set puts it on the unit, unset takes it off.</summary>
@@ -141,47 +176,36 @@ namespace GameServer
 		{
 			foreach (JToken e in List(req, "edit")) {
 				int unit = I(e, "unique_unit_id"), acc = I(e, "unique_accessory_id");
-				if (I(e, "is_set") == 1) SetEquip(kind, unit, new List<int> { acc });
-				else {
-					int i = ((JArray)Info["setting_accessory_keys" + kind]).Select(k => (int)k).ToList().IndexOf(unit);
-					if (i >= 0 && List(Info["setting_accessory_values" + kind][i], "unique_accessory_ids").Any(t => (int)t == acc)) SetEquip(kind, unit, null);
+				if (I(e, "is_set") == 1) {
+					RemoveAccessoryEquip(kind, acc);
+					SetEquip(kind, unit, new List<int> { acc });
 				}
+				else if (List(Find("setting_accessory", kind, unit), "unique_accessory_ids").Any(t => (int)t == acc)) SetEquip(kind, unit, null);
 			}
 			return Ok();
 		}
 
 		/// <summary>
-		/// Abilities set in slots no (1..4) of a unit, kept as setting_skill_keys (unit) and _values {no,
-		/// unique_ability_ids, ability_types, ability_ids} (kind "" or "_for_arena"), type and id from skill_box_info.
+		/// Abilities set in slots no (1..4) of a unit: setting_skill_keys/_values (kind "" or "_for_arena")
+		/// as ResSettingSkillValues {no, unique_ability_ids, ability_types, ability_ids}, type and id from
+		/// skill_box_info (an ability not there is not set).
 		/// </summary>
 		JObject SetAbility(JObject req, string kind)
 		{
-			var keys = (JArray)Info["setting_skill_keys" + kind];
-			var values = (JArray)Info["setting_skill_values" + kind];
+			string[] lists = { "no", "unique_ability_ids", "ability_types", "ability_ids" };
 			foreach (JToken e in List(req, "edit")) {
 				int unit = I(e, "unique_unit_id"), ability = I(e, "unique_ability_id");
-				int i = keys.Select(k => (int)k).ToList().IndexOf(unit);
-				if (i < 0) {
-					keys.Add(unit);
-					values.Add(new JObject { ["no"] = new JArray(), ["unique_ability_ids"] = new JArray(), ["ability_types"] = new JArray(), ["ability_ids"] = new JArray() });
-					i = keys.Count - 1;
-				}
-				var v = (JObject)values[i];
-				int at = v["unique_ability_ids"].Select(t => (int)t).ToList().IndexOf(ability);
-				if (I(e, "is_set") == 0 && at < 0) continue;
-				if (I(e, "is_set") == 1) {
-					at = v["no"].Select(t => (int)t).ToList().IndexOf(I(e, "no"));
-					JToken box = List(Info, "skill_box_info").FirstOrDefault(b => I(b, "unique_id") == ability);
-					if (at < 0) {
-						foreach (string f in new[] { "no", "unique_ability_ids", "ability_types", "ability_ids" }) ((JArray)v[f]).Add(0);
-						at = v["no"].Count() - 1;
-					}
+				JObject v = Entry("setting_skill", kind, unit, lists);
+				int at = I(e, "is_set") == 1 ? v["no"].Select(t => (int)t).ToList().IndexOf(I(e, "no")) : v["unique_ability_ids"].Select(t => (int)t).ToList().IndexOf(ability);
+				JToken box = List(Info, "skill_box_info").FirstOrDefault(b => I(b, "unique_id") == ability);
+				if (I(e, "is_set") == 1 && box != null) {
+					if (at < 0) { foreach (string f in lists) ((JArray)v[f]).Add(0); at = v["no"].Count() - 1; }
 					v["no"][at] = I(e, "no");
 					v["unique_ability_ids"][at] = ability;
 					v["ability_types"][at] = I(box, "ability_type");
 					v["ability_ids"][at] = I(box, "ability_id");
-				} else foreach (string f in new[] { "no", "unique_ability_ids", "ability_types", "ability_ids" }) ((JArray)v[f]).RemoveAt(at);
-				if (!v["no"].Any()) { keys.RemoveAt(i); values.RemoveAt(i); }
+				} else if (at >= 0) foreach (string f in lists) ((JArray)v[f]).RemoveAt(at);
+				if (!v["no"].Any()) RemoveEntry("setting_skill", kind, unit);
 			}
 			return Ok();
 		}

@@ -2,6 +2,7 @@
 // selling items and learning sphere cells. Prices and experience come from the request or from the
 // master tables the client prices them with.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -40,7 +41,7 @@ namespace GameServer
 			// Answers the sold records with their new counts (0: gone), as ItemBox.UpdateItemData reads them.
 			api["sell_item/sell"] = req => {
 				int total = 0;
-				var sold = new System.Collections.Generic.List<string>();
+				var sold = new List<string>();
 				foreach (JToken s in List(req, "items")) {
 					JObject item = Item(I(s, "unique_item_id"));
 					if (item == null) continue;
@@ -53,8 +54,8 @@ namespace GameServer
 				AddGold(total);
 				return new JObject { ["status"] = 0, ["sell_price"] = total, ["item_box"] = string.Join("@", sold) };
 			};
-			api["sphere_unit/give"] = req => LearnSpheres(req, "unit_sphere", I(req, "unique_unit_id"));
-			api["sphere_accessory/give"] = req => LearnSpheres(req, "accessory_sphere", I(req, "unique_accessory_id"));
+			api["sphere_unit/give"] = req => LearnSpheres(req, false);
+			api["sphere_accessory/give"] = req => LearnSpheres(req, true);
 		}
 
 		void AddGold(long value) { User["gold"] = L(User, "gold") + value; }
@@ -215,28 +216,45 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Records the learned cells (state key, then the unit's or accessory's unique id); a cell paid
-		/// with stones (use_sg) costs its board row's gold.
+		/// Learns board cells (units: MasterUnitSphereBoard of the unit's group, accessories:
+		/// MasterAccessorySphereBoard), paid with stones (use_sg: the cell's gold) or with its use_items
+		/// runes; kept in (accessory_)sphere_progress_keys/_values, a skill cell (MasterSphere status_type 1)
+		/// in learn_(accessory_)skill_keys/_values, an ability-frame cell (2) on the unit. Answers the cells
+		/// as SphereData.UpdateSphereData and the skills as MasteredSkillData.AddData read them.
 		/// </summary>
-		JObject LearnSpheres(JObject req, string key, int uniqueId)
+		JObject LearnSpheres(JObject req, bool accessory)
 		{
-			var learned = (JObject)(state[key] ??= new JObject());
-			var cells = (JArray)(learned[uniqueId.ToString()] ??= new JArray());
-			JObject unit = Unit(uniqueId), acce = Accessory(uniqueId);
-			JObject mu = Row("MasterUnit", "unit_id", I(unit, "unit_id"));
+			int uniqueId = I(req, accessory ? "unique_accessory_id" : "unique_unit_id");
+			JObject owner = accessory ? Accessory(uniqueId) : Unit(uniqueId);
+			if (owner == null) return Error(404, "no such " + (accessory ? "accessory" : "unit"));
+			int ownerId = I(owner, accessory ? "accessory_id" : "unit_id"), group = I(Row("MasterUnit", "unit_id", ownerId), "group_id");
+			string prefix = accessory ? "accessory_" : "";
+			JObject cells = Entry(prefix + "sphere_progress", "", uniqueId, "honeycomb_ids");
+			var spheres = new List<string>();
+			var skills = new List<string>();
 			foreach (JToken s in List(req, "sphere")) {
 				int honeycomb = I(s, "honeycomb_id");
-				if (cells.Any(c => (int)c == honeycomb)) continue;
+				JObject cell = accessory
+					? Rows("MasterAccessorySphereBoard", r => I(r, "accessory_id") == ownerId && I(r, "honeycomb_id") == honeycomb).FirstOrDefault()
+					: Rows("MasterUnitSphereBoard", r => I(r, "unit_group_id") == group && I(r, "honeycomb_id") == honeycomb).FirstOrDefault();
+				if (cells["honeycomb_ids"].Any(c => (int)c == honeycomb)) continue;
 				if (I(s, "use_sg") == 1) {
-					JObject cell = key == "unit_sphere"
-						? Rows("MasterUnitSphereBoard", r => I(r, "unit_group_id") == I(mu, "group_id") && I(r, "honeycomb_id") == honeycomb).FirstOrDefault()
-						: Rows("MasterAccessorySphereBoard", r => I(r, "accessory_id") == I(acce, "accessory_id") && I(r, "honeycomb_id") == honeycomb).FirstOrDefault();
-					PayStones(I(cell, "gold"));
-				}
-				cells.Add(honeycomb);
+					if (!PayStones(I(cell, "gold"))) return Error(133, "スカイゴールドが足りません。");
+				} else if (S(cell, "use_items") != "")
+					foreach (JToken use in JArray.Parse(S(cell, "use_items"))) AddItem(accessory ? 9 : 8, I(use, "iid"), -I(use, "ic"));
+				((JArray)cells["honeycomb_ids"]).Add(honeycomb);
+				JObject sphere = Row("MasterSphere", "sphere_id", I(cell, "sphere_id"));
+				if (I(sphere, "status_type") == 1) {
+					JObject learned = Entry("learn_" + prefix + "skill", "", uniqueId, "ability_types", "ability_ids");
+					((JArray)learned["ability_types"]).Add(I(sphere, "ability_type"));
+					((JArray)learned["ability_ids"]).Add(I(sphere, "ability_id"));
+					skills.Add(string.Join(",", 0, uniqueId, I(sphere, "ability_type"), I(sphere, "ability_id")));
+				} else if (I(sphere, "status_type") == 2 && !accessory) owner["abilityFrameCnt"] = I(owner, "abilityFrameCnt") + 1;
+				spheres.Add(string.Join(",", spheres.Count + 1, UserId, uniqueId, ownerId, honeycomb, 1, I(cell, "sphere_id")));
 			}
-			var res = new JObject { ["status"] = 0, ["sphere"] = "", ["item_box"] = "" };
-			res[key == "unit_sphere" ? "learn_unit_ability" : "learn_accessory_ability"] = "";
+			PruneItems();
+			var res = new JObject { ["status"] = 0, ["sphere"] = string.Join("@", spheres), ["item_box"] = "" };
+			res[accessory ? "learn_accessory_ability" : "learn_unit_ability"] = string.Join("@", skills);
 			return res;
 		}
 	}

@@ -78,10 +78,45 @@ namespace GameServer
 			return a;
 		}
 
+		/// <summary>
+		/// The entry of an id in PlayerInfo's parallel per-unit lists <name>_keys<sfx> / <name>_values<sfx>,
+		/// made with the given empty lists when missing.
+		/// </summary>
+		JObject Entry(string name, string sfx, int id, params string[] lists)
+		{
+			JObject entry = Find(name, sfx, id);
+			if (entry != null) return entry;
+			var keys = (JArray)(Info[name + "_keys" + sfx] ??= new JArray());
+			var values = (JArray)(Info[name + "_values" + sfx] ??= new JArray());
+			entry = new JObject();
+			foreach (string l in lists) entry[l] = new JArray();
+			keys.Add(id);
+			values.Add(entry);
+			return entry;
+		}
+
+		JObject Find(string name, string sfx, int id)
+		{
+			var keys = Info[name + "_keys" + sfx] as JArray;
+			int i = keys == null ? -1 : keys.Select(k => (int)k).ToList().IndexOf(id);
+			return i < 0 ? null : (JObject)Info[name + "_values" + sfx][i];
+		}
+
+		void RemoveEntry(string name, string sfx, int id)
+		{
+			var keys = Info[name + "_keys" + sfx] as JArray;
+			int i = keys == null ? -1 : keys.Select(k => (int)k).ToList().IndexOf(id);
+			if (i < 0) return;
+			keys.RemoveAt(i);
+			((JArray)Info[name + "_values" + sfx]).RemoveAt(i);
+		}
+
 		void RemoveUnit(int uniqueId)
 		{
 			Unit(uniqueId)?.Remove();
 			User["current_unit_count"] = Units.Count;
+			foreach (string name in new[] { "sphere_progress", "learn_skill", "setting_skill" }) RemoveEntry(name, "", uniqueId);
+			RemoveEntry("setting_skill", "_for_arena", uniqueId);
 			foreach (JObject slot in List(Info, "edit_group").OfType<JObject>().Where(g => I(g, "unique_unit_id") == uniqueId)) {
 				slot["unique_unit_id"] = 0;
 				slot["unit_id"] = 0;
@@ -94,12 +129,17 @@ namespace GameServer
 		{
 			Accessory(uniqueId)?.Remove();
 			User["current_accessory_count"] = Accessories.Count;
-			foreach (string kind in new[] { "", "_for_arena" }) {
-				var keys = (JArray)Info["setting_accessory_keys" + kind];
-				var values = (JArray)Info["setting_accessory_values" + kind];
-				for (int i = keys.Count - 1; i >= 0; i--)
-					if (List(values[i], "unique_accessory_ids").Any(t => (int)t == uniqueId)) SetEquip(kind, (int)keys[i], null);
-			}
+			RemoveEntry("accessory_sphere_progress", "", uniqueId);
+			RemoveEntry("learn_accessory_skill", "", uniqueId);
+			RemoveAccessoryEquip("", uniqueId);
+			RemoveAccessoryEquip("_for_arena", uniqueId);
+		}
+
+		/// <summary>Takes the accessory off whichever unit has it (kind "" or "_for_arena").</summary>
+		void RemoveAccessoryEquip(string kind, int uniqueId)
+		{
+			foreach (JToken unit in ((JArray)Info["setting_accessory_keys" + kind] ?? new JArray()).ToList())
+				if (List(Find("setting_accessory", kind, (int)unit), "unique_accessory_ids").Any(t => (int)t == uniqueId)) SetEquip(kind, (int)unit, null);
 		}
 
 		/// <summary>Adds count of a stackable item (a negative count takes); the record stays at 0 rather than vanish mid-call.</summary>
@@ -121,17 +161,11 @@ namespace GameServer
 			User["current_item_count"] = Items.Count;
 		}
 
-		/// <summary>The accessory list of a unit in setting_accessory_keys/_values (kind "" or "_for_arena"); null removes it.</summary>
+		/// <summary>The accessory of a unit in setting_accessory_keys/_values (kind "" or "_for_arena"); null removes it.</summary>
 		void SetEquip(string kind, int uniqueUnitId, List<int> accessoryIds)
 		{
-			var keys = (JArray)Info["setting_accessory_keys" + kind];
-			var values = (JArray)Info["setting_accessory_values" + kind];
-			int i = keys.Select(k => (int)k).ToList().IndexOf(uniqueUnitId);
-			if (i >= 0) { keys.RemoveAt(i); values.RemoveAt(i); }
-			if (accessoryIds != null && accessoryIds.Count > 0) {
-				keys.Add(uniqueUnitId);
-				values.Add(new JObject { ["unique_accessory_ids"] = new JArray(accessoryIds) });
-			}
+			RemoveEntry("setting_accessory", kind, uniqueUnitId);
+			if (accessoryIds != null) Entry("setting_accessory", kind, uniqueUnitId)["unique_accessory_ids"] = new JArray(accessoryIds);
 		}
 
 		/// <summary>Pays from the free stones first, then the paid ones (as User.ConsumptionGold); false when short.</summary>
