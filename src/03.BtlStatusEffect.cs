@@ -28,6 +28,7 @@ public class BtlStatusEffect
     AntiDarkness = 1027,         /// <summary>呪い耐性</summary>
     AntiSlow = 1028,           /// <summary>鈍足耐性</summary>
     AntiAbnormalAll = 1029,    /// <summary>状態異常全て耐性</summary>
+    AntiAttackUp = 1030,       /// <summary>last of the Anti range</summary>
 
     PowerUp = 1101,            /// <summary>攻撃力上昇</summary>
     DefenseUp = 1102,           /// <summary>防御力上昇</summary>

@@ -161,7 +161,7 @@ public class AbilityEquipListWindow : MonoBehaviour
 			{
 				if (this.gdm.isArenaScene)
 				{
-					int[] equipArenaAbilityUniqueIds = this.selectUnitData.equipArenaAbilityUniqueIds;
+					int[] equipArenaAbilityUniqueIds = this.selectUnitData.equipArenaAbilityUniqueIds.ToArray();
 					int i = 0;
 					// A skill instance already in any of this unit's slots is left out of the
 					// list.
@@ -196,7 +196,7 @@ public class AbilityEquipListWindow : MonoBehaviour
 				}
 				else
 				{
-					int[] equipAbilityUniqueIds = this.selectUnitData.equipAbilityUniqueIds;
+					int[] equipAbilityUniqueIds = this.selectUnitData.equipAbilityUniqueIds.ToArray();
 					int i = 0;
 					while (i < equipAbilityUniqueIds.Length)
 					{
@@ -269,7 +269,7 @@ public class AbilityEquipListWindow : MonoBehaviour
 			{
 				if (this.gdm.isArenaScene)
 				{
-					int[] equipArenaAbilityUniqueIds = this.selectUnitData.equipArenaAbilityUniqueIds;
+					int[] equipArenaAbilityUniqueIds = this.selectUnitData.equipArenaAbilityUniqueIds.ToArray();
 					int i = 0;
 					while (i < equipArenaAbilityUniqueIds.Length)
 					{
@@ -287,7 +287,7 @@ public class AbilityEquipListWindow : MonoBehaviour
 					{
 						// Unlike the first build, this matches on skillId alone through the
 						// equipped id array, without comparing type.
-						int[] equipArenaAbilityIds = this.selectUnitData.equipArenaAbilityIds;
+						int[] equipArenaAbilityIds = this.selectUnitData.equipArenaAbilityIds.ToArray();
 						int j = 0;
 						while (j < equipArenaAbilityIds.Length)
 						{
@@ -306,7 +306,7 @@ public class AbilityEquipListWindow : MonoBehaviour
 				}
 				else
 				{
-					int[] equipAbilityUniqueIds = this.selectUnitData.equipAbilityUniqueIds;
+					int[] equipAbilityUniqueIds = this.selectUnitData.equipAbilityUniqueIds.ToArray();
 					int i = 0;
 					while (i < equipAbilityUniqueIds.Length)
 					{
@@ -322,7 +322,7 @@ public class AbilityEquipListWindow : MonoBehaviour
 					}
 					if (abilityData.type == 10 || abilityData.type == 1)
 					{
-						int[] equipAbilityIds = this.selectUnitData.equipAbilityIds;
+						int[] equipAbilityIds = this.selectUnitData.equipAbilityIds.ToArray();
 						int j = 0;
 						while (j < equipAbilityIds.Length)
 						{

@@ -18,4 +18,8 @@ public enum AbilityType {
 	/// ステータスアップ
 	/// </summary>
 	Status,
+	/// <summary>
+	/// Active is Skill; Adviser reads passive data (Ability.Construct); 10/11 are the Ex skill and passive (folded to 1/2)
+	/// </summary>
+	Active = Skill, Adviser = 4, ActiveEx = 10, PassiveEx = 11,
 }

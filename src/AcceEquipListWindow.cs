@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MiniJSON;
-using Consts;
 
 /// <summary>
 /// List of the player's accessories for equipping onto one unit. Arena and normal play keep

@@ -32,7 +32,7 @@ public class AcceListData : FreeCellData
 	/// </summary>
 	public int _index = -1;
 
-	public override int Index {
+	public int Index {
 		get {
 			return this._index; }
 		set {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Consts;
 
 /// <summary>
 /// One evolution material slot showing owned count against required count. The slot turns red and

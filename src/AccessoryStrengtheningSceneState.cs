@@ -38,7 +38,7 @@ public class AccessoryStrengtheningSceneState : MonoBehaviour
 			
 		}
         acceInfo.SetInfo(gdm.SelectAcce);
-        if ((int)gdm.tutorialProgress < (int)TutorialManager.TutorialProgress.AcceStrengthen) {
+        if ((int)gdm.tutorialProgress < (int)TutorialProgress.AcceStrengthen) {
             imgStupCamAcce.gameObject.SetActive(false);
         }else {
             int campaignId = SingletonMonoBehaviour<GameDataManager>.Instance.GetAcceStrengthCampaign();
@@ -120,9 +120,9 @@ public class AccessoryStrengtheningSceneState : MonoBehaviour
     /// </summary>
     void ConnectUpgradeAcce(ReqUpgradeAccessory request) {
         SingletonMonoBehaviour<NetworkManager>.Instance.PostConnect<ResUpgradeAccessory>(
-            strApi: "upgrade_accessory/upgrade/",
-            strJson: () => JsonUtility.ToJson(request),
-            fOnSuccess: (_res) => {
+            "upgrade_accessory/upgrade/",
+            () => JsonUtility.ToJson(request),
+            (_res) => {
                 NetworkErrorCheck.StatusCode status = (NetworkErrorCheck.StatusCode)_res.status;
                 // A status flag bit, checked with a mask, not compared as a whole value.
                 if ((status & NetworkErrorCheck.StatusCode.AcceStrengthStint) != 0) {
@@ -159,11 +159,11 @@ public class AccessoryStrengtheningSceneState : MonoBehaviour
                 // after a failure.
                 isBtn = false;
             },
-            fOnError: (_error) => {
+            (_error) => {
                 isBtn = false;
                 Debug.Log("error code" + _error.error.code + " | message " + _error.error.message);
             },
-            fOnFinalError: () => {
+            () => {
                 // After a final error the same request is sent again with no retry limit.
                 ConnectUpgradeAcce(request);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BattleTypes;
-using Master;
 using UnityEngine;
 
 // 転送用のデータクラスです

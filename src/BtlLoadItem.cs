@@ -127,7 +127,7 @@ public class BtlLoadItem : MonoBehaviour
 	{
 		// Only battle modes beyond MULTI_QUEST_WAVE report the local player's load state to the
 		// battle manager.
-		if (GameDataManager.Instance.battleMode > BattleMode.MULTI_QUEST_WAVE)
+		if (GameDataManager.Instance.battleMode > GameDataManager.BattleMode.MULTI_QUEST_WAVE)
 		{
 			if (userId == GameDataManager.Instance.UserId)
 			{
@@ -181,7 +181,7 @@ public class BtlLoadItem : MonoBehaviour
 		}
 		else
 		{
-			if (GameDataManager.Instance.battleMode > BattleMode.MULTI_QUEST_WAVE)
+			if (GameDataManager.Instance.battleMode > GameDataManager.BattleMode.MULTI_QUEST_WAVE)
 			{
 				if (userId == GameDataManager.Instance.UserId)
 				{

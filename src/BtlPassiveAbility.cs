@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using BattleTypes;
 using PassiveTypes;
-using StatusTypes;
 
 /// <summary>
 /// パッシブ制御

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DuelistMasterDDS;
 
 /// <summary>
 /// One enemy's floating status widget on the battle screen. It does nothing until Initialize has

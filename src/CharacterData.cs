@@ -1,8 +1,5 @@
 using UnityEngine;
-using CardGameDef;
-using Wizard;
 using System;
-using Wizard.Master;
 
 /// <summary>
 /// Required so Unity serializes these public fields.

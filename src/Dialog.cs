@@ -1,16 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TnT;
-using ApiResponse;
-using Character;
-using LevelEditorData;
-using GameData;
-using Resource;
-using Battle;
-using Deck;
 using System;
-using ApiResponse.Data;
 
 public class Dialog : DialogCommon 
 {

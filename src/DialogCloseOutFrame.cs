@@ -1,5 +1,4 @@
 using UnityEngine;
-using TnT;
 using System.Collections.Generic;
 
 public class DialogCloseOutFrame : AddColliderWidgetSize

@@ -1,13 +1,5 @@
 using UnityEngine;
-using Character;
-using GameData;
-using Item;
-using Deck;
-using FieldConst;
 using System;
-using Battle;
-using UnitItem;
-using Resource;
 
 public class DialogItem : DialogCommon 
 {

@@ -507,7 +507,7 @@ public class GachaView : MonoBehaviour
 
 			// Before the tutorial draw ends, the costs show as 0 gold, whatever the master data
 			// says. CreateConfirmation shows the tutorial dialog in the same case.
-			if (SingletonMonoBehaviour<GameDataManager>.Instance.tutorialProgress < GameDataManager.TutorialProgress.GachaConectEnd) {
+			if (SingletonMonoBehaviour<GameDataManager>.Instance.tutorialProgress < TutorialProgress.GachaConectEnd) {
 				lblSingleCountValue.text = "1回"; 
 				lblSingleValue.text = "0";
 				imgSingleMoney.spriteName = "gold";
@@ -721,7 +721,7 @@ public class GachaView : MonoBehaviour
 		GameObject prefab = (GameObject)Instantiate (confirmationDialog, Vector3.zero, Quaternion.identity);
 		prefab.transform.localScale = Vector3.one;
 		GachaConfirmation gachaConfirmation = prefab.GetComponent<GachaConfirmation>();
-		if (SingletonMonoBehaviour<GameDataManager>.Instance.tutorialProgress < GameDataManager.TutorialProgress.GachaConectEnd) {
+		if (SingletonMonoBehaviour<GameDataManager>.Instance.tutorialProgress < TutorialProgress.GachaConectEnd) {
 			gachaConfirmation.SetTutorial();
 		} else {
 			gachaConfirmation.Set(_data);
@@ -1154,7 +1154,7 @@ public class GachaView : MonoBehaviour
 	public bool CheckDayChange() {
 		
 		// チュートリアルだったら、何もしない
-		if (SingletonMonoBehaviour<GameDataManager>.Instance.tutorialProgress < GameDataManager.TutorialProgress.GachaConectEnd) {
+		if (SingletonMonoBehaviour<GameDataManager>.Instance.tutorialProgress < TutorialProgress.GachaConectEnd) {
 			return false;
 		}
 		

@@ -188,7 +188,8 @@ public class GameDataManager:SingletonMonoBehaviour<GameDataManager> {
 		Non = 0,
 		Single,
 		Multi,
-		Arena
+		Arena,
+		MULTI_QUEST_WAVE = Single	// modes past it (Multi, Arena) load with other players
     }
 
     public enum UnitInfoBackFlag {

@@ -24,6 +24,20 @@ public class ItemData
     public int ticket_icon_id;
 
     /// <summary>
+    /// アイテム種類 (item_type numbers, as GameDataManager.GetItemSpriteType; the global ItemType names this class)
+    /// </summary>
+    public static class ItemType {
+        public const int 進化素材_ユニット = 3, 進化素材_アクセサリ = 4, 経験値素材 = 5, バトルアイテム = 6, 調合素材 = 7, ルーン素材_アクティブ = 8, ルーン素材_パッシブ = 9,
+            チケット = 15, 回復アイテム = 16, アクセサリ経験値素材 = 17, 育成アイテムforユニット = 18, Ticket = チケット, CHANGE_TICKET = チケット,
+            Item = バトルアイテム, Cost = 経験値素材, RareCost = アクセサリ経験値素材, LimitCost = 育成アイテムforユニット,
+            Ind = 1, Ex = 2;    // ids of the gacha tickets that are exchanged for a unit (GachaView)
+    }
+    /// <summary>
+    /// 報酬・レシピの種類 (2 accessory, 10/11 active/passive skill)
+    /// </summary>
+    public enum BaseType { ACCESSORY = 2, SKILL_ACTIVE = 10, SKILL_PASSIVE = 11 }
+
+    /// <summary>
     /// Copies fields one by one, so any new field must be added here too. userId and ticket_icon_id
     /// are not copied, so a copy keeps its own values for those two.
     /// </summary>

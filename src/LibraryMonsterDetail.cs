@@ -92,7 +92,7 @@ public class LibraryMonsterDetail : UnitDetailCommon
 		unitData = unit;
 		guideData = _guide;
 
-		this.InitUnitImage (_data.unit_id, null);
+		this.InitUnitImage (_data.unit_id);
 
 		SetStatusInfo(_data);
 		SetVoiceInfo(_data);

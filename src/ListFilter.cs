@@ -317,4 +317,12 @@ public enum ListFilter {
     /// 最大
     /// </summary>
     Max,
+
+    // Other names of the flags above, used as the first or last flag of a range.
+    Rare_N = Rare1, M_Type1 = Type1, M_Type3 = Type3, Type_Attacker = Type1, Element0 = Element1, Attr1 = Element1, Elemental_Fire = Element1,
+    Brood0 = Brood1, Sin1 = Brood1, Brood_God = Brood1, Resist0 = ResistEle1, Fire = ResistEle1, ResiFire = ResistEle1, Resist_Fire = ResistEle1,
+    Resist_STATUSAIL_NORMALATK = Resist1, Resist_STATUSAIL_TOWHIP = Resist10, Posion = Resist1, ResiPoison = Resist1, Resist_Poison = Resist1,
+    Brood_Y = Trust1, Brood_N = Trust2, Equip_Y = Equip1, Equip_N = Equip2, SkillEquip_Attack = SEquip1, SkillEquip_Support = SEquip4, Skill1 = SEquip1,
+    BattleItem = ItemType1, SkillItem = ItemType4, FILTER_MATERIAL_TYPE_BATTLE_ITEM = ItemType1,
+    MaterialAll = MaterialType1, MaterialBorder = MaterialType5, FILTER_MATERIAL_TYPE_EVO_MATERIAL = MaterialType1, SkillLv1 = SkillType1, SkillLv6 = SkillType6,
 }

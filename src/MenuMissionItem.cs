@@ -74,14 +74,14 @@ public class MenuMissionItem : MonoBehaviour
         {
             // スキル使用回数ミッション
 
-            if (_progress.ability_type == (int)AbilityType.SKILL)
+            if (_progress.ability_type == (int)AbilityType.Skill)
             {
                 // スキル
                 var masterSkill = SingletonMonoBehaviour<MasterDataManager>.Instance.GetSkill(_progress.value);
                 // desc may only reference {0}, since string.Format throws on a higher index.
                 missionTitle = string.Format(_trophyType.desc, masterSkill.name);
             }
-            else if (_progress.ability_type == (int)AbilityType.STATUS)
+            else if (_progress.ability_type == (int)AbilityType.Status)
             {
                 // ステータスアビリティ
                 var masterStatusAbility = SingletonMonoBehaviour<MasterDataManager>.Instance.GetStatusAbility(_progress.value);

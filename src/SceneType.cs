@@ -74,5 +74,9 @@ public enum SceneType
 	BattleResultArena,
 	Prologue,
 	EvolutionResult,
-	LibraryMovie
+	LibraryMovie,
+	/// <summary>
+	/// Not a scene of its own: up to here (splash, title) a room id from a URL is kept for the title
+	/// </summary>
+	DungeonCode = Title
 }

@@ -10,6 +10,11 @@ public class SkillInfo
 	public int sp = 0;
 	public int priority = 0;
 
+	/// <summary>Ability type of a skill; the Notagility ones are folded into Active/Passive</summary>
+	public enum Type { Active = (int)AbilityType.Active, Passive = (int)AbilityType.Passive, NotagilitySkill = (int)AbilityType.ActiveEx, NotagilityPassive = (int)AbilityType.PassiveEx }
+	/// <summary>Skill type (SkillTypes.Type) as the icon names it</summary>
+	public enum AttackType { ATTACK = (int)SkillTypes.Type.Attack, RECOVER = (int)SkillTypes.Type.Heal, RESURRECTION = (int)SkillTypes.Type.Resuscitation, REMOVEABNORMALSTATUS = (int)SkillTypes.Type.AbnormalHeal, ADDABNORMALSTATUS = (int)SkillTypes.Type.DeBuff }
+
 	/// <summary>
 	/// コンストラクタ
 	/// </summary>

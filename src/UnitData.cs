@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnitTypes;
+using PassiveTypes;
 
 public class UnitData
 {

@@ -145,7 +145,7 @@ public class UnitDetailCommon : MonoBehaviour
 		}
 	}
 
-	public void OnModelChgBtn()
+	public virtual void OnModelChgBtn()
 	{
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("button_nomal");
 		isModel3D = !isModel3D;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
-using ServerDataDefine;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -1,0 +1,2 @@
+// アビリティタイプ: the same ability types as AbilityType (AbilityType.cs).
+global using eAbilityType = AbilityType;
