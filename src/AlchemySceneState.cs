@@ -4,27 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// 召喚 (crafting): the player's recipes in a list; a recipe opens the crafting window, and
-/// crafting asks the server ("preparation/create/"), which answers with the item box and gold
-/// after the materials are used. It starts the crafting tutorial.
+/// crafting asks the server ("preparation/create/", ReqItemCreate), which answers with the item
+/// box after the materials are used; the recipe's price is paid in gold. It starts the crafting tutorial.
 /// </summary>
 public class AlchemySceneState : MonoBehaviour
 {
-	[Serializable]
-	public class ReqAlchemy
-	{
-		public uint user_id;
-		public int recipe_id;
-		public int count;
-	}
-
-	[Serializable]
-	public class ResAlchemy
-	{
-		public int status;
-		public string item_box;
-		public long gold;
-	}
-
 	public Fade fade;
 	public FreeScrollGrid grid;
 	public AlchemyResultWindow resultWindow;
@@ -81,11 +65,11 @@ public class AlchemySceneState : MonoBehaviour
 	void ExecAlchemy(AlchemyItemData _item, int _count)
 	{
 		isBtn = true;
-		SingletonMonoBehaviour<NetworkManager>.Instance.PostConnect<ResAlchemy>("preparation/create/",
-			() => JsonUtility.ToJson(new ReqAlchemy { user_id = gdm.UserId, recipe_id = _item.id, count = _count }),
-			(ResAlchemy _res) => {
+		SingletonMonoBehaviour<NetworkManager>.Instance.PostConnect<ResItemCreate>("preparation/create/",
+			() => JsonUtility.ToJson(new ReqItemCreate { user_id = gdm.UserId.ToString(), items = new List<ReqCreateRecipe> { new ReqCreateRecipe { recipe_id = _item.id, count = _count } } }),
+			(ResItemCreate _res) => {
 				gdm.itemBox.UpdateItemData(_res.item_box);
-				gdm.user.data.gold = _res.gold;
+				gdm.user.data.gold -= _item.need_money * _count;
 				SingletonMonoBehaviour<HeaderFooterManager>.Instance.UpdateZeny();
 				OpenCompleteDialog(_item, _count);
 			},
