@@ -1,6 +1,6 @@
 // Stand-in for the game's server: strengthening, evolving and selling units and accessories,
-// selling items and learning sphere cells. Prices and experience come from the request or from the
-// master tables the client prices them with.
+// selling and crafting items and learning sphere cells. Prices and experience come from the
+// request or from the master tables the client prices them with.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,6 +54,7 @@ namespace GameServer
 				AddGold(total);
 				return new JObject { ["status"] = 0, ["sell_price"] = total, ["item_box"] = string.Join("@", sold) };
 			};
+			api["preparation/create"] = Craft;
 			api["sphere_unit/give"] = req => LearnSpheres(req, false);
 			api["sphere_accessory/give"] = req => LearnSpheres(req, true);
 		}
@@ -213,6 +214,47 @@ namespace GameServer
 			JObject evo = (bool?)a["evolution_flag"] == true ? Row("MasterAccessorySaleEvoMod", "id", 1) : null;
 			float evoMod = evo != null ? F(evo, "evo_mod") : 1f;
 			return (int)Math.Ceiling(F(Row("MasterAccessorySalePrice", "rarity", I(ma, "rarity")), "base_price") * I(a, "level") * evoMod);
+		}
+
+		/// <summary>
+		/// Crafts count of each recipe (MasterPreparationRecipe): its materials (MasterPreparationRecipeItem:
+		/// material_item_type 0 a preparation material, else a battle item) are spent, need_money paid, the
+		/// product added (an accessory, an ability (types 10, 11) or an item). Answers the item records
+		/// touched as ItemBox.UpdateItemData reads them, and the new accessories and abilities.
+		/// </summary>
+		JObject Craft(JObject req)
+		{
+			const int PreparationType = 7, BattleItemType = 6, AbilityActive = 10, AbilityPassive = 11;
+			var touched = new List<JObject>();
+			var accessories = new List<string>();
+			var abilities = new List<string>();
+			foreach (JToken c in List(req, "items")) {
+				JObject recipe = Row("MasterPreparationRecipe", "id", I(c, "recipe_id"));
+				int count = Math.Max(1, I(c, "count"));
+				if (recipe == null) return Error(404, "no such recipe");
+				foreach (JObject m in Rows("MasterPreparationRecipeItem", r => I(r, "recipe_id") == I(recipe, "id"))) {
+					JObject item = Item(I(m, "material_item_type") == 0 ? PreparationType : BattleItemType, I(m, "material_item_id"));
+					if (item == null || I(item, "count") < I(m, "count") * count) return Error(404, "not enough materials");
+					item["count"] = I(item, "count") - I(m, "count") * count;
+					touched.Add(item);
+				}
+				if (L(User, "gold") < (long)I(recipe, "need_money") * count) return Error(133, "スカイゼニーが足りません。");
+				AddGold(-(long)I(recipe, "need_money") * count);
+				int type = I(recipe, "item_type"), id = I(recipe, "item_id");
+				for (int n = 0; n < (type == AcceMaterialType || type == AbilityActive || type == AbilityPassive ? count : 1); n++) {
+					if (type == AcceMaterialType) accessories.Add(AccessoryStr(AddAccessory(id)));
+					else if (type == AbilityActive || type == AbilityPassive) {
+						var box = (JArray)(Info["skill_box_info"] ??= new JArray());
+						int unique = NewUniqueId();
+						box.Add(new JObject { ["id"] = unique, ["user_id"] = UserId, ["unique_id"] = unique, ["ability_type"] = type - 9, ["ability_id"] = id });
+						abilities.Add(string.Join(",", unique, UserId, type - 9, id));
+					} else touched.Add(AddItem(type, id, count));
+				}
+			}
+			string itemBox = string.Join("@", touched.Distinct().Select(ItemStr));
+			PruneItems();
+			return new JObject { ["status"] = 0, ["success"] = "1", ["item_box"] = itemBox, ["user_accessory"] = string.Join("@", accessories),
+				["ability_box"] = string.Join("@", abilities) };
 		}
 
 		/// <summary>
