@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The scene table that Unity's build settings and scene files would hold: each scene name of
+/// SceneControl.sceneName and the root components that the code implies for it.
+/// </summary>
+public static class Scenes
+{
+	static readonly Dictionary<string, Type[]> special = new Dictionary<string, Type[]> {
+		// The first scene holds the objects that live for the whole run.
+		{ "SplashScene", new[] { typeof(SmartBeat.SmartBeatBehaviour), typeof(UrlReceiver), typeof(SchemeController), typeof(OuterFrame) } },
+		{ "ArenaTop", new[] { typeof(ArenaTopController) } },
+		{ "MultiTop", new[] { typeof(MultiTopController) } },
+		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
+		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
+		{ "PrologueScene", new[] { typeof(StoryWindow) } },
+		{ "Story", new[] { typeof(StoryWindow) } },
+	};
+
+	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
+	public static void Register()
+	{
+		foreach (string name in SceneControl.sceneName) {
+			Type state = typeof(SceneControl).Assembly.GetType(name + "SceneState");
+			Engine.Scenes[name] = special.TryGetValue(name, out Type[] roots) ? roots : state != null ? new[] { state } : new Type[0];
+		}
+	}
+}
