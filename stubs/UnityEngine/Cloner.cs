@@ -66,7 +66,7 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(Fields)) {
-					if (f.IsStatic || f.IsInitOnly && !allFields) continue;
+					if (f.IsStatic || f.IsNotSerialized || f.IsInitOnly && !allFields) continue;
 					if (!allFields && !(f.IsPublic && !f.IsNotSerialized) && f.GetCustomAttribute<SerializeField>() == null) continue;
 					f.SetValue(to, Copy(f.GetValue(from), map, 0));
 				}

@@ -22,6 +22,7 @@ namespace UnityEngine
 
 		internal static readonly List<GameObject> Live = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		static readonly List<Component> tickers = new List<Component>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
@@ -38,9 +39,10 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in Live.ToArray()) go.destroyed = true;
-			Live.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+			Live.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOps.Clear(); activeScene = "";
 			Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
+			Resources.Clear(); Application.Reset(); Input.Reset();
 		}
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -54,6 +56,7 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			WWW.WaitForResponses(TimeSpan.FromSeconds(FrameStep));
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameStep;
 			Time.unscaledTime += FrameStep;
@@ -64,6 +67,8 @@ namespace UnityEngine
 				if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update");
 			RunInvokes();
 			RunCoroutines(false);
+			foreach (Component c in tickers.ToArray())
+				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled)) ((IFrameTicker)c).Tick(Time.deltaTime);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
 			RunCoroutines(true);
@@ -77,6 +82,7 @@ namespace UnityEngine
 
 		internal static void ComponentAdded(Component c)
 		{
+			if (c is IFrameTicker) tickers.Add(c);
 			if (c is MonoBehaviour mb) {
 				behaviours.Add(mb);
 				if (mb.gameObject.activeInHierarchy) Wake(mb);
@@ -152,6 +158,7 @@ namespace UnityEngine
 		static void DestroyComponent(Component c)
 		{
 			if (c.destroyed) return;
+			tickers.Remove(c);
 			if (c is MonoBehaviour mb) {
 				if (mb.gameObject.activeInHierarchy) Sleep(mb);
 				c.destroyed = true;
@@ -208,6 +215,13 @@ namespace UnityEngine
 			object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
 			try { return m.Invoke(mb, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+		}
+
+		/// <summary>The parameter type of the message method of that name (null: none or no parameter).</summary>
+		internal static Type MessageParameter(MonoBehaviour mb, string name)
+		{
+			MethodInfo m = FindMethod(mb.GetType(), name);
+			return m == null || m.GetParameters().Length == 0 ? null : m.GetParameters()[0].ParameterType;
 		}
 
 		internal static bool CallMessage(MonoBehaviour mb, string name, object arg, bool _)
@@ -356,6 +370,14 @@ namespace UnityEngine
 		{
 			var go = new GameObject(name) { isPlaceholder = true, placeholderDepth = depth };
 			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		/// <summary>A blank prefab asset: outside the scene; GetComponent&lt;T&gt;() adds a blank T, its copies are placeholders.</summary>
+		internal static GameObject NewAsset(string name)
+		{
+			var go = new GameObject(name) { isPlaceholder = true, isAsset = true, placeholderDepth = 1 };
+			Live.Remove(go);
 			return go;
 		}
 

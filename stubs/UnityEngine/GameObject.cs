@@ -15,6 +15,8 @@ namespace UnityEngine
 		bool active = true;
 		internal bool dontDestroyOnLoad;
 		internal bool isPlaceholder;
+		/// <summary>A prefab asset (Resources, asset bundles): outside the scene, never active in it.</summary>
+		internal bool isAsset;
 		internal int placeholderDepth;
 		Transform trans;
 
@@ -35,7 +37,7 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 		public bool activeSelf { get { return active; } }
-		public bool activeInHierarchy { get { return active && (trans.parent == null || trans.parent.gameObject.activeInHierarchy); } }
+		public bool activeInHierarchy { get { return active && !isAsset && (trans.parent == null || trans.parent.gameObject.activeInHierarchy); } }
 		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)

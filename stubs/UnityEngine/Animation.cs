@@ -1,0 +1,289 @@
+// Stand-in for Unity's Animation, Animator, AnimationClip, AnimationEvent, AnimationCurve and
+// ParticleSystem (nothing is drawn). They hold their state and play on game time: a played clip runs
+// for its length (a blank clip lasts DefaultLength seconds) and sends its AnimationEvents to the
+// GameObject as it passes them, then stops, so code that waits for it goes on.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	/// <summary>Engine components that the frame loop advances after Update.</summary>
+	interface IFrameTicker { void Tick(float deltaTime); }
+
+	public sealed class AnimationEvent
+	{
+		public string functionName = "";
+		public float time;
+		public float floatParameter;
+		public int intParameter;
+		public string stringParameter = "";
+		public Object objectReferenceParameter;
+	}
+
+	public class AnimationClip : Object
+	{
+		/// <summary>How long a blank clip (one the editor would have made) plays, in seconds.</summary>
+		public const float DefaultLength = 1f;
+		readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
+		public float length { get; set; } = DefaultLength;
+		public float frameRate { get; set; } = 30f;
+		public WrapMode wrapMode { get; set; }
+		public bool legacy { get; set; }
+		public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList.Clear(); if (value != null) eventList.AddRange(value); } }
+		public void AddEvent(AnimationEvent evt) { eventList.Add(evt); eventList.Sort((a, b) => a.time.CompareTo(b.time)); }
+
+		/// <summary>Sends the events whose time lies between two clip times (in either direction).</summary>
+		internal void SendEvents(GameObject target, float from, float to)
+		{
+			float lo = Math.Min(from, to), hi = Math.Max(from, to);
+			foreach (AnimationEvent e in eventList.ToArray())
+				if (e.time > lo && e.time <= hi || e.time == 0f && from == 0f && to > 0f) Send(target, e);
+		}
+		static void Send(GameObject target, AnimationEvent e)
+		{
+			foreach (Component c in target.components.ToArray()) {
+				if (!(c is MonoBehaviour mb) || c.destroyed) continue;
+				Type p = Engine.MessageParameter(mb, e.functionName);
+				object arg = p == typeof(float) ? e.floatParameter : p == typeof(int) ? e.intParameter : p == typeof(string) ? e.stringParameter
+					: p != null && typeof(Object).IsAssignableFrom(p) ? e.objectReferenceParameter : (object)e;
+				Engine.CallMessage(mb, e.functionName, arg, false);
+			}
+		}
+	}
+
+	public sealed class AnimationState
+	{
+		internal AnimationState(AnimationClip clip) { this.clip = clip; }
+		public AnimationClip clip { get; }
+		public string name { get { return clip.name; } }
+		public float time { get; set; }
+		public float speed { get; set; } = 1f;
+		public float length { get { return clip.length; } }
+		public float normalizedTime { get { return length > 0 ? time / length : 1f; } set { time = value * length; } }
+		public WrapMode wrapMode { get; set; }
+		public bool enabled { get; set; }
+		public float weight { get; set; } = 1f;
+
+		internal void Advance(GameObject owner, float dt)
+		{
+			float before = time;
+			time += dt * speed;
+			WrapMode mode = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode;
+			bool looping = mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever;
+			if (!looping) time = Mathf.Clamp(time, 0f, length);
+			clip.SendEvents(owner, before, time);
+			if (looping && length > 0 && (time > length || time < 0)) { time = Mathf.Repeat(time, length); }
+			else if (!looping && (speed >= 0 ? time >= length : time <= 0f)) { enabled = false; time = 0f; }
+		}
+	}
+
+	/// <summary>The legacy Animation component: named states, one clip each.</summary>
+	public class Animation : Behaviour, IEnumerable, IFrameTicker
+	{
+		[NonSerialized] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		AnimationClip defaultClip;
+		[NonSerialized] bool autoPlayed;
+
+		public bool playAutomatically { get; set; } = true;
+		public WrapMode wrapMode { get; set; }
+		public AnimationClip clip
+		{
+			get { return defaultClip ?? (defaultClip = new AnimationClip { name = "Default" }); }
+			set { defaultClip = value; }
+		}
+
+		/// <summary>The state of that name (one with a blank clip of that name if none was added).</summary>
+		public AnimationState this[string name]
+		{
+			get {
+				if (name == null) return null;
+				if (!states.TryGetValue(name, out AnimationState s))
+					states[name] = s = new AnimationState(name == clip.name ? clip : new AnimationClip { name = name }) { wrapMode = wrapMode };
+				return s;
+			}
+		}
+		public IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
+
+		public bool isPlaying { get { return states.Values.Any(s => s.enabled); } }
+		public bool IsPlaying(string name) { return states.TryGetValue(name, out AnimationState s) && s.enabled; }
+
+		public bool Play() { return Play(clip.name); }
+		public bool Play(PlayMode mode) { return Play(); }
+		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
+		public bool Play(string animation, PlayMode mode)
+		{
+			autoPlayed = true;
+			foreach (AnimationState other in states.Values) other.enabled = false;
+			AnimationState s = this[animation];
+			s.enabled = true;
+			if (gameObject.activeInHierarchy && enabled) s.clip.SendEvents(gameObject, s.time, s.time);
+			return true;
+		}
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+		public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
+		public void Stop(string name) { if (states.TryGetValue(name, out AnimationState s)) { s.enabled = false; s.time = 0f; } }
+
+		void IFrameTicker.Tick(float dt)
+		{
+			if (!autoPlayed) { autoPlayed = true; if (playAutomatically) Play(); }
+			foreach (AnimationState s in states.Values.ToArray()) if (s.enabled) s.Advance(gameObject, dt);
+		}
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+		internal readonly List<AnimationClip> clips = new List<AnimationClip>();
+		public AnimationClip[] animationClips { get { return clips.ToArray(); } }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string stateName;
+		internal float elapsed, stateLength;
+		internal bool looping;
+		public float normalizedTime { get { return stateLength > 0 ? elapsed / stateLength : 1f; } }
+		public float length { get { return stateLength; } }
+		public bool loop { get { return looping; } }
+		public int shortNameHash { get { return Animator.StringToHash(stateName); } }
+		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + stateName); } }
+		public bool IsName(string name) { return name == stateName || name == "Base Layer." + stateName; }
+	}
+
+	/// <summary>
+	/// Holds its parameters and current state. A state plays the controller's clip of the same name (the
+	/// blank controller has one clip, "Default", the state entered when the Animator starts), sending
+	/// the clip's events as it passes them. No state machine: states change only by Play/CrossFade.
+	/// </summary>
+	public class Animator : Behaviour, IFrameTicker
+	{
+		[NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		RuntimeAnimatorController controller;
+		[NonSerialized] string state;
+		[NonSerialized] float elapsed;
+		[NonSerialized] bool started, playedSinceTick;
+		[NonSerialized] int lastTick = -10;
+
+		public RuntimeAnimatorController runtimeAnimatorController
+		{
+			get {
+				if (controller == null) { controller = new RuntimeAnimatorController(); controller.clips.Add(new AnimationClip { name = "Default" }); }
+				return controller;
+			}
+			set { controller = value; }
+		}
+		public float speed { get; set; } = 1f;
+		public bool applyRootMotion { get; set; }
+
+		public static int StringToHash(string name) { unchecked { int h = 23; foreach (char ch in name ?? "") h = h * 31 + ch; return h; } }
+
+		AnimationClip Clip(string name) { return runtimeAnimatorController.clips.FirstOrDefault(c => c.name == name); }
+
+		public void Play(string stateName) { Play(stateName, -1, 0f); }
+		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			started = playedSinceTick = true;
+			state = stateName;
+			AnimationClip c = Clip(stateName);
+			elapsed = normalizedTime * (c?.length ?? AnimationClip.DefaultLength);
+			c?.SendEvents(gameObject, elapsed, elapsed);
+		}
+		public void PlayInFixedTime(string stateName) { PlayInFixedTime(stateName, -1, 0f); }
+		public void PlayInFixedTime(string stateName, int layer) { PlayInFixedTime(stateName, layer, 0f); }
+		public void PlayInFixedTime(string stateName, int layer, float fixedTime)
+		{
+			AnimationClip c = Clip(stateName);
+			Play(stateName, layer, fixedTime / (c?.length ?? AnimationClip.DefaultLength));
+		}
+		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
+		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
+		public void CrossFadeInFixedTime(string stateName, float transitionDuration) { Play(stateName); }
+		public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
+		public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer, float fixedTime) { PlayInFixedTime(stateName, layer, fixedTime); }
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			AnimationClip c = state == null ? null : Clip(state);
+			return new AnimatorStateInfo { stateName = state ?? "", elapsed = elapsed, stateLength = c?.length ?? AnimationClip.DefaultLength, looping = c != null && c.wrapMode == WrapMode.Loop };
+		}
+
+		public void SetTrigger(string name) { parameters[name] = true; }
+		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
+		public void SetFloat(string name, float value) { parameters[name] = value; }
+
+		void IFrameTicker.Tick(float dt)
+		{
+			// Enabled or activated again: back to the entry state, as Unity resets an Animator.
+			if (!started || lastTick != Time.frameCount - 1 && !playedSinceTick) Play(runtimeAnimatorController.clips.FirstOrDefault()?.name ?? "Default");
+			lastTick = Time.frameCount;
+			playedSinceTick = false;
+			AnimationClip c = Clip(state);
+			float before = elapsed;
+			elapsed += dt * speed;
+			if (c == null) return;
+			if (c.wrapMode == WrapMode.Loop && c.length > 0) {
+				c.SendEvents(gameObject, before % c.length, Math.Min(c.length, before % c.length + dt * speed));
+			} else if (before < c.length) c.SendEvents(gameObject, before, Math.Min(elapsed, c.length));
+		}
+	}
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+		public int length { get { return keys.Length; } }
+		/// <summary>Hermite interpolation between the keys around the time; clamped outside them.</summary>
+		public float Evaluate(float time)
+		{
+			if (keys.Length == 0) return 0f;
+			if (time <= keys[0].time) return keys[0].value;
+			if (time >= keys[keys.Length - 1].time) return keys[keys.Length - 1].value;
+			int i = 1;
+			while (keys[i].time < time) i++;
+			Keyframe a = keys[i - 1], b = keys[i];
+			float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+			return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+		}
+	}
+
+	/// <summary>Plays for its duration (blank: 1 s), then stops unless it loops.</summary>
+	public class ParticleSystem : Component, IFrameTicker
+	{
+		[NonSerialized] float elapsed;
+		[NonSerialized] bool playing, autoChecked;
+		public float duration { get; set; } = 1f;
+		public bool loop { get; set; }
+		public bool playOnAwake { get; set; } = true;
+		public Color startColor { get; set; } = Color.white;
+		public bool isPlaying { get { return playing; } }
+		public void Play() { Play(true); }
+		public void Play(bool withChildren) { autoChecked = true; playing = true; elapsed = 0f; if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false); }
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren) { autoChecked = true; playing = false; if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false); }
+		IEnumerable<ParticleSystem> Children() { return gameObject.GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
+
+		void IFrameTicker.Tick(float dt)
+		{
+			if (!autoChecked) { autoChecked = true; if (playOnAwake) Play(false); }
+			if (!playing) return;
+			elapsed += dt;
+			if (!loop && elapsed >= duration) playing = false;
+		}
+	}
+}

@@ -1,0 +1,188 @@
+// Stand-in for Unity's cameras, renderers, materials, shaders, textures and sprites, Vector4, Color32,
+// Rect and RectTransform (nothing is drawn): they hold their state. A camera maps between screen,
+// viewport and world points with its position, rotation and projection.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Vector4
+	{
+		public float x, y, z, w;
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+
+	[Serializable]
+	public struct Color32
+	{
+		public byte r, g, b, a;
+		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+		public static implicit operator Color32(Color c)
+		{
+			return new Color32(To(c.r), To(c.g), To(c.b), To(c.a));
+		}
+		static byte To(float f) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f); }
+	}
+
+	[Serializable]
+	public struct Rect
+	{
+		public float x, y, width, height;
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public float xMin { get { return x; } }
+		public float yMin { get { return y; } }
+		public float xMax { get { return x + width; } }
+		public float yMax { get { return y + height; } }
+		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
+		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
+	}
+
+	public class Camera : Behaviour
+	{
+		public float fieldOfView { get; set; } = 60f;
+		public bool orthographic { get; set; }
+		public float orthographicSize { get; set; } = 5f;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public float farClipPlane { get; set; } = 1000f;
+		public float depth { get; set; }
+		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
+		public int pixelWidth { get { return Mathf.Max(1, Mathf.RoundToInt(Screen.width * rect.width)); } }
+		public int pixelHeight { get { return Mathf.Max(1, Mathf.RoundToInt(Screen.height * rect.height)); } }
+
+		/// <summary>The enabled camera tagged MainCamera, as in Unity.</summary>
+		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
+		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
+
+		/// <summary>Half the extent of the view at a distance, in world units (x, y).</summary>
+		Vector2 HalfExtent(float distance)
+		{
+			float h = orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			return new Vector2(h * aspect, h);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 v)
+		{
+			Vector2 half = HalfExtent(v.z);
+			Vector3 local = new Vector3((v.x * 2f - 1f) * half.x, (v.y * 2f - 1f) * half.y, v.z);
+			return transform.position + transform.rotation * local;
+		}
+		public Vector3 WorldToViewportPoint(Vector3 p)
+		{
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			Vector2 half = HalfExtent(local.z);
+			return new Vector3(half.x == 0 ? 0.5f : local.x / half.x * 0.5f + 0.5f, half.y == 0 ? 0.5f : local.y / half.y * 0.5f + 0.5f, local.z);
+		}
+		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
+		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
+		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
+		public Ray ViewportPointToRay(Vector3 v)
+		{
+			Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
+			Vector3 dir = orthographic ? transform.forward : near - transform.position;
+			return new Ray(near, dir);
+		}
+		public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source)
+		{
+			shader = source.shader; renderQueue = source.renderQueue; name = source.name;
+			foreach (var p in source.properties) properties[p.Key] = p.Value;
+		}
+		Material() { }
+
+		public Shader shader { get; set; }
+		public int renderQueue { get; set; } = 2000;
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+		public void SetColor(string name, Color value) { properties[name] = value; }
+		public Color GetColor(string name) { return properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white; }
+		public void SetFloat(string name, float value) { properties[name] = value; }
+		public float GetFloat(string name) { return properties.TryGetValue(name, out object v) && v is float f ? f : 0f; }
+		public void SetTexture(string name, Texture value) { properties[name] = value; }
+		public Texture GetTexture(string name) { return properties.TryGetValue(name, out object v) ? v as Texture : null; }
+		public void SetTextureOffset(string name, Vector2 value) { properties[name + "_ST_Offset"] = value; }
+		public Vector2 GetTextureOffset(string name) { return properties.TryGetValue(name + "_ST_Offset", out object v) && v is Vector2 o ? o : Vector2.zero; }
+		public void SetTextureScale(string name, Vector2 value) { properties[name + "_ST_Scale"] = value; }
+		public Vector2 GetTextureScale(string name) { return properties.TryGetValue(name + "_ST_Scale", out object v) && v is Vector2 o ? o : Vector2.one; }
+	}
+
+	public class Renderer : Component
+	{
+		Material[] shared;
+		[NonSerialized] bool instanced;
+		public bool enabled { get; set; } = true;
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+
+		/// <summary>The renderer's own materials: copies of the shared ones on first use, as in Unity.</summary>
+		public Material[] materials
+		{
+			get {
+				if (!instanced) { shared = sharedMaterials.Select(m => new Material(m)).ToArray(); instanced = true; }
+				return (Material[])shared.Clone();
+			}
+			set { shared = value ?? new Material[0]; instanced = true; }
+		}
+		public Material material
+		{
+			get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
+			set { materials = new[] { value }; }
+		}
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])(shared ?? (shared = new[] { new Material(Shader.Find("Standard")) { name = "Default-Material" } })).Clone(); }
+			set { shared = value ?? new Material[0]; instanced = false; }
+		}
+		public Material sharedMaterial
+		{
+			get { Material[] m = sharedMaterials; return m.Length > 0 ? m[0] : null; }
+			set { sharedMaterials = new[] { value }; }
+		}
+	}
+	public class MeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer { }
+
+	public class Texture : Object
+	{
+		public int width { get; set; } = 2;
+		public int height { get; set; } = 2;
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D() { }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	public class Sprite : Object
+	{
+	}
+
+	public class RectTransform : Transform
+	{
+		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
+		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+	}
+}
