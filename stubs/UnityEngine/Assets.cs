@@ -29,7 +29,7 @@ namespace UnityEngine
 		{
 			Object o;
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) {
-				if (text == null || type.IsAbstract) return null;
+				if (text == null || type.IsAbstract || !text.TrimStart().StartsWith("{")) return null;
 				var so = ScriptableObject.CreateInstance(type);
 				JsonUtility.FromJsonOverwrite(text, so);
 				o = so;

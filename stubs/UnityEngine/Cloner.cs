@@ -1,6 +1,7 @@
 // Instantiate for the Unity stand-in: copies a GameObject hierarchy with its components, the
 // serialized fields copied and references inside the copied hierarchy pointed at the copies, as
 // Unity's Instantiate does; then the copies wake as new objects.
+#pragma warning disable SYSLIB0050 // Unity's serialization rules read the [Serializable]/[NonSerialized] marks
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,8 +67,8 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(Fields)) {
-					if (f.IsStatic || f.IsNotSerialized || f.IsInitOnly && !allFields) continue;
-					if (!allFields && !(f.IsPublic && !f.IsNotSerialized) && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (f.IsStatic || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly && !allFields) continue;
+					if (!allFields && !(UnityContractResolver.IsSerializedField(f) && UnityContractResolver.IsSerializable(f.FieldType, true))) continue;
 					f.SetValue(to, Copy(f.GetValue(from), map, 0));
 				}
 			}
@@ -89,8 +90,8 @@ namespace UnityEngine
 				foreach (object e in (IList)v) n.Add(Copy(e, map, depth + 1));
 				return n;
 			}
-			if (t.IsSerializable && !(v is Delegate) && t.GetConstructor(Type.EmptyTypes) != null) {
-				object n = Activator.CreateInstance(t);
+			if (UnityContractResolver.IsPlainClass(t)) {
+				object n = Activator.CreateInstance(t, true);
 				for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
 					foreach (FieldInfo f in b.GetFields(Fields)) if (!f.IsStatic) f.SetValue(n, Copy(f.GetValue(v), map, depth + 1));
 				return n;

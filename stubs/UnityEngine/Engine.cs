@@ -38,7 +38,7 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears the clock, as a fresh start of the player.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in Live.ToArray()) go.destroyed = true;
+			foreach (GameObject go in Live.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			Live.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOps.Clear(); activeScene = "";
 			Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
@@ -327,12 +327,6 @@ namespace UnityEngine
 			SceneManager.RaiseLoaded(new Scene(name));
 		}
 
-		static bool IsSerialized(FieldInfo f)
-		{
-			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
-			return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
-		}
-
 		static readonly Assembly engineAssembly = typeof(Engine).Assembly;
 
 		/// <summary>Gives each serialized reference of c that is still empty a blank placeholder of its type.</summary>
@@ -341,7 +335,7 @@ namespace UnityEngine
 			if (c.GetType().Assembly == engineAssembly || depth > PlaceholderDepth) return;
 			for (Type t = c.GetType(); t != null && t.Assembly != engineAssembly; t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (!IsSerialized(f) || f.GetValue(c) is object v && !(v is Object o && !Object.IsAlive(o))) continue;
+					if (!UnityContractResolver.IsSerializedField(f) || f.GetValue(c) is object v && !(v is Object o && !Object.IsAlive(o))) continue;
 					object p = Placeholder(f.FieldType, f.Name, c.transform, depth + 1);
 					if (p != null) f.SetValue(c, p);
 				}
@@ -356,8 +350,7 @@ namespace UnityEngine
 				GameObject go = NewPlaceholder(name, parent, depth);
 				return type == typeof(Transform) ? go.transform : go.AddComponent(type, c => Wire(c, depth));
 			}
-			if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
-				return Activator.CreateInstance(type);
+			if (typeof(Object).IsAssignableFrom(type)) return Assets.Art(type, name);
 			if (type.IsArray && IsReference(type.GetElementType())) return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsReference(type.GetGenericArguments()[0]))
 				return Activator.CreateInstance(type);

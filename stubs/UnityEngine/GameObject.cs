@@ -132,7 +132,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in Engine.Live.ToArray()) {
 				if (!go.activeInHierarchy || go.destroyed) continue;
-				if (name.Contains("/") ? go.transform.GetPath().EndsWith(name.TrimStart('/')) : go.name == name) return go;
+				if (!name.Contains("/") ? go.name == name : name.StartsWith("/") ? go.transform.GetPath() == name.Substring(1) : ("/" + go.transform.GetPath()).EndsWith("/" + name)) return go;
 			}
 			return null;
 		}

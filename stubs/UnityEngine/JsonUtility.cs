@@ -3,6 +3,7 @@
 // classes only if [Serializable]; arrays and List<T>; enums as numbers; no dictionaries or engine
 // object references. Missing keys keep the field initializers; a nested [Serializable] class is never
 // null after reading, and null strings, lists and classes are written as "", [] and {}.
+#pragma warning disable SYSLIB0050 // Unity's serialization rules read the [Serializable]/[NonSerialized] marks
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,7 +93,7 @@ namespace UnityEngine
 				for (Type t = type; t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType) chain.Insert(0, t);
 				if (type.Assembly == typeof(Object).Assembly && type.IsValueType) chain.Add(type);
 				FieldInfo[] fields = chain.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					.Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && IsSerializable(f.FieldType))
+					.Where(f => IsSerializedField(f) && IsSerializable(f.FieldType, false))
 					.ToArray();
 				return fieldCache[type] = fields;
 			}
@@ -105,20 +106,31 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>Unity's rule for a field it saves: public or [SerializeField], not static, readonly or [NonSerialized].</summary>
+		internal static bool IsSerializedField(FieldInfo f)
+		{
+			if (f.IsStatic || f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
+			return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
+		}
+
+		static bool Marked(Type t) { return (t.Attributes & TypeAttributes.Serializable) != 0; }
+
 		/// <summary>A [Serializable] class of the game's own (not a collection, engine object or system type).</summary>
 		internal static bool IsPlainClass(Type t)
 		{
-			return t != null && t.IsClass && !t.IsAbstract && t.IsSerializable && t != typeof(string) && !typeof(Delegate).IsAssignableFrom(t)
+			return t != null && t.IsClass && !t.IsAbstract && Marked(t) && t != typeof(string) && !typeof(Delegate).IsAssignableFrom(t)
 				&& !typeof(Object).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly && ElementType(t) == null
 				&& !typeof(IEnumerable).IsAssignableFrom(t);
 		}
 
-		static bool IsSerializable(Type t)
+		/// <summary>A type Unity saves (engine object references only where they are kept, as in Instantiate).</summary>
+		internal static bool IsSerializable(Type t, bool objectReferences)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return t != typeof(IntPtr) && t != typeof(UIntPtr);
+			if (typeof(Object).IsAssignableFrom(t)) return objectReferences;
 			Type e = ElementType(t);
-			if (e != null) return ElementType(e) == null && IsSerializable(e);
-			if (t.IsValueType) return t.IsSerializable && !t.IsGenericType && t.Assembly != typeof(object).Assembly;
+			if (e != null) return ElementType(e) == null && IsSerializable(e, objectReferences);
+			if (t.IsValueType) return Marked(t) && !t.IsGenericType && t.Assembly != typeof(object).Assembly;
 			return IsPlainClass(t);
 		}
 

@@ -73,7 +73,7 @@ namespace UnityEngine
 				if (!go.activeInHierarchy || go.destroyed) continue;
 				if (type.IsInstanceOfType(go)) list.Add(go);
 				foreach (Component c in go.components)
-					if (type.IsInstanceOfType(c) && !c.destroyed && (!(c is Behaviour b) || b.enabled)) list.Add(c);
+					if (type.IsInstanceOfType(c) && !c.destroyed) list.Add(c);
 			}
 			return list.ToArray();
 		}

@@ -57,8 +57,7 @@ namespace UnityEngine
 		public int pixelHeight { get { return Mathf.Max(1, Mathf.RoundToInt(Screen.height * rect.height)); } }
 
 		/// <summary>The enabled camera tagged MainCamera, as in Unity.</summary>
-		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
-		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
+		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
 
 		/// <summary>Half the extent of the view at a distance, in world units (x, y).</summary>
 		Vector2 HalfExtent(float distance)
