@@ -1,6 +1,8 @@
 // The frame loop of the Unity stand-in (Unity itself is not here). A host (the player or a test)
-// hands in the scene table, loads the first scene and steps frames: Start, Update, Invoke,
-// coroutines, LateUpdate, end of frame, destroys, then a pending scene load. A scene is built from
+// hands in the scene table, loads the first scene and steps frames: (waiting for web requests in
+// flight up to a frame's length) Start, FixedUpdate, Update, Invoke, coroutines, animations,
+// LateUpdate, end of frame, destroys, OnApplicationQuit after Application.Quit, then a pending scene
+// load. A scene is built from
 // its table entry (one root object for each component type), with a blank placeholder for every
 // serialized reference that the editor would have wired.
 using System;
@@ -30,6 +32,8 @@ namespace UnityEngine
 		static string pendingScene;
 		static List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 		internal static float levelLoadTime;
+		static float fixedTime;
+		static bool quitSent;
 		internal static string activeScene = "";
 		public static event Action EndOfFrame;
 
@@ -42,7 +46,7 @@ namespace UnityEngine
 			Live.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOps.Clear(); activeScene = "";
 			Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
-			Resources.Clear(); Application.Reset(); Input.Reset();
+			Resources.Clear(); Application.Reset(); Input.Reset(); fixedTime = 0; quitSent = false;
 		}
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -63,6 +67,9 @@ namespace UnityEngine
 			Time.time += FrameStep * Time.timeScale;
 
 			RunStarts();
+			for (; Time.fixedDeltaTime > 0f && fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f; fixedTime += Time.fixedDeltaTime)
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+					if (mb.started && mb.isActiveAndEnabled) Call(mb, "FixedUpdate");
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update");
 			RunInvokes();
@@ -74,6 +81,11 @@ namespace UnityEngine
 			RunCoroutines(true);
 			EndOfFrame?.Invoke();
 			RunDestroys();
+			if (Application.QuitRequested && !quitSent) {
+				quitSent = true;
+				foreach (MonoBehaviour mb in behaviours.ToArray()) if (!mb.destroyed) Call(mb, "OnApplicationQuit");
+				PlayerPrefs.Save();
+			}
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; BuildScene(s); }
 		}
 
