@@ -45,7 +45,7 @@ namespace UnityEngine
 			foreach (GameObject go in Live.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			Live.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOps.Clear(); activeScene = "";
-			Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
+			Time.clock = 0; Time.unscaledClock = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
 			Resources.Clear(); Application.Reset(); Input.Reset(); fixedTime = 0; quitSent = false;
 		}
 
@@ -63,8 +63,8 @@ namespace UnityEngine
 			WWW.WaitForResponses(TimeSpan.FromSeconds(FrameStep));
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameStep;
-			Time.unscaledTime += FrameStep;
-			Time.time += FrameStep * Time.timeScale;
+			Time.unscaledClock += 1.0 / 30;
+			Time.clock += 1.0 / 30 * Time.timeScale;
 
 			RunStarts();
 			for (; Time.fixedDeltaTime > 0f && fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f; fixedTime += Time.fixedDeltaTime)
