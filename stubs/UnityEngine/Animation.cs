@@ -126,8 +126,8 @@ namespace UnityEngine
 		}
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
-		public void Stop(string name) { if (states.TryGetValue(name, out AnimationState s)) { s.enabled = false; s.time = 0f; } }
+		public void Stop() { autoPlayed = true; foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
+		public void Stop(string name) { autoPlayed = true; if (states.TryGetValue(name, out AnimationState s)) { s.enabled = false; s.time = 0f; } }
 
 		void IFrameTicker.Tick(float dt)
 		{

@@ -28,16 +28,18 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
+		static string madePath;
 		public static string persistentDataPath
 		{
 			get {
 				string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 				if (string.IsNullOrEmpty(path)) path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data");
-				Directory.CreateDirectory(path);
+				if (path != madePath) { Directory.CreateDirectory(path); madePath = path; }
 				return path;
 			}
 		}
-		public static string dataPath { get { return Path.Combine(persistentDataPath, "Data"); } }
+		/// <summary>The application's own data folder: Data under persistentDataPath (made on first use).</summary>
+		public static string dataPath { get { return Directory.CreateDirectory(Path.Combine(persistentDataPath, "Data")).FullName; } }
 
 		public static void OpenURL(string url) { OpenedURLs.Add(url); }
 		public static void Quit() { QuitRequested = true; }
@@ -102,22 +104,22 @@ namespace UnityEngine
 	public static class Input
 	{
 		static Touch[] current = new Touch[0];
-		static int mouseDownFrame = -1;
+		static int mouseDownFrame = -1, mouseUpFrame = -1;
 
 		/// <summary>Host hook: the touches of the coming frames (none by default).</summary>
 		public static void SetTouches(params Touch[] touches) { current = touches ?? new Touch[0]; }
-		/// <summary>Host hook: a click of the left mouse button at a screen point, seen in the next frame.</summary>
-		public static void Click(Vector3 position) { mousePosition = position; mouseDownFrame = Time.frameCount + 1; }
+		/// <summary>Host hook: a click of the left mouse button at a screen point: down in the next frame, up in the one after.</summary>
+		public static void Click(Vector3 position) { mousePosition = position; mouseDownFrame = Time.frameCount + 1; mouseUpFrame = mouseDownFrame + 1; }
 
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static Touch GetTouch(int index) { return current[index]; }
 		public static Vector3 mousePosition { get; private set; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == mouseDownFrame; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == mouseDownFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == mouseUpFrame; }
 		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == mouseDownFrame; }
 
-		internal static void Reset() { current = new Touch[0]; mouseDownFrame = -1; mousePosition = Vector3.zero; }
+		internal static void Reset() { current = new Touch[0]; mouseDownFrame = mouseUpFrame = -1; mousePosition = Vector3.zero; }
 	}
 
 	public static class Random
@@ -132,8 +134,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1136;
-		public static int height { get; set; } = 640;
+		public static int width { get { return 640; } }
+		public static int height { get { return 1136; } }
 	}
 
 	public static class SystemInfo

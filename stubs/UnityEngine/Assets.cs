@@ -76,11 +76,11 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type)
 		{
-			if (loaded.TryGetValue((path, type), out Object o) && Object.IsAlive(o)) return o;
 			string text = ReadText(path);
-			// With no type named, art found under a texture folder is a texture, otherwise a prefab.
-			if (type == typeof(Object) && text == null && path.Split('/').Any(s => s.StartsWith("Texture", StringComparison.OrdinalIgnoreCase)))
-				type = typeof(Texture2D);
+			// With no type named, data is a TextAsset; art under a texture folder is a texture, other art a prefab.
+			if (type == typeof(Object))
+				type = text != null ? typeof(TextAsset) : path.Split('/').Any(s => s.StartsWith("Texture", StringComparison.OrdinalIgnoreCase)) ? typeof(Texture2D) : typeof(GameObject);
+			if (loaded.TryGetValue((path, type), out Object o) && Object.IsAlive(o)) return o;
 			o = Assets.Make(type, Path.GetFileName(path), text);
 			if (o != null) loaded[(path, type)] = o;
 			return o;

@@ -85,6 +85,11 @@ namespace UnityEngine
 				for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), map, depth + 1), i);
 				return n;
 			}
+			if (v is IDictionary d && t.GetConstructor(Type.EmptyTypes) != null) {
+				var n = (IDictionary)Activator.CreateInstance(t);
+				foreach (DictionaryEntry e in d) n[e.Key] = Copy(e.Value, map, depth + 1);
+				return n;
+			}
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {
 				var n = (IList)Activator.CreateInstance(t);
 				foreach (object e in (IList)v) n.Add(Copy(e, map, depth + 1));

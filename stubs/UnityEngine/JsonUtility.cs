@@ -22,6 +22,7 @@ namespace UnityEngine
 			ObjectCreationHandling = ObjectCreationHandling.Replace,
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 			MissingMemberHandling = MissingMemberHandling.Ignore,
+			DateParseHandling = DateParseHandling.None,
 		};
 
 		public static string ToJson(object obj) { return ToJson(obj, false); }
