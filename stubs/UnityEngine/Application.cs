@@ -82,6 +82,9 @@ namespace UnityEngine
 		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
+		/// <summary>A fresh start: values not saved are dropped and the file is read again.</summary>
+		internal static void Reset() { loadedFrom = null; }
+
 		public static void Save()
 		{
 			var o = new JObject();

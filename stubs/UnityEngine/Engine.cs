@@ -46,7 +46,7 @@ namespace UnityEngine
 			Live.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOps.Clear(); activeScene = "";
 			Time.clock = 0; Time.unscaledClock = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
-			Resources.Clear(); Application.Reset(); Input.Reset(); fixedTime = 0; quitSent = false;
+			Resources.Clear(); Application.Reset(); PlayerPrefs.Reset(); Input.Reset(); fixedTime = 0; quitSent = false;
 		}
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }

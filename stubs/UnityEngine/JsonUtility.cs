@@ -1,8 +1,9 @@
 // Stand-in for Unity's JsonUtility, handed on to Newtonsoft.Json with Unity's rules: public fields and
 // [SerializeField] non-public ones (no properties, statics, readonly or [NonSerialized] fields); nested
 // classes only if [Serializable]; arrays and List<T>; enums as numbers; no dictionaries or engine
-// object references. Missing keys keep the field initializers; a nested [Serializable] class is never
-// null after reading, and null strings, lists and classes are written as "", [] and {}.
+// object references. Missing keys and null values keep the field initializers; a nested
+// [Serializable] class is never null after reading; null strings, lists and classes are written as
+// "", [] and {}.
 #pragma warning disable SYSLIB0050 // Unity's serialization rules read the [Serializable]/[NonSerialized] marks
 using System;
 using System.Collections;
@@ -23,6 +24,7 @@ namespace UnityEngine
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 			MissingMemberHandling = MissingMemberHandling.Ignore,
 			DateParseHandling = DateParseHandling.None,
+			NullValueHandling = NullValueHandling.Ignore,
 		};
 
 		public static string ToJson(object obj) { return ToJson(obj, false); }
