@@ -9,8 +9,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	/// <summary>Engine components that the frame loop advances after Update.</summary>
 	interface IFrameTicker { void Tick(float deltaTime); }
@@ -19,10 +18,6 @@ namespace UnityEngine
 	{
 		public string functionName = "";
 		public float time;
-		public float floatParameter;
-		public int intParameter;
-		public string stringParameter = "";
-		public Object objectReferenceParameter;
 	}
 
 	public class AnimationClip : Object
@@ -31,10 +26,8 @@ namespace UnityEngine
 		public const float DefaultLength = 1f;
 		readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
 		public float length { get; set; } = DefaultLength;
-		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; }
-		public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList.Clear(); if (value != null) eventList.AddRange(value); } }
+		public AnimationEvent[] events { get { return eventList.ToArray(); } }
 		public void AddEvent(AnimationEvent evt) { eventList.Add(evt); eventList.Sort((a, b) => a.time.CompareTo(b.time)); }
 
 		/// <summary>Sends the events whose time lies between two clip times (in either direction).</summary>
@@ -49,9 +42,7 @@ namespace UnityEngine
 			foreach (Component c in target.components.ToArray()) {
 				if (!(c is MonoBehaviour mb) || c.destroyed) continue;
 				Type p = Engine.MessageParameter(mb, e.functionName);
-				object arg = p == typeof(float) ? e.floatParameter : p == typeof(int) ? e.intParameter : p == typeof(string) ? e.stringParameter
-					: p != null && typeof(Object).IsAssignableFrom(p) ? e.objectReferenceParameter : (object)e;
-				Engine.CallMessage(mb, e.functionName, arg, false);
+				Engine.CallMessage(mb, e.functionName, p == typeof(AnimationEvent) ? e : p != null && p.IsValueType ? Activator.CreateInstance(p) : null, false);
 			}
 		}
 	}
@@ -64,17 +55,13 @@ namespace UnityEngine
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0 ? time / length : 1f; } set { time = value * length; } }
-		public WrapMode wrapMode { get; set; }
 		public bool enabled { get; set; }
-		public float weight { get; set; } = 1f;
 
 		internal void Advance(GameObject owner, float dt)
 		{
 			float before = time;
 			time += dt * speed;
-			WrapMode mode = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode;
-			bool looping = mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever;
+			bool looping = clip.wrapMode == WrapMode.Loop;
 			if (!looping) time = Mathf.Clamp(time, 0f, length);
 			clip.SendEvents(owner, before, time);
 			if (looping && length > 0 && (time > length || time < 0)) { time = Mathf.Repeat(time, length); }
@@ -90,7 +77,6 @@ namespace UnityEngine
 		[NonSerialized] bool autoPlayed;
 
 		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		public AnimationClip clip
 		{
 			get { return defaultClip ?? (defaultClip = new AnimationClip { name = "Default" }); }
@@ -103,7 +89,7 @@ namespace UnityEngine
 			get {
 				if (name == null) return null;
 				if (!states.TryGetValue(name, out AnimationState s))
-					states[name] = s = new AnimationState(name == clip.name ? clip : new AnimationClip { name = name }) { wrapMode = wrapMode };
+					states[name] = s = new AnimationState(name == clip.name ? clip : new AnimationClip { name = name });
 				return s;
 			}
 		}
@@ -113,9 +99,7 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { return states.TryGetValue(name, out AnimationState s) && s.enabled; }
 
 		public bool Play() { return Play(clip.name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
-		public bool Play(string animation, PlayMode mode)
+		public bool Play(string animation)
 		{
 			autoPlayed = true;
 			foreach (AnimationState other in states.Values) other.enabled = false;
@@ -124,8 +108,6 @@ namespace UnityEngine
 			if (gameObject.activeInHierarchy && enabled) s.clip.SendEvents(gameObject, s.time, s.time);
 			return true;
 		}
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void Stop() { autoPlayed = true; foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { autoPlayed = true; if (states.TryGetValue(name, out AnimationState s)) { s.enabled = false; s.time = 0f; } }
 
@@ -140,19 +122,6 @@ namespace UnityEngine
 	{
 		internal readonly List<AnimationClip> clips = new List<AnimationClip>();
 		public AnimationClip[] animationClips { get { return clips.ToArray(); } }
-	}
-
-	public struct AnimatorStateInfo
-	{
-		internal string stateName;
-		internal float elapsed, stateLength;
-		internal bool looping;
-		public float normalizedTime { get { return stateLength > 0 ? elapsed / stateLength : 1f; } }
-		public float length { get { return stateLength; } }
-		public bool loop { get { return looping; } }
-		public int shortNameHash { get { return Animator.StringToHash(stateName); } }
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + stateName); } }
-		public bool IsName(string name) { return name == stateName || name == "Base Layer." + stateName; }
 	}
 
 	/// <summary>
@@ -180,12 +149,9 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public bool applyRootMotion { get; set; }
 
-		public static int StringToHash(string name) { unchecked { int h = 23; foreach (char ch in name ?? "") h = h * 31 + ch; return h; } }
-
 		AnimationClip Clip(string name) { return runtimeAnimatorController.clips.FirstOrDefault(c => c.name == name); }
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			started = playedSinceTick = true;
@@ -195,23 +161,12 @@ namespace UnityEngine
 			c?.SendEvents(gameObject, elapsed, elapsed);
 		}
 		public void PlayInFixedTime(string stateName) { PlayInFixedTime(stateName, -1, 0f); }
-		public void PlayInFixedTime(string stateName, int layer) { PlayInFixedTime(stateName, layer, 0f); }
 		public void PlayInFixedTime(string stateName, int layer, float fixedTime)
 		{
 			AnimationClip c = Clip(stateName);
 			Play(stateName, layer, fixedTime / (c?.length ?? AnimationClip.DefaultLength));
 		}
-		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
 		public void CrossFadeInFixedTime(string stateName, float transitionDuration) { Play(stateName); }
-		public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
-		public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer, float fixedTime) { PlayInFixedTime(stateName, layer, fixedTime); }
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			AnimationClip c = state == null ? null : Clip(state);
-			return new AnimatorStateInfo { stateName = state ?? "", elapsed = elapsed, stateLength = c?.length ?? AnimationClip.DefaultLength, looping = c != null && c.wrapMode == WrapMode.Loop };
-		}
 
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
@@ -247,7 +202,6 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-		public int length { get { return keys.Length; } }
 		/// <summary>Hermite interpolation between the keys around the time; clamped outside them.</summary>
 		public float Evaluate(float time)
 		{
@@ -262,28 +216,9 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Plays for its duration (blank: 1 s), then stops unless it loops.</summary>
-	public class ParticleSystem : Component, IFrameTicker
+	/// <summary>Holds its settings (nothing is drawn).</summary>
+	public class ParticleSystem : Component
 	{
-		[NonSerialized] float elapsed;
-		[NonSerialized] bool playing, autoChecked;
-		public float duration { get; set; } = 1f;
-		public bool loop { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public Color startColor { get; set; } = Color.white;
-		public bool isPlaying { get { return playing; } }
-		public void Play() { Play(true); }
-		public void Play(bool withChildren) { autoChecked = true; playing = true; elapsed = 0f; if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false); }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { autoChecked = true; playing = false; if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false); }
-		IEnumerable<ParticleSystem> Children() { return gameObject.GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
-
-		void IFrameTicker.Tick(float dt)
-		{
-			if (!autoChecked) { autoChecked = true; if (playOnAwake) Play(false); }
-			if (!playing) return;
-			elapsed += dt;
-			if (!loop && elapsed >= duration) playing = false;
-		}
 	}
 }

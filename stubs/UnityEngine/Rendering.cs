@@ -1,5 +1,5 @@
-// Stand-in for Unity's cameras, renderers, materials, shaders, textures and sprites, Vector4, Color32,
-// Rect and RectTransform (nothing is drawn): they hold their state. A camera maps between screen,
+// Stand-in for Unity's cameras, renderers, materials, shaders, textures, Vector4 and
+// RectTransform (nothing is drawn): they hold their state. A camera maps between screen,
 // viewport and world points with its position, rotation and projection.
 using System;
 using System.Collections.Generic;
@@ -17,45 +17,14 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 
-	[Serializable]
-	public struct Color32
-	{
-		public byte r, g, b, a;
-		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-		public static implicit operator Color32(Color c)
-		{
-			return new Color32(To(c.r), To(c.g), To(c.b), To(c.a));
-		}
-		static byte To(float f) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f); }
-	}
-
-	[Serializable]
-	public struct Rect
-	{
-		public float x, y, width, height;
-		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public float xMin { get { return x; } }
-		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
-		public float yMax { get { return y + height; } }
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-	}
-
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
-		public int pixelWidth { get { return Mathf.Max(1, Mathf.RoundToInt(Screen.width * rect.width)); } }
-		public int pixelHeight { get { return Mathf.Max(1, Mathf.RoundToInt(Screen.height * rect.height)); } }
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>The enabled camera tagged MainCamera, as in Unity.</summary>
 		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
@@ -79,17 +48,13 @@ namespace UnityEngine
 			Vector2 half = HalfExtent(local.z);
 			return new Vector3(half.x == 0 ? 0.5f : local.x / half.x * 0.5f + 0.5f, half.y == 0 ? 0.5f : local.y / half.y * 0.5f + 0.5f, local.z);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
+		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
-		public Ray ViewportPointToRay(Vector3 v)
+		public Ray ScreenPointToRay(Vector3 p)
 		{
-			Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
-			Vector3 dir = orthographic ? transform.forward : near - transform.position;
-			return new Ray(near, dir);
+			Vector3 near = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
+			return new Ray(near, orthographic ? transform.forward : near - transform.position);
 		}
-		public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
 	}
 
 	public class Shader : Object
@@ -111,18 +76,12 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		public void SetColor(string name, Color value) { properties[name] = value; }
 		public Color GetColor(string name) { return properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white; }
 		public void SetFloat(string name, float value) { properties[name] = value; }
-		public float GetFloat(string name) { return properties.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-		public void SetTexture(string name, Texture value) { properties[name] = value; }
-		public Texture GetTexture(string name) { return properties.TryGetValue(name, out object v) ? v as Texture : null; }
 		public void SetTextureOffset(string name, Vector2 value) { properties[name + "_ST_Offset"] = value; }
-		public Vector2 GetTextureOffset(string name) { return properties.TryGetValue(name + "_ST_Offset", out object v) && v is Vector2 o ? o : Vector2.zero; }
 		public void SetTextureScale(string name, Vector2 value) { properties[name + "_ST_Scale"] = value; }
-		public Vector2 GetTextureScale(string name) { return properties.TryGetValue(name + "_ST_Scale", out object v) && v is Vector2 o ? o : Vector2.one; }
 	}
 
 	public class Renderer : Component
@@ -130,7 +89,6 @@ namespace UnityEngine
 		Material[] shared;
 		[NonSerialized] bool instanced;
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
 		/// <summary>The renderer's own materials: copies of the shared ones on first use, as in Unity.</summary>
 		public Material[] materials
@@ -140,11 +98,6 @@ namespace UnityEngine
 				return (Material[])shared.Clone();
 			}
 			set { shared = value ?? new Material[0]; instanced = true; }
-		}
-		public Material material
-		{
-			get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-			set { materials = new[] { value }; }
 		}
 		public Material[] sharedMaterials
 		{
@@ -172,17 +125,9 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 
-	public class Sprite : Object
-	{
-	}
-
 	public class RectTransform : Transform
 	{
 		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 	}
 }

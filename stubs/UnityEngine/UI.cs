@@ -4,24 +4,15 @@ using System;
 
 namespace UnityEngine.UI
 {
-	public class Graphic : Behaviour
-	{
-		public Color color { get; set; } = Color.white;
-	}
-
-	public class RawImage : Graphic
+	public class RawImage : Behaviour
 	{
 		public Texture texture { get; set; }
-		public Texture mainTexture { get { return texture; } }
 	}
 }
 
 namespace UnityEngine.EventSystems
 {
-	public class EventSystem : Behaviour
-	{
-		public static EventSystem current { get; set; }
-	}
+	public class EventSystem : Behaviour { }
 }
 
 namespace UnityEngine.Assertions
@@ -30,7 +21,6 @@ namespace UnityEngine.Assertions
 
 	public static class Assert
 	{
-		public static void IsTrue(bool condition) { IsTrue(condition, null); }
-		public static void IsTrue(bool condition, string message) { if (!condition) throw new AssertionException(message ?? "Value was False"); }
+		public static void IsTrue(bool condition) { if (!condition) throw new AssertionException("Value was False"); }
 	}
 }
