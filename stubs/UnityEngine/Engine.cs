@@ -2,9 +2,8 @@
 // hands in the scene table, loads the first scene and steps frames: (waiting for web requests in
 // flight up to a frame's length) Start, FixedUpdate, Update, Invoke, coroutines, animations,
 // LateUpdate, end of frame, destroys, OnApplicationQuit after Application.Quit, then a pending scene
-// load. A scene is built from
-// its table entry (one root object for each component type), with a blank placeholder for every
-// serialized reference that the editor would have wired.
+// load. A scene is built from its table entry (one root object for each component type), with a
+// blank placeholder for every serialized reference that the editor would have wired.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -15,7 +15,7 @@ namespace UnityEngine
 {
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
-		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true });
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, UseProxy = false });
 		static readonly List<Task> inFlight = new List<Task>();
 
 		volatile bool done;
