@@ -1,8 +1,9 @@
 // The frame loop of the Unity stand-in (Unity itself is not here). A host (the player or a test)
-// hands in the scene table, loads the first scene and steps frames: Start, Update, Invoke,
-// coroutines, LateUpdate, end of frame, destroys, then a pending scene load. A scene is built from
-// its table entry (one root object for each component type), with a blank placeholder for every
-// serialized reference that the editor would have wired.
+// hands in the scene table, loads the first scene and steps frames: (waiting for web requests in
+// flight up to a frame's length) Start, FixedUpdate, Update, Invoke, coroutines, animations,
+// LateUpdate, end of frame, destroys, OnApplicationQuit after Application.Quit, then a pending scene
+// load. A scene is built from its table entry (one root object for each component type), with a
+// blank placeholder for every serialized reference that the editor would have wired.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ namespace UnityEngine
 
 		internal static readonly List<GameObject> Live = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		static readonly List<Component> tickers = new List<Component>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
@@ -29,6 +31,8 @@ namespace UnityEngine
 		static string pendingScene;
 		static List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 		internal static float levelLoadTime;
+		static float fixedTime;
+		static bool quitSent;
 		internal static string activeScene = "";
 		public static event Action EndOfFrame;
 
@@ -37,10 +41,11 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears the clock, as a fresh start of the player.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in Live.ToArray()) go.destroyed = true;
-			Live.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+			foreach (GameObject go in Live.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
+			Live.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOps.Clear(); activeScene = "";
 			Time.clock = 0; Time.unscaledClock = 0; Time.frameCount = 0; Time.timeScale = 1f; levelLoadTime = 0;
+			Resources.Clear(); Application.Reset(); PlayerPrefs.Reset(); Input.Reset(); fixedTime = 0; quitSent = false;
 		}
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -54,21 +59,32 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			WWW.WaitForResponses(TimeSpan.FromSeconds(FrameStep));
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameStep;
 			Time.unscaledClock += 1.0 / 30;
 			Time.clock += 1.0 / 30 * Time.timeScale;
 
 			RunStarts();
+			for (; Time.fixedDeltaTime > 0f && fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f; fixedTime += Time.fixedDeltaTime)
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+					if (mb.started && mb.isActiveAndEnabled) Call(mb, "FixedUpdate");
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update");
 			RunInvokes();
 			RunCoroutines(false);
+			foreach (Component c in tickers.ToArray())
+				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled)) ((IFrameTicker)c).Tick(Time.deltaTime);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
 			RunCoroutines(true);
 			EndOfFrame?.Invoke();
 			RunDestroys();
+			if (Application.QuitRequested && !quitSent) {
+				quitSent = true;
+				foreach (MonoBehaviour mb in behaviours.ToArray()) if (!mb.destroyed) Call(mb, "OnApplicationQuit");
+				PlayerPrefs.Save();
+			}
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; BuildScene(s); }
 		}
 
@@ -77,6 +93,7 @@ namespace UnityEngine
 
 		internal static void ComponentAdded(Component c)
 		{
+			if (c is IFrameTicker) tickers.Add(c);
 			if (c is MonoBehaviour mb) {
 				behaviours.Add(mb);
 				if (mb.gameObject.activeInHierarchy) Wake(mb);
@@ -152,6 +169,7 @@ namespace UnityEngine
 		static void DestroyComponent(Component c)
 		{
 			if (c.destroyed) return;
+			tickers.Remove(c);
 			if (c is MonoBehaviour mb) {
 				if (mb.gameObject.activeInHierarchy) Sleep(mb);
 				c.destroyed = true;
@@ -208,6 +226,13 @@ namespace UnityEngine
 			object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
 			try { return m.Invoke(mb, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+		}
+
+		/// <summary>The parameter type of the message method of that name (null: none or no parameter).</summary>
+		internal static Type MessageParameter(MonoBehaviour mb, string name)
+		{
+			MethodInfo m = FindMethod(mb.GetType(), name);
+			return m == null || m.GetParameters().Length == 0 ? null : m.GetParameters()[0].ParameterType;
 		}
 
 		internal static bool CallMessage(MonoBehaviour mb, string name, object arg, bool _)
@@ -313,12 +338,6 @@ namespace UnityEngine
 			SceneManager.RaiseLoaded(new Scene(name));
 		}
 
-		static bool IsSerialized(FieldInfo f)
-		{
-			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
-			return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
-		}
-
 		static readonly Assembly engineAssembly = typeof(Engine).Assembly;
 
 		/// <summary>Gives each serialized reference of c that is still empty a blank placeholder of its type.</summary>
@@ -327,7 +346,7 @@ namespace UnityEngine
 			if (c.GetType().Assembly == engineAssembly || depth > PlaceholderDepth) return;
 			for (Type t = c.GetType(); t != null && t.Assembly != engineAssembly; t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (!IsSerialized(f) || f.GetValue(c) is object v && !(v is Object o && !Object.IsAlive(o))) continue;
+					if (!UnityContractResolver.IsSerializedField(f) || f.GetValue(c) is object v && !(v is Object o && !Object.IsAlive(o))) continue;
 					object p = Placeholder(f.FieldType, f.Name, c.transform, depth + 1);
 					if (p != null) f.SetValue(c, p);
 				}
@@ -342,8 +361,7 @@ namespace UnityEngine
 				GameObject go = NewPlaceholder(name, parent, depth);
 				return type == typeof(Transform) ? go.transform : go.AddComponent(type, c => Wire(c, depth));
 			}
-			if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
-				return Activator.CreateInstance(type);
+			if (typeof(Object).IsAssignableFrom(type)) return Assets.Art(type, name);
 			if (type.IsArray && IsReference(type.GetElementType())) return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsReference(type.GetGenericArguments()[0]))
 				return Activator.CreateInstance(type);
@@ -356,6 +374,14 @@ namespace UnityEngine
 		{
 			var go = new GameObject(name) { isPlaceholder = true, placeholderDepth = depth };
 			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		/// <summary>A blank prefab asset: outside the scene; GetComponent&lt;T&gt;() adds a blank T, its copies are placeholders.</summary>
+		internal static GameObject NewAsset(string name)
+		{
+			var go = new GameObject(name) { isPlaceholder = true, isAsset = true, placeholderDepth = 1 };
+			Live.Remove(go);
 			return go;
 		}
 
