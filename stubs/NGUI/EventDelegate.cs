@@ -1,0 +1,68 @@
+// Stands in for NGUI's EventDelegate: a call kept in a list (a C# callback, or a target component and
+// the name of its method, as the inspector wires them) and the list helpers the game uses.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+[Serializable]
+public class EventDelegate
+{
+	public delegate void Callback();
+
+	public MonoBehaviour target;
+	public string methodName;
+	/// <summary>Taken off its list once it has run.</summary>
+	public bool oneShot;
+	[NonSerialized] Callback callback;
+
+	public EventDelegate() { }
+	public EventDelegate(Callback call) { callback = call; }
+	public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
+
+	public bool isValid { get { return callback != null || (target != null && !string.IsNullOrEmpty(methodName)); } }
+
+	/// <summary>Runs the call: the callback, or the named method of the target (public or not, no arguments).</summary>
+	public bool Execute()
+	{
+		if (callback != null) { callback(); return true; }
+		if (target == null || string.IsNullOrEmpty(methodName)) return false;
+		for (Type t = target.GetType(); t != null; t = t.BaseType) {
+			MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+			if (m == null) continue;
+			try { m.Invoke(target, null); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+			return true;
+		}
+		Debug.LogError("EventDelegate: " + target.GetType().Name + " has no method " + methodName + "()");
+		return false;
+	}
+
+	/// <summary>Runs every call of the list, in order, on a copy (a call may change the list); one-shot calls leave it.</summary>
+	public static void Execute(List<EventDelegate> list)
+	{
+		if (list == null) return;
+		foreach (EventDelegate d in list.ToArray()) {
+			if (d == null) continue;
+			d.Execute();
+			if (d.oneShot) list.Remove(d);
+		}
+	}
+
+	/// <summary>Makes the callback the only call of the list.</summary>
+	public static EventDelegate Set(List<EventDelegate> list, Callback call)
+	{
+		list.Clear();
+		return Add(list, call);
+	}
+
+	/// <summary>Adds the callback to the list, unless it is there already.</summary>
+	public static EventDelegate Add(List<EventDelegate> list, Callback call) { return Add(list, call, false); }
+	public static EventDelegate Add(List<EventDelegate> list, Callback call, bool oneShot)
+	{
+		foreach (EventDelegate d in list) if (d != null && d.callback == call) return d;
+		var ed = new EventDelegate(call) { oneShot = oneShot };
+		list.Add(ed);
+		return ed;
+	}
+}
