@@ -61,8 +61,8 @@ public abstract class UITweener : MonoBehaviour
 		enabled = true;
 	}
 
-	/// <summary>Plays the other way from where it is.</summary>
-	public void Toggle() { Play(factor <= 0f); }
+	/// <summary>Turns the direction round (forward if it is at the start) and plays.</summary>
+	public void Toggle() { Play(factor > 0f ? direction < 0f : true); }
 
 	/// <summary>Goes back to the start of the current direction (and waits out the delay again).</summary>
 	public void ResetToBeginning()

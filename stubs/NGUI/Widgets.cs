@@ -20,8 +20,8 @@ public class UIWidget : UIRect
 	public Color color { get { return mColor; } set { mColor = value; } }
 	/// <summary>The alpha of the colour.</summary>
 	public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
-	public int width { get { return mWidth; } set { mWidth = Mathf.Max(value, 2); } }
-	public int height { get { return mHeight; } set { mHeight = Mathf.Max(value, 2); } }
+	public int width { get { return mWidth; } set { mWidth = value; } }
+	public int height { get { return mHeight; } set { mHeight = value; } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
 	public virtual Material material { get { return mMat; } set { mMat = value; } }
