@@ -30,7 +30,7 @@ public static class Program
 		Start();
 		Engine.Run(FramesPerCommand);
 		Console.WriteLine("commands: tap <object or handler>, type <input> <text>, run <frames>, screen, scene, quit");
-		for (string line; !Application.isQuitting && (line = Console.ReadLine()) != null;) {
+		for (string line; !Application.QuitRequested && (line = Console.ReadLine()) != null;) {
 			if (!Command(line.Trim())) break;
 		}
 		return 0;

@@ -402,7 +402,7 @@ public class BattleSceneManager : Photon.MonoBehaviour
 									MasterStatusEffect.Param masterEffect = MasterDataManager.Instance.GetStatusEffect(effectId);
 									BtlStatusEffect effect = BtlStatusEffect.GetStatusEffect(masterEffect, 0);
 									effect.turn = turn;
-									unit.status.now.AddStatusEffectNoCheck(effect, isReload:true);
+									unit.status.now.AddStatusEffectNoCheck(effect, true);
 								}
 							}
 
@@ -454,7 +454,7 @@ public class BattleSceneManager : Photon.MonoBehaviour
 									MasterStatusEffect.Param masterEffect = MasterDataManager.Instance.GetStatusEffect(effectId);
 									BtlStatusEffect effect = BtlStatusEffect.GetStatusEffect(masterEffect, 0);
 									effect.turn = turn;
-									unit.status.now.AddStatusEffectNoCheck(effect, isReload:true);
+									unit.status.now.AddStatusEffectNoCheck(effect, true);
 								}
 							}
 

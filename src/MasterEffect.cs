@@ -11,6 +11,7 @@ public class MasterEffect : ScriptableObject
 	public class Param
 	{
 		public int id;
+		public string effect_name;
 		public string file_path;
 		public string cue_names;
 		public string sound_frames;

@@ -32,3 +32,19 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
 	}
 }
+
+namespace UnityEngine
+{
+	/// <summary>Layers: Unity's built-in names, then the project's own names numbered from 8 in the order first asked for.</summary>
+	public struct LayerMask
+	{
+		static readonly System.Collections.Generic.List<string> layers = new System.Collections.Generic.List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		public static int NameToLayer(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName)) return -1;
+			int i = layers.IndexOf(layerName);
+			if (i < 0 && layers.Count < 32) { layers.Add(layerName); i = layers.Count - 1; }
+			return i;
+		}
+	}
+}
