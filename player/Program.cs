@@ -82,10 +82,10 @@ public static class Program
 		return "nothing to tap: " + name;
 	}
 
-	/// <summary>Types text into the active input of that name.</summary>
+	/// <summary>Types text into the active input of that name (or Screen.field).</summary>
 	public static string Type(string name, string text)
 	{
-		UIInput input = Live().Where(g => g.name == name).Select(g => g.GetComponent<UIInput>()).FirstOrDefault(i => i != null);
+		UIInput input = Field(name) as UIInput ?? Live().Where(g => g.name == name).Select(g => g.GetComponent<UIInput>()).FirstOrDefault(i => i != null);
 		if (input == null) return "no input " + name;
 		input.value = text;
 		return "typed into " + name;
@@ -102,6 +102,15 @@ public static class Program
 		foreach (MonoBehaviour mb in Handlers())
 			lines.Add("handlers " + mb.GetType().Name + ": " + string.Join(", ", HandlerMethods(mb).Select(m => m.Name)));
 		return lines;
+	}
+
+	/// <summary>The object held in a field of an active screen component, named Screen.field.</summary>
+	static object Field(string name)
+	{
+		string[] parts = name.Split('.');
+		if (parts.Length != 2) return null;
+		MonoBehaviour mb = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().LastOrDefault(m => m.GetType().Name == parts[0]);
+		return mb?.GetType().GetField(parts[1], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(mb);
 	}
 
 	static IEnumerable<GameObject> Live()

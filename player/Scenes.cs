@@ -11,7 +11,7 @@ public static class Scenes
 {
 	static readonly Dictionary<string, Type[]> special = new Dictionary<string, Type[]> {
 		// The first scene holds the objects that live for the whole run.
-		{ "SplashScene", new[] { typeof(SmartBeat.SmartBeatBehaviour), typeof(UrlReceiver), typeof(SchemeController), typeof(OuterFrame) } },
+		{ "SplashScene", new[] { typeof(SmartBeat.SmartBeatBehaviour), typeof(UrlReceiver), typeof(SchemeController), typeof(OuterFrame), typeof(GameDataManager), typeof(TutorialManager) } },
 		{ "ArenaTop", new[] { typeof(ArenaTopController) } },
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },

@@ -20,6 +20,8 @@ namespace UnityEngine
 		public static Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
 		/// <summary>How deep placeholders of the game's own components get placeholders of their own.</summary>
 		public static int PlaceholderDepth = 3;
+		/// <summary>How many blank elements a serialized array of references gets.</summary>
+		public static int PlaceholderArrayLength = 3;
 
 		internal static readonly List<GameObject> Live = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -362,7 +364,11 @@ namespace UnityEngine
 				return type == typeof(Transform) ? go.transform : go.AddComponent(type, c => Wire(c, depth));
 			}
 			if (typeof(Object).IsAssignableFrom(type)) return Assets.Art(type, name);
-			if (type.IsArray && IsReference(type.GetElementType())) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsArray && IsReference(type.GetElementType())) {
+				Array a = Array.CreateInstance(type.GetElementType(), PlaceholderArrayLength);
+				for (int i = 0; i < a.Length; i++) a.SetValue(Placeholder(type.GetElementType(), name + i, parent, depth), i);
+				return a;
+			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsReference(type.GetGenericArguments()[0]))
 				return Activator.CreateInstance(type);
 			return null;
