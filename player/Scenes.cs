@@ -20,9 +20,13 @@ public static class Scenes
 		{ "Story", new[] { typeof(StoryWindow) } },
 	};
 
+	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
+	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>>();
+
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()
 	{
+		Engine.Inspector = (scene, c) => { if (inspector.TryGetValue(scene, out Action<Component> set)) set(c); };
 		foreach (string name in SceneControl.sceneName) {
 			Type state = typeof(SceneControl).Assembly.GetType(name + "SceneState");
 			Engine.Scenes[name] = special.TryGetValue(name, out Type[] roots) ? roots : state != null ? new[] { state } : new Type[0];

@@ -18,6 +18,8 @@ namespace UnityEngine
 		public const float FrameStep = 1f / 30f;
 		/// <summary>Scene name → the component types of its root objects, one root for each.</summary>
 		public static Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
+		/// <summary>The values a scene file would give a root component, set by the host after wiring, before Awake.</summary>
+		public static Action<string, Component> Inspector;
 		/// <summary>How deep placeholders of the game's own components get placeholders of their own.</summary>
 		public static int PlaceholderDepth = 3;
 		/// <summary>How many blank elements a serialized array of references gets.</summary>
@@ -333,7 +335,7 @@ namespace UnityEngine
 			levelLoadTime = Time.time;
 			foreach (Type t in Scenes[name]) {
 				var go = new GameObject(t.Name);
-				go.AddComponent(t, c => Wire(c, 0));
+				go.AddComponent(t, c => { Wire(c, 0); Inspector?.Invoke(name, c); });
 			}
 			foreach (AsyncOperation op in pendingOps) op.Complete();
 			pendingOps.Clear();
