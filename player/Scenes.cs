@@ -21,7 +21,62 @@ public static class Scenes
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
-	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>>();
+	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// The four battle-item slots of the item menu, each with its index.
+		{ "ItemMenu", c => { if (c is ItemMenuSceneState m) { m.itemEquips = Grow(m.itemEquips, 4); for (int i = 0; i < 4; i++) m.itemEquips[i].index = i; } } },
+		// The item and accessory lists: their grids' cell prefabs (each cell has five rarity stars).
+		{ "ItemFormationList", c => ListCell<ItemListItem>((c as ItemFormationListSceneState)?.grid) },
+		{ "ItemList", c => ListCell<ItemListItem>((c as ItemListSceneState)?.grid) },
+		{ "ItemSale", c => ListCell<ItemListItem>((c as ItemSaleSceneState)?.grid) },
+		{ "PreparationMaterialList", c => ListCell<ItemListItem>((c as PreparationMaterialListSceneState)?.grid) },
+		{ "PreparationMaterialSale", c => ListCell<ItemListItem>((c as PreparationMaterialSaleSceneState)?.grid) },
+		{ "Alchemy", c => ListCell<AlchemyListItem>((c as AlchemySceneState)?.grid) },
+		{ "AccessoryList", c => ListCell<AccessoryListItem>((c as AccessoryListSceneState)?.grid) },
+		{ "AccessorySale", c => ListCell<AccessoryListItem>((c as AccessorySaleSceneState)?.grid) },
+		{ "AccessoryStrengtheningSelect", c => ListCell<AccessoryListItem>((c as AccessoryStrengtheningSelectSceneState)?.grid) },
+		{ "AccessoryEvolutionSelect", c => ListCell<AccessoryListItem>((c as AccessoryEvolutionSelectSceneState)?.grid) },
+		// The strengthening screen: five material slots; the preview and each slot show up to five stars.
+		{ "AccessoryStrengthening", c => {
+			if (!(c is AccessoryStrengtheningSceneState s)) return;
+			s.materials = Grow(s.materials, 5);
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarList(m, 5);
+			s.acceInfo.rareStars = Grow(s.acceInfo.rareStars, 5);
+		} },
+		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarList(s, 5); } },
+		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
+	};
+
+	/// <summary>The cell component on a grid's cell prefab, kept inactive in the scene.</summary>
+	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
+	{
+		if (grid == null) return;
+		T cell = grid.listItem.GetComponent<T>();
+		grid.listItem.SetActive(false);
+		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
+		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
+		if (cell is AccessoryListItem acc) acc.imgStars = Grow(acc.imgStars, 5);
+		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
+	}
+
+	/// <summary>n star objects placed under a component's object.</summary>
+	static List<GameObject> StarList(Component under, int n)
+	{
+		return Enumerable.Range(0, n).Select(i => {
+			var go = new GameObject("rareStar" + i);
+			go.transform.SetParent(under.transform, false);
+			return go;
+		}).ToList();
+	}
+
+	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
+	static T[] Grow<T>(T[] a, int n) where T : UnityEngine.Object
+	{
+		var grown = new T[n];
+		Transform parent = ((a[0] as Component)?.transform ?? (a[0] as GameObject).transform).parent;
+		for (int i = 0; i < n; i++) grown[i] = i < a.Length ? a[i] : UnityEngine.Object.Instantiate(a[0], parent);
+		for (int i = a.Length; i < n; i++) grown[i].name = a[0].name.TrimEnd('0') + i;
+		return grown;
+	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()
