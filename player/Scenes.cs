@@ -43,6 +43,7 @@ public static class Scenes
 			s.acceInfo.rareStars = Grow(s.acceInfo.rareStars, 5);
 		} },
 		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarList(s, 5); } },
+		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarList(s, 5); } },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
 	};
 

@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// 召喚 (crafting): the player's recipes in a list; a recipe opens the crafting window, and
 /// crafting asks the server ("preparation/create/", ReqItemCreate), which answers with the item
-/// box after the materials are used; the recipe's price is paid in gold. It starts the crafting tutorial.
+/// box after the materials are used and the accessories and abilities made; the recipe's price is
+/// paid in gold. It starts the crafting tutorial.
 /// </summary>
 public class AlchemySceneState : MonoBehaviour
 {
@@ -69,6 +70,8 @@ public class AlchemySceneState : MonoBehaviour
 			() => JsonUtility.ToJson(new ReqItemCreate { user_id = gdm.UserId.ToString(), items = new List<ReqCreateRecipe> { new ReqCreateRecipe { recipe_id = _item.id, count = _count } } }),
 			(ResItemCreate _res) => {
 				gdm.itemBox.UpdateItemData(_res.item_box);
+				gdm.userAccessory.AddData(_res.user_accessory ?? string.Empty, true);
+				gdm.abilityBox.AddData(_res.ability_box ?? string.Empty, true);
 				gdm.user.data.gold -= _item.need_money * _count;
 				SingletonMonoBehaviour<HeaderFooterManager>.Instance.UpdateZeny();
 				OpenCompleteDialog(_item, _count);
@@ -84,7 +87,7 @@ public class AlchemySceneState : MonoBehaviour
 		AlchemyCompleteDialog dialog = obj.GetComponent<AlchemyCompleteDialog>();
 		dialog.callback = () => {
 			isBtn = false;
-			grid.UpdateAllCellData();
+			RefreshCounts();
 		};
 		dialog.Set(_item, _count);
 		obj.SetActive(true);
@@ -105,9 +108,15 @@ public class AlchemySceneState : MonoBehaviour
 	public void AlchemyTutorial()
 	{
 		CloseAlchemyResultWindow();
-		foreach (Transform child in grid.transform) {
-			AlchemyListItem item = child.GetComponent<AlchemyListItem>();
-			if (item != null && item.listData != null) { item.listData.isUpdate = true; }
+		RefreshCounts();
+	}
+
+	/// <summary>The list cells show the owned counts again.</summary>
+	void RefreshCounts()
+	{
+		for (int i = 0; i < grid.MaxCellData; i++) {
+			AlchemyListData data = grid.GetCellData(i) as AlchemyListData;
+			if (data != null) { data.isUpdate = true; }
 		}
 		grid.UpdateAllCellData();
 	}

@@ -93,6 +93,7 @@ namespace GameServer
 		/// <summary>
 		/// Experience as StrengtheningAccessoryInfo counts it: a material accessory its base value (by
 		/// accessory, else by rarity) × level, an experience item its value; costs level × base price × materials.
+		/// A material of the same accessory adds its trust + 5 (while both are below 100), up to 100.
 		/// </summary>
 		JObject UpgradeAccessory(JObject req)
 		{
@@ -100,9 +101,12 @@ namespace GameServer
 			if (a == null) return Error(404, "no such accessory");
 			var materials = List(req, "material_items").ToList();
 			int exp = 0;
+			float trust = F(a, "current_trust_cost");
 			foreach (JToken m in materials) {
 				if (I(m, "item_type") == AcceMaterialType) {
 					JObject ma = Accessory(I(m, "unique_accessory_id"));
+					if (I(ma, "accessory_id") == I(a, "accessory_id") && F(a, "current_trust_cost") < 100 && F(ma, "current_trust_cost") < 100)
+						trust += F(ma, "current_trust_cost") + 5;
 					JObject row = Row("MasterAccessory", "accessory_id", I(ma, "accessory_id"));
 					JObject hm = Row("MasterAccessoryCompHmBaseValue", "accessory_id", I(ma, "accessory_id"));
 					int baseValue = hm != null ? I(hm, "base_value") : I(Row("MasterCompBaseValue", "rarity", I(row, "rarity")), "base_value");
@@ -118,6 +122,7 @@ namespace GameServer
 			AddGold(-(long)I(a, "level") * I(Row("MasterCompSaleBasePrice", "item_type", AcceMaterialType), "base_price") * materials.Count);
 			JObject row0 = Row("MasterAccessory", "accessory_id", I(a, "accessory_id"));
 			var log = GainExp(a, exp, F(row0, "job_mod"), AccessoryMaxLevel(a, row0));
+			a["current_trust_cost"] = log["to_trust_per"] = Math.Min(100f, trust);
 			log["unique_accessory_id"] = a["accessory_unique_id"];
 			log["accessory_id"] = a["accessory_id"];
 			log["remain_required_by_next_accessory_level"] = log["remain"];
