@@ -1,0 +1,234 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The item menu's jobs: battle-item slots, the item and material lists and their sale, crafting,
+/// and the accessories (strengthening, evolution, sale, lock). The seed player holds battle items
+/// 1 (x5) and 2 (x4), herbs x5 and holy water x2, whetstones x3, evolution shards x2, exp books x10,
+/// ring 4 (equipped), ring 30, bracelet 31 (level 10, its cap) and bracelet 32 (locked).
+/// </summary>
+public class ItemTests : PlayerTest
+{
+	#region helpers
+	void OpenMenu()
+	{
+		ReachHome();
+		Tap("OnTownButton");
+		Assert.Equal(SceneType.ItemMenu, SceneControl.NowScene);
+	}
+
+	static void Open(string handler, SceneType scene)
+	{
+		Tap(handler);
+		Reach(scene);
+	}
+
+	static void Reach(SceneType scene)
+	{
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == scene));
+		Engine.Run(30);
+	}
+
+	/// <summary>A tap on the active list cell that matches.</summary>
+	static void TapCell<T>(Func<T, bool> match, Action<T> tap) where T : MonoBehaviour
+	{
+		tap(UnityEngine.Object.FindObjectsOfType<T>().First(match));
+		Engine.Run(30);
+	}
+
+	static void TapAcce(int uniqueId) { TapCell<AccessoryListItem>(c => c.acceListData.acceData.uniqueId == uniqueId, c => c.OnButton()); }
+
+	static string[] Labels(string name) { return UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray(); }
+
+	/// <summary>What the server now holds for the player.</summary>
+	JObject Server()
+	{
+		using var http = new HttpClient();
+		return JObject.Parse(http.PostAsync(server.Url + "/api/v1/player/info", new StringContent("{}")).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	long ServerGold() { return (long)Server()["user"]["gold"]; }
+
+	/// <summary>The server's count of an item (0 when the record is gone).</summary>
+	int ServerCount(int type, int id)
+	{
+		return ((string)Server()["item_box_info"]).Split('@').Select(r => r.Split(',')).Where(f => f.Length == 5 && f[2] == type.ToString() && f[3] == id.ToString())
+			.Select(f => int.Parse(f[4])).FirstOrDefault();
+	}
+
+	/// <summary>The server's record of an accessory (unique id, user, id, level, exp, lock, trust, evolved, ...), null when gone.</summary>
+	string[] ServerAcce(int uniqueId)
+	{
+		return ((string)Server()["user_accessory"]).Split('@').Select(r => r.Split(',')).FirstOrDefault(f => f[0] == uniqueId.ToString());
+	}
+	#endregion
+
+	#region jobs
+	[Fact]
+	public void ABattleItemSlotIsFilledAndTheServerKeepsIt()
+	{
+		OpenMenu();
+		UnityEngine.Object.FindObjectsOfType<ItemEquipInfo>().First(e => e.index == 1).OnButton();
+		Reach(SceneType.ItemFormationList);
+		TapCell<ItemListItem>(c => c.itemId == 2, c => c.OnButton());
+		Assert.Equal("最大設定可能数：2個", Label("lblMaxNumText"));
+		Tap("DialogItemNumber.OnOkButton");
+		Reach(SceneType.ItemMenu);
+		Assert.Contains("2/2", Labels("lblCnt"));
+		var slot = (JObject)Server()["battle_item"][1];
+		Assert.Equal(2, (int)slot["item_id"]);
+		Assert.Equal(2, (int)slot["item_count"]);
+		Assert.Equal(2, ServerCount(6, 2));
+	}
+
+	[Fact]
+	public void ItemsAreSoldForGold()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnItemButton", SceneType.ItemList);
+		Open("ItemListSceneState.OnSaleButton", SceneType.ItemSale);
+		TapCell<ItemListItem>(c => c.itemType == 5, c => c.OnButton());
+		Assert.Contains("500", Labels("lblTotalZeny"));
+		Tap("ItemSaleDetailWindow.OnOkButton");
+		Tap("ItemSaleSceneState.OnSaleButton");
+		Tap("Dialog.OnOkButton");
+		Assert.Equal("売却しました。", Label("lblMessage"));
+		Tap("Dialog.OnOkButton");
+		Assert.Equal("10500", Label("lblZeny"));
+		Open("ItemSaleSceneState.BackButton", SceneType.ItemList);
+		Assert.Equal(0, ServerCount(5, 1));
+		Assert.Equal(10500, ServerGold());
+	}
+
+	[Fact]
+	public void MaterialsAreSoldForGold()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnMaterialButton", SceneType.PreparationMaterialList);
+		Open("PreparationMaterialListSceneState.OnSaleButton", SceneType.PreparationMaterialSale);
+		TapCell<ItemListItem>(c => c.itemType == 7 && c.itemId == 2, c => c.OnButton());
+		Tap("ItemSaleDetailWindow.OnBtnLeft");
+		Assert.Contains("20", Labels("lblTotalZeny"));
+		Tap("ItemSaleDetailWindow.OnOkButton");
+		Tap("PreparationMaterialSaleSceneState.OnSaleButton");
+		Tap("Dialog.OnOkButton");
+		Tap("Dialog.OnOkButton");
+		Open("PreparationMaterialSaleSceneState.BackButton", SceneType.PreparationMaterialList);
+		Assert.Equal(1, ServerCount(7, 2));
+		Assert.Equal(10020, ServerGold());
+	}
+
+	[Fact]
+	public void AlchemySpendsMaterialsAndGoldForTheProduct()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAlchemyButton", SceneType.Alchemy);
+		TapCell<AlchemyListItem>(c => c.recipe.id == 1, c => c.OnListBtn());
+		Assert.Equal("2", Label("lblMaxCreateCnt"));
+		Tap("AlchemyResultWindow.OnRightButton");
+		Assert.Equal("600 SZ", Label("lblNeedMoney"));
+		Tap("AlchemyResultWindow.OnAlchemy");
+		Assert.True(Engine.RunUntil(Shown<AlchemyCompleteDialog>));
+		Assert.Equal("2", Label("lblCreateCount"));
+		Assert.Equal("7", Label("lblHaveCount"));
+		Assert.Equal("9400", Label("lblZeny"));
+		Engine.Run(30);
+		Tap("AlchemyCompleteDialog.OnOkButton");
+		Assert.Contains("7", Labels("lblPossessionCnt"));
+		Assert.Equal(1, ServerCount(7, 1));
+		Assert.Equal(0, ServerCount(7, 2));
+		Assert.Equal(7, ServerCount(6, 1));
+		Assert.Equal(9400, ServerGold());
+	}
+
+	[Fact]
+	public void AnAccessoryIsStrengthenedWithAnAccessoryAndAWhetstone()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryStUpButton", SceneType.AccessoryStrengtheningSelect);
+		TapAcce(4);
+		Reach(SceneType.AccessoryStrengthening);
+		Open("AccessoryStrengtheningSceneState.OnMaterialBtn", SceneType.AccessoryExpMaterialSelect);
+		TapAcce(30);
+		Tap("AccessoryExpMaterialSelectSceneState.OnChangeTab");
+		TapCell<UnitExpMaterialItemListItem>(c => true, c => c.OnButton());
+		Open("AccessoryExpMaterialSelectSceneState.OnSelectOk", SceneType.AccessoryStrengthening);
+		Assert.Equal("400", Label("lblGetExp"));
+		Assert.Contains("200", Labels("lblGold"));
+		Assert.Equal("[77FFBBFF]5[-]/10", Label("lblLv"));
+		Tap("AccessoryStrengtheningSceneState.OnPowUpButton");
+		Tap("Dialog.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.StrengtheningEffect));
+		Tap("StrengtheningEffectSceneState.OnTapWindow");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.AccessoryStrengtheningResult));
+		Tap("AccessoryStrengtheningResultSceneState.OnTouchWindow");
+		Assert.Equal("5", Label("lblLv"));
+		Assert.Equal(9800, GameDataManager.Instance.user.data.gold);
+		string[] a = ServerAcce(4);
+		Assert.Equal(new[] { "5", "400", "5" }, new[] { a[3], a[4], a[6] });
+		Assert.Null(ServerAcce(30));
+		Assert.Equal(2, ServerCount(17, 1));
+		Assert.Equal(9800, ServerGold());
+	}
+
+	[Fact]
+	public void AnAccessoryAtItsCapEvolves()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryEvoButton", SceneType.AccessoryEvolutionSelect);
+		Assert.Contains("進化可能", Labels("lblEvolution"));
+		TapAcce(31);
+		Reach(SceneType.AccessoryEvolution);
+		Assert.Equal("レベル上限 30", Label("lblAfterMaxLv"));
+		Tap("AccessoryEvolutionSceneState.OnEvolution");
+		Tap("Dialog.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.EvolutionEffect));
+		AccessoryData evolved = GameDataManager.Instance.userAccessory.GetAccessoryData(31);
+		Assert.True(evolved.isEvo);
+		Assert.Equal(30, evolved.maxLv);
+		Assert.Equal("True", ServerAcce(31)[7]);
+		Assert.Null(ServerAcce(30));
+		Assert.Equal(0, ServerCount(4, 1));
+		Assert.Equal(9000, ServerGold());
+	}
+
+	[Fact]
+	public void AccessoriesAreSoldButNotLockedOrEquippedOnes()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
+		Open("AccessoryListSceneState.OnSaleButton", SceneType.AccessorySale);
+		TapAcce(31);
+		TapAcce(32);
+		TapAcce(4);
+		Assert.Equal("1", Label("lblSelectCnt"));
+		Assert.Equal("2500", Label("lblTotalZeny"));
+		Tap("AccessorySaleSceneState.OnSaleButton");
+		Tap("Dialog.OnOkButton");
+		Tap("Dialog.OnOkButton");
+		Open("AccessorySaleSceneState.BackButton", SceneType.AccessoryList);
+		Assert.Null(ServerAcce(31));
+		Assert.NotNull(ServerAcce(32));
+		Assert.NotNull(ServerAcce(4));
+		Assert.Equal(12500, ServerGold());
+	}
+
+	[Fact]
+	public void AnAccessoryIsLockedFromItsInfoWindow()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
+		TapAcce(30);
+		Assert.True(Engine.RunUntil(Shown<AccessoryInfo>));
+		Tap("AccessoryInfo.OnLockBtn");
+		Tap("AccessoryInfo.BackButton");
+		Open("AccessoryListSceneState.OnBackButton", SceneType.ItemMenu);
+		Assert.Equal("1", ServerAcce(30)[5]);
+		Assert.True(GameDataManager.Instance.userAccessory.GetAccessoryData(30).isLock);
+	}
+	#endregion
+}
