@@ -31,7 +31,9 @@ public class GachaConfirmation : MonoBehaviour
 	public void Set(MasterGacha.Param _data)
 	{
 		data = _data;
-		lblCount.text = (_data.discharge_count_type == (int)MasterGacha.Param.DischargeCountType.Tenth) ? "10連+1" : "1回";
+		// As GachaView labels them: 1 a single draw, 2 ten, any other ten plus one.
+		lblCount.text = _data.discharge_count_type == (int)MasterGacha.Param.DischargeCountType.Once ? "1回"
+			: _data.discharge_count_type == (int)MasterGacha.Param.DischargeCountType.Tenth ? "10連" : "10連+1";
 		lblValue.text = _data.value.ToString();
 		imgMoney.spriteName = (_data.amount_type == (int)MasterGacha.Param.AmountType.Zeny) ? "zeny" : "gold";
 	}
