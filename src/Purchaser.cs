@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -43,13 +44,19 @@ public class Purchaser : SingletonMonoBehaviour<Purchaser>, IStoreListener {
 
 	#region 初期化
 	/// <summary>
-	/// Starts the store with consumableProducts; once started, only answers initializeCallback.
+	/// Starts the store with consumableProducts on the next frame (a purchase window fills the list in
+	/// its Start, after it asks); a started store that knows them all only answers initializeCallback.
 	/// </summary>
 	public void InitializePurchasing() {
-		if (storeController != null) {
+		if (storeController != null && consumableProducts.TrueForAll(p => storeController.products.WithID(p.UnityProductId) != null)) {
 			OnInitializedCallback();
 			return;
 		}
+		StartCoroutine(IE_InitializePurchasing());
+	}
+
+	private IEnumerator IE_InitializePurchasing() {
+		yield return null;
 		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 		foreach (PurchaseProduct product in consumableProducts) {
 			builder.AddProduct(product.UnityProductId, ProductType.Consumable);

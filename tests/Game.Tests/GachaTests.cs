@@ -86,6 +86,9 @@ public class GachaTests : PlayerTest
 		Tap("GachaConfirmation.OnOkButton");
 		Assert.True(Shown<ShopPurchaseWindow>());
 		Assert.Equal(SceneType.Gacha, SceneControl.NowScene);
+		// The stone list of that window goes to the store, which declines.
+		Tap("PurchaseListItem.OnButton");
+		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "購入に失敗しました。"));
 		Assert.Equal(50, (int)ServerUser()["free_stone_count"]);
 		Assert.Equal(13, Gdm.userUnit.units.Count);
 	}
