@@ -18,10 +18,32 @@ public static class Scenes
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
+		// The footer's shop: the stone packages and the box extension window.
+		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
+		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
+		{ "GachaResult", c => {
+			if (!(c is GachaResultSceneState s)) return;
+			var u = s.unitOrigin.GetComponent<GachaResultUnit>();
+			u.stars = StarObjects(u);
+			var w = s.unitInfoWindow.GetComponent<UnitInfoWindow>();
+			w.stars = StarObjects(w);
+			w.longTapEquipSkills = Parts<UIButtonLongTapComponent>(w, "skill", 4);
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			s.unitOrigin.SetActive(false);
+		} },
+		// The shop's box extension buttons open the window for units or accessories; it starts closed, its slider sets the count.
+		{ "Shop", c => {
+			if (!(c is ShopAddFrameWindow w)) return;
+			EventDelegate.Set(w.slider.onChange, w.OnSlider);
+			foreach (ShopAddFrameWindow.Type t in new[] { ShopAddFrameWindow.Type.Unit, ShopAddFrameWindow.Type.Acce })
+				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
+			w.gameObject.SetActive(false);
+		} },
 		// The four battle-item slots of the item menu, each with its index.
 		{ "ItemMenu", c => { if (c is ItemMenuSceneState m) { m.itemEquips = Grow(m.itemEquips, 4); for (int i = 0; i < 4; i++) m.itemEquips[i].index = i; } } },
 		// The item and accessory lists: their grids' cell prefabs (each cell has five rarity stars).
@@ -39,13 +61,25 @@ public static class Scenes
 		{ "AccessoryStrengthening", c => {
 			if (!(c is AccessoryStrengtheningSceneState s)) return;
 			s.materials = Grow(s.materials, 5);
-			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarList(m, 5);
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
 			s.acceInfo.rareStars = Grow(s.acceInfo.rareStars, 5);
 		} },
-		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarList(s, 5); } },
-		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarList(s, 5); } },
+		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
+		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarObjects(s); } },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
 	};
+
+	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
+	static List<T> Parts<T>(Component under, string name, int count) where T : Component
+	{
+		return Enumerable.Range(1, count).Select(i => {
+			var go = new GameObject(name + i, typeof(T));
+			go.transform.SetParent(under.transform, false);
+			return go.GetComponent<T>();
+		}).ToList();
+	}
+
+	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
 
 	/// <summary>The cell component on a grid's cell prefab, kept inactive in the scene.</summary>
 	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
@@ -57,16 +91,6 @@ public static class Scenes
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
 		if (cell is AccessoryListItem acc) acc.imgStars = Grow(acc.imgStars, 5);
 		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
-	}
-
-	/// <summary>n star objects placed under a component's object.</summary>
-	static List<GameObject> StarList(Component under, int n)
-	{
-		return Enumerable.Range(0, n).Select(i => {
-			var go = new GameObject("rareStar" + i);
-			go.transform.SetParent(under.transform, false);
-			return go;
-		}).ToList();
 	}
 
 	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
