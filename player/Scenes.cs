@@ -53,7 +53,13 @@ public static class Scenes
 		{ "PreparationMaterialList", c => ListCell<ItemListItem>((c as PreparationMaterialListSceneState)?.grid) },
 		{ "PreparationMaterialSale", c => ListCell<ItemListItem>((c as PreparationMaterialSaleSceneState)?.grid) },
 		{ "Alchemy", c => ListCell<AlchemyListItem>((c as AlchemySceneState)?.grid) },
-		{ "AccessoryList", c => ListCell<AccessoryListItem>((c as AccessoryListSceneState)?.grid) },
+		// The accessory list also holds its sort dialog (a button for each SortType) and filter dialog (a button for each rarity).
+		{ "AccessoryList", c => {
+			if (!(c is AccessoryListSceneState s)) return;
+			ListCell<AccessoryListItem>(s.grid);
+			s.prefabAcceSortDialog = DialogPrefab<AllSortDialog>("AcceSortDialog", d => d.btns = Enumerable.Range(0, 16).Select(i => Button(d, "btnSort", i).gameObject).ToList());
+			s.prefabAcceFilterDialog = DialogPrefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Enumerable.Range(0, 6).Select(i => Button(d, "imgRare", i).GetComponent<UISprite>()).ToArray());
+		} },
 		{ "AccessorySale", c => ListCell<AccessoryListItem>((c as AccessorySaleSceneState)?.grid) },
 		{ "AccessoryStrengtheningSelect", c => ListCell<AccessoryListItem>((c as AccessoryStrengtheningSelectSceneState)?.grid) },
 		{ "AccessoryEvolutionSelect", c => ListCell<AccessoryListItem>((c as AccessoryEvolutionSelectSceneState)?.grid) },
@@ -91,6 +97,24 @@ public static class Scenes
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
 		if (cell is AccessoryListItem acc) acc.imgStars = Grow(acc.imgStars, 5);
 		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
+	}
+
+	/// <summary>A dialog prefab with its component T, set up when first loaded.</summary>
+	static GameObject DialogPrefab<T>(string name, Action<T> setup) where T : Component
+	{
+		GameObject go = Resources.Load<GameObject>(name);
+		if (go.GetComponents<T>().Length == 0) setup(go.GetComponent<T>());
+		return go;
+	}
+
+	/// <summary>A dialog button numbered i (the BtnLevelInfo it hands to its handler), with its sprite.</summary>
+	static BtnLevelInfo Button(Component dialog, string name, int i)
+	{
+		var go = new GameObject(name + i, typeof(UIButton), typeof(UISprite), typeof(BtnLevelInfo));
+		go.transform.SetParent(dialog.transform, false);
+		BtnLevelInfo info = go.GetComponent<BtnLevelInfo>();
+		info.levelNo = i;
+		return info;
 	}
 
 	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>

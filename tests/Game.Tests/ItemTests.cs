@@ -155,7 +155,7 @@ public class ItemTests : PlayerTest
 		Open("AccessoryStrengtheningSceneState.OnMaterialBtn", SceneType.AccessoryExpMaterialSelect);
 		TapAcce(30);
 		Tap("AccessoryExpMaterialSelectSceneState.OnChangeTab");
-		TapCell<UnitExpMaterialItemListItem>(c => true, c => c.OnButton());
+		TapCell<UnitExpMaterialItemListItem>(c => c.itemData.itemId == 1, c => c.OnButton());
 		Open("AccessoryExpMaterialSelectSceneState.OnSelectOk", SceneType.AccessoryStrengthening);
 		Assert.Equal("400", Label("lblGetExp"));
 		Assert.Contains("200", Labels("lblGold"));
@@ -229,6 +229,156 @@ public class ItemTests : PlayerTest
 		Open("AccessoryListSceneState.OnBackButton", SceneType.ItemMenu);
 		Assert.Equal("1", ServerAcce(30)[5]);
 		Assert.True(GameDataManager.Instance.userAccessory.GetAccessoryData(30).isLock);
+	}
+	#endregion
+
+	#region rules
+	[Fact]
+	public void BattleItemSlotsKeepOneStackOfAnItemReturnItemsAndRefillToTheLimit()
+	{
+		OpenMenu();
+		// Item 1 is in slot 0: for slot 1 it is masked and cannot be picked.
+		UnityEngine.Object.FindObjectsOfType<ItemEquipInfo>().First(e => e.index == 1).OnButton();
+		Reach(SceneType.ItemFormationList);
+		TapCell<ItemListItem>(c => c.itemId == 1, c => c.OnButton());
+		Assert.False(Shown<DialogItemNumber>());
+		Open("ItemFormationListSceneState.BackButton", SceneType.ItemMenu);
+		// The recommended fill tops slot 0 up from 1 to its limit of 3 out of the box.
+		Tap("ItemMenuSceneState.OnAddButton");
+		Assert.Contains("3/3", Labels("lblCnt"));
+		Assert.Equal(3, GameDataManager.Instance.itemBox.GetBattleItemData(1).count);
+		// Slot 0's list starts with the remove row, which puts its items back in the box.
+		UnityEngine.Object.FindObjectsOfType<ItemEquipInfo>().First(e => e.index == 0).OnButton();
+		Reach(SceneType.ItemFormationList);
+		TapCell<ItemListItem>(c => c.itemListData.isRemove, c => c.OnButton());
+		Reach(SceneType.ItemMenu);
+		Assert.Equal(6, GameDataManager.Instance.itemBox.GetBattleItemData(1).count);
+		Open("HeaderFooter.OnHomeButton", SceneType.MyPage);
+		Assert.Equal(0, (int)Server()["battle_item"][0]["item_id"]);
+		Assert.Equal(6, ServerCount(6, 1));
+	}
+
+	[Fact]
+	public void SalePricesFollowTypeRarityAndLevel()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnItemButton", SceneType.ItemList);
+		Open("ItemListSceneState.OnSaleButton", SceneType.ItemSale);
+		foreach (int type in new[] { 6, 5 }) {
+			TapCell<ItemListItem>(c => c.itemType == type && c.itemId == (type == 6 ? 2 : 1), c => c.OnButton());
+			Tap("ItemSaleDetailWindow.OnOkButton");
+		}
+		// 4 x 30 for the battle items, 10 x 50 for the books; a 3-star item asks again.
+		Assert.Equal("620", Label("lblTotalZeny"));
+		Tap("ItemSaleSceneState.OnSaleButton");
+		Assert.Equal("星3以上のアイテムが\n選択されています。\n売却してもよろしいですか?", Label("lblMessage"));
+		Tap("Dialog.OnCancelButton");
+		Open("ItemSaleSceneState.BackButton", SceneType.ItemList);
+		Assert.Equal(10000, ServerGold());
+		// Accessories sell at rarity price x level: 100 x 1 and 250 x 10.
+		Open("HeaderFooter.OnTownButton", SceneType.ItemMenu);
+		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
+		Open("AccessoryListSceneState.OnSaleButton", SceneType.AccessorySale);
+		TapAcce(30);
+		TapAcce(31);
+		Assert.Equal("2600", Label("lblTotalZeny"));
+	}
+
+	[Fact]
+	public void AccessoryLevelsStopAtTheCap()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryStUpButton", SceneType.AccessoryStrengtheningSelect);
+		// At its cap the bracelet takes no whetstones (nor locked or equipped accessories).
+		TapAcce(31);
+		Reach(SceneType.AccessoryStrengthening);
+		Open("AccessoryStrengtheningSceneState.OnMaterialBtn", SceneType.AccessoryExpMaterialSelect);
+		TapAcce(32);
+		TapAcce(4);
+		Tap("AccessoryExpMaterialSelectSceneState.OnChangeTab");
+		TapCell<UnitExpMaterialItemListItem>(c => true, c => c.OnButton());
+		Open("AccessoryExpMaterialSelectSceneState.OnSelectOk", SceneType.AccessoryStrengthening);
+		Assert.Empty(GameDataManager.Instance.upgradeMaterials);
+		Tap("AccessoryStrengtheningSceneState.OnPowUpButton");
+		Assert.Equal("素材が選択されていません。", Label("lblMessage"));
+		Tap("Dialog.OnOkButton");
+		// A ring at level 1 given 3000 experience stops at level 10 and its total experience.
+		Open("AccessoryStrengtheningSceneState.BackButton", SceneType.AccessoryStrengtheningSelect);
+		TapAcce(4);
+		Reach(SceneType.AccessoryStrengthening);
+		Open("AccessoryStrengtheningSceneState.OnMaterialBtn", SceneType.AccessoryExpMaterialSelect);
+		Tap("AccessoryExpMaterialSelectSceneState.OnChangeTab");
+		TapCell<UnitExpMaterialItemListItem>(c => c.itemData.itemId == 2, c => c.OnButton());
+		Open("AccessoryExpMaterialSelectSceneState.OnSelectOk", SceneType.AccessoryStrengthening);
+		Assert.Equal("[77FFBBFF]10[-]/10", Label("lblLv"));
+		Assert.Equal("---", Label("lblExp"));
+		Tap("AccessoryStrengtheningSceneState.OnPowUpButton");
+		Tap("Dialog.OnOkButton");
+		Reach(SceneType.StrengtheningEffect);
+		string[] a = ServerAcce(4);
+		Assert.Equal(new[] { "10", "2031" }, new[] { a[3], a[4] });
+		Assert.Equal(9900, ServerGold());
+	}
+
+	[Fact]
+	public void AlchemyIsRefusedWhenMaterialsOrGoldAreShort()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAlchemyButton", SceneType.Alchemy);
+		TapCell<AlchemyListItem>(c => c.recipe.id == 2, c => c.OnListBtn());
+		Assert.Equal("スカイゼニーが足りないため錬金できません", Label("lblDescription"));
+		AlchemyResultWindow window = UnityEngine.Object.FindObjectOfType<AlchemyResultWindow>();
+		Assert.False(window.alchemyButton.GetComponent<UIButton>().enabled);
+		Tap("AlchemyResultWindow.OnCancel");
+		TapCell<AlchemyListItem>(c => c.recipe.id == 1, c => c.OnListBtn());
+		foreach (int n in new[] { 1, 2, 3 }) Tap("AlchemyResultWindow.OnRightButton");
+		Assert.Equal("2", Label("lblCreateCnt"));
+		Tap("AlchemyResultWindow.OnAlchemy");
+		Assert.True(Engine.RunUntil(Shown<AlchemyCompleteDialog>));
+		Engine.Run(30);
+		Tap("AlchemyCompleteDialog.OnOkButton");
+		TapCell<AlchemyListItem>(c => c.recipe.id == 1, c => c.OnListBtn());
+		Assert.Equal("素材が足りないため錬金できません", Label("lblDescription"));
+		Assert.Equal("0", Label("lblMaxCreateCnt"));
+		Assert.False(window.alchemyButton.GetComponent<UIButton>().enabled);
+	}
+
+	[Fact]
+	public void TheAccessoryListIsSortedAndFilteredFromItsDialogs()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
+		var grid = UnityEngine.Object.FindObjectOfType<AccessoryListSceneState>().grid;
+		Func<string> order = () => string.Join(",", Enumerable.Range(0, grid.MaxCellData).Select(i => ((AcceListData)grid.GetCellData(i)).acceData.uniqueId));
+		Assert.Equal("4,30,31,32", order());
+		Tap("AccessoryListSceneState.OnSortButton");
+		AllSortDialog sort = UnityEngine.Object.FindObjectsOfType<AllSortDialog>().Last();
+		sort.OnButton(sort.btns[(int)SortType.Lv].GetComponent<BtnLevelInfo>());
+		sort.OnBtnDescending();
+		Tap("AllSortDialog.OnBtnOk");
+		Assert.Equal("31,32,30,4", order());
+		Assert.Equal("Lv", Label("lblSort"));
+		Tap("AccessoryListSceneState.OnFilterButton");
+		AllFilterDialog filter = UnityEngine.Object.FindObjectsOfType<AllFilterDialog>().Last();
+		filter.OnFilterWithRare(filter.imgRares[1].GetComponent<BtnLevelInfo>());
+		Tap("AllFilterDialog.OnOkButton");
+		Assert.Equal("31,32", order());
+		Assert.Equal("2/50", Label("lblCnt"));
+	}
+
+	[Fact]
+	public void AnAccessoryBelowItsCapCannotEvolve()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryEvoButton", SceneType.AccessoryEvolutionSelect);
+		Assert.Single(Labels("lblEvolution"), t => t == "進化可能");
+		TapAcce(32);
+		Reach(SceneType.AccessoryEvolution);
+		Tap("AccessoryEvolutionSceneState.OnEvolution");
+		Assert.Equal("レベルが足りません。", Label("lblMessage"));
+		Tap("Dialog.OnOkButton");
+		Assert.Equal("False", ServerAcce(32)[7]);
+		Assert.Equal(10000, ServerGold());
 	}
 	#endregion
 }
