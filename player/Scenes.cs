@@ -18,10 +18,80 @@ public static class Scenes
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
+		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
-	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>>();
+	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
+		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", g.OnBtnSelectVoice); } } },
+		// The menu's transfer-code windows and the title's code input start closed.
+		{ "Menu", c => { if (c is MenuSceneState s) { s.authEntryWindow.gameObject.SetActive(false); s.authShowWindow.gameObject.SetActive(false); } } },
+		{ "Title", c => { if (c is TitleSceneState s) s.authInputWindow.gameObject.SetActive(false); } },
+		// Player info: a rank label for each arena class, five rarity stars, the closed edit dialogs and their buttons.
+		{ "MenuPlayerInfo", c => {
+			if (!(c is MenuPlayerInfoSceneState s)) return;
+			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
+			s.stars = Parts<UISprite>(s, "star", 5).Select(x => x.gameObject).ToArray();
+			s.dialogChgName.SetActive(false);
+			s.dialogChgComment.SetActive(false);
+			Button(s.transform, "btnName", s.OpenDialogName);
+			Button(s.transform, "btnComment", s.OpenDialogCommnet);
+			Button(s.dialogChgName.transform, "btnNameOk", s.ChgName);
+			Button(s.dialogChgName.transform, "btnNameClose", s.CloseDialogName);
+			Button(s.dialogChgComment.transform, "btnCommentOk", s.ChgCommnet);
+			Button(s.dialogChgComment.transform, "btnCommentClose", s.CloseDialogCommnet);
+		} },
+		// The notice and mission lists: each grid in its tab's group, with its cell prefab.
+		{ "Information", c => { if (c is InformationSceneState s) { CellPrefab<InformationListItem>(s.grid, s.infoGroup); CellPrefab<InformationListItem>(s.oldGrid, s.oldInfoGroup); CellPrefab<InformationListItem>(s.eventGrid, s.eventInfoGroup); } } },
+		// Friends: the detail window's five rarity stars and four skill slots.
+		{ "FriendList", c => {
+			if (!(c is FriendListSceneState s)) return;
+			var d = s.detailOrigin.GetComponent<FriendDetail>();
+			d.rankStars = Parts<UISprite>(d, "rankStar", 5).Select(x => x.gameObject).ToArray();
+			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
+			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
+		} },
+		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
+	};
+
+	/// <summary>Objects with a T placed under a component's object, as the scene holds them.</summary>
+	static List<T> Parts<T>(Component under, string name, int count) where T : Component
+	{
+		return Enumerable.Range(0, count).Select(i => {
+			var go = new GameObject(name + i, typeof(T));
+			go.transform.SetParent(under.transform, false);
+			return go.GetComponent<T>();
+		}).ToList();
+	}
+
+	/// <summary>Level buttons 0 and 1: a sprite with its BtnLevelInfo, whose tap calls the handler with it.</summary>
+	static List<UISprite> LevelButtons(Component under, string name, Action<BtnLevelInfo> handler)
+	{
+		return Parts<UISprite>(under, name, 2).Select((s, i) => {
+			BtnLevelInfo info = s.gameObject.AddComponent<BtnLevelInfo>();
+			info.levelNo = i;
+			s.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => handler(info)));
+			return s;
+		}).ToList();
+	}
+
+	/// <summary>A button under a scene object whose tap calls the handler.</summary>
+	static void Button(Transform under, string name, EventDelegate.Callback call)
+	{
+		var go = new GameObject(name, typeof(UIButton));
+		go.transform.SetParent(under, false);
+		go.GetComponent<UIButton>().onClick.Add(new EventDelegate(call));
+	}
+
+	/// <summary>A grid placed in its group, and the cell component on its (hidden) cell prefab, whose tap is the cell's OnButton.</summary>
+	static void CellPrefab<T>(FreeScrollGrid grid, GameObject group) where T : FreeScrollViewCell
+	{
+		grid.transform.SetParent(group.transform, false);
+		T cell = grid.listItem.GetComponent<T>();
+		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, "OnButton"));
+		grid.listItem.SetActive(false);
+	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()

@@ -59,7 +59,8 @@ namespace GameServer
 			};
 			api["authenticate/change/show"] = req => {
 				state["transfer_code"] = Guid.NewGuid().ToString("N").Substring(0, 8);
-				string limit = DateTimeOffset.UtcNow.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
+				// limit_at: the unix time the code expires, as AuthenticateShowWindow parses it.
+				string limit = (Now() + 7 * 24 * 3600).ToString();
 				return new JObject { ["status"] = 0, ["code"] = state["transfer_code"], ["limit_at"] = limit };
 			};
 			api["authenticate/change/execute"] = req => {
@@ -80,8 +81,7 @@ namespace GameServer
 				foreach (JToken id in List(req, "info_ids")) if (!read.Any(t => (int)t == (int)id)) read.Add(id);
 				return Ok();
 			};
-			api["mission/done"] = req => new JObject { ["status"] = 0, ["new_missions"] = "", ["ng_missions"] = "",
-				["received_reward_missions"] = string.Join(",", List(req, "missions").Select(t => (string)t)) };
+			api["mission/done"] = MissionDone;
 
 			api["lock/unit"] = req => {
 				foreach (JToken l in List(req, "locker")) { JObject u = Unit(I(l, "unique_unit_id")); if (u != null) u["unit_lock_flag"] = I(l, "is_lock"); }
@@ -101,6 +101,29 @@ namespace GameServer
 				state["room_id"] = I(state, "room_id") + 1;
 				return new JObject { ["status"] = 0, ["room_id"] = state["room_id"] };
 			};
+		}
+
+		/// <summary>
+		/// Receives the rewards of reached missions (given to the player at once); a mission not
+		/// reached or already received goes back in ng_missions.
+		/// </summary>
+		JObject MissionDone(JObject req)
+		{
+			var done = new List<int>();
+			var ng = new List<int>();
+			foreach (int id in List(req, "missions").Select(t => (int)t)) {
+				JObject m = List(Info, "mission").OfType<JObject>().FirstOrDefault(x => I(x, "mission_id") == id);
+				if (m == null || I(m, "is_received") != 0 || I(m, "value") < I(m, "complete_value")) { ng.Add(id); continue; }
+				m["is_received"] = 1;
+				int type = I(m, "reward_type_id"), item = I(m, "reward_item_id"), count = I(m, "reward_item_count");
+				// Type 12: stones (1), zeny (2), stamina (4); any other type goes into the box.
+				if (type != 12) GiveDrop(type, item, count);
+				else if (item == 1) User["free_stone_count"] = I(User, "free_stone_count") + count;
+				else if (item == 2) AddGold(count);
+				else if (item == 4) User["current_lp"] = I(User, "current_lp") + count;
+				done.Add(id);
+			}
+			return new JObject { ["status"] = 0, ["new_missions"] = "", ["ng_missions"] = string.Join(",", ng), ["received_reward_missions"] = string.Join(",", done) };
 		}
 
 		void NewTokens()
@@ -131,6 +154,7 @@ namespace GameServer
 			res["event_progress_status"] = new JArray { new JObject { ["event_id"] = 1, ["progress_id"] = I(state, "progress_id") } }.ToString(Formatting.None);
 			res["enterable_quest_list"] = EnterableQuests();
 			res["event_period"] = EventPeriod();
+			res["mission"] = (Info["mission"] as JArray ?? new JArray()).ToString(Formatting.None);
 			res["buyable_shop_list"] = new JArray(Table("MasterPackageDeal").Select(r => new JObject { ["package_type"] = r["package_type"], ["package_id"] = r["package_id"] })).ToString(Formatting.None);
 			res["arena_status"] = ArenaStatus();
 			var read = List(state, "info_read").Select(t => (int)t).ToList();

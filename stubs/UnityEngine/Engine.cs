@@ -362,6 +362,9 @@ namespace UnityEngine
 			if (type == typeof(GameObject)) return NewPlaceholder(name, parent, depth);
 			if (typeof(Component).IsAssignableFrom(type)) {
 				if (type.IsAbstract) return null;
+				// A reference to one of the scene's own root components (its controller) is that root, not a copy.
+				if (Scenes.TryGetValue(activeScene, out Type[] roots) && Array.IndexOf(roots, type) >= 0
+					&& Live.FirstOrDefault(g => g.transform.parent == null && !g.isPlaceholder && g.name == type.Name)?.GetComponent(type) is Component root) return root;
 				GameObject go = NewPlaceholder(name, parent, depth);
 				return type == typeof(Transform) ? go.transform : go.AddComponent(type, c => Wire(c, depth));
 			}
