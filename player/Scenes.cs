@@ -24,7 +24,10 @@ public static class Scenes
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
 		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
-		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", g.OnBtnSelectVoice); } } },
+		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
+		// Contact: a mail button for each subject; account records: a label for each of the 31 records.
+		{ "MenuContact", c => { if (c is MenuContactSceneState s) LevelButtons(s, "btnContact", 7, s.OnBtnContact); } },
+		{ "Administration", c => { if (c is AdministrationSceneState s) s.lblValues = Parts<UILabel>(s, "lblValue", 31).ToArray(); } },
 		// The menu's transfer-code windows and the title's code input start closed.
 		{ "Menu", c => { if (c is MenuSceneState s) { s.authEntryWindow.gameObject.SetActive(false); s.authShowWindow.gameObject.SetActive(false); } } },
 		{ "Title", c => { if (c is TitleSceneState s) s.authInputWindow.gameObject.SetActive(false); } },
@@ -65,10 +68,10 @@ public static class Scenes
 		}).ToList();
 	}
 
-	/// <summary>Level buttons 0 and 1: a sprite with its BtnLevelInfo, whose tap calls the handler with it.</summary>
-	static List<UISprite> LevelButtons(Component under, string name, Action<BtnLevelInfo> handler)
+	/// <summary>Buttons 0..count-1: a sprite with its BtnLevelInfo, whose tap calls the handler with it.</summary>
+	static List<UISprite> LevelButtons(Component under, string name, int count, Action<BtnLevelInfo> handler)
 	{
-		return Parts<UISprite>(under, name, 2).Select((s, i) => {
+		return Parts<UISprite>(under, name, count).Select((s, i) => {
 			BtnLevelInfo info = s.gameObject.AddComponent<BtnLevelInfo>();
 			info.levelNo = i;
 			s.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => handler(info)));

@@ -34,6 +34,8 @@ public class MenuTests : PlayerTest
 
 	static string Cell(int i) { return "listItem(Clone): " + i; }
 
+	static string[] Titles(int n) { return Enumerable.Range(0, n).Select(i => Label(Cell(i), "lblTitle")).ToArray(); }
+
 	static void Open(string handler, SceneType scene)
 	{
 		Tap(handler);
@@ -134,17 +136,17 @@ public class MenuTests : PlayerTest
 	{
 		Home();
 		Open("MyPageSceneState.OnMissionButton", SceneType.Mission);
-		Assert.Equal("仲間を3体集めよう", Label(Cell(0), "lblTitle"));
+		// Reached missions first, then the others by progress.
+		Assert.Equal(new[] { "仲間を3体集めよう", "仲間を5体集めよう", "クエストを5回クリアしよう" }, Titles(3));
 		Assert.Equal("100%", Label(Cell(0), "lblPercentage"));
-		Assert.Equal("0/5", Label(Cell(1), "lblCompleteCnt"));
+		Assert.Equal("3/5", Label(Cell(1), "lblCompleteCnt"));
 		Tap(Cell(0));
 		Assert.True(Engine.RunUntil(() => Label("lblItemInfo") == "スカイゴールド×5"));
 		Tap("MissionCompleteDialog.OnOkButton");
-		Assert.Equal("クエストを5回クリアしよう", Label(Cell(0), "lblTitle"));
-		Assert.Null(Label(Cell(1), "lblTitle"));
+		Assert.Equal(new[] { "仲間を5体集めよう", "クエストを5回クリアしよう", null }, Titles(3));
 
 		Tap("MissionSceneState.OnCompleteButton");
-		Assert.Equal(new[] { "ニックネームを決めよう", "仲間を3体集めよう" }, new[] { Label(Cell(0), "lblTitle"), Label(Cell(1), "lblTitle") }.OrderBy(t => t));
+		Assert.Equal(new[] { "仲間を3体集めよう", "ニックネームを決めよう", null }, Titles(3));
 		JObject info = Ask("player/info");
 		Assert.Equal(55, (int)info["user"]["free_stone_count"]);
 		Assert.Contains("\"mission_id\":1,", ((string)info["mission"]).Replace(" ", ""));
@@ -163,7 +165,9 @@ public class MenuTests : PlayerTest
 		Tap("InfoOriginalWebDialog.OnBackButton");
 		Assert.Equal(2, GameDataManager.Instance.playerInfo.notification_num_of_info);
 		Tap("InformationSceneState.OnOldButton");
-		Assert.Equal("メンテナンス終了のお知らせ", Label(Cell(0), "lblTitle"));
+		Assert.Equal(new[] { "メンテナンス終了のお知らせ", null }, Titles(2));
+		Tap("InformationSceneState.OnEventButton");
+		Assert.Equal(new[] { "開幕記念イベント開催中", null }, Titles(2));
 		Tap("InformationSceneState.BackButton");
 		Tap("InformationSceneState.BackButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage));
@@ -222,6 +226,164 @@ public class MenuTests : PlayerTest
 		Open("MenuSceneState.OnBtnLibraryMovie", SceneType.LibraryMovie);
 		var movies = UnityEngine.Object.FindObjectsOfType<MovieListItem>().Select(i => i.lblName.text).OrderBy(t => t);
 		Assert.Equal(new[] { "オープニング", "ストーリー進行で開放" }, movies);
+		// The open movie plays and ends; the locked one does not start.
+		var scene = UnityEngine.Object.FindObjectOfType<LibraryMovieSceneState>();
+		CriMana.Player player = scene.movieTexture.player;
+		UnityEngine.Object.FindObjectsOfType<MovieListItem>().Single(i => i.lblName.text == "ストーリー進行で開放").OnButton();
+		Engine.Run(5);
+		Assert.Equal(CriMana.Player.Status.Stop, player.status);
+		UnityEngine.Object.FindObjectsOfType<MovieListItem>().Single(i => i.lblName.text == "オープニング").OnButton();
+		Assert.True(Engine.RunUntil(() => player.status == CriMana.Player.Status.Playing));
+		Assert.True(Engine.RunUntil(() => player.status == CriMana.Player.Status.Stop));
+		Assert.Equal(0f, scene.movieTexture.GetComponent<UITexture>().alpha);
+	}
+
+	[Fact]
+	public void MenuPagesOpenOneAtATimeAndContactWritesAMail()
+	{
+		Home();
+		Open("HeaderFooter.OnMenuButton", SceneType.Menu);
+		Tap("MenuSceneState.OnBtnHelp");
+		Assert.Equal("ヘルプ_", Label("lblTitle"));
+		// The help page holds the menu's buttons until it is closed.
+		Tap("MenuSceneState.OnBtnTerms");
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<InfomationWebDialog>());
+		Tap("InfomationWebDialog.OnBackButton");
+		Tap("MenuSceneState.OnBtnTerms");
+		Assert.Equal("利用規約_", Label("lblTitle"));
+		Assert.Equal("http://studio.example/games/info/terms", UnityEngine.Object.FindObjectOfType<WebView>().Url);
+		Tap("InfomationWebDialog.OnBackButton");
+
+		Open("MenuSceneState.OnBtnContact", SceneType.MenuContact);
+		Tap("btnContact3");
+		Assert.StartsWith("mailto:support@studio.example?subject=" + Uri.EscapeDataString("引き継ぎに関して") + "&body=", Application.OpenedURLs.Single());
+		Assert.Contains(Uri.EscapeDataString("ユーザーID :100001"), Application.OpenedURLs.Single());
+		Tap("MenuContactSceneState.BackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Menu));
+		Open("MenuSceneState.OnBtnAdministration", SceneType.Administration);
+		Assert.Equal(new[] { "Lv.1", "1日", "1日" }, Enumerable.Range(0, 3).Select(i => Label("lblValue" + i)));
+	}
+	#endregion
+
+	#region rules
+	[Fact]
+	public void BadNicknamesAreRefusedWithTheirMessage()
+	{
+		Home();
+		Menu("OnBtnPlayerInfo", SceneType.MenuPlayerInfo);
+		Tap("btnName");
+		foreach (var (name, message) in new[] {
+			("ABCDEFGHIJK", "10文字以上入力されています。10文字以下で入力してください。"),
+			("Bob😀", GameUtility.invalidMes),
+			("[b]Bob", GameUtility.invalidMes),
+			("<b>Bob", GameUtility.invalidMes),
+			("\u3000\u3000", GameUtility.voidMes),
+			("運営のBob", GameUtility.invalidMes),
+			("ADMIN", GameUtility.invalidMes),
+		}) {
+			Program.Type("MenuPlayerInfoSceneState.inputName", name);
+			Tap("btnNameOk");
+			Assert.Equal(message, Label("lblMessage"));
+			Tap("Dialog.OnOkButton");
+		}
+		Assert.Equal("Alice", Label("lblPlayerName"));
+		Assert.Equal("Alice", (string)Ask("player/info")["user"]["nickname"]);
+	}
+
+	[Fact]
+	public void TransferInputIsCheckedAndACodeWorksOnce()
+	{
+		string code = (string)Ask("authenticate/change/show")["code"];
+		Tap("TitleSceneState.OnBackupButton");
+		foreach (var (id, typed, message) in new[] {
+			("", code, "IDが入力されていません。"),
+			("100001", "", "引き継ぎコードが入力されていません。"),
+			("10000a", code, "IDは数字で入力してください"),
+			("100001", "ab-12", GameUtility.invalidMes),
+			("100002", code, "引き継ぎに失敗しました。\n正しいIDとコードを入力してください。"),
+			("100001", code, "引き継ぎが完了しました。"),
+			("100001", code, "引き継ぎに失敗しました。\n正しいIDとコードを入力してください。"),
+		}) {
+			if (!Shown<AuthenticateInputWindow>()) Tap("TitleSceneState.OnBackupButton");
+			Program.Type("AuthenticateInputWindow.inputUserId", id);
+			Program.Type("AuthenticateInputWindow.inputCode", typed);
+			Tap("AuthenticateInputWindow.OnBtnEntry");
+			Assert.True(Engine.RunUntil(() => Label("lblMessage") != null));
+			Assert.Equal(message, Label("lblMessage"));
+			Tap("Dialog.OnOkButton");
+		}
+	}
+
+	[Fact]
+	public void FriendRequestsAnswerTheServersFriendErrors()
+	{
+		Home();
+		Open("HeaderFooter.OnFriendButton", SceneType.FriendList);
+		var list = UnityEngine.Object.FindObjectOfType<FriendListSceneState>();
+		foreach (var (status, button, message) in new[] {
+			(3, "FriendDetail.OnRegistrationButton", "自分自身には申請できません。"),
+			(1, "FriendDetail.OnApprovalButton", "申請情報がありません。"),
+		}) {
+			list.CreateDetailWindow(new FriendData { userId = status == 3 ? 100001u : 100002u, status = (byte)status, unitId = 11, unitLv = 1, unitSphere = new System.Collections.Generic.List<int>(), acceSphere = new System.Collections.Generic.List<int>() });
+			Tap(button);
+			Tap("Dialog.OnOkButton");
+			Assert.True(Engine.RunUntil(() => Label("lblMessage") == message));
+			Tap("Dialog.OnOkButton");
+		}
+		Assert.Equal("フレンドの処理に失敗しました。\nエラーコード : 190", NetworkErrorCheck.CheckFriendErrorCode(190));
+	}
+
+	[Fact]
+	public void ResponseStatusBitsAndHeadersAreRead()
+	{
+		Assert.Equal(NetworkErrorCheck.ErrorType.Maintenance, NetworkErrorCheck.CheckStatusCode("{\"status\":" + ((1 << 28) | (1 << 30)) + "}"));
+		Assert.Equal(NetworkErrorCheck.ErrorType.AppVersionUpdate, NetworkErrorCheck.CheckStatusCode("{\"status\":" + (1 << 30) + "}"));
+		Assert.Equal(NetworkErrorCheck.ErrorType.None, NetworkErrorCheck.CheckStatusCode("{\"status\":" + (1 << 15) + ",\"error\":null}"));
+		Assert.Equal(NetworkErrorCheck.ErrorType.Error, NetworkErrorCheck.CheckStatusCode("{\"status\":0,\"error\":{\"code\":102,\"message\":\"\"}}"));
+		Assert.Equal(NetworkErrorCheck.ErrorType.Error, NetworkErrorCheck.CheckStatusCode("Bad Gateway"));
+		Assert.Equal(404, NetworkErrorCheck.CheckHeaderStatus(new System.Collections.Generic.Dictionary<string, string> { ["status"] = "HTTP/1.1 404 Not Found" }));
+		Assert.Equal(0, NetworkErrorCheck.CheckHeaderStatus(new System.Collections.Generic.Dictionary<string, string> { ["Content-Type"] = "text/html" }));
+	}
+
+	[Fact]
+	public void MissionsSplitIntoReachedOngoingAndReceived()
+	{
+		var m = new UserMission();
+		m.Construct("[{\"mission_id\":1,\"value\":3,\"complete_value\":3},{\"mission_id\":2,\"value\":4,\"complete_value\":5},"
+			+ "{\"mission_id\":3,\"value\":0,\"complete_value\":0},{\"mission_id\":4,\"value\":9,\"complete_value\":9,\"is_received\":1}]");
+		Func<System.Collections.Generic.List<UserMission.Param>, int[]> ids = l => l.Select(p => p.mission_id).ToArray();
+		Assert.Equal(new[] { 1, 3 }, ids(m.GetMissionListWithClear()));
+		Assert.Equal(new[] { 2 }, ids(m.GetMissionListWithCharenge()));
+		Assert.Equal(0.8f, m.GetMissionListWithCharenge()[0].complete_progress);
+		m.UpdateMission("[{\"mission_id\":2,\"value\":5}]");
+		m.ReceivedRewardMission("[1,3]");
+		m.AddNewMission("[{\"mission_id\":5,\"value\":0,\"complete_value\":1}]");
+		Assert.Equal(new[] { 2 }, ids(m.GetMissionListWithClear()));
+		Assert.Equal(new[] { 5 }, ids(m.GetMissionListWithCharenge()));
+		Assert.Equal(new[] { 1, 3, 4 }, ids(m.GetMissionListWithComplete()));
+	}
+
+	[Fact]
+	public void AMissionOpenedOnceIsNoLongerNewAfterRestart()
+	{
+		Home();
+		Open("MyPageSceneState.OnMissionButton", SceneType.Mission);
+		Func<string, bool> isNew = cell => UnityEngine.Object.FindObjectsOfType<MissionListItem>().Single(i => i.name == cell).newIcon.activeSelf;
+		Assert.True(isNew(Cell(1)));
+		Tap(Cell(1));
+		Assert.Equal("ユニットを5体所持する", Label("lblConfirmation"));
+		Engine.Run(20);
+		Tap("MissionInfoDialog.OnOkButton");
+		Assert.False(isNew(Cell(1)));
+		Assert.True(isNew(Cell(2)));
+
+		Restart();
+		Tap("OnStartButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Alice"));
+		Engine.Run(5);
+		Open("MyPageSceneState.OnMissionButton", SceneType.Mission);
+		Assert.Equal("仲間を5体集めよう", Label(Cell(1), "lblTitle"));
+		Assert.False(isNew(Cell(1)));
 	}
 	#endregion
 }
