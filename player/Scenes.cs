@@ -18,14 +18,36 @@ public static class Scenes
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
+		// The footer's shop: the stone packages and the box extension window.
+		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
+		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
+		{ "GachaResult", c => {
+			if (!(c is GachaResultSceneState s)) return;
+			var u = s.unitOrigin.GetComponent<GachaResultUnit>();
+			u.stars = StarObjects(u);
+			var w = s.unitInfoWindow.GetComponent<UnitInfoWindow>();
+			w.stars = StarObjects(w);
+			w.longTapEquipSkills = Parts<UIButtonLongTapComponent>(w, "skill", 4);
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			s.unitOrigin.SetActive(false);
+		} },
+		// The shop's box extension buttons open the window for units or accessories; it starts closed, its slider sets the count.
+		{ "Shop", c => {
+			if (!(c is ShopAddFrameWindow w)) return;
+			EventDelegate.Set(w.slider.onChange, w.OnSlider);
+			foreach (ShopAddFrameWindow.Type t in new[] { ShopAddFrameWindow.Type.Unit, ShopAddFrameWindow.Type.Acce })
+				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
+			w.gameObject.SetActive(false);
+		} },
 		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
 		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
-		// Contact: a mail button for each subject; account records: a label for each of the 31 records.
+		// Contact: a mail button for each subject (0-6); account records: a label for each of the 31 records.
 		{ "MenuContact", c => { if (c is MenuContactSceneState s) LevelButtons(s, "btnContact", 7, s.OnBtnContact); } },
 		{ "Administration", c => { if (c is AdministrationSceneState s) s.lblValues = Parts<UILabel>(s, "lblValue", 31).ToArray(); } },
 		// The menu's transfer-code windows and the title's code input start closed.
@@ -35,7 +57,7 @@ public static class Scenes
 		{ "MenuPlayerInfo", c => {
 			if (!(c is MenuPlayerInfoSceneState s)) return;
 			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
-			s.stars = Parts<UISprite>(s, "star", 5).Select(x => x.gameObject).ToArray();
+			s.stars = StarObjects(s).ToArray();
 			s.dialogChgName.SetActive(false);
 			s.dialogChgComment.SetActive(false);
 			Button(s.transform, "btnName", s.OpenDialogName);
@@ -51,27 +73,30 @@ public static class Scenes
 		{ "FriendList", c => {
 			if (!(c is FriendListSceneState s)) return;
 			var d = s.detailOrigin.GetComponent<FriendDetail>();
-			d.rankStars = Parts<UISprite>(d, "rankStar", 5).Select(x => x.gameObject).ToArray();
+			d.rankStars = StarObjects(d).ToArray();
 			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
 	};
 
-	/// <summary>Objects with a T placed under a component's object, as the scene holds them.</summary>
+	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
 	static List<T> Parts<T>(Component under, string name, int count) where T : Component
 	{
-		return Enumerable.Range(0, count).Select(i => {
+		return Enumerable.Range(1, count).Select(i => {
 			var go = new GameObject(name + i, typeof(T));
 			go.transform.SetParent(under.transform, false);
 			return go.GetComponent<T>();
 		}).ToList();
 	}
 
+	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
+
 	/// <summary>Buttons 0..count-1: a sprite with its BtnLevelInfo, whose tap calls the handler with it.</summary>
 	static List<UISprite> LevelButtons(Component under, string name, int count, Action<BtnLevelInfo> handler)
 	{
 		return Parts<UISprite>(under, name, count).Select((s, i) => {
+			s.name = name + i;
 			BtnLevelInfo info = s.gameObject.AddComponent<BtnLevelInfo>();
 			info.levelNo = i;
 			s.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => handler(info)));

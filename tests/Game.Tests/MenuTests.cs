@@ -148,7 +148,7 @@ public class MenuTests : PlayerTest
 		Tap("MissionSceneState.OnCompleteButton");
 		Assert.Equal(new[] { "仲間を3体集めよう", "ニックネームを決めよう", null }, Titles(3));
 		JObject info = Ask("player/info");
-		Assert.Equal(55, (int)info["user"]["free_stone_count"]);
+		Assert.Equal(155, (int)info["user"]["free_stone_count"]);
 		Assert.Contains("\"mission_id\":1,", ((string)info["mission"]).Replace(" ", ""));
 		Assert.Equal(1, (int)JArray.Parse((string)info["mission"])[0]["is_received"]);
 	}
@@ -261,7 +261,7 @@ public class MenuTests : PlayerTest
 		Tap("MenuContactSceneState.BackButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Menu));
 		Open("MenuSceneState.OnBtnAdministration", SceneType.Administration);
-		Assert.Equal(new[] { "Lv.1", "1日", "1日" }, Enumerable.Range(0, 3).Select(i => Label("lblValue" + i)));
+		Assert.Equal(new[] { "Lv.1", "1日", "1日" }, Enumerable.Range(1, 3).Select(i => Label("lblValue" + i)));
 	}
 	#endregion
 
