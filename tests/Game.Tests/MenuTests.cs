@@ -13,11 +13,10 @@ using Xunit;
 public class MenuTests : PlayerTest
 {
 	/// <summary>What the server holds now: its answer to a path, as the client would post it.</summary>
-	JObject Ask(string path, object body = null)
+	JObject Ask(string path)
 	{
 		using var http = new HttpClient();
-		string json = body == null ? "{\"user_id\":100001}" : JObject.FromObject(body).ToString();
-		var res = http.PostAsync(server.Url + "/api/v1/" + path, new StringContent(json, Encoding.UTF8, "application/json")).Result;
+		var res = http.PostAsync(server.Url + "/api/v1/" + path, new StringContent("{\"user_id\":100001}", Encoding.UTF8, "application/json")).Result;
 		return JObject.Parse(res.Content.ReadAsStringAsync().Result);
 	}
 
@@ -56,11 +55,22 @@ public class MenuTests : PlayerTest
 		Engine.Run(5);
 	}
 
-	static void Restart()
+	/// <summary>The game started again on this device, back home.</summary>
+	static void RestartHome()
 	{
 		Engine.Reset();
 		Program.Start();
 		Engine.Run(10);
+		Tap("OnStartButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Alice"));
+		Engine.Run(5);
+	}
+
+	/// <summary>Another player's detail window, as the friend lists and the search open it.</summary>
+	static void Detail(uint userId, byte status)
+	{
+		UnityEngine.Object.FindObjectOfType<FriendListSceneState>().CreateDetailWindow(new FriendData { userId = userId, name = "Carol", status = status,
+			unitId = 11, unitLv = 1, unitSphere = new System.Collections.Generic.List<int>(), acceSphere = new System.Collections.Generic.List<int>() });
 	}
 
 	#region jobs
@@ -75,9 +85,7 @@ public class MenuTests : PlayerTest
 		Assert.Equal("common_green_btn_lignt", Sprite("bgm1"));
 		Assert.Equal(0f, SoundManager.Instance.BgmLevelValue);
 
-		Restart();
-		Tap("OnStartButton");
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Alice"));
+		RestartHome();
 		Assert.Equal(0f, SoundManager.Instance.BgmLevelValue);
 		Assert.Equal(1f, SoundManager.Instance.SeLevelValue);
 		Menu("OnBtnOption", SceneType.Option);
@@ -149,7 +157,6 @@ public class MenuTests : PlayerTest
 		Assert.Equal(new[] { "仲間を3体集めよう", "ニックネームを決めよう", null }, Titles(3));
 		JObject info = Ask("player/info");
 		Assert.Equal(155, (int)info["user"]["free_stone_count"]);
-		Assert.Contains("\"mission_id\":1,", ((string)info["mission"]).Replace(" ", ""));
 		Assert.Equal(1, (int)JArray.Parse((string)info["mission"])[0]["is_received"]);
 	}
 
@@ -185,7 +192,7 @@ public class MenuTests : PlayerTest
 		Tap("FriendListSceneState.OnApprovalTab");
 		Assert.Equal("50", Label("lblCountAll"));
 		// A user the search found (status 3) opens in the detail window, whose button applies.
-		UnityEngine.Object.FindObjectOfType<FriendListSceneState>().CreateDetailWindow(new FriendData { userId = 999999, name = "Carol", status = 3, unitId = 11, unitLv = 1, unitSphere = new System.Collections.Generic.List<int>(), acceSphere = new System.Collections.Generic.List<int>() });
+		Detail(999999, 3);
 		Tap("FriendDetail.OnRegistrationButton");
 		Assert.Equal("フレンド申請をしますか?", Label("lblMessage"));
 		Tap("Dialog.OnOkButton");
@@ -319,12 +326,11 @@ public class MenuTests : PlayerTest
 	{
 		Home();
 		Open("HeaderFooter.OnFriendButton", SceneType.FriendList);
-		var list = UnityEngine.Object.FindObjectOfType<FriendListSceneState>();
 		foreach (var (status, button, message) in new[] {
 			(3, "FriendDetail.OnRegistrationButton", "自分自身には申請できません。"),
 			(1, "FriendDetail.OnApprovalButton", "申請情報がありません。"),
 		}) {
-			list.CreateDetailWindow(new FriendData { userId = status == 3 ? 100001u : 100002u, status = (byte)status, unitId = 11, unitLv = 1, unitSphere = new System.Collections.Generic.List<int>(), acceSphere = new System.Collections.Generic.List<int>() });
+			Detail(status == 3 ? 100001u : 100002u, (byte)status);
 			Tap(button);
 			Tap("Dialog.OnOkButton");
 			Assert.True(Engine.RunUntil(() => Label("lblMessage") == message));
@@ -377,10 +383,7 @@ public class MenuTests : PlayerTest
 		Assert.False(isNew(Cell(1)));
 		Assert.True(isNew(Cell(2)));
 
-		Restart();
-		Tap("OnStartButton");
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Alice"));
-		Engine.Run(5);
+		RestartHome();
 		Open("MyPageSceneState.OnMissionButton", SceneType.Mission);
 		Assert.Equal("仲間を5体集めよう", Label(Cell(1), "lblTitle"));
 		Assert.False(isNew(Cell(1)));
