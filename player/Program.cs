@@ -58,7 +58,7 @@ public static class Program
 		case "run": Engine.Run(w.Length > 1 ? int.Parse(w[1]) : FramesPerCommand); return true;
 		case "scene": Console.WriteLine("scene: " + SceneManager.GetActiveScene().name + " (" + SceneControl.NowScene + ")"); return true;
 		case "screen": foreach (string s in Screen()) Console.WriteLine(s); return true;
-		case "tap": if (w.Length > 1) Console.WriteLine(Tap(w[1])); break;
+		case "tap": if (w.Length > 1) Console.WriteLine(Tap(line.Substring(4).Trim())); break;
 		case "type": if (w.Length > 1) Console.WriteLine(Type(w[1], w.Length > 2 ? w[2] : "")); break;
 		default: Console.WriteLine("unknown command: " + w[0]); return true;
 		}
