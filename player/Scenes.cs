@@ -20,6 +20,7 @@ public static class Scenes
 		{ "Story", new[] { typeof(StoryWindow) } },
 		// The footer's shop: the stone packages and the box extension window.
 		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
+		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
@@ -44,6 +45,39 @@ public static class Scenes
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
 		} },
+		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
+		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
+		// Contact: a mail button for each subject (0-6); account records: a label for each of the 31 records.
+		{ "MenuContact", c => { if (c is MenuContactSceneState s) LevelButtons(s, "btnContact", 7, s.OnBtnContact); } },
+		{ "Administration", c => { if (c is AdministrationSceneState s) s.lblValues = Parts<UILabel>(s, "lblValue", 31).ToArray(); } },
+		// The menu's transfer-code windows and the title's code input start closed.
+		{ "Menu", c => { if (c is MenuSceneState s) { s.authEntryWindow.gameObject.SetActive(false); s.authShowWindow.gameObject.SetActive(false); } } },
+		{ "Title", c => { if (c is TitleSceneState s) s.authInputWindow.gameObject.SetActive(false); } },
+		// Player info: a rank label for each arena class, five rarity stars, the closed edit dialogs and their buttons.
+		{ "MenuPlayerInfo", c => {
+			if (!(c is MenuPlayerInfoSceneState s)) return;
+			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
+			s.stars = StarObjects(s).ToArray();
+			s.dialogChgName.SetActive(false);
+			s.dialogChgComment.SetActive(false);
+			Button(s.transform, "btnName", s.OpenDialogName);
+			Button(s.transform, "btnComment", s.OpenDialogCommnet);
+			Button(s.dialogChgName.transform, "btnNameOk", s.ChgName);
+			Button(s.dialogChgName.transform, "btnNameClose", s.CloseDialogName);
+			Button(s.dialogChgComment.transform, "btnCommentOk", s.ChgCommnet);
+			Button(s.dialogChgComment.transform, "btnCommentClose", s.CloseDialogCommnet);
+		} },
+		// The notice and mission lists: each grid in its tab's group, with its cell prefab.
+		{ "Information", c => { if (c is InformationSceneState s) { CellPrefab<InformationListItem>(s.grid, s.infoGroup); CellPrefab<InformationListItem>(s.oldGrid, s.oldInfoGroup); CellPrefab<InformationListItem>(s.eventGrid, s.eventInfoGroup); } } },
+		// Friends: the detail window's five rarity stars and four skill slots.
+		{ "FriendList", c => {
+			if (!(c is FriendListSceneState s)) return;
+			var d = s.detailOrigin.GetComponent<FriendDetail>();
+			d.rankStars = StarObjects(d).ToArray();
+			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
+			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
+		} },
+		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
 		// The four battle-item slots of the item menu, each with its index.
 		{ "ItemMenu", c => { if (c is ItemMenuSceneState m) { m.itemEquips = Grow(m.itemEquips, 4); for (int i = 0; i < 4; i++) m.itemEquips[i].index = i; } } },
 		// The item and accessory lists: their grids' cell prefabs (each cell has five rarity stars).
@@ -57,8 +91,8 @@ public static class Scenes
 		{ "AccessoryList", c => {
 			if (!(c is AccessoryListSceneState s)) return;
 			ListCell<AccessoryListItem>(s.grid);
-			s.prefabAcceSortDialog = DialogPrefab<AllSortDialog>("AcceSortDialog", d => d.btns = Enumerable.Range(0, 16).Select(i => Button(d, "btnSort", i).gameObject).ToList());
-			s.prefabAcceFilterDialog = DialogPrefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Enumerable.Range(0, 6).Select(i => Button(d, "imgRare", i).GetComponent<UISprite>()).ToArray());
+			s.prefabAcceSortDialog = DialogPrefab<AllSortDialog>("AcceSortDialog", d => d.btns = Enumerable.Range(0, 16).Select(i => NumberedButton(d, "btnSort", i).gameObject).ToList());
+			s.prefabAcceFilterDialog = DialogPrefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Enumerable.Range(0, 6).Select(i => NumberedButton(d, "imgRare", i).GetComponent<UISprite>()).ToArray());
 		} },
 		{ "AccessorySale", c => ListCell<AccessoryListItem>((c as AccessorySaleSceneState)?.grid) },
 		{ "AccessoryStrengtheningSelect", c => ListCell<AccessoryListItem>((c as AccessoryStrengtheningSelectSceneState)?.grid) },
@@ -87,6 +121,35 @@ public static class Scenes
 
 	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
 
+	/// <summary>Buttons 0..count-1: a sprite with its BtnLevelInfo, whose tap calls the handler with it.</summary>
+	static List<UISprite> LevelButtons(Component under, string name, int count, Action<BtnLevelInfo> handler)
+	{
+		return Parts<UISprite>(under, name, count).Select((s, i) => {
+			s.name = name + i;
+			BtnLevelInfo info = s.gameObject.AddComponent<BtnLevelInfo>();
+			info.levelNo = i;
+			s.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => handler(info)));
+			return s;
+		}).ToList();
+	}
+
+	/// <summary>A button under a scene object whose tap calls the handler.</summary>
+	static void Button(Transform under, string name, EventDelegate.Callback call)
+	{
+		var go = new GameObject(name, typeof(UIButton));
+		go.transform.SetParent(under, false);
+		go.GetComponent<UIButton>().onClick.Add(new EventDelegate(call));
+	}
+
+	/// <summary>A grid placed in its group, and the cell component on its (hidden) cell prefab, whose tap is the cell's OnButton.</summary>
+	static void CellPrefab<T>(FreeScrollGrid grid, GameObject group) where T : FreeScrollViewCell
+	{
+		grid.transform.SetParent(group.transform, false);
+		T cell = grid.listItem.GetComponent<T>();
+		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, "OnButton"));
+		grid.listItem.SetActive(false);
+	}
+
 	/// <summary>The cell component on a grid's cell prefab, kept inactive in the scene.</summary>
 	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
 	{
@@ -108,7 +171,7 @@ public static class Scenes
 	}
 
 	/// <summary>A dialog button numbered i (the BtnLevelInfo it hands to its handler), with its sprite.</summary>
-	static BtnLevelInfo Button(Component dialog, string name, int i)
+	static BtnLevelInfo NumberedButton(Component dialog, string name, int i)
 	{
 		var go = new GameObject(name + i, typeof(UIButton), typeof(UISprite), typeof(BtnLevelInfo));
 		go.transform.SetParent(dialog.transform, false);
