@@ -106,6 +106,36 @@ public static class Scenes
 		} },
 		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
 		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarObjects(s); } },
+		// The accessory skill board: seven cells Sphere_1..7 side by side, each with a line to every other
+		// (unlinked until the board is set up), the learn window's five record slots, and the info window's
+		// two-state status and skill tab buttons.
+		{ "AccessorySkillBoard", c => {
+			if (!(c is AccessorySkillBoardSceneState s)) return;
+			var board = new GameObject("board");
+			board.transform.SetParent(s.transform, false);
+			s.spheres = Enumerable.Range(1, 7).Select(i => {
+				GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sphere"), board.transform);
+				go.name = "Sphere_" + i;
+				Sphere sphere = go.GetComponent<Sphere>();
+				// Links are made when the board is set up: none in the scene.
+				UnityEngine.Object.Destroy(sphere.parentSphere.gameObject);
+				UnityEngine.Object.Destroy(sphere.myLine.gameObject);
+				sphere.parentSphere = null;
+				sphere.myLine = null;
+				return sphere;
+			}).ToList();
+			foreach (Sphere a in s.spheres)
+				foreach (Sphere b in s.spheres.Where(b => b != a))
+					UnityEngine.Object.Instantiate(Resources.Load<GameObject>("lineEletric"), a.linkLineParent).name = "lineEletric" + a.name.Substring(7) + "_" + b.name.Substring(7);
+			SphereLearnWindow w = s.learnWindow;
+			w.needItem = Grow(w.needItem, 5);
+			w.imgItem = Grow(w.imgItem, 5);
+			w.lblNeedCnt = Grow(w.lblNeedCnt, 5);
+			w.lblHasCnt = Grow(w.lblHasCnt, 5);
+			w.lblItemRank = Grow(w.lblItemRank, 5);
+			s.unitWindow.btnStatus = Parts<UISprite>(s.unitWindow, "btnStatus", 2).Select(x => x.gameObject).ToList();
+			s.unitWindow.btnSkill = Parts<UISprite>(s.unitWindow, "btnSkill", 2).Select(x => x.gameObject).ToList();
+		} },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
 	};
 

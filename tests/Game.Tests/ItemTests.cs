@@ -230,6 +230,34 @@ public class ItemTests : PlayerTest
 		Assert.Equal("1", ServerAcce(30)[5]);
 		Assert.True(GameDataManager.Instance.userAccessory.GetAccessoryData(30).isLock);
 	}
+
+	[Fact]
+	public void AnAccessorysSkillBoardCellsAreLearnedWithRecords()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
+		TapAcce(31);
+		Assert.True(Engine.RunUntil(Shown<AccessoryInfo>));
+		Open("AccessoryInfo.OnGearBtn", SceneType.AccessorySkillBoard);
+		Assert.Equal("51", Label("lblHp"));
+		// The cell after the evolution stays shut; cell 2 is learned with cell 1 before it, for 1 + 2 records.
+		TapCell<Sphere>(x => x.name == "Sphere_3", x => x.OnButton());
+		Assert.True(string.IsNullOrEmpty(Label("lblTitle")));
+		TapCell<Sphere>(x => x.name == "Sphere_2", x => x.OnButton());
+		Assert.Equal("x3", Label("lblNeedCnt0"));
+		// The window's open animation ends (the event the animator would send).
+		UnityEngine.Object.FindObjectOfType<SphereLearnWindow>().OpenEnd();
+		Tap("SphereLearnWindow.OnLearnButton");
+		Assert.Equal("2個の能力を習得します", Label("lblLearnDesc"));
+		Tap("SphereLearnResultWindow.OnLearn");
+		Assert.Equal("61", Label("lblHp"));
+		Assert.Equal("18", Label("lblPow"));
+		Open("AccessorySkillBoardSceneState.BackButton", SceneType.AccessoryList);
+		JObject info = Server();
+		Assert.Equal(new[] { 2, 1 }, info["accessory_sphere_progress_values"][0]["honeycomb_ids"].Select(t => (int)t));
+		Assert.Equal(0, ServerCount(9, 1));
+		Assert.Equal(61, GameDataManager.Instance.userAccessory.GetAccessoryData(31).Hp);
+	}
 	#endregion
 
 	#region rules
