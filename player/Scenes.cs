@@ -18,10 +18,53 @@ public static class Scenes
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
+		{ "UnitStrengthening", new[] { typeof(StrengtheningSceneState) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
-	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>>();
+	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// The unit screens: list cells, the unit info window prefab, a star for each of the five rarities, six status labels, five material slots.
+		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = Slots<GameObject>(s.unitInfo, "Star", 5); } } },
+		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
+		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
+		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) { UnitList<UnitListItem>(s.grid, s.unitInfoWindow); Cell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
+		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
+		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList<UnitSellListItem>(s.grid, s.unitInfoWindow); } },
+		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
+		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
+			s.unitInfo.rareStars = Slots<GameObject>(s.unitInfo, "Star", 5);
+			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = Slots<GameObject>(m, "Star", 5).ToList();
+		} } },
+		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = Slots<GameObject>(s, "Star", 5).ToList(); } },
+		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) { s.beforeRares = Slots<GameObject>(s, "Star", 5).ToList(); s.afterRares = Slots<GameObject>(s, "Star", 5).ToList(); } } },
+		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = Slots<GameObject>(s, "Star", 5).ToList(); } },
+	};
+
+	/// <summary>A unit list: UnitListItem cells and the unit info window.</summary>
+	static void UnitList<T>(FreeScrollGrid grid, GameObject infoWindow) where T : UnitListItem
+	{
+		T cell = Cell<T>(grid);
+		cell.imgRankStars = Slots<GameObject>(cell, "Star", 5);
+	}
+
+	/// <summary>The cell component on a grid's cell prefab (kept out of the scene, as a prefab is).</summary>
+	static T Cell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
+	{
+		T cell = grid.listItem.GetComponent<T>();
+		grid.listItem.SetActive(false);
+		return cell;
+	}
+
+	/// <summary>Objects placed under a component, as its prefab holds them (a GameObject or a component of each).</summary>
+	static T[] Slots<T>(Component owner, string name, int count) where T : UnityEngine.Object
+	{
+		return Enumerable.Range(0, count).Select(i => {
+			var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), owner.transform);
+			go.name = name + i;
+			return (T)(typeof(T) == typeof(GameObject) ? go : (UnityEngine.Object)go.GetComponent(typeof(T)));
+		}).ToArray();
+	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()

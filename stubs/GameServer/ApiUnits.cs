@@ -73,14 +73,22 @@ namespace GameServer
 		{
 			JObject u = Unit(I(req, "target_unit_id"));
 			if (u == null) return Error(404, "no such unit");
+			float trust = F(u, "current_trust_cost");
+			int group = I(Row("MasterUnit", "unit_id", I(u, "unit_id")), "group_id");
 			foreach (JToken m in List(req, "material_items")) {
-				if (I(m, "item_type") == UnitMaterialType) RemoveUnit(I(m, "unique_item_id"));
-				else UseItem(I(m, "unique_item_id"));
+				JObject mat = Unit(I(m, "unique_item_id"));
+				if (I(m, "item_type") != UnitMaterialType) UseItem(I(m, "unique_item_id"));
+				else if (mat != null) {
+					// A material of the base's group below 100 adds its trust and 5, as StrengtheningUnitInfo shows.
+					if (I(Row("MasterUnit", "unit_id", I(mat, "unit_id")), "group_id") == group && F(mat, "current_trust_cost") < 100) trust += F(mat, "current_trust_cost") + 5;
+					RemoveUnit(I(m, "unique_item_id"));
+				}
 			}
 			PruneItems();
 			AddGold(-I(req, "need_price"));
 			JObject mu = Row("MasterUnit", "unit_id", I(u, "unit_id"));
 			var log = GainExp(u, I(req, "give_exp"), F(mu, "job_mod"), Math.Max(1, I(mu, "max_level")));
+			u["current_trust_cost"] = log["to_trust_per"] = Math.Min(100f, trust);
 			log["unique_unit_id"] = u["unique_id"];
 			log["unit_id"] = u["unit_id"];
 			log["remain_required_by_next_unit_level"] = log["remain"];

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The unit jobs from the home screen: strengthening, evolution, selling, locks and the party.</summary>
+public class UnitTests : PlayerTest
+{
+	public UnitTests() { Debug.Sink = s => File.AppendAllText("/tmp/units-log.txt", s + "\n"); }
+
+	/// <summary>The player as the server holds it now.</summary>
+	JObject ServerPlayer()
+	{
+		using var http = new HttpClient();
+		var res = http.PostAsync(server.Url + "/api/v1/player/info", new StringContent("{\"user_id\":100001}", Encoding.UTF8, "application/json")).Result;
+		return JObject.Parse(res.Content.ReadAsStringAsync().Result);
+	}
+
+	/// <summary>The server's units: unique id → (unit id, level, experience, lock flag).</summary>
+	Dictionary<int, int[]> ServerUnits()
+	{
+		return ((string)ServerPlayer()["user_unit"]).Split('@').Select(u => u.Split(',')).ToDictionary(f => int.Parse(f[0]), f => new[] { int.Parse(f[2]), int.Parse(f[3]), int.Parse(f[4]), int.Parse(f[5]) });
+	}
+
+	long ServerGold() { return (long)ServerPlayer()["user"]["gold"]; }
+
+	static GameDataManager Gdm { get { return GameDataManager.Instance; } }
+
+	/// <summary>The active cells of the current list, in list order.</summary>
+	static T[] Cells<T>() where T : FreeScrollViewCell
+	{
+		return Object.FindObjectsOfType<T>().Where(c => c.name.Contains("(Clone)")).OrderBy(c => c.transform.localPosition.y * -1000 + c.transform.localPosition.x).ToArray();
+	}
+
+	static UnitListItem Cell(int uniqueId) { return Cells<UnitListItem>().First(c => c.unitUniqueId == uniqueId); }
+
+	static void TapCell(int uniqueId) { Cell(uniqueId).OnButton(); Engine.Run(30); }
+
+	static void Home() { ReachHome(); Tap("OnUnitButton"); Assert.True(Engine.RunUntil(Shown<UnitSceneState>)); }
+
+	static void To(SceneType scene) { Assert.True(Engine.RunUntil(() => SceneControl.NowScene == scene && Engine.RunUntil(() => true)), "not at " + scene); Engine.Run(30); }
+
+	[Fact]
+	public void StrengtheningFeedsMaterialsToTheBaseUnit()
+	{
+		Home();
+		Tap("OnUnitUpGradeButton");
+		To(SceneType.UnitStrengtheningSelect);
+		TapCell(1);
+		To(SceneType.UnitStrengthening);
+		Tap("OnMaterialBtn");
+		To(SceneType.UnitExpMaterialSelect);
+		TapCell(6);
+		TapCell(7);
+		Tap("OnSelectOk");
+		To(SceneType.UnitStrengthening);
+		Tap("OnPowUpButton");
+		Tap("Dialog.OnOkButton");
+		To(SceneType.UnitStrengtheningResult);
+		Engine.Run(600);
+		Assert.Equal("7", Label("lblLv"));
+		Assert.Equal("5.0%", Label("lblTrust"));
+		Assert.Equal(7, Gdm.userUnit.GetUnitData(1).lv);
+		Assert.Null(Gdm.userUnit.GetUnitData(6));
+		Assert.Equal(9800, Gdm.user.data.gold);
+		var units = ServerUnits();
+		Assert.Equal(new[] { 11, 7, 800, 0 }, units[1]);
+		Assert.False(units.ContainsKey(6) || units.ContainsKey(7));
+		Assert.Equal(9800, ServerGold());
+		Tap("OnTouchWindow");
+		To(SceneType.UnitStrengthening);
+	}
+}
