@@ -74,4 +74,33 @@ public class UnitTests : PlayerTest
 		Tap("OnTouchWindow");
 		To(SceneType.UnitStrengthening);
 	}
+
+	[Fact]
+	public void EvolutionTurnsAMaxLevelUnitIntoItsNextFormUsingItsMaterials()
+	{
+		Home();
+		Tap("OnUnitEvoButton");
+		To(SceneType.UnitEvolutionSelect);
+		TapCell(9);
+		To(SceneType.UnitEvolution);
+		Assert.Equal("3000", Label("lblNeedZeny"));
+		Tap("OnEvolutionBtn");
+		Tap("Dialog.OnOkButton");
+		To(SceneType.EvolutionEffect);
+		Engine.Run(150);
+		Tap("OnTapWindow");
+		To(SceneType.EvolutionResult);
+		Assert.Equal("No.006", Label("lblNo"));
+		Assert.Equal("/60", Label("lblMaxLv"));
+		UnitData unit = Gdm.userUnit.GetUnitData(9);
+		Assert.Equal(122, unit.unitId);
+		Assert.Equal(1, unit.lv);
+		Assert.Null(Gdm.userUnit.GetUnitData(8));
+		Assert.Equal(1, Gdm.itemBox.GetEvoMaterial(3, 1).count);
+		Assert.Equal(7000, Gdm.user.data.gold);
+		var units = ServerUnits();
+		Assert.Equal(new[] { 122, 1, 0, 0 }, units[9]);
+		Assert.False(units.ContainsKey(8));
+		Assert.Equal(7000, ServerGold());
+	}
 }
