@@ -23,14 +23,18 @@ public static class Scenes
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
-		// The unit screens: list cells, the unit info window prefab, a star for each of the five rarities, six status labels, five material slots.
+		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
 		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = Slots<GameObject>(s.unitInfo, "Star", 5); } } },
-		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
-		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
-		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) { UnitList<UnitListItem>(s.grid, s.unitInfoWindow); Cell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
-		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
-		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList<UnitSellListItem>(s.grid, s.unitInfoWindow); } },
-		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList<UnitListItem>(s.grid, s.unitInfoWindow); } },
+		{ "UnitList", c => { if (c is UnitListSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
+		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
+		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) {
+			UnitCells(s.grid);
+			s.unitInfoWindow = InfoWindow();
+			s.itemGrid.listItem = Prefab<UnitExpMaterialItemListItem>("itemListItem").gameObject;
+		} } },
+		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
+		{ "UnitSell", c => { if (c is UnitSellSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
+		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
 		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
 			s.unitInfo.rareStars = Slots<GameObject>(s.unitInfo, "Star", 5);
 			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
@@ -41,19 +45,31 @@ public static class Scenes
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = Slots<GameObject>(s, "Star", 5).ToList(); } },
 	};
 
-	/// <summary>A unit list: UnitListItem cells and the unit info window.</summary>
-	static void UnitList<T>(FreeScrollGrid grid, GameObject infoWindow) where T : UnitListItem
+	/// <summary>A unit list's cell prefab: a unit cell with a star for each rarity.</summary>
+	static void UnitCells(FreeScrollGrid grid)
 	{
-		T cell = Cell<T>(grid);
-		cell.imgRankStars = Slots<GameObject>(cell, "Star", 5);
+		grid.listItem = Prefab<UnitListItem>("unitListItem", c => c.imgRankStars = Slots<GameObject>(c, "Star", 5)).gameObject;
 	}
 
-	/// <summary>The cell component on a grid's cell prefab (kept out of the scene, as a prefab is).</summary>
-	static T Cell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
+	/// <summary>The unit info window prefab: four skill slots, the stars, three forms in the evolution tree.</summary>
+	static GameObject InfoWindow()
 	{
-		T cell = grid.listItem.GetComponent<T>();
-		grid.listItem.SetActive(false);
-		return cell;
+		return Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
+			w.stars = Slots<GameObject>(w, "Star", 5).ToList();
+			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
+			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
+			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = Slots<GameObject>(r, "Star", 5);
+		}).gameObject;
+	}
+
+	/// <summary>A prefab asset with its component T, set up the first time it is loaded.</summary>
+	static T Prefab<T>(string name, Action<T> setup = null) where T : Component
+	{
+		GameObject go = Resources.Load<GameObject>(name);
+		T c = go.GetComponents<T>().FirstOrDefault();
+		if (c == null) { c = go.GetComponent<T>(); setup?.Invoke(c); }
+		return c;
 	}
 
 	/// <summary>Objects placed under a component, as its prefab holds them (a GameObject or a component of each).</summary>

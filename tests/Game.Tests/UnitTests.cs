@@ -103,4 +103,45 @@ public class UnitTests : PlayerTest
 		Assert.False(units.ContainsKey(8));
 		Assert.Equal(7000, ServerGold());
 	}
+
+	[Fact]
+	public void SellingTurnsUnitsIntoGoldWhenLeavingTheScreen()
+	{
+		Home();
+		Tap("OnUnitSellButton");
+		To(SceneType.UnitSell);
+		TapCell(6);
+		TapCell(7);
+		Assert.Equal("1800", Label("lblSellGold"));
+		Tap("OnSaleOkBtn");
+		Tap("Dialog.OnOkButton");
+		Tap("Dialog.OnOkButton");
+		Assert.Equal(11800, Gdm.user.data.gold);
+		Tap("UnitSellSceneState.BackButton");
+		To(SceneType.Unit);
+		Assert.Null(Gdm.userUnit.GetUnitData(6));
+		var units = ServerUnits();
+		Assert.False(units.ContainsKey(6) || units.ContainsKey(7));
+		Assert.Equal(11800, ServerGold());
+	}
+
+	[Fact]
+	public void AUnitLockedInItsInfoWindowCannotBeSold()
+	{
+		Home();
+		Tap("OnUnitListButton");
+		To(SceneType.UnitList);
+		TapCell(8);
+		Tap("UnitInfoWindow.OnLockButton");
+		Tap("UnitInfoWindow.BackButton");
+		Tap("UnitListSceneState.OnSellButton");
+		To(SceneType.UnitSell);
+		Assert.Equal(1, ServerUnits()[8][3]);
+		TapCell(8);
+		TapCell(1);
+		Tap("OnSaleOkBtn");
+		Assert.Equal("売却する魔者が選択されていません。", Label("lblMessage"));
+		Tap("Dialog.OnOkButton");
+		Assert.Equal(10000, Gdm.user.data.gold);
+	}
 }
