@@ -20,6 +20,8 @@ public class UnitSceneState : MonoBehaviour
 	void Awake()
 	{
 		gdm = SingletonMonoBehaviour<GameDataManager>.Instance;
+		// As the formation window does: a party edited in the formation list is sent when this screen is left.
+		gdm.SetUpdateData();
 		HeaderFooterManager hfm = SingletonMonoBehaviour<HeaderFooterManager>.Instance;
 		hfm.Create(BackButton);
 		hfm.UpdateTickerInfo(HeaderFooterManager.HeaderTickerType.UnitList);
@@ -60,14 +62,16 @@ public class UnitSceneState : MonoBehaviour
 	public void OnUnit5() { SelectUnit(4); }
 
 	/// <summary>
-	/// メンバーを選択 (the unit window shows it)
+	/// メンバーを選択 (the unit window shows it, its change button edits this slot); an empty slot
+	/// goes to the formation list, as in the formation window.
 	/// </summary>
 	void SelectUnit(int _index)
 	{
 		List<FormationData> formation = gdm.unitFormation.GetFormation();
 		if (_index >= formation.Count) { return; }
+		gdm.unitFormation.changeId = (byte)(_index + 1);
 		UnitData unit = gdm.userUnit.GetUnitData(formation[_index].unique_unit_id);
-		if (unit == null) { return; }
+		if (unit == null) { MoveScene(SceneType.UnitFormationList); return; }
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("button_nomal");
 		gdm.SelectUnit = unit;
 		gdm.IsDirectUnit = true;
@@ -89,7 +93,12 @@ public class UnitSceneState : MonoBehaviour
 	public void OnUnitUpGradeButton() { MoveScene(SceneType.UnitStrengtheningSelect); }
 	public void OnUnitEvoButton() { MoveScene(SceneType.UnitEvolutionSelect); }
 	public void OnUnitSellButton() { MoveScene(SceneType.UnitSell); }
-	public void OnUnitFormationButton() { MoveScene(SceneType.UnitFormationList); }
+	/// <summary>編成: the selected member's slot, else the leader's</summary>
+	public void OnUnitFormationButton()
+	{
+		if (gdm.unitFormation.changeId == 0) { gdm.unitFormation.changeId = 1; }
+		MoveScene(SceneType.UnitFormationList);
+	}
 	#endregion
 
 	public void BackButton()

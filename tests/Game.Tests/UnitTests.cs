@@ -144,4 +144,26 @@ public class UnitTests : PlayerTest
 		Tap("Dialog.OnOkButton");
 		Assert.Equal(10000, Gdm.user.data.gold);
 	}
+
+	/// <summary>The unit held in the server's main party slot no.</summary>
+	int ServerPartySlot(int no)
+	{
+		return (int)ServerPlayer()["edit_group"].First(g => (int)g["edit_type"] == 1 && (int)g["group_id"] == 1 && (int)g["no"] == no)["unique_unit_id"];
+	}
+
+	[Fact]
+	public void APartyMemberIsChangedFromTheUnitMenuAndSentOnLeaving()
+	{
+		Home();
+		Tap("OnUnit3");
+		Tap("UnitSettingInfoWindow.OnUnitChangeBtn");
+		To(SceneType.UnitFormationList);
+		TapCell(6);
+		To(SceneType.Unit);
+		Assert.Equal("アルト", Label("lblMembers2"));
+		Assert.Equal(3, ServerPartySlot(3));
+		Tap("HeaderFooter.OnHomeButton");
+		To(SceneType.MyPage);
+		Assert.Equal(6, ServerPartySlot(3));
+	}
 }
