@@ -25,16 +25,15 @@ public static class Scenes
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
 		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = Slots<GameObject>(s.unitInfo, "Star", 5); } } },
-		{ "UnitList", c => { if (c is UnitListSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
-		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
+		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) {
-			UnitCells(s.grid);
-			s.unitInfoWindow = InfoWindow();
+			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
 			s.itemGrid.listItem = Prefab<UnitExpMaterialItemListItem>("itemListItem").gameObject;
 		} } },
-		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
-		{ "UnitSell", c => { if (c is UnitSellSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
-		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) { UnitCells(s.grid); s.unitInfoWindow = InfoWindow(); } } },
+		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
 			s.unitInfo.rareStars = Slots<GameObject>(s.unitInfo, "Star", 5);
 			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
@@ -45,22 +44,33 @@ public static class Scenes
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = Slots<GameObject>(s, "Star", 5).ToList(); } },
 	};
 
-	/// <summary>A unit list's cell prefab: a unit cell with a star for each rarity.</summary>
-	static void UnitCells(FreeScrollGrid grid)
+	/// <summary>
+	/// A unit list's prefabs: the cell (a star for each rarity), the unit info window (four skill
+	/// slots, the stars, three forms in the evolution tree), the sort dialog (a button for each sort
+	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
+	/// </summary>
+	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
 	{
 		grid.listItem = Prefab<UnitListItem>("unitListItem", c => c.imgRankStars = Slots<GameObject>(c, "Star", 5)).gameObject;
-	}
-
-	/// <summary>The unit info window prefab: four skill slots, the stars, three forms in the evolution tree.</summary>
-	static GameObject InfoWindow()
-	{
-		return Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
+		infoWindow = Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
 			w.stars = Slots<GameObject>(w, "Star", 5).ToList();
 			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
 			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
 			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
 			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = Slots<GameObject>(r, "Star", 5);
 		}).gameObject;
+		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
+		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
+			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
+			d.imgElements = Numbered(Slots<UISprite>(d, "imgElement", 6));
+		}).gameObject;
+	}
+
+	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>
+	static T[] Numbered<T>(T[] buttons) where T : UnityEngine.Object
+	{
+		for (int i = 0; i < buttons.Length; i++) ((buttons[i] as GameObject) ?? ((Component)(object)buttons[i]).gameObject).GetComponent<BtnLevelInfo>().levelNo = i;
+		return buttons;
 	}
 
 	/// <summary>A prefab asset with its component T, set up the first time it is loaded.</summary>

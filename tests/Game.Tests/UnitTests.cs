@@ -166,4 +166,36 @@ public class UnitTests : PlayerTest
 		To(SceneType.MyPage);
 		Assert.Equal(6, ServerPartySlot(3));
 	}
+
+	static int[] Shown() { return Cells<UnitListItem>().Select(c => c.unitUniqueId).ToArray(); }
+
+	[Fact]
+	public void TheUnitListSortsByLevelAndFiltersByElementAndKeepsBothOnTheNextVisit()
+	{
+		Home();
+		Tap("OnUnitListButton");
+		To(SceneType.UnitList);
+		Assert.Equal(new[] { 1, 6, 2, 7, 9, 3, 8 }, Shown());
+		Tap("UnitListSceneState.OnSortButton");
+		var sort = Object.FindObjectOfType<AllSortDialog>();
+		sort.OnButton(sort.btns[(int)SortType.Lv].GetComponent<BtnLevelInfo>());
+		sort.OnBtnDescending();
+		sort.OnBtnOk();
+		Engine.Run(30);
+		Assert.Equal("Lv", Label("lblSort"));
+		Assert.Equal(new[] { 9, 7, 8, 3, 2, 6, 1 }, Shown());
+		Tap("UnitListSceneState.OnFilterButton");
+		var filter = Object.FindObjectOfType<AllFilterDialog>();
+		filter.OnFilterWithElement(filter.imgElements[1].GetComponent<BtnLevelInfo>());
+		filter.OnOkButton();
+		Engine.Run(30);
+		Assert.Equal(new[] { 9, 7, 2 }, Shown());
+		Assert.Equal("3/50", Label("lblUnitCnt"));
+
+		Tap("UnitListSceneState.OnBackButton");
+		To(SceneType.Unit);
+		Tap("OnUnitListButton");
+		To(SceneType.UnitList);
+		Assert.Equal(new[] { 9, 7, 2 }, Shown());
+	}
 }
