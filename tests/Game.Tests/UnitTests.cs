@@ -63,12 +63,13 @@ public class UnitTests : PlayerTest
 		To(SceneType.UnitStrengtheningResult);
 		Engine.Run(600);
 		Assert.Equal("7", Label("lblLv"));
+		Assert.Equal("77", Label("lblExp"));
 		Assert.Equal("5.0%", Label("lblTrust"));
 		Assert.Equal(7, Gdm.userUnit.GetUnitData(1).lv);
 		Assert.Null(Gdm.userUnit.GetUnitData(6));
 		Assert.Equal(9800, Gdm.user.data.gold);
 		var units = ServerUnits();
-		Assert.Equal(new[] { 11, 7, 800, 0 }, units[1]);
+		Assert.Equal(new[] { 11, 7, 1000, 0 }, units[1]);
 		Assert.False(units.ContainsKey(6) || units.ContainsKey(7));
 		Assert.Equal(9800, ServerGold());
 		Tap("OnTouchWindow");
@@ -197,5 +198,99 @@ public class UnitTests : PlayerTest
 		Tap("OnUnitListButton");
 		To(SceneType.UnitList);
 		Assert.Equal(new[] { 9, 7, 2 }, Shown());
+	}
+
+	[Fact]
+	public void StrengtheningMaterialsAddUpTheirExperienceAndCostAndAtMostFiveAreTaken()
+	{
+		Home();
+		Tap("OnUnitUpGradeButton");
+		To(SceneType.UnitStrengtheningSelect);
+		TapCell(1);
+		To(SceneType.UnitStrengthening);
+		Tap("OnMaterialBtn");
+		To(SceneType.UnitExpMaterialSelect);
+		TapCell(2);
+		Assert.Equal("0", Label("lblExp"));
+		foreach (int id in new[] { 6, 7, 8, 9 }) TapCell(id);
+		Tap("OnChangeTab");
+		foreach (var item in Cells<UnitExpMaterialItemListItem>().Take(2)) { item.OnButton(); Engine.Run(5); }
+		Assert.Equal(5, Gdm.upgradeMaterials.Count);
+		Assert.Equal("2100", Label("lblExp"));
+		Assert.Equal("500", Object.FindObjectOfType<UnitExpMaterialSelectSceneState>().lblGold.text);
+		Tap("OnSelectOk");
+		To(SceneType.UnitStrengthening);
+		Assert.Equal("2100", Label("lblGetExp"));
+		Assert.Equal("[77FFBBFF]10[-]", Label("lblLv"));
+	}
+
+	[Fact]
+	public void SellingPricesByRarityAndLevelAndLeavesOutPartyMembers()
+	{
+		Home();
+		Tap("OnUnitSellButton");
+		To(SceneType.UnitSell);
+		TapCell(1);
+		TapCell(9);
+		Assert.Equal("1", Label("lblCnt"));
+		Assert.Equal("12000", Label("lblSellGold"));
+		TapCell(9);
+		TapCell(7);
+		Assert.Equal("1500", Label("lblSellGold"));
+		Tap("OnSaleOkBtn");
+		Assert.Equal("星3以上の魔者が\n選択されています。\n\n売却してもよろしいですか?", Label("lblMessage"));
+	}
+
+	[Fact]
+	public void EvolutionIsRefusedBelowMaxLevelAndWithoutAFreeMaterialUnit()
+	{
+		Home();
+		Tap("OnUnitEvoButton");
+		To(SceneType.UnitEvolutionSelect);
+		TapCell(1);
+		To(SceneType.UnitEvolution);
+		Tap("OnEvolutionBtn");
+		Assert.Equal("レベルが足りません。", Label("lblMessage"));
+		Tap("Dialog.OnOkButton");
+		Tap("UnitEvolutionSceneState.BackButton");
+		To(SceneType.UnitEvolutionSelect);
+		Cell(8).OnLongTap();
+		Engine.Run(30);
+		Tap("UnitInfoWindow.OnLockButton");
+		Tap("UnitInfoWindow.BackButton");
+		TapCell(9);
+		To(SceneType.UnitEvolution);
+		Assert.Equal("0個所持", Label("lblPosiNum"));
+		Tap("OnEvolutionBtn");
+		Assert.Equal("進化素材が足りません。", Label("lblMessage"));
+		Tap("Dialog.OnOkButton");
+		Assert.Equal(121, ServerUnits()[9][0]);
+	}
+
+	[Fact]
+	public void APartyMemberSwapsPlacesWithTheLeaderAndOnlyANonLeaderSlotCanBeEmptied()
+	{
+		Home();
+		Tap("OnUnit1");
+		Tap("UnitSettingInfoWindow.OnUnitChangeBtn");
+		To(SceneType.UnitFormationList);
+		Assert.DoesNotContain(Cells<UnitListItem>(), c => c.unitListData.isRemove);
+		Tap("OnBackButton");
+		To(SceneType.Unit);
+		Tap("OnUnit3");
+		Tap("UnitSettingInfoWindow.OnUnitChangeBtn");
+		To(SceneType.UnitFormationList);
+		Assert.True(Cells<UnitListItem>()[0].unitListData.isRemove);
+		TapCell(1);
+		To(SceneType.Unit);
+		Assert.Equal(new[] { "ガルム", "ミズハ", "アルト" }, new[] { Label("lblMembers0"), Label("lblMembers1"), Label("lblMembers2") });
+		Tap("OnUnit2");
+		Tap("UnitSettingInfoWindow.OnUnitChangeBtn");
+		To(SceneType.UnitFormationList);
+		Cells<UnitListItem>()[0].OnButton();
+		To(SceneType.Unit);
+		Tap("HeaderFooter.OnHomeButton");
+		To(SceneType.MyPage);
+		Assert.Equal(new[] { 3, 0, 1 }, new[] { ServerPartySlot(1), ServerPartySlot(2), ServerPartySlot(3) });
 	}
 }
