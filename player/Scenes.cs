@@ -18,13 +18,35 @@ public static class Scenes
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
+		// The footer's shop: the stone packages and the box extension window.
+		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 		{ "UnitStrengthening", new[] { typeof(StrengtheningSceneState) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
+		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
+		{ "GachaResult", c => {
+			if (!(c is GachaResultSceneState s)) return;
+			var u = s.unitOrigin.GetComponent<GachaResultUnit>();
+			u.stars = StarObjects(u);
+			var w = s.unitInfoWindow.GetComponent<UnitInfoWindow>();
+			w.stars = StarObjects(w);
+			w.longTapEquipSkills = Parts<UIButtonLongTapComponent>(w, "skill", 4);
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			s.unitOrigin.SetActive(false);
+		} },
+		// The shop's box extension buttons open the window for units or accessories; it starts closed, its slider sets the count.
+		{ "Shop", c => {
+			if (!(c is ShopAddFrameWindow w)) return;
+			EventDelegate.Set(w.slider.onChange, w.OnSlider);
+			foreach (ShopAddFrameWindow.Type t in new[] { ShopAddFrameWindow.Type.Unit, ShopAddFrameWindow.Type.Acce })
+				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
+			w.gameObject.SetActive(false);
+		} },
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
-		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = Slots<GameObject>(s.unitInfo, "Star", 5); } } },
+		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray(); } } },
 		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) {
@@ -35,14 +57,26 @@ public static class Scenes
 		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
-			s.unitInfo.rareStars = Slots<GameObject>(s.unitInfo, "Star", 5);
+			s.unitInfo.rareStars = StarObjects(s.unitInfo).ToArray();
 			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
-			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = Slots<GameObject>(m, "Star", 5).ToList();
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
 		} } },
-		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = Slots<GameObject>(s, "Star", 5).ToList(); } },
-		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) { s.beforeRares = Slots<GameObject>(s, "Star", 5).ToList(); s.afterRares = Slots<GameObject>(s, "Star", 5).ToList(); } } },
-		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = Slots<GameObject>(s, "Star", 5).ToList(); } },
+		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
+		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) { s.beforeRares = StarObjects(s); s.afterRares = StarObjects(s); } } },
+		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 	};
+
+	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
+	static List<T> Parts<T>(Component under, string name, int count) where T : Component
+	{
+		return Enumerable.Range(1, count).Select(i => {
+			var go = new GameObject(name + i, typeof(T));
+			go.transform.SetParent(under.transform, false);
+			return go.GetComponent<T>();
+		}).ToList();
+	}
+
+	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
 
 	/// <summary>
 	/// A unit list's prefabs: the cell (a star for each rarity), the unit info window (four skill
@@ -51,13 +85,13 @@ public static class Scenes
 	/// </summary>
 	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
 	{
-		grid.listItem = Prefab<UnitListItem>("unitListItem", c => c.imgRankStars = Slots<GameObject>(c, "Star", 5)).gameObject;
+		grid.listItem = Prefab<UnitListItem>("unitListItem", c => c.imgRankStars = StarObjects(c).ToArray()).gameObject;
 		infoWindow = Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
-			w.stars = Slots<GameObject>(w, "Star", 5).ToList();
+			w.stars = StarObjects(w);
 			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
 			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
 			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
-			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = Slots<GameObject>(r, "Star", 5);
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
 		}).gameObject;
 		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
 		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
