@@ -10,13 +10,39 @@ using Xunit;
 /// <summary>The unit jobs from the home screen: strengthening, evolution, selling, locks and the party.</summary>
 public class UnitTests : PlayerTest
 {
-	public UnitTests() { Debug.Sink = s => File.AppendAllText("/tmp/units-log.txt", s + "\n"); }
+	readonly GameServer.Server seeded;
+
+	/// <summary>
+	/// The seed player with more units (materials of the base's own and other groups, a unit at its
+	/// max level), evolution stones and experience crystals, on a server of its own.
+	/// </summary>
+	public UnitTests()
+	{
+		Debug.Sink = s => File.AppendAllText("/tmp/units-log.txt", s + "\n");
+		JObject player = JObject.Parse(File.ReadAllText(Path.Combine(server.DataDir, "player.json")));
+		JToken info = player["info"];
+		foreach (int[] u in new[] { new[] { 6, 11, 1, 0 }, new[] { 7, 121, 5, 300 }, new[] { 8, 151, 1, 0 }, new[] { 9, 121, 40, 98527 } })
+			((JArray)info["user_unit"]).Add(new JObject { ["unique_id"] = u[0], ["unit_id"] = u[1], ["level"] = u[2], ["experience"] = u[3], ["abilityFrameCnt"] = 1 });
+		((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 10, ["item_type"] = 3, ["item_id"] = 1, ["count"] = 3 });
+		((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 11, ["item_type"] = 5, ["item_id"] = 1, ["count"] = 3 });
+		player["next_unique_id"] = 20;
+		string state = Path.Combine(dataPath, "units-player.json");
+		File.WriteAllText(state, player.ToString());
+		seeded = GameServer.Server.Start(0, server.DataDir, state);
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", seeded.Url);
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		seeded.Stop();
+	}
 
 	/// <summary>The player as the server holds it now.</summary>
 	JObject ServerPlayer()
 	{
 		using var http = new HttpClient();
-		var res = http.PostAsync(server.Url + "/api/v1/player/info", new StringContent("{\"user_id\":100001}", Encoding.UTF8, "application/json")).Result;
+		var res = http.PostAsync(seeded.Url + "/api/v1/player/info", new StringContent("{\"user_id\":100001}", Encoding.UTF8, "application/json")).Result;
 		return JObject.Parse(res.Content.ReadAsStringAsync().Result);
 	}
 
