@@ -153,18 +153,20 @@ public class UnitTests : PlayerTest
 	}
 
 	[Fact]
-	public void AUnitLockedInItsInfoWindowCannotBeSold()
+	public void TheInfoWindowShowsAUnitAndALockedUnitCannotBeSold()
 	{
 		Home();
 		Tap("OnUnitListButton");
 		To(SceneType.UnitList);
-		TapCell(8);
+		TapCell(7);
+		Assert.Equal("ミズハ", Label("lblName"));
+		Assert.Equal("162", Label("lblExp"));
 		Tap("UnitInfoWindow.OnLockButton");
 		Tap("UnitInfoWindow.BackButton");
 		Tap("UnitListSceneState.OnSellButton");
 		To(SceneType.UnitSell);
-		Assert.Equal(1, ServerUnits()[8][3]);
-		TapCell(8);
+		Assert.Equal(1, ServerUnits()[7][3]);
+		TapCell(7);
 		TapCell(1);
 		Tap("OnSaleOkBtn");
 		Assert.Equal("売却する魔者が選択されていません。", Label("lblMessage"));
