@@ -18,7 +18,6 @@ public class UnitTests : PlayerTest
 	/// </summary>
 	public UnitTests()
 	{
-		Debug.Sink = s => File.AppendAllText("/tmp/units-log.txt", s + "\n");
 		JObject player = JObject.Parse(File.ReadAllText(Path.Combine(server.DataDir, "player.json")));
 		JToken info = player["info"];
 		foreach (int[] u in new[] { new[] { 6, 11, 1, 0 }, new[] { 7, 121, 5, 300 }, new[] { 8, 151, 1, 0 }, new[] { 9, 121, 40, 98527 } })
@@ -54,6 +53,12 @@ public class UnitTests : PlayerTest
 
 	long ServerGold() { return (long)ServerPlayer()["user"]["gold"]; }
 
+	/// <summary>The unit held in the server's main party slot no.</summary>
+	int ServerPartySlot(int no)
+	{
+		return (int)ServerPlayer()["edit_group"].First(g => (int)g["edit_type"] == 1 && (int)g["group_id"] == 1 && (int)g["no"] == no)["unique_unit_id"];
+	}
+
 	static GameDataManager Gdm { get { return GameDataManager.Instance; } }
 
 	/// <summary>The active cells of the current list, in list order.</summary>
@@ -64,11 +69,13 @@ public class UnitTests : PlayerTest
 
 	static UnitListItem Cell(int uniqueId) { return Cells<UnitListItem>().First(c => c.unitUniqueId == uniqueId); }
 
+	static int[] Shown() { return Cells<UnitListItem>().Select(c => c.unitUniqueId).ToArray(); }
+
 	static void TapCell(int uniqueId) { Cell(uniqueId).OnButton(); Engine.Run(30); }
 
 	static void Home() { ReachHome(); Tap("OnUnitButton"); Assert.True(Engine.RunUntil(Shown<UnitSceneState>)); }
 
-	static void To(SceneType scene) { Assert.True(Engine.RunUntil(() => SceneControl.NowScene == scene && Engine.RunUntil(() => true)), "not at " + scene); Engine.Run(30); }
+	static void To(SceneType scene) { Assert.True(Engine.RunUntil(() => SceneControl.NowScene == scene), "not at " + scene); Engine.Run(30); }
 
 	[Fact]
 	public void StrengtheningFeedsMaterialsToTheBaseUnit()
@@ -174,12 +181,6 @@ public class UnitTests : PlayerTest
 		Assert.Equal(10000, Gdm.user.data.gold);
 	}
 
-	/// <summary>The unit held in the server's main party slot no.</summary>
-	int ServerPartySlot(int no)
-	{
-		return (int)ServerPlayer()["edit_group"].First(g => (int)g["edit_type"] == 1 && (int)g["group_id"] == 1 && (int)g["no"] == no)["unique_unit_id"];
-	}
-
 	[Fact]
 	public void APartyMemberIsChangedFromTheUnitMenuAndSentOnLeaving()
 	{
@@ -195,8 +196,6 @@ public class UnitTests : PlayerTest
 		To(SceneType.MyPage);
 		Assert.Equal(6, ServerPartySlot(3));
 	}
-
-	static int[] Shown() { return Cells<UnitListItem>().Select(c => c.unitUniqueId).ToArray(); }
 
 	[Fact]
 	public void TheUnitListSortsByLevelAndFiltersByElementAndKeepsBothOnTheNextVisit()
@@ -227,6 +226,8 @@ public class UnitTests : PlayerTest
 		To(SceneType.UnitList);
 		Assert.Equal(new[] { 9, 7, 2 }, Shown());
 	}
+
+	// The rules the jobs rest on.
 
 	[Fact]
 	public void StrengtheningMaterialsAddUpTheirExperienceAndCostAndAtMostFiveAreTaken()
