@@ -139,6 +139,8 @@ public static class Scenes
 		T cell = grid.listItem.GetComponent<T>();
 		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, "OnButton"));
 		grid.listItem.SetActive(false);
+	}
+
 	/// <summary>
 	/// A unit list's prefabs: the cell (a star for each rarity, its tap the cell's OnButton), the unit info window (four skill
 	/// slots, the stars, three forms in the evolution tree), the sort dialog (a button for each sort
