@@ -181,7 +181,8 @@ namespace GameServer
 			u["update_time"] = Now();
 			// The new form joins the unit guide (type 1, id, taken), as UserGuideData reads it.
 			string guide = "1\t" + evoId + "\t1";
-			if (!S(Info, "unit_guide").Split('\u0001').Contains(guide)) Info["unit_guide"] = S(Info, "unit_guide") + "\u0001" + guide;
+			var guides = S(Info, "unit_guide").Split('\u0001', StringSplitOptions.RemoveEmptyEntries).ToList();
+			if (!guides.Contains(guide)) Info["unit_guide"] = string.Join("\u0001", guides.Append(guide));
 			return new JObject { ["status"] = 0, ["unit_guide"] = guide, ["unit"] = new JObject {
 				["user_id"] = UserId, ["id"] = u["unique_id"], ["unit_id"] = evoId, ["unique_id"] = u["unique_id"], ["level"] = 1, ["experience"] = 0,
 				["current_trust_cost"] = u["current_trust_cost"], ["lock_flag"] = u["unit_lock_flag"], ["create_time"] = u["create_time"], ["update_time"] = u["update_time"] } };

@@ -136,6 +136,7 @@ public class UnitTests : PlayerTest
 		Assert.Equal(new[] { 122, 1, 0, 0 }, units[9]);
 		Assert.False(units.ContainsKey(8));
 		Assert.Equal(7000, ServerGold());
+		Assert.Contains("1\t122\t1", ((string)ServerPlayer()["unit_guide"]).Split('\u0001'));
 	}
 
 	[Fact]
