@@ -21,6 +21,7 @@ public static class Scenes
 		// The footer's shop: the stone packages and the box extension window.
 		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
+		{ "UnitStrengthening", new[] { typeof(StrengtheningSceneState) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
@@ -91,8 +92,8 @@ public static class Scenes
 		{ "AccessoryList", c => {
 			if (!(c is AccessoryListSceneState s)) return;
 			ListCell<AccessoryListItem>(s.grid);
-			s.prefabAcceSortDialog = DialogPrefab<AllSortDialog>("AcceSortDialog", d => d.btns = Enumerable.Range(0, 16).Select(i => NumberedButton(d, "btnSort", i).gameObject).ToList());
-			s.prefabAcceFilterDialog = DialogPrefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Enumerable.Range(0, 6).Select(i => NumberedButton(d, "imgRare", i).GetComponent<UISprite>()).ToArray());
+			s.prefabAcceSortDialog = Prefab<AllSortDialog>("AcceSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
+			s.prefabAcceFilterDialog = Prefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6))).gameObject;
 		} },
 		{ "AccessorySale", c => ListCell<AccessoryListItem>((c as AccessorySaleSceneState)?.grid) },
 		{ "AccessoryStrengtheningSelect", c => ListCell<AccessoryListItem>((c as AccessoryStrengtheningSelectSceneState)?.grid) },
@@ -100,9 +101,9 @@ public static class Scenes
 		// The strengthening screen: five material slots; the preview and each slot show up to five stars.
 		{ "AccessoryStrengthening", c => {
 			if (!(c is AccessoryStrengtheningSceneState s)) return;
-			s.materials = Grow(s.materials, 5);
+			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
 			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
-			s.acceInfo.rareStars = Grow(s.acceInfo.rareStars, 5);
+			s.acceInfo.rareStars = StarObjects(s.acceInfo).ToArray();
 		} },
 		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
 		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarObjects(s); } },
@@ -137,6 +138,25 @@ public static class Scenes
 			s.unitWindow.btnSkill = Parts<UISprite>(s.unitWindow, "btnSkill", 2).Select(x => x.gameObject).ToList();
 		} },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
+		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
+		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray(); } } },
+		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) {
+			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
+			s.itemGrid.listItem = Prefab<UnitExpMaterialItemListItem>("itemListItem").gameObject;
+		} } },
+		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
+			s.unitInfo.rareStars = StarObjects(s.unitInfo).ToArray();
+			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
+		} } },
+		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
+		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) { s.beforeRares = StarObjects(s); s.afterRares = StarObjects(s); } } },
+		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 	};
 
 	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
@@ -192,24 +212,6 @@ public static class Scenes
 		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
 	}
 
-	/// <summary>A dialog prefab with its component T, set up when first loaded.</summary>
-	static GameObject DialogPrefab<T>(string name, Action<T> setup) where T : Component
-	{
-		GameObject go = Resources.Load<GameObject>(name);
-		if (go.GetComponents<T>().Length == 0) setup(go.GetComponent<T>());
-		return go;
-	}
-
-	/// <summary>A dialog button numbered i (the BtnLevelInfo it hands to its handler), with its sprite.</summary>
-	static BtnLevelInfo NumberedButton(Component dialog, string name, int i)
-	{
-		var go = new GameObject(name + i, typeof(UIButton), typeof(UISprite), typeof(BtnLevelInfo));
-		go.transform.SetParent(dialog.transform, false);
-		BtnLevelInfo info = go.GetComponent<BtnLevelInfo>();
-		info.levelNo = i;
-		return info;
-	}
-
 	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
 	static T[] Grow<T>(T[] a, int n) where T : UnityEngine.Object
 	{
@@ -218,6 +220,57 @@ public static class Scenes
 		for (int i = 0; i < n; i++) grown[i] = i < a.Length ? a[i] : UnityEngine.Object.Instantiate(a[0], parent);
 		for (int i = a.Length; i < n; i++) grown[i].name = a[0].name.TrimEnd('0') + i;
 		return grown;
+	}
+
+	/// <summary>
+	/// A unit list's prefabs: the cell (a star for each rarity, its tap the cell's OnButton), the unit info window (four skill
+	/// slots, the stars, three forms in the evolution tree), the sort dialog (a button for each sort
+	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
+	/// </summary>
+	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
+	{
+		grid.listItem = Prefab<UnitListItem>("unitListItem", c => {
+			c.imgRankStars = StarObjects(c).ToArray();
+			c.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(c, "OnButton"));
+		}).gameObject;
+		infoWindow = Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
+			w.stars = StarObjects(w);
+			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
+			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
+			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+		}).gameObject;
+		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
+		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
+			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
+			d.imgElements = Numbered(Slots<UISprite>(d, "imgElement", 6));
+		}).gameObject;
+	}
+
+	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>
+	static T[] Numbered<T>(T[] buttons) where T : UnityEngine.Object
+	{
+		for (int i = 0; i < buttons.Length; i++) ((buttons[i] as GameObject) ?? ((Component)(object)buttons[i]).gameObject).GetComponent<BtnLevelInfo>().levelNo = i;
+		return buttons;
+	}
+
+	/// <summary>A prefab asset with its component T, set up the first time it is loaded.</summary>
+	static T Prefab<T>(string name, Action<T> setup = null) where T : Component
+	{
+		GameObject go = Resources.Load<GameObject>(name);
+		T c = go.GetComponents<T>().FirstOrDefault();
+		if (c == null) { c = go.GetComponent<T>(); setup?.Invoke(c); }
+		return c;
+	}
+
+	/// <summary>Objects placed under a component, as its prefab holds them (a GameObject or a component of each).</summary>
+	static T[] Slots<T>(Component owner, string name, int count) where T : UnityEngine.Object
+	{
+		return Enumerable.Range(0, count).Select(i => {
+			var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), owner.transform);
+			go.name = name + i;
+			return (T)(typeof(T) == typeof(GameObject) ? go : (UnityEngine.Object)go.GetComponent(typeof(T)));
+		}).ToArray();
 	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
