@@ -224,7 +224,7 @@ public static class Scenes
 
 	/// <summary>
 	/// A unit list's prefabs: the cell (a star for each rarity, its tap the cell's OnButton), the unit info window (four skill
-	/// slots, the stars, three forms in the evolution tree), the sort dialog (a button for each sort
+	/// slots, the stars, three forms in the evolution tree, its accessory list), the sort dialog (a button for each sort
 	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
 	/// </summary>
 	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
@@ -239,12 +239,24 @@ public static class Scenes
 			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
 			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
 			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			w.accessoryEquipList = Prefab<AcceEquipListWindow>("AcceEquipListWindow", AcceEquipList).gameObject;
 		}).gameObject;
 		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
 		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
 			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
 			d.imgElements = Numbered(Slots<UISprite>(d, "imgElement", 6));
 		}).gameObject;
+	}
+
+	/// <summary>The accessory list of the unit window: its cell, and the change window's stars and six status rows.</summary>
+	static void AcceEquipList(AcceEquipListWindow e)
+	{
+		ListCell<AccessoryListItem>(e.grid);
+		EquipChangeWindow c = e.changeWindow;
+		c.nowRares = StarObjects(c);
+		c.newRares = StarObjects(c);
+		c.imgStUpList = Grow(c.imgStUpList, 6);
+		c.lblChangeParamList = Grow(c.lblChangeParamList, 6);
 	}
 
 	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>

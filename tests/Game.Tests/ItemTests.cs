@@ -186,10 +186,11 @@ public class ItemTests : PlayerTest
 		Assert.Equal("レベル上限 30", Label("lblAfterMaxLv"));
 		Tap("AccessoryEvolutionSceneState.OnEvolution");
 		Tap("Dialog.OnOkButton");
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.EvolutionEffect));
-		AccessoryData evolved = GameDataManager.Instance.userAccessory.GetAccessoryData(31);
-		Assert.True(evolved.isEvo);
-		Assert.Equal(30, evolved.maxLv);
+		Reach(SceneType.EvolutionEffect);
+		Open("EvolutionEffectSceneState.OnTapWindow", SceneType.EvolutionResult);
+		Assert.Equal("/30", Label("lblMaxLv"));
+		Open("EvolutionResultSceneState.OnTouchWindow", SceneType.AccessoryEvolutionSelect);
+		Assert.True(GameDataManager.Instance.userAccessory.GetAccessoryData(31).isEvo);
 		Assert.Equal("True", ServerAcce(31)[7]);
 		Assert.Null(ServerAcce(30));
 		Assert.Equal(0, ServerCount(4, 1));
@@ -258,6 +259,27 @@ public class ItemTests : PlayerTest
 		Assert.Equal(0, ServerCount(9, 1));
 		Assert.Equal(61, GameDataManager.Instance.userAccessory.GetAccessoryData(31).Hp);
 	}
+
+	[Fact]
+	public void AnAccessoryIsEquippedOnAUnitFromItsInfoWindow()
+	{
+		ReachHome();
+		Tap("OnUnitButton");
+		Open("OnUnitListButton", SceneType.UnitList);
+		TapCell<UnitListItem>(c => c.unitUniqueId == 2, c => c.OnButton());
+		Assert.Equal("100", Label("lblHp"));
+		Tap("UnitInfoWindow.OnEquipButton");
+		Engine.Run(30);
+		TapAcce(30);
+		Tap("EquipChangeWindow.OnOkButton");
+		Assert.Equal("110", Label("lblHp"));
+		Assert.Equal(2, GameDataManager.Instance.userAccessory.GetAccessoryData(30).equipUnitId);
+		Tap("UnitInfoWindow.BackButton");
+		Open("HeaderFooter.OnHomeButton", SceneType.MyPage);
+		JObject info = Server();
+		int at = info["setting_accessory_keys"].Select(t => (int)t).ToList().IndexOf(2);
+		Assert.Equal(30, (int)info["setting_accessory_values"][at]["unique_accessory_ids"][0]);
+	}
 	#endregion
 
 	#region rules
@@ -287,7 +309,7 @@ public class ItemTests : PlayerTest
 	}
 
 	[Fact]
-	public void SalePricesFollowTypeRarityAndLevel()
+	public void SalePricesFollowTypeRarityLevelAndEvolution()
 	{
 		OpenMenu();
 		Open("ItemMenuSceneState.OnItemButton", SceneType.ItemList);
@@ -310,6 +332,28 @@ public class ItemTests : PlayerTest
 		TapAcce(30);
 		TapAcce(31);
 		Assert.Equal("2600", Label("lblTotalZeny"));
+		// Evolved, the bracelet sells at 1.5 times: 250 x 10 x 1.5.
+		Open("AccessorySaleSceneState.BackButton", SceneType.AccessoryList);
+		Open("AccessoryListSceneState.OnBackButton", SceneType.ItemMenu);
+		Open("ItemMenuSceneState.OnAccessoryEvoButton", SceneType.AccessoryEvolutionSelect);
+		TapAcce(31);
+		Reach(SceneType.AccessoryEvolution);
+		Tap("AccessoryEvolutionSceneState.OnEvolution");
+		Tap("Dialog.OnOkButton");
+		Reach(SceneType.EvolutionEffect);
+		Open("EvolutionEffectSceneState.OnTapWindow", SceneType.EvolutionResult);
+		Open("EvolutionResultSceneState.OnTouchWindow", SceneType.AccessoryEvolutionSelect);
+		Open("AccessoryEvolutionSelectSceneState.OnBackButton", SceneType.ItemMenu);
+		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
+		Open("AccessoryListSceneState.OnSaleButton", SceneType.AccessorySale);
+		TapAcce(31);
+		Assert.Equal("3750", Label("lblTotalZeny"));
+		Tap("AccessorySaleSceneState.OnSaleButton");
+		Assert.StartsWith("進化済みの魔具が", Label("lblMessage"));
+		Tap("Dialog.OnOkButton");
+		Tap("Dialog.OnOkButton");
+		Open("AccessorySaleSceneState.BackButton", SceneType.AccessoryList);
+		Assert.Equal(9000 + 3750, ServerGold());
 	}
 
 	[Fact]
