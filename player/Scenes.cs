@@ -79,8 +79,15 @@ public static class Scenes
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
-		// The four battle-item slots of the item menu, each with its index.
-		{ "ItemMenu", c => { if (c is ItemMenuSceneState m) { m.itemEquips = Grow(m.itemEquips, 4); for (int i = 0; i < 4; i++) m.itemEquips[i].index = i; } } },
+		// The four battle-item slots of the item menu, each with its index and its button.
+		{ "ItemMenu", c => {
+			if (!(c is ItemMenuSceneState m)) return;
+			m.itemEquips = Grow(m.itemEquips, 4);
+			for (int i = 0; i < 4; i++) {
+				m.itemEquips[i].index = i;
+				m.itemEquips[i].gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(m.itemEquips[i], "OnButton"));
+			}
+		} },
 		// The item and accessory lists: their grids' cell prefabs (each cell has five rarity stars).
 		{ "ItemFormationList", c => ListCell<ItemListItem>((c as ItemFormationListSceneState)?.grid) },
 		{ "ItemList", c => ListCell<ItemListItem>((c as ItemListSceneState)?.grid) },
@@ -118,6 +125,7 @@ public static class Scenes
 				GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sphere"), board.transform);
 				go.name = "Sphere_" + i;
 				Sphere sphere = go.GetComponent<Sphere>();
+				sphere.SetBtnOwn();
 				// Links are made when the board is set up: none in the scene.
 				UnityEngine.Object.Destroy(sphere.parentSphere.gameObject);
 				UnityEngine.Object.Destroy(sphere.myLine.gameObject);
@@ -200,11 +208,12 @@ public static class Scenes
 		grid.listItem.SetActive(false);
 	}
 
-	/// <summary>The cell component on a grid's cell prefab, kept inactive in the scene.</summary>
+	/// <summary>The cell component on a grid's cell prefab, kept inactive in the scene; its button taps the cell.</summary>
 	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
 	{
 		if (grid == null) return;
 		T cell = grid.listItem.GetComponent<T>();
+		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : "OnButton"));
 		grid.listItem.SetActive(false);
 		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
