@@ -21,7 +21,20 @@ public static class Scenes
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
-	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>>();
+	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// The world map: one dungeon layer and one era mark for each of the five ages.
+		{ "World", c => { if (c is WorldSceneState w) { w.worldDungeons = Blanks<WorldDungeon>(w, "WorldDungeon", 5); w.ageEraList = Blanks<Transform>(w, "AgeEra", 5).Select(t => t.gameObject).ToList(); } } },
+	};
+
+	/// <summary>Objects that the scene file holds under a root: blank prefabs placed in the scene.</summary>
+	static List<T> Blanks<T>(Component root, string name, int count) where T : Component
+	{
+		return Enumerable.Range(1, count).Select(i => {
+			var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), root.transform);
+			go.name = name + i;
+			return go.GetComponent<T>();
+		}).ToList();
+	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()

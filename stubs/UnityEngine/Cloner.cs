@@ -25,7 +25,8 @@ namespace UnityEngine
 		{
 			var map = new Dictionary<Object, Object>();
 			var pairs = new List<(Component from, Component to)>();
-			GameObject copy = Shell(original, map, pairs);
+			// A copy of a blank prefab is wired as deep as a prefab loaded from a bundle (depth 1), wherever its reference sat.
+			GameObject copy = Shell(original, map, pairs, original.isPlaceholder ? original.placeholderDepth - 1 : 0);
 			copy.name = original.name + "(Clone)";
 			if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
 			foreach (var p in pairs) CopyFields(p.from, p.to, map, p.from.GetType().Assembly == typeof(Cloner).Assembly);
@@ -36,9 +37,9 @@ namespace UnityEngine
 			return copy;
 		}
 
-		static GameObject Shell(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
+		static GameObject Shell(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs, int shift)
 		{
-			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, isPlaceholder = src.isPlaceholder, placeholderDepth = src.placeholderDepth };
+			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, isPlaceholder = src.isPlaceholder, placeholderDepth = Math.Max(1, src.placeholderDepth - shift) };
 			go.SetActive(false);
 			map[src] = go;
 			map[src.transform] = go.transform;
@@ -55,7 +56,7 @@ namespace UnityEngine
 				pairs.Add((c, n));
 			}
 			foreach (Transform child in src.transform.children) {
-				GameObject cc = Shell(child.gameObject, map, pairs);
+				GameObject cc = Shell(child.gameObject, map, pairs, shift);
 				cc.transform.SetParent(go.transform, false);
 				cc.SetActiveSilently(child.gameObject.activeSelf);
 			}

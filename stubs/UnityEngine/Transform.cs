@@ -77,7 +77,9 @@ namespace UnityEngine
 		{
 			Transform t = this;
 			foreach (string part in n.Split('/')) {
-				t = t.children.FirstOrDefault(c => c.gameObject.name == part);
+				// A placeholder has the child the code names, as the prefab would (a blank one).
+				GameObject go = t.gameObject;
+				t = t.children.FirstOrDefault(c => c.gameObject.name == part) ?? (go.isPlaceholder ? Engine.NewPlaceholder(part, t, go.placeholderDepth + 1).transform : null);
 				if (t == null) return null;
 			}
 			return t;
