@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -15,31 +17,73 @@ public static class Scenes
 		{ "ArenaTop", new[] { typeof(ArenaTopController) } },
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
-		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
+		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager), typeof(BattleUIManager), typeof(BattleCameraManager), typeof(BattleSkillManager), typeof(BattleDropItemManager), typeof(BattleLoadManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
-		// The world map: one dungeon layer and one era mark for each of the five ages.
-		{ "World", c => { if (c is WorldSceneState w) { w.worldDungeons = Blanks<WorldDungeon>(w, "WorldDungeon", 5); w.ageEraList = Blanks<Transform>(w, "AgeEra", 5).Select(t => t.gameObject).ToList(); } } },
+		// The battle: four player slots (the party and a friend) and three enemy slots; the scene manager's
+		// PhotonView for the multi and arena RPCs.
+		{ "Battle", c => {
+			if (c is BattleUnitManager m) { m.playerUnits = Units(m, true, 4); m.enemyUnits = Units(m, false, 3); }
+			if (c is BattleSceneManager) c.gameObject.AddComponent<PhotonView>();
+		} },
 	};
 
-	/// <summary>Objects that the scene file holds under a root: blank prefabs placed in the scene.</summary>
-	static List<T> Blanks<T>(Component root, string name, int count) where T : Component
+	/// <summary>How many objects the lists of a scene's components hold (Type.field → count), filled where empty.</summary>
+	static readonly Dictionary<string, int> lists = new Dictionary<string, int> {
+		// The world map: a dungeon layer and an era mark for each of the five ages.
+		{ "WorldSceneState.worldDungeons", 5 }, { "WorldSceneState.ageEraList", 5 },
+		// The battle HUD: a status window for each unit slot; ten status effect icons and a target mark for
+		// each player slot on every status; an up and a down arrow on every status effect icon.
+		{ "BattleUIManager.playerWindows", 4 }, { "BattleUIManager.enemyStatus", 3 },
+		{ "BtlUiPlayerStatusWindow.statusEffectIcons", 10 }, { "BtlUiEnemyStatus.statusEffectIcons", 10 }, { "BtlUiBossStatus.statusEffectIcons", 10 },
+		{ "BtlUiEnemyStatus.attackTargetIcons", 4 }, { "BtlUiBossStatus.targetIcons", 4 },
+		{ "BtlUiStatusEffect.upArrows", 2 }, { "BtlUiStatusEffect.downArrows", 2 },
+	};
+
+	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
 	{
-		return Enumerable.Range(1, count).Select(i => {
-			var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), root.transform);
-			go.name = name + i;
-			return go.GetComponent<T>();
-		}).ToList();
+		var units = new List<BtlUnitControl>();
+		for (int i = 0; i < count; i++) {
+			BtlUnitControl u = Blank(root, (isPlayer ? "PlayerUnit" : "EnemyUnit") + i).GetComponent<BtlUnitControl>();
+			u.isPlayer = isPlayer;
+			u.groupType = isPlayer ? BattleTypes.GroupType.Player : BattleTypes.GroupType.Enemy;
+			u.index = i;
+			units.Add(u);
+		}
+		return units;
+	}
+
+	/// <summary>A blank prefab placed in the scene under a component.</summary>
+	static GameObject Blank(Component parent, string name)
+	{
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), parent.transform);
+		go.name = name;
+		return go;
+	}
+
+	/// <summary>Fills the empty lists of the table on the components of root and below.</summary>
+	static void FillLists(Component root)
+	{
+		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+			foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (lists.TryGetValue(mb.GetType().Name + "." + f.Name, out int n) && f.GetValue(mb) is IList l && l.Count == 0) {
+					Type t = f.FieldType.GetGenericArguments()[0];
+					for (int i = 0; i < n; i++) {
+						GameObject go = Blank(mb, f.Name + i);
+						l.Add(t == typeof(GameObject) ? go : go.GetComponent(t));
+						FillLists(go.transform);
+					}
+				}
 	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()
 	{
-		Engine.Inspector = (scene, c) => { if (inspector.TryGetValue(scene, out Action<Component> set)) set(c); };
+		Engine.Inspector = (scene, c) => { if (inspector.TryGetValue(scene, out Action<Component> set)) set(c); FillLists(c); };
 		foreach (string name in SceneControl.sceneName) {
 			Type state = typeof(SceneControl).Assembly.GetType(name + "SceneState");
 			Engine.Scenes[name] = special.TryGetValue(name, out Type[] roots) ? roots : state != null ? new[] { state } : new Type[0];
