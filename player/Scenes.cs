@@ -42,6 +42,15 @@ public static class Scenes
 		{ "BtlUiPlayerStatusWindow.statusEffectIcons", 10 }, { "BtlUiEnemyStatus.statusEffectIcons", 10 }, { "BtlUiBossStatus.statusEffectIcons", 10 },
 		{ "BtlUiEnemyStatus.attackTargetIcons", 4 }, { "BtlUiBossStatus.targetIcons", 4 },
 		{ "BtlUiStatusEffect.upArrows", 2 }, { "BtlUiStatusEffect.downArrows", 2 },
+		// The battle result: a unit's and an accessory's group for each unit slot, with a unit's six stars, its
+		// five status values and their rises (and the sixth value, speed).
+		{ "BattleResultUnitLvUpWindow.unitGroups", 4 }, { "BattleResultAcceLvUpWindow.acceGroups", 4 },
+		{ "BtlResultUnitGroup.stars", 6 }, { "BtlResultUnitGroup.lblValues", 6 }, { "BtlResultUnitGroup.objUpGroups", 6 }, { "BtlResultUnitGroup.lblUpValues", 6 },
+	};
+
+	/// <summary>The component that the objects of a list of GameObjects carry (Type.field → type).</summary>
+	static readonly Dictionary<string, Type> carried = new Dictionary<string, Type> {
+		{ "BattleResultUnitLvUpWindow.unitGroups", typeof(BtlResultUnitGroup) }, { "BattleResultAcceLvUpWindow.acceGroups", typeof(BtlResultAcceGroup) },
 	};
 
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
@@ -83,9 +92,11 @@ public static class Scenes
 			foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				if (lists.TryGetValue(mb.GetType().Name + "." + f.Name, out int n) && f.GetValue(mb) is IList l && l.Count == 0) {
 					Type t = f.FieldType.GetGenericArguments()[0];
+					carried.TryGetValue(mb.GetType().Name + "." + f.Name, out Type on);
 					for (int i = 0; i < n; i++) {
 						GameObject go = Blank(mb, f.Name + i);
-						l.Add(t == typeof(GameObject) ? go : go.GetComponent(t));
+						Component e = go.GetComponent(on ?? t);
+						l.Add(t == typeof(GameObject) ? go : e);
 						FillLists(go.transform);
 					}
 				}
