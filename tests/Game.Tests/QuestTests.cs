@@ -1,0 +1,66 @@
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The quest: home → world map → quest list → battle → result → world, and the retire.</summary>
+public class QuestTests : PlayerTest
+{
+	/// <summary>Home to the first quest's battle, waiting for the first command.</summary>
+	static void EnterFirstQuest()
+	{
+		ReachHome();
+		Engine.Run(150);
+		Tap("MyPageSceneState.OnQuestButton");
+		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
+		Tap("DungeonButton.OnButton");
+		Tap("quest1-1");
+		Tap("WorldSceneState.OnChallengeQuest");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
+	}
+
+	/// <summary>What the server holds for the player (its player/info answer).</summary>
+	JObject ServerPlayer()
+	{
+		using var http = new HttpClient();
+		var body = new StringContent("{\"user_id\":" + GameDataManager.Instance.UserId + "}", Encoding.UTF8, "application/json");
+		return JObject.Parse(http.PostAsync(server.Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	[Fact]
+	public void ClearingTheFirstQuestGivesItsRewardsAndOpensTheNext()
+	{
+		EnterFirstQuest();
+		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
+		Assert.True(Engine.RunUntil(() => Label("lblGetSz") == "150" && Label("lblGetExp") == "30"));
+
+		Tap("BattleResultUserLvUpWindow.OnOkButton");
+		Tap("BattleResultInfoWindow.OnOkButton");
+		Tap("BattleResultUnitLvUpWindow.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-2") != null));
+		Assert.Equal("10150", Label("lblZeny"));
+
+		JObject user = (JObject)ServerPlayer()["user"];
+		Assert.Equal(10150, (int)user["gold"]);
+		Assert.Equal(2, (int)user["level"]);
+		Assert.Equal(30, (int)user["experience"]);
+		Assert.InRange((int)user["current_lp"], 15, 16);
+		Assert.Equal("1\t1\t1\t1\t1\t1", (string)ServerPlayer()["user_quest"]);
+	}
+
+	[Fact]
+	public void RetiringFromTheMenuSpendsTheStaminaAndGivesNothing()
+	{
+		EnterFirstQuest();
+		Tap("BattleUIManager.OnMenuButton");
+		Tap("BtlUiMenuDialog.OnBtnRetire");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-1") != null));
+		Assert.Equal("10000", Label("lblZeny"));
+
+		JObject player = ServerPlayer();
+		Assert.Equal(10000, (int)player["user"]["gold"]);
+		Assert.InRange((int)player["user"]["current_lp"], 15, 16);
+		Assert.Equal("1\t1\t1\t1\t1\t0", (string)player["user_quest"]);
+	}
+}
