@@ -24,10 +24,11 @@ public static class Scenes
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
-		// The battle: four player slots (the party and a friend) and three enemy slots; the scene manager's
-		// PhotonView for the multi and arena RPCs.
+		// The battle: four player slots (the party and a friend) and three enemy slots; the continue dialog
+		// hidden until a defeat; the scene manager's PhotonView for the multi and arena RPCs.
 		{ "Battle", c => {
 			if (c is BattleUnitManager m) { m.playerUnits = Units(m, true, 4); m.enemyUnits = Units(m, false, 3); }
+			if (c is BattleUIManager ui) ui.continueDialog.gameObject.SetActive(false);
 			if (c is BattleSceneManager) c.gameObject.AddComponent<PhotonView>();
 		} },
 	};

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -21,11 +23,11 @@ public class QuestTests : PlayerTest
 	}
 
 	/// <summary>What the server holds for the player (its player/info answer).</summary>
-	JObject ServerPlayer()
+	JObject ServerPlayer(GameServer.Server at = null)
 	{
 		using var http = new HttpClient();
 		var body = new StringContent("{\"user_id\":" + GameDataManager.Instance.UserId + "}", Encoding.UTF8, "application/json");
-		return JObject.Parse(http.PostAsync(server.Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result);
+		return JObject.Parse(http.PostAsync((at ?? server).Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result);
 	}
 
 	[Fact]
@@ -62,5 +64,38 @@ public class QuestTests : PlayerTest
 		Assert.Equal(10000, (int)player["user"]["gold"]);
 		Assert.InRange((int)player["user"]["current_lp"], 15, 16);
 		Assert.Equal("1\t1\t1\t1\t1\t0", (string)player["user_quest"]);
+	}
+
+	[Fact]
+	public void ALostBattleOffersTheContinueAndItsRetireLeavesTheQuestUncleared()
+	{
+		// A server of its own whose first quest holds a foe far above the new party.
+		string data = Path.Combine(dataPath, "data");
+		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		var quests = JObject.Parse(File.ReadAllText(Path.Combine(data, "quests.json")));
+		quests["quests"][0]["waves"] = JArray.Parse("[[{\"unit_id\": 12, \"level\": 40}]]");
+		File.WriteAllText(Path.Combine(data, "quests.json"), quests.ToString());
+		GameServer.Server strong = GameServer.Server.Start(0, data);
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", strong.Url);
+		try {
+			EnterFirstQuest();
+			for (int i = 0; i < 100 && !Shown<BtlContinueDialog>(); i++) Tap("BattleUIManager.OnAttackButton");
+			Assert.True(Engine.RunUntil(Shown<BtlContinueDialog>));
+			Assert.Equal(BattleTypes.ProgressType.GameOver, BattleProgressManager.Instance.Progress);
+			Assert.True(BattleUnitManager.Instance.CheckPlayerGroupDeath());
+
+			// The retire button of the dialog, then its confirmation.
+			BtlContinueDialog dialog = Object.FindObjectOfType<BtlContinueDialog>();
+			dialog.ToRetireConfirmation();
+			dialog.RetireAction();
+			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-1") != null));
+			Assert.Equal("1\t1\t1\t1\t1\t0", (string)ServerPlayer(strong)["user_quest"]);
+		} finally {
+			strong.Stop();
+		}
 	}
 }
