@@ -20,6 +20,8 @@ public static class Scenes
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager), typeof(BattleUIManager), typeof(BattleCameraManager), typeof(BattleSkillManager), typeof(BattleDropItemManager), typeof(BattleLoadManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
+		// The footer's shop: the stone packages and the box extension window.
+		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
@@ -30,6 +32,26 @@ public static class Scenes
 			if (c is BattleUnitManager m) { m.playerUnits = Units(m, true, 4); m.enemyUnits = Units(m, false, 3); }
 			if (c is BattleUIManager ui) ui.continueDialog.gameObject.SetActive(false);
 			if (c is BattleSceneManager) c.gameObject.AddComponent<PhotonView>();
+		} },
+		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
+		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
+		{ "GachaResult", c => {
+			if (!(c is GachaResultSceneState s)) return;
+			var u = s.unitOrigin.GetComponent<GachaResultUnit>();
+			u.stars = StarObjects(u);
+			var w = s.unitInfoWindow.GetComponent<UnitInfoWindow>();
+			w.stars = StarObjects(w);
+			w.longTapEquipSkills = Parts<UIButtonLongTapComponent>(w, "skill", 4);
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			s.unitOrigin.SetActive(false);
+		} },
+		// The shop's box extension buttons open the window for units or accessories; it starts closed, its slider sets the count.
+		{ "Shop", c => {
+			if (!(c is ShopAddFrameWindow w)) return;
+			EventDelegate.Set(w.slider.onChange, w.OnSlider);
+			foreach (ShopAddFrameWindow.Type t in new[] { ShopAddFrameWindow.Type.Unit, ShopAddFrameWindow.Type.Acce })
+				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
+			w.gameObject.SetActive(false);
 		} },
 	};
 
@@ -43,10 +65,10 @@ public static class Scenes
 		{ "BtlUiPlayerStatusWindow.statusEffectIcons", 10 }, { "BtlUiEnemyStatus.statusEffectIcons", 10 }, { "BtlUiBossStatus.statusEffectIcons", 10 },
 		{ "BtlUiEnemyStatus.attackTargetIcons", 4 }, { "BtlUiBossStatus.targetIcons", 4 },
 		{ "BtlUiStatusEffect.upArrows", 2 }, { "BtlUiStatusEffect.downArrows", 2 },
-		// The battle result: a unit's and an accessory's group for each unit slot, with a unit's six stars, its
+		// The battle result: a unit's and an accessory's group for each unit slot, with a unit's five stars, its
 		// five status values and their rises (and the sixth value, speed).
 		{ "BattleResultUnitLvUpWindow.unitGroups", 4 }, { "BattleResultAcceLvUpWindow.acceGroups", 4 },
-		{ "BtlResultUnitGroup.stars", 6 }, { "BtlResultUnitGroup.lblValues", 6 }, { "BtlResultUnitGroup.objUpGroups", 6 }, { "BtlResultUnitGroup.lblUpValues", 6 },
+		{ "BtlResultUnitGroup.stars", 5 }, { "BtlResultUnitGroup.lblValues", 6 }, { "BtlResultUnitGroup.objUpGroups", 6 }, { "BtlResultUnitGroup.lblUpValues", 6 },
 	};
 
 	/// <summary>The component that the objects of a list of GameObjects carry (Type.field → type).</summary>
@@ -102,6 +124,18 @@ public static class Scenes
 					}
 				}
 	}
+
+	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
+	static List<T> Parts<T>(Component under, string name, int count) where T : Component
+	{
+		return Enumerable.Range(1, count).Select(i => {
+			var go = new GameObject(name + i, typeof(T));
+			go.transform.SetParent(under.transform, false);
+			return go.GetComponent<T>();
+		}).ToList();
+	}
+
+	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()
