@@ -97,17 +97,6 @@ public static class Scenes
 		return go;
 	}
 
-	/// <summary>The objects under a root that refer to a component of the root's type refer to the root, not to a blank of their own.</summary>
-	static void PointAtRoot(Component root)
-	{
-		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-			foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (mb != null && f.FieldType == root.GetType() && f.GetValue(mb) is Component blank && blank != root) {
-					f.SetValue(mb, root);
-					UnityEngine.Object.DestroyImmediate(blank.gameObject);
-				}
-	}
-
 	/// <summary>Fills the empty lists of the table on the components of root and below.</summary>
 	static void FillLists(Component root)
 	{
@@ -140,7 +129,7 @@ public static class Scenes
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()
 	{
-		Engine.Inspector = (scene, c) => { if (inspector.TryGetValue(scene, out Action<Component> set)) set(c); PointAtRoot(c); FillLists(c); };
+		Engine.Inspector = (scene, c) => { if (inspector.TryGetValue(scene, out Action<Component> set)) set(c); FillLists(c); };
 		foreach (string name in SceneControl.sceneName) {
 			Type state = typeof(SceneControl).Assembly.GetType(name + "SceneState");
 			Engine.Scenes[name] = special.TryGetValue(name, out Type[] roots) ? roots : state != null ? new[] { state } : new Type[0];

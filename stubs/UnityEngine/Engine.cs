@@ -362,6 +362,11 @@ namespace UnityEngine
 			if (type == typeof(GameObject)) return NewPlaceholder(name, parent, depth);
 			if (typeof(Component).IsAssignableFrom(type)) {
 				if (type.IsAbstract) return null;
+				// A reference of a scene root's type is that root, not a second one that would run the scene again.
+				if (Scenes.TryGetValue(activeScene, out Type[] roots) && Array.IndexOf(roots, type) >= 0) {
+					Component root = Live.Where(g => g.transform.parent == null && !g.isPlaceholder && !g.destroyed).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
+					if (root != null) return root;
+				}
 				GameObject go = NewPlaceholder(name, parent, depth);
 				return type == typeof(Transform) ? go.transform : go.AddComponent(type, c => Wire(c, depth));
 			}

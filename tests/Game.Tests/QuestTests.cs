@@ -31,7 +31,7 @@ public class QuestTests : PlayerTest
 	}
 
 	[Fact]
-	public void ClearingTheFirstQuestGivesItsRewardsAndOpensTheNext()
+	public void ClearingTheFirstQuestGivesItsRewardsAndDropAndOpensTheNext()
 	{
 		EnterFirstQuest();
 		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
@@ -42,13 +42,16 @@ public class QuestTests : PlayerTest
 		Tap("BattleResultUnitLvUpWindow.OnOkButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-2") != null));
 		Assert.Equal("10150", Label("lblZeny"));
+		Assert.Equal(6, GameDataManager.Instance.itemBox.GetItemData(6, 1).count);
 
 		JObject user = (JObject)ServerPlayer()["user"];
 		Assert.Equal(10150, (int)user["gold"]);
 		Assert.Equal(2, (int)user["level"]);
 		Assert.Equal(30, (int)user["experience"]);
 		Assert.InRange((int)user["current_lp"], 15, 16);
-		Assert.Equal("1\t1\t1\t1\t1\t1", (string)ServerPlayer()["user_quest"]);
+		JObject player = ServerPlayer();
+		Assert.Equal("1\t1\t1\t1\t1\t1", (string)player["user_quest"]);
+		Assert.EndsWith(",6,1,6", (string)player["item_box_info"]);
 	}
 
 	[Fact]
