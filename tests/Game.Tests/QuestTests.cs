@@ -44,12 +44,11 @@ public class QuestTests : PlayerTest
 		Assert.Equal("10150", Label("lblZeny"));
 		Assert.Equal(6, GameDataManager.Instance.itemBox.GetItemData(6, 1).count);
 
-		JObject user = (JObject)ServerPlayer()["user"];
+		JObject player = ServerPlayer(), user = (JObject)player["user"];
 		Assert.Equal(10150, (int)user["gold"]);
 		Assert.Equal(2, (int)user["level"]);
 		Assert.Equal(30, (int)user["experience"]);
 		Assert.InRange((int)user["current_lp"], 15, 16);
-		JObject player = ServerPlayer();
 		Assert.Equal("1\t1\t1\t1\t1\t1", (string)player["user_quest"]);
 		Assert.EndsWith(",6,1,6", (string)player["item_box_info"]);
 	}
