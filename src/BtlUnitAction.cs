@@ -13,7 +13,7 @@ public class BtlUnitAction : MonoBehaviour
 	public System.Action actionEndCallback;
 
 	private const float CriticalRatio = 5f;		// 基本クリティカル率(%)
-	private const float CriticalMagni = 1.5f;	// クリティカル倍率
+	private const float CriticalMagni = 2.5f;	// クリティカル倍率 (BtlUnitControl.criticalMagni)
 	private const float GuardMagni = 0.5f;		// 防御時の被ダメージ倍率
 
 	private BtlUnitControl _ctrl;

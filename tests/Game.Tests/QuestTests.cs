@@ -100,4 +100,33 @@ public class QuestTests : PlayerTest
 			strong.Stop();
 		}
 	}
+
+	/// <summary>
+	/// A normal attack of 100 power on no defence deals 100 (±5%); a guard halves it, a weakness of -50
+	/// raises it by half, a critical hit multiplies it by 2.5 (the unit's critical magnification).
+	/// </summary>
+	[Fact]
+	public void ANormalAttackIsHalvedByGuardRaisedByWeaknessAndMultipliedByACritical()
+	{
+		EnterFirstQuest();
+		BtlUnitControl a = BattleUnitManager.Instance.playerUnits[0], t = BattleUnitManager.Instance.enemyUnits[0];
+		int Hit(System.Action<BtlUnitStatusData, BtlUnitStatusData> set)
+		{
+			a.status.UpdateCalcStatus();
+			t.status.UpdateCalcStatus();
+			BtlUnitStatusData ac = a.status.calc, tc = t.status.calc;
+			ac.power = 100; ac.accuracy = 1000; ac.critical = -1000;
+			tc.defense = 0; tc.hp = tc.maxHp = 100000; tc.isGuard = false;
+			set(ac, tc);
+			a.targetCtrl = t;
+			a.actionData = new BtlActionData();
+			a.action.ResultNormalAttack();
+			return a.actionData.dicValueData["0_0"][0].valueHp;
+		}
+		Assert.Equal("アルト", a.unitData.name);
+		Assert.InRange(Hit((x, y) => { }), 95, 105);
+		Assert.InRange(Hit((x, y) => y.isGuard = true), 47, 53);
+		Assert.InRange(Hit((x, y) => y.fireResist = -50), 142, 158);
+		Assert.InRange(Hit((x, y) => x.critical = 1000), 237, 263);
+	}
 }
