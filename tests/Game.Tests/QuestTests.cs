@@ -13,7 +13,7 @@ public class QuestTests : PlayerTest
 	static void EnterFirstQuest()
 	{
 		ReachHome();
-		Engine.Run(150);
+		Engine.Run(30);
 		Tap("MyPageSceneState.OnQuestButton");
 		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
 		Tap("DungeonButton.OnButton");
