@@ -22,6 +22,8 @@ public static class Scenes
 		{ "Story", new[] { typeof(StoryWindow) } },
 		// The footer's shop: the stone packages and the box extension window.
 		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
+		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
+		{ "UnitStrengthening", new[] { typeof(StrengtheningSceneState) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
@@ -53,6 +55,58 @@ public static class Scenes
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
 		} },
+		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
+		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
+		// Contact: a mail button for each subject (0-6); account records: a label for each of the 31 records.
+		{ "MenuContact", c => { if (c is MenuContactSceneState s) LevelButtons(s, "btnContact", 7, s.OnBtnContact); } },
+		{ "Administration", c => { if (c is AdministrationSceneState s) s.lblValues = Parts<UILabel>(s, "lblValue", 31).ToArray(); } },
+		// The menu's transfer-code windows and the title's code input start closed.
+		{ "Menu", c => { if (c is MenuSceneState s) { s.authEntryWindow.gameObject.SetActive(false); s.authShowWindow.gameObject.SetActive(false); } } },
+		{ "Title", c => { if (c is TitleSceneState s) s.authInputWindow.gameObject.SetActive(false); } },
+		// Player info: a rank label for each arena class, five rarity stars, the closed edit dialogs and their buttons.
+		{ "MenuPlayerInfo", c => {
+			if (!(c is MenuPlayerInfoSceneState s)) return;
+			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
+			s.stars = StarObjects(s).ToArray();
+			s.dialogChgName.SetActive(false);
+			s.dialogChgComment.SetActive(false);
+			Button(s.transform, "btnName", s.OpenDialogName);
+			Button(s.transform, "btnComment", s.OpenDialogCommnet);
+			Button(s.dialogChgName.transform, "btnNameOk", s.ChgName);
+			Button(s.dialogChgName.transform, "btnNameClose", s.CloseDialogName);
+			Button(s.dialogChgComment.transform, "btnCommentOk", s.ChgCommnet);
+			Button(s.dialogChgComment.transform, "btnCommentClose", s.CloseDialogCommnet);
+		} },
+		// The notice and mission lists: each grid in its tab's group, with its cell prefab.
+		{ "Information", c => { if (c is InformationSceneState s) { CellPrefab<InformationListItem>(s.grid, s.infoGroup); CellPrefab<InformationListItem>(s.oldGrid, s.oldInfoGroup); CellPrefab<InformationListItem>(s.eventGrid, s.eventInfoGroup); } } },
+		// Friends: the detail window's five rarity stars and four skill slots.
+		{ "FriendList", c => {
+			if (!(c is FriendListSceneState s)) return;
+			var d = s.detailOrigin.GetComponent<FriendDetail>();
+			d.rankStars = StarObjects(d).ToArray();
+			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
+			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
+		} },
+		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
+		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
+		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray(); } } },
+		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) {
+			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
+			s.itemGrid.listItem = Prefab<UnitExpMaterialItemListItem>("itemListItem").gameObject;
+		} } },
+		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
+			s.unitInfo.rareStars = StarObjects(s.unitInfo).ToArray();
+			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
+		} } },
+		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
+		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) { s.beforeRares = StarObjects(s); s.afterRares = StarObjects(s); } } },
+		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 	};
 
 	/// <summary>How many objects the lists of a scene's components hold (Type.field → count), filled where empty.</summary>
@@ -125,6 +179,86 @@ public static class Scenes
 	}
 
 	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
+
+	/// <summary>Buttons 0..count-1: a sprite with its BtnLevelInfo, whose tap calls the handler with it.</summary>
+	static List<UISprite> LevelButtons(Component under, string name, int count, Action<BtnLevelInfo> handler)
+	{
+		return Parts<UISprite>(under, name, count).Select((s, i) => {
+			s.name = name + i;
+			BtnLevelInfo info = s.gameObject.AddComponent<BtnLevelInfo>();
+			info.levelNo = i;
+			s.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => handler(info)));
+			return s;
+		}).ToList();
+	}
+
+	/// <summary>A button under a scene object whose tap calls the handler.</summary>
+	static void Button(Transform under, string name, EventDelegate.Callback call)
+	{
+		var go = new GameObject(name, typeof(UIButton));
+		go.transform.SetParent(under, false);
+		go.GetComponent<UIButton>().onClick.Add(new EventDelegate(call));
+	}
+
+	/// <summary>A grid placed in its group, and the cell component on its (hidden) cell prefab, whose tap is the cell's OnButton.</summary>
+	static void CellPrefab<T>(FreeScrollGrid grid, GameObject group) where T : FreeScrollViewCell
+	{
+		grid.transform.SetParent(group.transform, false);
+		T cell = grid.listItem.GetComponent<T>();
+		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, "OnButton"));
+		grid.listItem.SetActive(false);
+	}
+
+	/// <summary>
+	/// A unit list's prefabs: the cell (a star for each rarity, its tap the cell's OnButton), the unit info window (four skill
+	/// slots, the stars, three forms in the evolution tree), the sort dialog (a button for each sort
+	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
+	/// </summary>
+	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
+	{
+		grid.listItem = Prefab<UnitListItem>("unitListItem", c => {
+			c.imgRankStars = StarObjects(c).ToArray();
+			c.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(c, "OnButton"));
+		}).gameObject;
+		infoWindow = Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
+			w.stars = StarObjects(w);
+			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
+			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
+			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+		}).gameObject;
+		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
+		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
+			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
+			d.imgElements = Numbered(Slots<UISprite>(d, "imgElement", 6));
+		}).gameObject;
+	}
+
+	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>
+	static T[] Numbered<T>(T[] buttons) where T : UnityEngine.Object
+	{
+		for (int i = 0; i < buttons.Length; i++) ((buttons[i] as GameObject) ?? ((Component)(object)buttons[i]).gameObject).GetComponent<BtnLevelInfo>().levelNo = i;
+		return buttons;
+	}
+
+	/// <summary>A prefab asset with its component T, set up the first time it is loaded.</summary>
+	static T Prefab<T>(string name, Action<T> setup = null) where T : Component
+	{
+		GameObject go = Resources.Load<GameObject>(name);
+		T c = go.GetComponents<T>().FirstOrDefault();
+		if (c == null) { c = go.GetComponent<T>(); setup?.Invoke(c); }
+		return c;
+	}
+
+	/// <summary>Objects placed under a component, as its prefab holds them (a GameObject or a component of each).</summary>
+	static T[] Slots<T>(Component owner, string name, int count) where T : UnityEngine.Object
+	{
+		return Enumerable.Range(0, count).Select(i => {
+			var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), owner.transform);
+			go.name = name + i;
+			return (T)(typeof(T) == typeof(GameObject) ? go : (UnityEngine.Object)go.GetComponent(typeof(T)));
+		}).ToArray();
+	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()

@@ -73,14 +73,22 @@ namespace GameServer
 		{
 			JObject u = Unit(I(req, "target_unit_id"));
 			if (u == null) return Error(404, "no such unit");
+			float trust = F(u, "current_trust_cost");
+			int group = I(Row("MasterUnit", "unit_id", I(u, "unit_id")), "group_id");
 			foreach (JToken m in List(req, "material_items")) {
-				if (I(m, "item_type") == UnitMaterialType) RemoveUnit(I(m, "unique_item_id"));
-				else UseItem(I(m, "unique_item_id"));
+				JObject mat = Unit(I(m, "unique_item_id"));
+				if (I(m, "item_type") != UnitMaterialType) UseItem(I(m, "unique_item_id"));
+				else if (mat != null) {
+					// A material of the base's group below 100 adds its trust and 5, as StrengtheningUnitInfo shows.
+					if (I(Row("MasterUnit", "unit_id", I(mat, "unit_id")), "group_id") == group && F(mat, "current_trust_cost") < 100) trust += F(mat, "current_trust_cost") + 5;
+					RemoveUnit(I(m, "unique_item_id"));
+				}
 			}
 			PruneItems();
 			AddGold(-I(req, "need_price"));
 			JObject mu = Row("MasterUnit", "unit_id", I(u, "unit_id"));
 			var log = GainExp(u, I(req, "give_exp"), F(mu, "job_mod"), Math.Max(1, I(mu, "max_level")));
+			u["current_trust_cost"] = log["to_trust_per"] = Math.Min(100f, trust);
 			log["unique_unit_id"] = u["unique_id"];
 			log["unit_id"] = u["unit_id"];
 			log["remain_required_by_next_unit_level"] = log["remain"];
@@ -171,7 +179,11 @@ namespace GameServer
 			u["level"] = 1;
 			u["experience"] = 0;
 			u["update_time"] = Now();
-			return new JObject { ["status"] = 0, ["unit"] = new JObject {
+			// The new form joins the unit guide (type 1, id, taken), as UserGuideData reads it.
+			string guide = "1\t" + evoId + "\t1";
+			var guides = S(Info, "unit_guide").Split('\u0001', StringSplitOptions.RemoveEmptyEntries).ToList();
+			if (!guides.Contains(guide)) Info["unit_guide"] = string.Join("\u0001", guides.Append(guide));
+			return new JObject { ["status"] = 0, ["unit_guide"] = guide, ["unit"] = new JObject {
 				["user_id"] = UserId, ["id"] = u["unique_id"], ["unit_id"] = evoId, ["unique_id"] = u["unique_id"], ["level"] = 1, ["experience"] = 0,
 				["current_trust_cost"] = u["current_trust_cost"], ["lock_flag"] = u["unit_lock_flag"], ["create_time"] = u["create_time"], ["update_time"] = u["update_time"] } };
 		}

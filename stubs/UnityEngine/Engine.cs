@@ -362,11 +362,9 @@ namespace UnityEngine
 			if (type == typeof(GameObject)) return NewPlaceholder(name, parent, depth);
 			if (typeof(Component).IsAssignableFrom(type)) {
 				if (type.IsAbstract) return null;
-				// A reference of a scene root's type is that root, not a second one that would run the scene again.
-				if (Scenes.TryGetValue(activeScene, out Type[] roots) && Array.IndexOf(roots, type) >= 0) {
-					Component root = Live.Where(g => g.transform.parent == null && !g.isPlaceholder && !g.destroyed).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
-					if (root != null) return root;
-				}
+				// A reference to one of the scene's own root components (its controller) is that root, not a copy.
+				if (Scenes.TryGetValue(activeScene, out Type[] roots) && Array.IndexOf(roots, type) >= 0
+					&& Live.FirstOrDefault(g => g.transform.parent == null && !g.isPlaceholder && g.name == type.Name)?.GetComponent(type) is Component root) return root;
 				GameObject go = NewPlaceholder(name, parent, depth);
 				return type == typeof(Transform) ? go.transform : go.AddComponent(type, c => Wire(c, depth));
 			}
@@ -383,7 +381,7 @@ namespace UnityEngine
 
 		static bool IsReference(Type t) { return t == typeof(GameObject) || typeof(Object).IsAssignableFrom(t); }
 
-		internal static GameObject NewPlaceholder(string name, Transform parent, int depth)
+		static GameObject NewPlaceholder(string name, Transform parent, int depth)
 		{
 			var go = new GameObject(name) { isPlaceholder = true, placeholderDepth = depth };
 			go.transform.SetParent(parent, false);
