@@ -35,6 +35,16 @@ public static class Scenes
 			if (c is BattleUIManager ui) ui.continueDialog.gameObject.SetActive(false);
 			if (c is BattleSceneManager) c.gameObject.AddComponent<PhotonView>();
 		} },
+		// The quest list's formation window: five parties (and a mark for each) of four members (the party
+		// and a friend), a slot for each of the four battle items.
+		{ "World", c => {
+			if (c is WorldSceneState w) w.questWindowOrigin = Prefab<QuestList>("QuestList", q => q.formationWindowOrigin = Prefab<FormationWindow>("FormationWindow", f => {
+				f.partys = Slots<PartyGroup>(f, "party", 5);
+				foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
+				f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
+				f.setupItemWindow.itemEquips = Slots<ItemEquipInfo>(f.setupItemWindow, "itemEquip", 4);
+			}).gameObject).gameObject;
+		} },
 		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
 		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
 		{ "GachaResult", c => {

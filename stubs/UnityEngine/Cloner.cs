@@ -25,8 +25,7 @@ namespace UnityEngine
 		{
 			var map = new Dictionary<Object, Object>();
 			var pairs = new List<(Component from, Component to)>();
-			// A copy of a blank prefab is wired as deep as a prefab loaded from a bundle (depth 1), wherever its reference sat.
-			GameObject copy = Shell(original, map, pairs, original.isPlaceholder ? original.placeholderDepth - 1 : 0);
+			GameObject copy = Shell(original, map, pairs);
 			copy.name = original.name + "(Clone)";
 			if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
 			foreach (var p in pairs) CopyFields(p.from, p.to, map, p.from.GetType().Assembly == typeof(Cloner).Assembly);
@@ -37,9 +36,9 @@ namespace UnityEngine
 			return copy;
 		}
 
-		static GameObject Shell(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs, int shift)
+		static GameObject Shell(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
 		{
-			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, isPlaceholder = src.isPlaceholder, placeholderDepth = Math.Max(1, src.placeholderDepth - shift) };
+			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, isPlaceholder = src.isPlaceholder, placeholderDepth = src.placeholderDepth };
 			go.SetActive(false);
 			map[src] = go;
 			map[src.transform] = go.transform;
@@ -56,7 +55,7 @@ namespace UnityEngine
 				pairs.Add((c, n));
 			}
 			foreach (Transform child in src.transform.children) {
-				GameObject cc = Shell(child.gameObject, map, pairs, shift);
+				GameObject cc = Shell(child.gameObject, map, pairs);
 				cc.transform.SetParent(go.transform, false);
 				cc.SetActiveSilently(child.gameObject.activeSelf);
 			}

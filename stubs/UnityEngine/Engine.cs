@@ -381,7 +381,7 @@ namespace UnityEngine
 
 		static bool IsReference(Type t) { return t == typeof(GameObject) || typeof(Object).IsAssignableFrom(t); }
 
-		static GameObject NewPlaceholder(string name, Transform parent, int depth)
+		internal static GameObject NewPlaceholder(string name, Transform parent, int depth)
 		{
 			var go = new GameObject(name) { isPlaceholder = true, placeholderDepth = depth };
 			go.transform.SetParent(parent, false);
