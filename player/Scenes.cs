@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -28,17 +26,42 @@ public static class Scenes
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
-		// The battle: four player slots (the party and a friend) and three enemy slots; the continue dialog
-		// hidden until a defeat; the scene manager's PhotonView for the multi and arena RPCs.
+		// The battle: four player slots (the party and a friend) and three enemy slots, a status for each (ten
+		// status effect icons with their up and down arrows, a target mark for each player slot); the continue
+		// dialog hidden until a defeat; the scene manager's PhotonView for the multi and arena RPCs.
 		{ "Battle", c => {
 			if (c is BattleUnitManager m) { m.playerUnits = Units(m, true, 4); m.enemyUnits = Units(m, false, 3); }
-			if (c is BattleUIManager ui) ui.continueDialog.gameObject.SetActive(false);
 			if (c is BattleSceneManager) c.gameObject.AddComponent<PhotonView>();
+			if (!(c is BattleUIManager ui)) return;
+			ui.continueDialog.gameObject.SetActive(false);
+			ui.playerWindows = Slots<BtlUiPlayerStatusWindow>(ui, "playerWindow", 4).ToList();
+			foreach (BtlUiPlayerStatusWindow w in ui.playerWindows) w.statusEffectIcons = EffectIcons(w);
+			ui.enemyStatus = Slots<BtlUiEnemyStatus>(ui, "enemyStatus", 3).ToList();
+			foreach (BtlUiEnemyStatus e in ui.enemyStatus) { e.statusEffectIcons = EffectIcons(e); e.attackTargetIcons = Slots<BtlUiAttackTargetIcon>(e, "targetIcon", 4).ToList(); }
+			ui.bossStatus.statusEffectIcons = EffectIcons(ui.bossStatus);
+			ui.bossStatus.targetIcons = Slots<BtlUiAttackTargetIcon>(ui.bossStatus, "targetIcon", 4).ToList();
 		} },
-		// The quest list's formation window: five parties (and a mark for each) of four members (the party
-		// and a friend), a slot for each of the four battle items.
+		// The battle result: a unit's group (five stars, six status values and their rises) and an accessory's
+		// group for each unit slot.
+		{ "BattleResult", c => {
+			if (!(c is BattleResultSceneState s)) return;
+			s.unitLvUpWindow.unitGroups = Slots<BtlResultUnitGroup>(s.unitLvUpWindow, "unitGroup", 4).Select(g => {
+				g.stars = StarObjects(g);
+				g.lblValues = Slots<UILabel>(g, "lblValue", 6).ToList();
+				g.objUpGroups = Slots<GameObject>(g, "objUpGroup", 6).ToList();
+				g.lblUpValues = Slots<UILabel>(g, "lblUpValue", 6).ToList();
+				return g.gameObject;
+			}).ToList();
+			s.acceLvUpWindow.acceGroups = Slots<BtlResultAcceGroup>(s.acceLvUpWindow, "acceGroup", 4).Select(g => g.gameObject).ToList();
+		} },
+		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's formation
+		// window: five parties (and a mark for each) of four members (the party and a friend), a slot for each
+		// of the four battle items.
 		{ "World", c => {
-			if (c is WorldSceneState w) w.questWindowOrigin = Prefab<QuestList>("QuestList", q => q.formationWindowOrigin = Prefab<FormationWindow>("FormationWindow", f => {
+			if (!(c is WorldSceneState w)) return;
+			w.worldDungeons = Slots<WorldDungeon>(w, "WorldDungeon", 5).ToList();
+			w.ageEraList = Slots<GameObject>(w, "ageEra", 5).ToList();
+			w.questWindowOrigin = Prefab<QuestList>("QuestList", q => q.formationWindowOrigin = Prefab<FormationWindow>("FormationWindow", f => {
 				f.partys = Slots<PartyGroup>(f, "party", 5);
 				foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
 				f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
@@ -119,63 +142,25 @@ public static class Scenes
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 	};
 
-	/// <summary>How many objects the lists of a scene's components hold (Type.field → count), filled where empty.</summary>
-	static readonly Dictionary<string, int> lists = new Dictionary<string, int> {
-		// The world map: a dungeon layer and an era mark for each of the five ages.
-		{ "WorldSceneState.worldDungeons", 5 }, { "WorldSceneState.ageEraList", 5 },
-		// The battle HUD: a status window for each unit slot; ten status effect icons and a target mark for
-		// each player slot on every status; an up and a down arrow on every status effect icon.
-		{ "BattleUIManager.playerWindows", 4 }, { "BattleUIManager.enemyStatus", 3 },
-		{ "BtlUiPlayerStatusWindow.statusEffectIcons", 10 }, { "BtlUiEnemyStatus.statusEffectIcons", 10 }, { "BtlUiBossStatus.statusEffectIcons", 10 },
-		{ "BtlUiEnemyStatus.attackTargetIcons", 4 }, { "BtlUiBossStatus.targetIcons", 4 },
-		{ "BtlUiStatusEffect.upArrows", 2 }, { "BtlUiStatusEffect.downArrows", 2 },
-		// The battle result: a unit's and an accessory's group for each unit slot, with a unit's five stars, its
-		// five status values and their rises (and the sixth value, speed).
-		{ "BattleResultUnitLvUpWindow.unitGroups", 4 }, { "BattleResultAcceLvUpWindow.acceGroups", 4 },
-		{ "BtlResultUnitGroup.stars", 5 }, { "BtlResultUnitGroup.lblValues", 6 }, { "BtlResultUnitGroup.objUpGroups", 6 }, { "BtlResultUnitGroup.lblUpValues", 6 },
-	};
-
-	/// <summary>The component that the objects of a list of GameObjects carry (Type.field → type).</summary>
-	static readonly Dictionary<string, Type> carried = new Dictionary<string, Type> {
-		{ "BattleResultUnitLvUpWindow.unitGroups", typeof(BtlResultUnitGroup) }, { "BattleResultAcceLvUpWindow.acceGroups", typeof(BtlResultAcceGroup) },
-	};
-
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
 	{
-		var units = new List<BtlUnitControl>();
+		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "playerUnit" : "enemyUnit", count).ToList();
 		for (int i = 0; i < count; i++) {
-			BtlUnitControl u = Blank(root, (isPlayer ? "PlayerUnit" : "EnemyUnit") + i).GetComponent<BtlUnitControl>();
-			u.isPlayer = isPlayer;
-			u.groupType = isPlayer ? BattleTypes.GroupType.Player : BattleTypes.GroupType.Enemy;
-			u.index = i;
-			units.Add(u);
+			units[i].isPlayer = isPlayer;
+			units[i].groupType = isPlayer ? BattleTypes.GroupType.Player : BattleTypes.GroupType.Enemy;
+			units[i].index = i;
 		}
 		return units;
 	}
 
-	/// <summary>A blank prefab placed in the scene under a component.</summary>
-	static GameObject Blank(Component parent, string name)
+	/// <summary>Ten status effect icons, each with an up and a down arrow for the two strengths.</summary>
+	static List<BtlUiStatusEffect> EffectIcons(Component owner)
 	{
-		GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), parent.transform);
-		go.name = name;
-		return go;
-	}
-
-	/// <summary>Fills the empty lists of the table on the components of root and below.</summary>
-	static void FillLists(Component root)
-	{
-		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-			foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (lists.TryGetValue(mb.GetType().Name + "." + f.Name, out int n) && f.GetValue(mb) is IList l && l.Count == 0) {
-					Type t = f.FieldType.GetGenericArguments()[0];
-					carried.TryGetValue(mb.GetType().Name + "." + f.Name, out Type on);
-					for (int i = 0; i < n; i++) {
-						GameObject go = Blank(mb, f.Name + i);
-						Component e = go.GetComponent(on ?? t);
-						l.Add(t == typeof(GameObject) ? go : e);
-						FillLists(go.transform);
-					}
-				}
+		return Slots<BtlUiStatusEffect>(owner, "statusEffectIcon", 10).Select(i => {
+			i.upArrows = Slots<GameObject>(i, "upArrow", 2).ToList();
+			i.downArrows = Slots<GameObject>(i, "downArrow", 2).ToList();
+			return i;
+		}).ToList();
 	}
 
 	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
@@ -273,7 +258,7 @@ public static class Scenes
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
 	public static void Register()
 	{
-		Engine.Inspector = (scene, c) => { if (inspector.TryGetValue(scene, out Action<Component> set)) set(c); FillLists(c); };
+		Engine.Inspector = (scene, c) => { if (inspector.TryGetValue(scene, out Action<Component> set)) set(c); };
 		foreach (string name in SceneControl.sceneName) {
 			Type state = typeof(SceneControl).Assembly.GetType(name + "SceneState");
 			Engine.Scenes[name] = special.TryGetValue(name, out Type[] roots) ? roots : state != null ? new[] { state } : new Type[0];
