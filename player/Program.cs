@@ -66,15 +66,17 @@ public static class Program
 		return true;
 	}
 
-	/// <summary>Taps an active object by name (its OnClick), else calls a handler of the screen.</summary>
+	/// <summary>Taps an active object by name (its OnClick), else calls a handler (a public method) of the screen.</summary>
 	public static string Tap(string name)
 	{
 		GameObject go = Live().FirstOrDefault(g => g.name == name && g.GetComponents<MonoBehaviour>().Length > 0);
 		if (go != null) { go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return "tapped " + name; }
 		string[] parts = name.Split('.');
-		foreach (MonoBehaviour mb in Handlers().Reverse()) {
+		Assembly game = typeof(SceneControl).Assembly;
+		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(x => x.GetType().Assembly == game).Reverse()) {
 			if (parts.Length == 2 && mb.GetType().Name != parts[0]) continue;
-			MethodInfo m = HandlerMethods(mb).FirstOrDefault(x => x.Name == parts[parts.Length - 1]);
+			MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.FirstOrDefault(x => x.Name == parts[parts.Length - 1] && x.GetParameters().Length == 0 && x.DeclaringType.Assembly == mb.GetType().Assembly);
 			if (m == null) continue;
 			m.Invoke(mb, null);
 			return "tapped " + mb.GetType().Name + "." + m.Name;

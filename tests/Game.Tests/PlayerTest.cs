@@ -56,5 +56,6 @@ public abstract class PlayerTest : GameTest
 		EnterName(name);
 		Tap("Dialog.OnOkButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == name));
+		Engine.Run(30);
 	}
 }
