@@ -1,0 +1,131 @@
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The quest: home → world map → quest list → battle → result → world, and the retire.</summary>
+public class QuestTests : PlayerTest
+{
+	/// <summary>Home to the first quest's battle, waiting for the first command.</summary>
+	static void EnterFirstQuest()
+	{
+		ReachHome();
+		Engine.Run(30);
+		Tap("MyPageSceneState.OnQuestButton");
+		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
+		Tap("DungeonButton.OnButton");
+		Tap("quest1-1");
+		Tap("WorldSceneState.OnChallengeQuest");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
+	}
+
+	/// <summary>What the server holds for the player (its player/info answer).</summary>
+	JObject ServerPlayer(GameServer.Server at = null)
+	{
+		using var http = new HttpClient();
+		var body = new StringContent("{\"user_id\":" + GameDataManager.Instance.UserId + "}", Encoding.UTF8, "application/json");
+		return JObject.Parse(http.PostAsync((at ?? server).Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	[Fact]
+	public void ClearingTheFirstQuestGivesItsRewardsAndDropAndOpensTheNext()
+	{
+		EnterFirstQuest();
+		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
+		Assert.True(Engine.RunUntil(() => Label("lblGetSz") == "150" && Label("lblGetExp") == "30"));
+
+		Tap("BattleResultUserLvUpWindow.OnOkButton");
+		Tap("BattleResultInfoWindow.OnOkButton");
+		Tap("BattleResultUnitLvUpWindow.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-2") != null));
+		Assert.Equal("10150", Label("lblZeny"));
+		Assert.Equal(6, GameDataManager.Instance.itemBox.GetItemData(6, 1).count);
+
+		JObject player = ServerPlayer(), user = (JObject)player["user"];
+		Assert.Equal(10150, (int)user["gold"]);
+		Assert.Equal(2, (int)user["level"]);
+		Assert.Equal(30, (int)user["experience"]);
+		Assert.InRange((int)user["current_lp"], 15, 16);
+		Assert.Equal("1\t1\t1\t1\t1\t1", (string)player["user_quest"]);
+		Assert.EndsWith(",6,1,6", (string)player["item_box_info"]);
+	}
+
+	[Fact]
+	public void RetiringFromTheMenuSpendsTheStaminaAndGivesNothing()
+	{
+		EnterFirstQuest();
+		Tap("BattleUIManager.OnMenuButton");
+		Tap("BtlUiMenuDialog.OnBtnRetire");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-1") != null));
+		Assert.Equal("10000", Label("lblZeny"));
+
+		JObject player = ServerPlayer();
+		Assert.Equal(10000, (int)player["user"]["gold"]);
+		Assert.InRange((int)player["user"]["current_lp"], 15, 16);
+		Assert.Equal("1\t1\t1\t1\t1\t0", (string)player["user_quest"]);
+	}
+
+	[Fact]
+	public void ALostBattleOffersTheContinueAndItsRetireLeavesTheQuestUncleared()
+	{
+		// A server of its own whose first quest holds a foe far above the new party.
+		string data = Path.Combine(dataPath, "data");
+		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		var quests = JObject.Parse(File.ReadAllText(Path.Combine(data, "quests.json")));
+		quests["quests"][0]["waves"] = JArray.Parse("[[{\"unit_id\": 12, \"level\": 40}]]");
+		File.WriteAllText(Path.Combine(data, "quests.json"), quests.ToString());
+		GameServer.Server strong = GameServer.Server.Start(0, data);
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", strong.Url);
+		try {
+			EnterFirstQuest();
+			for (int i = 0; i < 100 && !Shown<BtlContinueDialog>(); i++) Tap("BattleUIManager.OnAttackButton");
+			Assert.True(Engine.RunUntil(Shown<BtlContinueDialog>));
+			Assert.Equal(BattleTypes.ProgressType.GameOver, BattleProgressManager.Instance.Progress);
+			Assert.True(BattleUnitManager.Instance.CheckPlayerGroupDeath());
+
+			// The retire button of the dialog, then its confirmation.
+			BtlContinueDialog dialog = Object.FindObjectOfType<BtlContinueDialog>();
+			dialog.ToRetireConfirmation();
+			dialog.RetireAction();
+			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-1") != null));
+			Assert.Equal("1\t1\t1\t1\t1\t0", (string)ServerPlayer(strong)["user_quest"]);
+		} finally {
+			strong.Stop();
+		}
+	}
+
+	/// <summary>
+	/// A normal attack of 100 power on no defence deals 100 (±5%); a guard halves it, a weakness of -50
+	/// raises it by half, a critical hit multiplies it by 2.5 (the unit's critical magnification).
+	/// </summary>
+	[Fact]
+	public void ANormalAttackIsHalvedByGuardRaisedByWeaknessAndMultipliedByACritical()
+	{
+		EnterFirstQuest();
+		BtlUnitControl a = BattleUnitManager.Instance.playerUnits[0], t = BattleUnitManager.Instance.enemyUnits[0];
+		int Hit(System.Action<BtlUnitStatusData, BtlUnitStatusData> set)
+		{
+			a.status.UpdateCalcStatus();
+			t.status.UpdateCalcStatus();
+			BtlUnitStatusData ac = a.status.calc, tc = t.status.calc;
+			ac.power = 100; ac.accuracy = 1000; ac.critical = -1000;
+			tc.defense = 0; tc.hp = tc.maxHp = 100000; tc.isGuard = false;
+			set(ac, tc);
+			a.targetCtrl = t;
+			a.actionData = new BtlActionData();
+			a.action.ResultNormalAttack();
+			return a.actionData.dicValueData["0_0"][0].valueHp;
+		}
+		Assert.Equal("アルト", a.unitData.name);
+		Assert.InRange(Hit((x, y) => { }), 95, 105);
+		Assert.InRange(Hit((x, y) => y.isGuard = true), 47, 53);
+		Assert.InRange(Hit((x, y) => y.fireResist = -50), 142, 158);
+		Assert.InRange(Hit((x, y) => x.critical = 1000), 237, 263);
+	}
+}
