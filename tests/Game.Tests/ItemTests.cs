@@ -7,9 +7,10 @@ using Xunit;
 
 /// <summary>
 /// The item menu's jobs: battle-item slots, the item and material lists and their sale, crafting,
-/// and the accessories (strengthening, evolution, sale, lock). The seed player holds battle items
-/// 1 (x5) and 2 (x4), herbs x5 and holy water x2, whetstones x3, evolution shards x2, exp books x10,
-/// ring 4 (equipped), ring 30, bracelet 31 (level 10, its cap) and bracelet 32 (locked).
+/// and the accessories (strengthening, evolution, sale, lock, equipping, skill board). The seed
+/// player holds battle items 1 (x5) and 2 (x4), herbs x5 and holy water x2, whetstones x3 and a
+/// large one, evolution shards x2, exp crystals x10, records 1 (x3) and 2, ring 4 (equipped),
+/// ring 30, bracelet 31 (level 10, its cap) and bracelet 32 (locked).
 /// </summary>
 public class ItemTests : PlayerTest
 {
@@ -318,7 +319,7 @@ public class ItemTests : PlayerTest
 			TapCell<ItemListItem>(c => c.itemType == type && c.itemId == (type == 6 ? 2 : 1), c => c.OnButton());
 			Tap("ItemSaleDetailWindow.OnOkButton");
 		}
-		// 4 x 30 for the battle items, 10 x 50 for the books; a 3-star item asks again.
+		// 4 x 30 for the battle items, 10 x 50 for the crystals; a 3-star item asks again.
 		Assert.Equal("620", Label("lblTotalZeny"));
 		Tap("ItemSaleSceneState.OnSaleButton");
 		Assert.Equal("星3以上のアイテムが\n選択されています。\n売却してもよろしいですか?", Label("lblMessage"));
