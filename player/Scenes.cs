@@ -179,6 +179,8 @@ public static class Scenes
 				foreach (Sphere b in s.spheres.Where(b => b != a))
 					UnityEngine.Object.Instantiate(Resources.Load<GameObject>("lineEletric"), a.linkLineParent).name = "lineEletric" + a.name.Substring(7) + "_" + b.name.Substring(7);
 			SphereLearnWindow w = s.learnWindow;
+			w.anim = w.GetComponent<Animator>();
+			w.anim.runtimeAnimatorController = Opening("OpenEnd");
 			w.needItem = Grow(w.needItem, 5);
 			w.imgItem = Grow(w.imgItem, 5);
 			w.lblNeedCnt = Grow(w.lblNeedCnt, 5);
@@ -285,6 +287,17 @@ public static class Scenes
 	}
 
 	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
+	/// <summary>A window's animator controller: the Open parameter plays the open clip, which ends with the event.</summary>
+	static RuntimeAnimatorController Opening(string endEvent)
+	{
+		var open = new AnimationClip { name = "Open" };
+		open.AddEvent(new AnimationEvent { functionName = endEvent, time = open.length });
+		var controller = new RuntimeAnimatorController();
+		controller.clips.Add(open);
+		controller.transitions["Open"] = "Open";
+		return controller;
+	}
+
 	static T[] Grow<T>(T[] a, int n) where T : UnityEngine.Object
 	{
 		var grown = new T[n];

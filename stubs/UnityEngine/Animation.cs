@@ -118,16 +118,19 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>The controller asset: its clips, and the state that a bool or trigger parameter enters when set.</summary>
 	public class RuntimeAnimatorController : Object
 	{
-		internal readonly List<AnimationClip> clips = new List<AnimationClip>();
+		public readonly List<AnimationClip> clips = new List<AnimationClip>();
+		public readonly Dictionary<string, string> transitions = new Dictionary<string, string>();
 		public AnimationClip[] animationClips { get { return clips.ToArray(); } }
 	}
 
 	/// <summary>
 	/// Holds its parameters and current state. A state plays the controller's clip of the same name (the
 	/// blank controller has one clip, "Default", the state entered when the Animator starts), sending
-	/// the clip's events as it passes them. No state machine: states change only by Play/CrossFade.
+	/// the clip's events as it passes them. States change by Play/CrossFade, and by a parameter that the
+	/// controller's transitions name.
 	/// </summary>
 	public class Animator : Behaviour, IFrameTicker
 	{
@@ -168,8 +171,12 @@ namespace UnityEngine
 		}
 		public void CrossFadeInFixedTime(string stateName, float transitionDuration) { Play(stateName); }
 
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public void SetTrigger(string name) { SetBool(name, true); }
+		public void SetBool(string name, bool value)
+		{
+			parameters[name] = value;
+			if (value && runtimeAnimatorController.transitions.TryGetValue(name, out string to)) Play(to);
+		}
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 

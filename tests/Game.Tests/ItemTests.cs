@@ -247,8 +247,7 @@ public class ItemTests : PlayerTest
 		Assert.True(string.IsNullOrEmpty(Label("lblTitle")));
 		TapCell<Sphere>(x => x.name == "Sphere_2", x => x.OnButton());
 		Assert.Equal("x3", Label("lblNeedCnt0"));
-		// The window's open animation ends (the event the animator would send).
-		UnityEngine.Object.FindObjectOfType<SphereLearnWindow>().OpenEnd();
+		Engine.Run(30);
 		Tap("SphereLearnWindow.OnLearnButton");
 		Assert.Equal("2個の能力を習得します", Label("lblLearnDesc"));
 		Tap("SphereLearnResultWindow.OnLearn");
