@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -12,7 +13,8 @@ public static class Scenes
 	static readonly Dictionary<string, Type[]> special = new Dictionary<string, Type[]> {
 		// The first scene holds the objects that live for the whole run.
 		{ "SplashScene", new[] { typeof(SmartBeat.SmartBeatBehaviour), typeof(UrlReceiver), typeof(SchemeController), typeof(OuterFrame), typeof(GameDataManager), typeof(TutorialManager) } },
-		{ "ArenaTop", new[] { typeof(ArenaTopController) } },
+		// The arena's scene state, with its top controller under it.
+		{ "ArenaTop", new[] { typeof(ArenaSceneState) } },
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
@@ -44,6 +46,21 @@ public static class Scenes
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
 		} },
+		// The home screen's state object, found by its name when a BP comes back.
+		{ "MyPage", c => { if (c is MyPageSceneState) c.name = "SceneState"; } },
+		// The arena: five parties and their index marks, five BP icons, a rank label for each of the five
+		// classes; the BP refill window and the matching view start hidden.
+		{ "ArenaTop", c => {
+			if (!(c is ArenaSceneState s)) return;
+			s.name = "SceneState";
+			s.partys = Grow(s.partys, "partys", 5);
+			s.imgIndex = Grow(s.imgIndex, "imgIndex", 5);
+			s.bpIcons = Grow(s.bpIcons, "bpIcons", 5);
+			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
+			s.recoveryBpWindow.gameObject.SetActive(false);
+			foreach (string f in new[] { "MatchingSceneView", "MatchingSceneLabel", "MatchingCancelBtn" })
+				((GameObject)typeof(ArenaTopController).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s.atc)).SetActive(false);
+		} },
 	};
 
 	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
@@ -54,6 +71,19 @@ public static class Scenes
 			go.transform.SetParent(under.transform, false);
 			return go.GetComponent<T>();
 		}).ToList();
+	}
+
+	/// <summary>An array of placeholders grown to count by copies of its first (field3, field4, ...).</summary>
+	static T[] Grow<T>(T[] items, string field, int count) where T : UnityEngine.Object
+	{
+		var list = items.ToList();
+		Transform parent = (items[0] as Component)?.transform.parent ?? (items[0] as GameObject)?.transform.parent;
+		while (list.Count < count) {
+			T copy = UnityEngine.Object.Instantiate(items[0], parent);
+			copy.name = field + list.Count;
+			list.Add(copy);
+		}
+		return list.ToArray();
 	}
 
 	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }

@@ -29,7 +29,13 @@ namespace GameServer
 			api["pvp/top"] = req => new JObject { ["status"] = 0, ["my_ranking"] = MyRanking(), ["my_around_ranking"] = MyRanking(), ["friend_ranking"] = "",
 				["top_ranking"] = MyRanking(), ["class_ranking"] = MyRanking(), ["arena_status"] = ArenaStatus(),
 				["arena_received_class_reward"] = S(Info, "arena_received_class_reward") };
-			api["pvp/start"] = req => { User["current_bp"] = Math.Max(0, I(User, "current_bp") - 1); return Ok(); };
+			// A match spends a BP; the refill counts from the first BP below the cap.
+			api["pvp/start"] = req => {
+				RefillBp();
+				if (I(User, "current_bp") >= I(User, "max_bp")) state["bp_at"] = Now();
+				User["current_bp"] = Math.Max(0, I(User, "current_bp") - 1);
+				return Ok();
+			};
 			api["pvp/result"] = ArenaResult;
 			api["pvp/retire"] = req => Ok();
 
@@ -239,7 +245,7 @@ namespace GameServer
 			JToken leader = List(Info, "edit_group").FirstOrDefault(g => I(g, "edit_type") == 2 && I(g, "group_id") == Math.Max(1, I(state, "main_party_2")) && I(g, "no") == 1);
 			int unitId = I(Unit(I(leader, "unique_unit_id")), "unit_id");
 			return string.Join("\u0001", UserId, 1, S(User, "nickname"), I(User, "level"), unitId, I(Row("MasterUnit", "unit_id", unitId), "rarity"),
-				I(User, "arena_point"), Math.Max(1, I(User, "arena_class")));
+				I(User, "arena_point"), ArenaClass());
 		}
 
 		/// <summary>
@@ -253,7 +259,7 @@ namespace GameServer
 			JToken mine = logs.FirstOrDefault(l => (uint)I(l, "user_id") == UserId);
 			JToken theirs = logs.FirstOrDefault(l => l != mine);
 			bool win = theirs != null && Down(theirs) && !(mine != null && Down(mine)), lose = !win && mine != null && Down(mine);
-			int cls = I(User, "arena_class"), point = I(User, "arena_point");
+			int cls = ArenaClass(), point = I(User, "arena_point");
 			string result = string.Join("@", I(User, "current_bp"), win ? 1 : 0, lose ? 1 : 0, win || lose ? 0 : 1, cls, cls, 0, 0, point, point, 0, 0);
 			return new JObject { ["status"] = 0, ["result"] = result, ["my_ranking"] = MyRanking(), ["my_around_ranking"] = MyRanking(), ["friend_ranking"] = "",
 				["top_ranking"] = MyRanking(), ["class_ranking"] = MyRanking(), ["class_reward"] = "" };

@@ -113,6 +113,7 @@ namespace GameServer
 		JObject PlayerInfo()
 		{
 			RefillLp();
+			RefillBp();
 			var res = (JObject)Info.DeepClone();
 			res["status"] = 0;
 			res["server_at"] = Now().ToString();
@@ -168,7 +169,14 @@ namespace GameServer
 
 		string ArenaStatus()
 		{
-			return new JObject { ["bp"] = I(User, "current_bp"), ["bp_recovery_sec"] = 0, ["point"] = I(User, "arena_point"), ["classRank"] = Math.Max(1, I(User, "arena_class")) }.ToString(Formatting.None);
+			RefillBp();
+			return new JObject { ["bp"] = I(User, "current_bp"), ["bp_recovery_sec"] = I(state, "bp_recovery_sec"), ["point"] = I(User, "arena_point"), ["classRank"] = ArenaClass() }.ToString(Formatting.None);
+		}
+
+		/// <summary>The arena class of the player's points: the highest MasterArenaClass reached (its upgrade_point), 1 at least.</summary>
+		int ArenaClass()
+		{
+			return Rows("MasterArenaClass", r => I(r, "upgrade_point") <= I(User, "arena_point")).Select(r => I(r, "class_id")).DefaultIfEmpty(1).Max();
 		}
 
 		/// <summary>One accessory per unit: set puts it on the unit, unset takes it off.</summary>

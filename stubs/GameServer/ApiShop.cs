@@ -9,8 +9,9 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		// Client constants: ShopAddFrameWindow (5 slots for 100 stones a step), BtlContinueDialog (100 stones).
-		const int FrameStep = 5, FramePrice = 100, ContinuePrice = 100;
+		// Client constants: ShopAddFrameWindow (5 slots for 100 stones a step), BtlContinueDialog (100 stones),
+		// ShopRecoveryBpWindow (100 stones).
+		const int FrameStep = 5, FramePrice = 100, ContinuePrice = 100, ReduceTypeBp = 2, BpPrice = 100;
 		const int TicketItemType = 15;
 		readonly Random random = new Random();
 
@@ -23,8 +24,10 @@ namespace GameServer
 			api["shop/check_transaction"] = req => new JObject { ["status"] = 0, ["is_exists"] = 0 };
 			api["shop/extend_unit"] = req => ExtendBox(req, "max_unit_count", "has_max_unit_num");
 			api["shop/extend_accessory"] = req => ExtendBox(req, "max_accessory_count", "has_max_accessory_num");
+			// reduce_type 1: a battle's continue; 2: the arena BP filled up (ShopRecoveryBpWindow).
 			api["sg/reduce_stone"] = req => {
-				if (!PayStones(ContinuePrice)) return Error(133, "スカイゴールドが足りません。");
+				if (!PayStones(I(req, "reduce_type") == ReduceTypeBp ? BpPrice : ContinuePrice)) return Error(133, "スカイゴールドが足りません。");
+				if (I(req, "reduce_type") == ReduceTypeBp) { User["current_bp"] = I(User, "max_bp"); RefillBp(); }
 				return new JObject { ["status"] = 0, ["has_stone_num"] = I(User, "stone_count") + I(User, "free_stone_count") };
 			};
 		}

@@ -193,11 +193,29 @@ namespace GameServer
 			User["lp_recovery_sec"] = lp >= max ? 0 : (int)(step - (now - at));
 		}
 
+		/// <summary>
+		/// Arena BP refills one point per bp_recovery_interval seconds (300 by default, as the client counts) up
+		/// to max_bp, kept as the time of the last point; bp_recovery_sec is the wait for the next one.
+		/// </summary>
+		void RefillBp()
+		{
+			long now = Now(), at = L(state, "bp_at");
+			int step = I(state, "bp_recovery_interval") > 0 ? I(state, "bp_recovery_interval") : 300, bp = I(User, "current_bp"), max = I(User, "max_bp");
+			if (bp >= max || at == 0) { state["bp_at"] = now; state["bp_recovery_sec"] = 0; return; }
+			int gain = (int)((now - at) / step);
+			bp = Math.Min(max, bp + gain);
+			at += (long)gain * step;
+			User["current_bp"] = bp;
+			state["bp_at"] = bp >= max ? now : at;
+			state["bp_recovery_sec"] = bp >= max ? 0 : (int)(step - (now - at));
+		}
+
 		/// <summary>Stamina as the client reads it: lp, seconds to the next point, bp, its seconds, raid lp, its seconds.</summary>
 		string Stamina()
 		{
 			RefillLp();
-			return string.Join("\t", I(User, "current_lp"), I(User, "lp_recovery_sec"), I(User, "current_bp"), 0, I(User, "current_raid_lp"), 0);
+			RefillBp();
+			return string.Join("\t", I(User, "current_lp"), I(User, "lp_recovery_sec"), I(User, "current_bp"), I(state, "bp_recovery_sec"), I(User, "current_raid_lp"), 0);
 		}
 		#endregion
 

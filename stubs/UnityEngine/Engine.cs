@@ -361,6 +361,9 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject)) return NewPlaceholder(name, parent, depth);
 			if (typeof(Component).IsAssignableFrom(type)) {
+				// A reference back to a component that an enclosing object holds is that one, as in the scene.
+				for (Transform t = parent.parent; t != null; t = t.parent)
+					foreach (Component held in t.gameObject.GetComponents<Component>()) if (type.IsInstanceOfType(held)) return held;
 				if (type.IsAbstract) return null;
 				GameObject go = NewPlaceholder(name, parent, depth);
 				return type == typeof(Transform) ? go.transform : go.AddComponent(type, c => Wire(c, depth));

@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The arena (its top, BP and matching through Photon) and the co-op rooms.</summary>
+public class ArenaTests : PlayerTest
+{
+	GameServer.Server own;
+
+	static GameDataManager Gdm { get { return GameDataManager.Instance; } }
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		own?.Stop();
+	}
+
+	/// <summary>The game started afresh on a server whose player is the seed player changed by edit (state, user).</summary>
+	GameServer.Server StartFrom(Action<JObject, JObject> edit)
+	{
+		var state = JObject.Parse(File.ReadAllText(Path.Combine(GameServer.Server.FindDataDir(), "player.json")));
+		edit(state, (JObject)state["info"]["user"]);
+		Engine.Reset();
+		own?.Stop();
+		Directory.Delete(dataPath, true);
+		Directory.CreateDirectory(dataPath);
+		string file = Path.Combine(dataPath, "server-state.json");
+		File.WriteAllText(file, state.ToString());
+		own = GameServer.Server.Start(0, GameServer.Server.FindDataDir(), file);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", own.Url);
+		Program.Start();
+		Engine.Run(10);
+		return own;
+	}
+
+	/// <summary>A player who has seen the co-op and arena guides (tutorial_status 3), with the given arena points and BP.</summary>
+	void StartArenaPlayer(int point = 0, int bp = 5, int stones = 150, long bpAt = 0)
+	{
+		StartFrom((s, u) => { u["tutorial_status"] = 3; u["arena_point"] = point; u["current_bp"] = bp; u["free_stone_count"] = stones; s["bp_at"] = bpAt; });
+	}
+
+	JObject ServerUser()
+	{
+		using var http = new HttpClient();
+		var body = new StringContent("{\"user_id\":" + Gdm.UserId + "}", Encoding.UTF8, "application/json");
+		return (JObject)JObject.Parse(http.PostAsync(own.Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result)["user"];
+	}
+
+	static int Shown(string prefix) { return UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith(prefix) && t.gameObject.activeInHierarchy); }
+
+	static string ShownName(string prefix) { return UnityEngine.Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith(prefix) && t.gameObject.activeInHierarchy).name; }
+
+	static void OpenArena()
+	{
+		ReachHome();
+		Engine.Run(30);
+		Tap("MyPageSceneState.OnArenaButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaTop && Label("lblArenaPoint") != null && Gdm.arena.myRanking != null));
+	}
+
+	[Fact]
+	public void TheArenaTopShowsTheClassPointsAndBpAndTheRecord()
+	{
+		StartArenaPlayer(point: 120, bp: 4);
+		OpenArena();
+		Assert.Equal("120", Label("lblArenaPoint"));
+		Assert.Equal("lblRank2", ShownName("lblRank"));
+		Assert.Equal(4, Shown("bpIcons"));
+		Tap("ArenaSceneState.OnRecordButton");
+		Assert.Equal("2", Label("lblClass"));
+		Assert.Equal("120", Label("lblPoint"));
+		Assert.Equal("4", Label("lblBp"));
+		Tap("ArenaRecordDialog.OnCloseButton");
+		Tap("ArenaSceneState.OnBackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Alice"));
+	}
+
+	[Fact]
+	public void MatchingOpensARoomAndWithNoOpponentGivesUpAfterItsWait()
+	{
+		StartArenaPlayer();
+		OpenArena();
+		Tap("ArenaSceneState.OnStartButton");
+		Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom));
+		Assert.Equal("Arena_Room_" + Gdm.UserId, PhotonNetwork.room.Name);
+		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "対戦相手が見つかりませんでした。", 20 * 30));
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.Equal(5, (int)ServerUser()["current_bp"]);
+		Tap("Dialog.OnOkButton");
+		Assert.Equal(SceneType.ArenaTop, SceneControl.NowScene);
+	}
+
+	[Fact]
+	public void WithNoBpTheRefillWindowFillsItForStonesAndIsRefusedWhenStonesRunShort()
+	{
+		StartArenaPlayer(bp: 0);
+		OpenArena();
+		Tap("ArenaSceneState.OnStartButton");
+		Tap("Dialog.OnOkButton");
+		Assert.Equal("100", Label("lblNeedStone"));
+		Tap("ShopRecoveryBpWindow.OnOkButton");
+		Assert.True(Engine.RunUntil(() => Shown("bpIcons") == 5));
+		Assert.False(PhotonNetwork.inRoom);
+		JObject user = ServerUser();
+		Assert.Equal(5, (int)user["current_bp"]);
+		Assert.Equal(50, (int)user["free_stone_count"]);
+		Assert.Equal(50, Gdm.user.GetGoldValue());
+
+		StartArenaPlayer(bp: 0, stones: 50);
+		OpenArena();
+		Tap("ArenaSceneState.OnStartButton");
+		Tap("Dialog.OnOkButton");
+		Tap("ShopRecoveryBpWindow.OnOkButton");
+		Assert.True(Shown<ShopPurchaseWindow>());
+		Assert.Equal(0, Shown("bpIcons"));
+		Assert.Equal(0, (int)ServerUser()["current_bp"]);
+	}
+
+	[Fact]
+	public void BpComesBackOneEveryFiveMinutesOnTheServerAndOnTheScreen()
+	{
+		StartArenaPlayer(bp: 1, bpAt: DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 2 * 300 - 240);
+		OpenArena();
+		Assert.Equal(3, Shown("bpIcons"));
+		Assert.Equal(3, (int)ServerUser()["current_bp"]);
+		Assert.False(Engine.RunUntil(() => Shown("bpIcons") == 4, 50 * 30));
+		Assert.True(Engine.RunUntil(() => Shown("bpIcons") == 4, 20 * 30));
+		Assert.Equal(4, Gdm.arena.status.bp);
+	}
+}
