@@ -66,14 +66,14 @@ public class ArenaTests : PlayerTest
 	[Fact]
 	public void TheArenaTopShowsTheClassPointsAndBpAndTheRecord()
 	{
-		StartArenaPlayer(point: 120, bp: 4);
+		StartArenaPlayer(point: 60, bp: 4);
 		OpenArena();
-		Assert.Equal("120", Label("lblArenaPoint"));
+		Assert.Equal("60", Label("lblArenaPoint"));
 		Assert.Equal("lblRank2", ShownName("lblRank"));
 		Assert.Equal(4, Shown("bpIcons"));
 		Tap("ArenaSceneState.OnRecordButton");
 		Assert.Equal("2", Label("lblClass"));
-		Assert.Equal("120", Label("lblPoint"));
+		Assert.Equal("60", Label("lblPoint"));
 		Assert.Equal("4", Label("lblBp"));
 		Tap("ArenaRecordDialog.OnCloseButton");
 		Tap("ArenaSceneState.OnBackButton");
@@ -81,18 +81,36 @@ public class ArenaTests : PlayerTest
 	}
 
 	[Fact]
-	public void MatchingOpensARoomAndWithNoOpponentGivesUpAfterItsWait()
+	public void MatchingOpensARoomForItsClassPointsAndWithNoOpponentGivesUpAfterItsWait()
 	{
-		StartArenaPlayer();
+		StartArenaPlayer(point: 60);
 		OpenArena();
 		Tap("ArenaSceneState.OnStartButton");
 		Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom));
 		Assert.Equal("Arena_Room_" + Gdm.UserId, PhotonNetwork.room.Name);
+		var p = PhotonNetwork.room.CustomProperties;
+		Assert.Equal(new object[] { "2", "0", "150", "60" }, new[] { p["ArenaClass"], p["MinArenaPoint"], p["MaxArenaPoint"], p["MyArenaPoint"] });
 		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "対戦相手が見つかりませんでした。", 20 * 30));
 		Assert.False(PhotonNetwork.inRoom);
 		Assert.Equal(5, (int)ServerUser()["current_bp"]);
 		Tap("Dialog.OnOkButton");
 		Assert.Equal(SceneType.ArenaTop, SceneControl.NowScene);
+	}
+
+	[Fact]
+	public void ASearchRightAfterACancelWaitsForTheOldRoomToGoAndTheTopClassHasNoCeiling()
+	{
+		StartArenaPlayer(point: 220);
+		OpenArena();
+		Tap("ArenaSceneState.OnStartButton");
+		Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom));
+		Assert.Equal("99999", PhotonNetwork.room.CustomProperties["MaxArenaPoint"]);
+		Tap("ArenaTopController.OnBtnMatchingCancel");
+		Assert.False(PhotonNetwork.inRoom);
+		Tap("ArenaSceneState.OnStartButton");
+		Assert.False(Engine.RunUntil(() => PhotonNetwork.inRoom, 30));
+		Assert.True(Engine.RunUntil(() => PhotonNetwork.inRoom, 3 * 30));
+		Assert.Equal("Arena_Room_" + Gdm.UserId, PhotonNetwork.room.Name);
 	}
 
 	[Fact]
