@@ -15,6 +15,8 @@ public static class Scenes
 		{ "SplashScene", new[] { typeof(SmartBeat.SmartBeatBehaviour), typeof(UrlReceiver), typeof(SchemeController), typeof(OuterFrame), typeof(GameDataManager), typeof(TutorialManager) } },
 		// The arena's scene state, with its top controller under it.
 		{ "ArenaTop", new[] { typeof(ArenaSceneState) } },
+		// Home, with the tutorial manager that shows the co-op and arena guides.
+		{ "MyPage", new[] { typeof(TutorialManager), typeof(MyPageSceneState) } },
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
@@ -47,8 +49,9 @@ public static class Scenes
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
 		} },
-		// The home screen's state object, found by its name when a BP comes back.
-		{ "MyPage", c => { if (c is MyPageSceneState) c.name = "SceneState"; } },
+		{ "SplashScene", c => { if (c is TutorialManager t) TutorialTexts(t); } },
+		// The home screen's state object, found by its name when a BP comes back; its tutorial manager.
+		{ "MyPage", c => { if (c is MyPageSceneState) c.name = "SceneState"; if (c is TutorialManager t) TutorialTexts(t); } },
 		// The arena: five parties and their index marks, five BP icons, a rank label for each of the five
 		// classes; the BP refill window and the matching view start hidden.
 		{ "ArenaTop", c => {
@@ -96,6 +99,18 @@ public static class Scenes
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
 	};
+
+	/// <summary>
+	/// The guides shown at home when co-op (TutorialProgress.Multi) and the arena (Arena) open; a tap
+	/// beside the guide's message goes on.
+	/// </summary>
+	static void TutorialTexts(TutorialManager t)
+	{
+		new GameObject("DialogCloseOutFrame", typeof(DialogCloseOutFrame)).transform.SetParent(t.dialogMessage.transform, false);
+		foreach (var (id, text) in new[] { (TutorialProgress.Multi, "協力バトルが解放されました！"), (TutorialProgress.Multi, "ホームの協力ボタンから、ほかのプレイヤーと一緒にクエストに挑めます。"),
+			(TutorialProgress.Arena, "アリーナが解放されました！"), (TutorialProgress.Arena, "ホームのアリーナボタンから、ほかのプレイヤーと対戦してクラスを上げましょう。") })
+			t.tutorialText.param.Add(new TutorialText.Param { progress_id = (int)id, text = text, char_pattern = "", voice = "" });
+	}
 
 	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
 	static List<T> Parts<T>(Component under, string name, int count) where T : Component

@@ -150,4 +150,47 @@ public class ArenaTests : PlayerTest
 		Assert.True(Engine.RunUntil(() => Shown("bpIcons") == 4, 20 * 30));
 		Assert.Equal(4, Gdm.arena.status.bp);
 	}
+
+	[Fact]
+	public void ArenaAndCoopStayLockedForANewPlayerAndTheArenaOpensWithItsGuideOnceProgressReachesIt()
+	{
+		ReachHome();
+		Engine.Run(30);
+		Tap("MyPageSceneState.OnArenaButton");
+		Tap("MyPageSceneState.OnMultiButton");
+		Assert.Equal(SceneType.MyPage, SceneControl.NowScene);
+
+		// Past the arena's progress, with the co-op guide seen (tutorial_status 2).
+		StartFrom((s, u) => { s["progress_id"] = 20; u["tutorial_status"] = 2; });
+		ReachHome();
+		foreach (string line in new[] { "アリーナが解放されました！", "ホームのアリーナボタンから" }) {
+			// The guide takes taps once it has opened (half a second) and typed its line.
+			Assert.True(Engine.RunUntil(() => Label("lblMessage")?.StartsWith(line) == true && TutorialManager.Instance.dialogMessage.isMessageEnd));
+			Engine.Run(15);
+			Tap("DialogCloseOutFrame");
+		}
+		Assert.True(Engine.RunUntil(() => Gdm.isArenaOpen));
+		Assert.Equal(3, (int)ServerUser()["tutorial_status"]);
+		Tap("MyPageSceneState.OnArenaButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaTop));
+	}
+
+	[Fact]
+	public void CoopTopListsNoRoomOfTheOnePlayerAndAnInviteToAMissingRoomIsRefused()
+	{
+		StartArenaPlayer();
+		ReachHome();
+		Engine.Run(30);
+		Tap("MyPageSceneState.OnMultiButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MultiTop && PhotonNetwork.insideLobby));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<MultiQuestButton>());
+		Tap("MultiTopController.BackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Alice"));
+		Assert.True(PhotonNetwork.offlineMode);
+
+		GameObject.Find("UrlReceiver").SendMessage("OnOpenUrl", "game://open?room=7");
+		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "マルチルームの入室に失敗しました。"));
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.Equal(SceneType.MyPage, SceneControl.NowScene);
+	}
 }
