@@ -25,6 +25,7 @@ public static class Scenes
 		// The footer's shop: the stone packages and the box extension window.
 		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
+		{ "UnitStrengthening", new[] { typeof(StrengtheningSceneState) } },
 	};
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
@@ -98,6 +99,25 @@ public static class Scenes
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
+		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
+		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray(); } } },
+		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) {
+			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
+			s.itemGrid.listItem = Prefab<UnitExpMaterialItemListItem>("itemListItem").gameObject;
+		} } },
+		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
+			s.unitInfo.rareStars = StarObjects(s.unitInfo).ToArray();
+			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
+		} } },
+		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
+		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) { s.beforeRares = StarObjects(s); s.afterRares = StarObjects(s); } } },
+		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 	};
 
 	/// <summary>
@@ -164,6 +184,57 @@ public static class Scenes
 		T cell = grid.listItem.GetComponent<T>();
 		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, "OnButton"));
 		grid.listItem.SetActive(false);
+	}
+
+	/// <summary>
+	/// A unit list's prefabs: the cell (a star for each rarity, its tap the cell's OnButton), the unit info window (four skill
+	/// slots, the stars, three forms in the evolution tree), the sort dialog (a button for each sort
+	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
+	/// </summary>
+	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
+	{
+		grid.listItem = Prefab<UnitListItem>("unitListItem", c => {
+			c.imgRankStars = StarObjects(c).ToArray();
+			c.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(c, "OnButton"));
+		}).gameObject;
+		infoWindow = Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
+			w.stars = StarObjects(w);
+			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
+			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
+			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+		}).gameObject;
+		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
+		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
+			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
+			d.imgElements = Numbered(Slots<UISprite>(d, "imgElement", 6));
+		}).gameObject;
+	}
+
+	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>
+	static T[] Numbered<T>(T[] buttons) where T : UnityEngine.Object
+	{
+		for (int i = 0; i < buttons.Length; i++) ((buttons[i] as GameObject) ?? ((Component)(object)buttons[i]).gameObject).GetComponent<BtnLevelInfo>().levelNo = i;
+		return buttons;
+	}
+
+	/// <summary>A prefab asset with its component T, set up the first time it is loaded.</summary>
+	static T Prefab<T>(string name, Action<T> setup = null) where T : Component
+	{
+		GameObject go = Resources.Load<GameObject>(name);
+		T c = go.GetComponents<T>().FirstOrDefault();
+		if (c == null) { c = go.GetComponent<T>(); setup?.Invoke(c); }
+		return c;
+	}
+
+	/// <summary>Objects placed under a component, as its prefab holds them (a GameObject or a component of each).</summary>
+	static T[] Slots<T>(Component owner, string name, int count) where T : UnityEngine.Object
+	{
+		return Enumerable.Range(0, count).Select(i => {
+			var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name), owner.transform);
+			go.name = name + i;
+			return (T)(typeof(T) == typeof(GameObject) ? go : (UnityEngine.Object)go.GetComponent(typeof(T)));
+		}).ToArray();
 	}
 
 	/// <summary>Fills the engine's scene table; a scene whose controller src lacks is empty.</summary>
