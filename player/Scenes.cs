@@ -19,7 +19,7 @@ public static class Scenes
 		{ "MyPage", new[] { typeof(TutorialManager), typeof(MyPageSceneState) } },
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
-		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager) } },
+		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager), typeof(BattleUIManager), typeof(BattleCameraManager), typeof(BattleSkillManager), typeof(BattleDropItemManager), typeof(BattleLoadManager) } },
 		{ "PrologueScene", new[] { typeof(StoryWindow) } },
 		{ "Story", new[] { typeof(StoryWindow) } },
 		// The footer's shop: the stone packages and the box extension window.
@@ -30,6 +30,48 @@ public static class Scenes
 
 	/// <summary>Values that a scene file holds for its root components (scene name → setter).</summary>
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
+		// The battle: four player slots (the party and a friend) and three enemy slots, a status for each (ten
+		// status effect icons with their up and down arrows, a target mark for each player slot); the continue
+		// dialog hidden until a defeat; the scene manager's PhotonView for the multi and arena RPCs.
+		{ "Battle", c => {
+			if (c is BattleUnitManager m) { m.playerUnits = Units(m, true, 4); m.enemyUnits = Units(m, false, 3); }
+			if (c is BattleSceneManager) c.gameObject.AddComponent<PhotonView>();
+			if (!(c is BattleUIManager ui)) return;
+			ui.continueDialog.gameObject.SetActive(false);
+			ui.playerWindows = Slots<BtlUiPlayerStatusWindow>(ui, "playerWindow", 4).ToList();
+			foreach (BtlUiPlayerStatusWindow w in ui.playerWindows) w.statusEffectIcons = EffectIcons(w);
+			ui.enemyStatus = Slots<BtlUiEnemyStatus>(ui, "enemyStatus", 3).ToList();
+			foreach (BtlUiEnemyStatus e in ui.enemyStatus) { e.statusEffectIcons = EffectIcons(e); e.attackTargetIcons = Slots<BtlUiAttackTargetIcon>(e, "targetIcon", 4).ToList(); }
+			ui.bossStatus.statusEffectIcons = EffectIcons(ui.bossStatus);
+			ui.bossStatus.targetIcons = Slots<BtlUiAttackTargetIcon>(ui.bossStatus, "targetIcon", 4).ToList();
+		} },
+		// The battle result: a unit's group (five stars, six status values and their rises) and an accessory's
+		// group for each unit slot.
+		{ "BattleResult", c => {
+			if (!(c is BattleResultSceneState s)) return;
+			s.unitLvUpWindow.unitGroups = Slots<BtlResultUnitGroup>(s.unitLvUpWindow, "unitGroup", 4).Select(g => {
+				g.stars = StarObjects(g);
+				g.lblValues = Slots<UILabel>(g, "lblValue", 6).ToList();
+				g.objUpGroups = Slots<GameObject>(g, "objUpGroup", 6).ToList();
+				g.lblUpValues = Slots<UILabel>(g, "lblUpValue", 6).ToList();
+				return g.gameObject;
+			}).ToList();
+			s.acceLvUpWindow.acceGroups = Slots<BtlResultAcceGroup>(s.acceLvUpWindow, "acceGroup", 4).Select(g => g.gameObject).ToList();
+		} },
+		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's formation
+		// window: five parties (and a mark for each) of four members (the party and a friend), a slot for each
+		// of the four battle items.
+		{ "World", c => {
+			if (!(c is WorldSceneState w)) return;
+			w.worldDungeons = Slots<WorldDungeon>(w, "WorldDungeon", 5).ToList();
+			w.ageEraList = Slots<GameObject>(w, "ageEra", 5).ToList();
+			w.questWindowOrigin = Prefab<QuestList>("QuestList", q => q.formationWindowOrigin = Prefab<FormationWindow>("FormationWindow", f => {
+				f.partys = Slots<PartyGroup>(f, "party", 5);
+				foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
+				f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
+				f.setupItemWindow.itemEquips = Slots<ItemEquipInfo>(f.setupItemWindow, "itemEquip", 4);
+			}).gameObject).gameObject;
+		} },
 		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
 		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
 		{ "GachaResult", c => {
@@ -130,6 +172,27 @@ public static class Scenes
 		foreach (var (id, text) in new[] { (TutorialProgress.Multi, "協力バトルが解放されました！"), (TutorialProgress.Multi, "ホームの協力ボタンから、ほかのプレイヤーと一緒にクエストに挑めます。"),
 			(TutorialProgress.Arena, "アリーナが解放されました！"), (TutorialProgress.Arena, "ホームのアリーナボタンから、ほかのプレイヤーと対戦してクラスを上げましょう。") })
 			t.tutorialText.param.Add(new TutorialText.Param { progress_id = (int)id, text = text, char_pattern = "", voice = "" });
+	}
+
+	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
+	{
+		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "playerUnit" : "enemyUnit", count).ToList();
+		for (int i = 0; i < count; i++) {
+			units[i].isPlayer = isPlayer;
+			units[i].groupType = isPlayer ? BattleTypes.GroupType.Player : BattleTypes.GroupType.Enemy;
+			units[i].index = i;
+		}
+		return units;
+	}
+
+	/// <summary>Ten status effect icons, each with an up and a down arrow for the two strengths.</summary>
+	static List<BtlUiStatusEffect> EffectIcons(Component owner)
+	{
+		return Slots<BtlUiStatusEffect>(owner, "statusEffectIcon", 10).Select(i => {
+			i.upArrows = Slots<GameObject>(i, "upArrow", 2).ToList();
+			i.downArrows = Slots<GameObject>(i, "downArrow", 2).ToList();
+			return i;
+		}).ToList();
 	}
 
 	/// <summary>Objects with a T placed under a component's object, as its prefab holds them.</summary>
