@@ -70,6 +70,7 @@ public static class Scenes
 				foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
 				f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
 				f.setupItemWindow.itemEquips = Slots<ItemEquipInfo>(f.setupItemWindow, "itemEquip", 4);
+				f.multiSettingPanel.SetActive(false);
 			}).gameObject).gameObject;
 		} },
 		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
@@ -163,11 +164,12 @@ public static class Scenes
 	};
 
 	/// <summary>
-	/// The guides shown at home when co-op (TutorialProgress.Multi) and the arena (Arena) open; a tap
-	/// beside the guide's message goes on.
+	/// The guides shown at home when co-op (TutorialProgress.Multi) and the arena (Arena) open, in a message
+	/// hidden until a guide shows it; a tap beside the message goes on.
 	/// </summary>
 	static void TutorialTexts(TutorialManager t)
 	{
+		t.dialogMessage.gameObject.SetActive(false);
 		new GameObject("DialogCloseOutFrame", typeof(DialogCloseOutFrame)).transform.SetParent(t.dialogMessage.transform, false);
 		foreach (var (id, text) in new[] { (TutorialProgress.Multi, "協力バトルが解放されました！"), (TutorialProgress.Multi, "ホームの協力ボタンから、ほかのプレイヤーと一緒にクエストに挑めます。"),
 			(TutorialProgress.Arena, "アリーナが解放されました！"), (TutorialProgress.Arena, "ホームのアリーナボタンから、ほかのプレイヤーと対戦してクラスを上げましょう。") })

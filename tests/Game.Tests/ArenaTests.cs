@@ -71,6 +71,8 @@ public class ArenaTests : PlayerTest
 		Assert.Equal("60", Label("lblArenaPoint"));
 		Assert.Equal("lblRank2", ShownName("lblRank"));
 		Assert.Equal(4, Shown("bpIcons"));
+		ArenaRankingUserData me = Gdm.arena.myRanking.rankings.Single();
+		Assert.Equal(("1", "Alice", "60", "2"), (me.rank, me.nickName, me.arenaPoint, me.arenaClass));
 		Tap("ArenaSceneState.OnRecordButton");
 		Assert.Equal("2", Label("lblClass"));
 		Assert.Equal("60", Label("lblPoint"));
@@ -192,5 +194,35 @@ public class ArenaTests : PlayerTest
 		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "マルチルームの入室に失敗しました。"));
 		Assert.False(PhotonNetwork.inRoom);
 		Assert.Equal(SceneType.MyPage, SceneControl.NowScene);
+	}
+
+	[Fact]
+	public void ACoopRoomIsOpenedForACoopQuestWaitedInAloneAndLeft()
+	{
+		StartFrom((s, u) => { s["progress_id"] = 20; u["tutorial_status"] = 3; });
+		ReachHome();
+		Engine.Run(30);
+		Tap("MyPageSceneState.OnQuestButton");
+		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
+		Tap("DungeonButton.OnButton");
+		// The first quest is not played co-op: its formation's co-op button opens nothing.
+		Tap("quest1-1");
+		Tap("FormationWindow.SettingMultiBattle");
+		Assert.False(UnityEngine.Object.FindObjectOfType<FormationWindow>().multiSettingPanel.activeSelf);
+		Tap("FormationWindow.OnBackButton");
+		Tap("quest1-3");
+		Tap("FormationWindow.SettingMultiBattle");
+		Assert.True(UnityEngine.Object.FindObjectOfType<FormationWindow>().multiSettingPanel.activeSelf);
+
+		Tap("WorldSceneState.OnOpenRoomButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MultiMatching && Label("lblMembers0") == "Alice  Lv1"));
+		Assert.Equal("Multi_Room_" + Gdm.UserId, PhotonNetwork.room.Name);
+		var p = PhotonNetwork.room.CustomProperties;
+		Assert.Equal(new object[] { Gdm.UserId.ToString(), "1", "3", "0", "1" }, new[] { p["userId"], p["roomId"], p["questId"], p["isOpenRoom"], p["isRoomActive"] });
+		Assert.True(UnityEngine.Object.FindObjectOfType<MultiMatchingCtrl>().startButton.activeSelf);
+
+		Tap("MultiMatchingCtrl.OnBackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Shown<WorldSceneState>()));
+		Assert.False(PhotonNetwork.inRoom);
 	}
 }
