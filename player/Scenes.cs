@@ -142,6 +142,73 @@ public static class Scenes
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
+		// The four battle-item slots of the item menu, each with its index and its button.
+		{ "ItemMenu", c => {
+			if (!(c is ItemMenuSceneState m)) return;
+			m.itemEquips = Grow(m.itemEquips, 4);
+			for (int i = 0; i < 4; i++) {
+				m.itemEquips[i].index = i;
+				m.itemEquips[i].gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(m.itemEquips[i], "OnButton"));
+			}
+		} },
+		// The item and accessory lists: their grids' cell prefabs (each cell has five rarity stars).
+		{ "ItemFormationList", c => ListCell<ItemListItem>((c as ItemFormationListSceneState)?.grid) },
+		{ "ItemList", c => ListCell<ItemListItem>((c as ItemListSceneState)?.grid) },
+		{ "ItemSale", c => ListCell<ItemListItem>((c as ItemSaleSceneState)?.grid) },
+		{ "PreparationMaterialList", c => ListCell<ItemListItem>((c as PreparationMaterialListSceneState)?.grid) },
+		{ "PreparationMaterialSale", c => ListCell<ItemListItem>((c as PreparationMaterialSaleSceneState)?.grid) },
+		{ "Alchemy", c => ListCell<AlchemyListItem>((c as AlchemySceneState)?.grid) },
+		// The accessory list also holds its sort dialog (a button for each SortType) and filter dialog (a button for each rarity).
+		{ "AccessoryList", c => {
+			if (!(c is AccessoryListSceneState s)) return;
+			ListCell<AccessoryListItem>(s.grid);
+			s.prefabAcceSortDialog = Prefab<AllSortDialog>("AcceSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
+			s.prefabAcceFilterDialog = Prefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6))).gameObject;
+		} },
+		{ "AccessorySale", c => ListCell<AccessoryListItem>((c as AccessorySaleSceneState)?.grid) },
+		{ "AccessoryStrengtheningSelect", c => ListCell<AccessoryListItem>((c as AccessoryStrengtheningSelectSceneState)?.grid) },
+		{ "AccessoryEvolutionSelect", c => ListCell<AccessoryListItem>((c as AccessoryEvolutionSelectSceneState)?.grid) },
+		// The strengthening screen: five material slots; the preview and each slot show up to five stars.
+		{ "AccessoryStrengthening", c => {
+			if (!(c is AccessoryStrengtheningSceneState s)) return;
+			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
+			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
+			s.acceInfo.rareStars = StarObjects(s.acceInfo).ToArray();
+		} },
+		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
+		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarObjects(s); } },
+		// The accessory skill board: seven cells Sphere_1..7 side by side, each with a line to every other
+		// (unlinked until the board is set up), the learn window's five record slots, and the info window's
+		// two-state status and skill tab buttons.
+		{ "AccessorySkillBoard", c => {
+			if (!(c is AccessorySkillBoardSceneState s)) return;
+			var board = new GameObject("board");
+			board.transform.SetParent(s.transform, false);
+			s.spheres = Enumerable.Range(1, 7).Select(i => {
+				GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sphere"), board.transform);
+				go.name = "Sphere_" + i;
+				Sphere sphere = go.GetComponent<Sphere>();
+				sphere.SetBtnOwn();
+				// Links are made when the board is set up: none in the scene.
+				UnityEngine.Object.Destroy(sphere.parentSphere.gameObject);
+				UnityEngine.Object.Destroy(sphere.myLine.gameObject);
+				sphere.parentSphere = null;
+				sphere.myLine = null;
+				return sphere;
+			}).ToList();
+			foreach (Sphere a in s.spheres)
+				foreach (Sphere b in s.spheres.Where(b => b != a))
+					UnityEngine.Object.Instantiate(Resources.Load<GameObject>("lineEletric"), a.linkLineParent).name = "lineEletric" + a.name.Substring(7) + "_" + b.name.Substring(7);
+			SphereLearnWindow w = s.learnWindow;
+			w.needItem = Grow(w.needItem, 5);
+			w.imgItem = Grow(w.imgItem, 5);
+			w.lblNeedCnt = Grow(w.lblNeedCnt, 5);
+			w.lblHasCnt = Grow(w.lblHasCnt, 5);
+			w.lblItemRank = Grow(w.lblItemRank, 5);
+			s.unitWindow.btnStatus = Parts<UISprite>(s.unitWindow, "btnStatus", 2).Select(x => x.gameObject).ToList();
+			s.unitWindow.btnSkill = Parts<UISprite>(s.unitWindow, "btnSkill", 2).Select(x => x.gameObject).ToList();
+		} },
+		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
 		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray(); } } },
 		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
@@ -251,9 +318,32 @@ public static class Scenes
 		grid.listItem.SetActive(false);
 	}
 
+	/// <summary>The cell component on a grid's cell prefab, kept inactive in the scene; its button taps the cell.</summary>
+	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
+	{
+		if (grid == null) return;
+		T cell = grid.listItem.GetComponent<T>();
+		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : "OnButton"));
+		grid.listItem.SetActive(false);
+		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
+		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
+		if (cell is AccessoryListItem acc) acc.imgStars = Grow(acc.imgStars, 5);
+		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
+	}
+
+	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
+	static T[] Grow<T>(T[] a, int n) where T : UnityEngine.Object
+	{
+		var grown = new T[n];
+		Transform parent = ((a[0] as Component)?.transform ?? (a[0] as GameObject).transform).parent;
+		for (int i = 0; i < n; i++) grown[i] = i < a.Length ? a[i] : UnityEngine.Object.Instantiate(a[0], parent);
+		for (int i = a.Length; i < n; i++) grown[i].name = a[0].name.TrimEnd('0') + i;
+		return grown;
+	}
+
 	/// <summary>
 	/// A unit list's prefabs: the cell (a star for each rarity, its tap the cell's OnButton), the unit info window (four skill
-	/// slots, the stars, three forms in the evolution tree), the sort dialog (a button for each sort
+	/// slots, the stars, three forms in the evolution tree, its accessory list), the sort dialog (a button for each sort
 	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
 	/// </summary>
 	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
@@ -268,12 +358,24 @@ public static class Scenes
 			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
 			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
 			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			w.accessoryEquipList = Prefab<AcceEquipListWindow>("AcceEquipListWindow", AcceEquipList).gameObject;
 		}).gameObject;
 		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
 		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
 			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
 			d.imgElements = Numbered(Slots<UISprite>(d, "imgElement", 6));
 		}).gameObject;
+	}
+
+	/// <summary>The accessory list of the unit window: its cell, and the change window's stars and six status rows.</summary>
+	static void AcceEquipList(AcceEquipListWindow e)
+	{
+		ListCell<AccessoryListItem>(e.grid);
+		EquipChangeWindow c = e.changeWindow;
+		c.nowRares = StarObjects(c);
+		c.newRares = StarObjects(c);
+		c.imgStUpList = Grow(c.imgStUpList, 6);
+		c.lblChangeParamList = Grow(c.lblChangeParamList, 6);
 	}
 
 	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>
