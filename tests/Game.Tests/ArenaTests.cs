@@ -58,7 +58,6 @@ public class ArenaTests : PlayerTest
 	static void OpenArena()
 	{
 		ReachHome();
-		Engine.Run(30);
 		Tap("MyPageSceneState.OnArenaButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaTop && Label("lblArenaPoint") != null && Gdm.arena.myRanking != null));
 	}
@@ -157,7 +156,6 @@ public class ArenaTests : PlayerTest
 	public void ArenaAndCoopStayLockedForANewPlayerAndTheArenaOpensWithItsGuideOnceProgressReachesIt()
 	{
 		ReachHome();
-		Engine.Run(30);
 		Tap("MyPageSceneState.OnArenaButton");
 		Tap("MyPageSceneState.OnMultiButton");
 		Assert.Equal(SceneType.MyPage, SceneControl.NowScene);
@@ -182,7 +180,6 @@ public class ArenaTests : PlayerTest
 	{
 		StartArenaPlayer();
 		ReachHome();
-		Engine.Run(30);
 		Tap("MyPageSceneState.OnMultiButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MultiTop && PhotonNetwork.insideLobby));
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<MultiQuestButton>());
@@ -201,7 +198,6 @@ public class ArenaTests : PlayerTest
 	{
 		StartFrom((s, u) => { s["progress_id"] = 20; u["tutorial_status"] = 3; });
 		ReachHome();
-		Engine.Run(30);
 		Tap("MyPageSceneState.OnQuestButton");
 		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
 		Tap("DungeonButton.OnButton");
