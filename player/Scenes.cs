@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -12,7 +13,10 @@ public static class Scenes
 	static readonly Dictionary<string, Type[]> special = new Dictionary<string, Type[]> {
 		// The first scene holds the objects that live for the whole run.
 		{ "SplashScene", new[] { typeof(SmartBeat.SmartBeatBehaviour), typeof(UrlReceiver), typeof(SchemeController), typeof(OuterFrame), typeof(GameDataManager), typeof(TutorialManager) } },
-		{ "ArenaTop", new[] { typeof(ArenaTopController) } },
+		// The arena's scene state, with its top controller under it.
+		{ "ArenaTop", new[] { typeof(ArenaSceneState) } },
+		// Home, with the tutorial manager that shows the co-op and arena guides.
+		{ "MyPage", new[] { typeof(TutorialManager), typeof(MyPageSceneState) } },
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager), typeof(BattleUIManager), typeof(BattleCameraManager), typeof(BattleSkillManager), typeof(BattleDropItemManager), typeof(BattleLoadManager) } },
@@ -66,6 +70,7 @@ public static class Scenes
 				foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
 				f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
 				f.setupItemWindow.itemEquips = Slots<ItemEquipInfo>(f.setupItemWindow, "itemEquip", 4);
+				f.multiSettingPanel.SetActive(false);
 			}).gameObject).gameObject;
 		} },
 		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
@@ -87,6 +92,22 @@ public static class Scenes
 			foreach (ShopAddFrameWindow.Type t in new[] { ShopAddFrameWindow.Type.Unit, ShopAddFrameWindow.Type.Acce })
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
+		} },
+		{ "SplashScene", c => { if (c is TutorialManager t) TutorialTexts(t); } },
+		// The home screen's state object, found by its name when a BP comes back; its tutorial manager.
+		{ "MyPage", c => { if (c is MyPageSceneState) c.name = "SceneState"; if (c is TutorialManager t) TutorialTexts(t); } },
+		// The arena: five parties and their index marks, five BP icons, a rank label for each of the five
+		// classes; the BP refill window and the matching view start hidden.
+		{ "ArenaTop", c => {
+			if (!(c is ArenaSceneState s)) return;
+			s.name = "SceneState";
+			s.partys = Grow(s.partys, "partys", 5);
+			s.imgIndex = Grow(s.imgIndex, "imgIndex", 5);
+			s.bpIcons = Grow(s.bpIcons, "bpIcons", 5);
+			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
+			s.recoveryBpWindow.gameObject.SetActive(false);
+			foreach (string f in new[] { "MatchingSceneView", "MatchingSceneLabel", "MatchingCancelBtn" })
+				((GameObject)typeof(ArenaTopController).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s.atc)).SetActive(false);
 		} },
 		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
 		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
@@ -211,6 +232,19 @@ public static class Scenes
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 	};
 
+	/// <summary>
+	/// The guides shown at home when co-op (TutorialProgress.Multi) and the arena (Arena) open, in a message
+	/// hidden until a guide shows it; a tap beside the message goes on.
+	/// </summary>
+	static void TutorialTexts(TutorialManager t)
+	{
+		t.dialogMessage.gameObject.SetActive(false);
+		new GameObject("DialogCloseOutFrame", typeof(DialogCloseOutFrame)).transform.SetParent(t.dialogMessage.transform, false);
+		foreach (var (id, text) in new[] { (TutorialProgress.Multi, "協力バトルが解放されました！"), (TutorialProgress.Multi, "ホームの協力ボタンから、ほかのプレイヤーと一緒にクエストに挑めます。"),
+			(TutorialProgress.Arena, "アリーナが解放されました！"), (TutorialProgress.Arena, "ホームのアリーナボタンから、ほかのプレイヤーと対戦してクラスを上げましょう。") })
+			t.tutorialText.param.Add(new TutorialText.Param { progress_id = (int)id, text = text, char_pattern = "", voice = "" });
+	}
+
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
 	{
 		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "playerUnit" : "enemyUnit", count).ToList();
@@ -240,6 +274,19 @@ public static class Scenes
 			go.transform.SetParent(under.transform, false);
 			return go.GetComponent<T>();
 		}).ToList();
+	}
+
+	/// <summary>An array of placeholders grown to count by copies of its first (field3, field4, ...).</summary>
+	static T[] Grow<T>(T[] items, string field, int count) where T : UnityEngine.Object
+	{
+		var list = items.ToList();
+		Transform parent = (items[0] as Component)?.transform.parent ?? (items[0] as GameObject)?.transform.parent;
+		while (list.Count < count) {
+			T copy = UnityEngine.Object.Instantiate(items[0], parent);
+			copy.name = field + list.Count;
+			list.Add(copy);
+		}
+		return list.ToArray();
 	}
 
 	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
