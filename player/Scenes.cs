@@ -177,39 +177,11 @@ public static class Scenes
 		} },
 		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
 		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarObjects(s); } },
-		// The accessory skill board: seven cells Sphere_1..7 side by side, each with a line to every other
-		// (unlinked until the board is set up), the learn window's five record slots, and the info window's
-		// two-state status and skill tab buttons.
-		{ "AccessorySkillBoard", c => {
-			if (!(c is AccessorySkillBoardSceneState s)) return;
-			var board = new GameObject("board");
-			board.transform.SetParent(s.transform, false);
-			s.spheres = Enumerable.Range(1, 7).Select(i => {
-				GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sphere"), board.transform);
-				go.name = "Sphere_" + i;
-				Sphere sphere = go.GetComponent<Sphere>();
-				sphere.SetBtnOwn();
-				// Links are made when the board is set up: none in the scene.
-				UnityEngine.Object.Destroy(sphere.parentSphere.gameObject);
-				UnityEngine.Object.Destroy(sphere.myLine.gameObject);
-				sphere.parentSphere = null;
-				sphere.myLine = null;
-				return sphere;
-			}).ToList();
-			foreach (Sphere a in s.spheres)
-				foreach (Sphere b in s.spheres.Where(b => b != a))
-					UnityEngine.Object.Instantiate(Resources.Load<GameObject>("lineEletric"), a.linkLineParent).name = "lineEletric" + a.name.Substring(7) + "_" + b.name.Substring(7);
-			SphereLearnWindow w = s.learnWindow;
-			w.anim = w.GetComponent<Animator>();
-			w.anim.runtimeAnimatorController = Opening("OpenEnd");
-			w.needItem = Grow(w.needItem, 5);
-			w.imgItem = Grow(w.imgItem, 5);
-			w.lblNeedCnt = Grow(w.lblNeedCnt, 5);
-			w.lblHasCnt = Grow(w.lblHasCnt, 5);
-			w.lblItemRank = Grow(w.lblItemRank, 5);
-			s.unitWindow.btnStatus = Parts<UISprite>(s.unitWindow, "btnStatus", 2).Select(x => x.gameObject).ToList();
-			s.unitWindow.btnSkill = Parts<UISprite>(s.unitWindow, "btnSkill", 2).Select(x => x.gameObject).ToList();
-		} },
+		// The skill boards (accessory and unit): seven cells Sphere_1..7 side by side, each with a line to every
+		// other (unlinked until the board is set up), the learn window's five material slots, the info window's
+		// two-state status and skill tab buttons and, for a unit, its five rarity stars.
+		{ "AccessorySkillBoard", c => { if (c is AccessorySkillBoardSceneState s) s.spheres = Board(s, s.learnWindow, s.unitWindow); } },
+		{ "SkillBoard", c => { if (c is SkillBoardSceneState s) { s.spheres = Board(s, s.learnWindow, s.unitWindow); s.unitWindow.rareStars = StarObjects(s.unitWindow).ToArray(); } } },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
 		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray(); } } },
@@ -389,6 +361,38 @@ public static class Scenes
 		c.newRares = StarObjects(c);
 		c.imgStUpList = Grow(c.imgStUpList, 6);
 		c.lblChangeParamList = Grow(c.lblChangeParamList, 6);
+	}
+
+	/// <summary>A skill board's cells, their lines, and its windows' slots (see the skill board scenes).</summary>
+	static List<Sphere> Board(Component s, SphereLearnWindow w, SphereUnitInfoWindow info)
+	{
+		var board = new GameObject("board");
+		board.transform.SetParent(s.transform, false);
+		List<Sphere> spheres = Enumerable.Range(1, 7).Select(i => {
+			GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sphere"), board.transform);
+			go.name = "Sphere_" + i;
+			Sphere sphere = go.GetComponent<Sphere>();
+			sphere.SetBtnOwn();
+			// Links are made when the board is set up: none in the scene.
+			UnityEngine.Object.Destroy(sphere.parentSphere.gameObject);
+			UnityEngine.Object.Destroy(sphere.myLine.gameObject);
+			sphere.parentSphere = null;
+			sphere.myLine = null;
+			return sphere;
+		}).ToList();
+		foreach (Sphere a in spheres)
+			foreach (Sphere b in spheres.Where(b => b != a))
+				UnityEngine.Object.Instantiate(Resources.Load<GameObject>("lineEletric"), a.linkLineParent).name = "lineEletric" + a.name.Substring(7) + "_" + b.name.Substring(7);
+		w.anim = w.GetComponent<Animator>();
+		w.anim.runtimeAnimatorController = Opening("OpenEnd");
+		w.needItem = Grow(w.needItem, 5);
+		w.imgItem = Grow(w.imgItem, 5);
+		w.lblNeedCnt = Grow(w.lblNeedCnt, 5);
+		w.lblHasCnt = Grow(w.lblHasCnt, 5);
+		w.lblItemRank = Grow(w.lblItemRank, 5);
+		info.btnStatus = Parts<UISprite>(info, "btnStatus", 2).Select(x => x.gameObject).ToList();
+		info.btnSkill = Parts<UISprite>(info, "btnSkill", 2).Select(x => x.gameObject).ToList();
+		return spheres;
 	}
 
 	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>
