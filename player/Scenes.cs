@@ -45,10 +45,13 @@ public static class Scenes
 			ui.bossStatus.statusEffectIcons = EffectIcons(ui.bossStatus);
 			ui.bossStatus.targetIcons = Slots<BtlUiAttackTargetIcon>(ui.bossStatus, "targetIcon", 4).ToList();
 		} },
-		// The battle result: a unit's group (five stars, six status values and their rises) and an accessory's
-		// group for each unit slot.
+		// The battle result: the drop box (five rarity stars for an item, five for a unit), a unit's group (five
+		// stars, six status values and their rises) and an accessory's group for each unit slot.
 		{ "BattleResult", c => {
 			if (!(c is BattleResultSceneState s)) return;
+			var box = s.infoWindow.rewardItemOrigin.GetComponent<BtlResultDropBox>();
+			box.rareStars = StarObjects(box).ToArray();
+			box.unitRareStars = StarObjects(box).ToArray();
 			s.unitLvUpWindow.unitGroups = Slots<BtlResultUnitGroup>(s.unitLvUpWindow, "unitGroup", 4).Select(g => {
 				g.stars = StarObjects(g);
 				g.lblValues = Slots<UILabel>(g, "lblValue", 6).ToList();

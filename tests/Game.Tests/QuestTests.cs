@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -35,6 +36,9 @@ public class QuestTests : PlayerTest
 		EnterFirstQuest();
 		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
 		Assert.True(Engine.RunUntil(() => Label("lblGetSz") == "150" && Label("lblGetExp") == "30"));
+		// The second wave's Garum (3 of its group's 5 stars) drops itself.
+		Assert.Equal(new[] { "chr_rarity_star", "chr_rarity_star", "chr_rarity_star", "chr_rarity_star_back", "chr_rarity_star_back" },
+			Object.FindObjectsOfType<BtlResultDropBox>().SelectMany(b => b.unitRareStars).Where(x => x.activeSelf).Select(x => x.GetComponent<UISprite>().spriteName).Where(n => n != null && n != ""));
 
 		Tap("BattleResultUserLvUpWindow.OnOkButton");
 		Tap("BattleResultInfoWindow.OnOkButton");
@@ -50,6 +54,8 @@ public class QuestTests : PlayerTest
 		Assert.InRange((int)user["current_lp"], 15, 16);
 		Assert.Equal("1\t1\t1\t1\t1\t1", (string)player["user_quest"]);
 		Assert.EndsWith(",6,1,6", (string)player["item_box_info"]);
+		Assert.Equal(2, GameDataManager.Instance.userUnit.units.Count(u => u.unitId == 151));
+		Assert.Equal(2, ((string)player["user_unit"]).Split('@').Count(u => u.Split(',')[2] == "151"));
 	}
 
 	[Fact]
