@@ -34,8 +34,10 @@ namespace GameServer
 			} else {
 				string leaf = name.Substring(name.LastIndexOf('/') + 1);
 				if (leaf == "") { code = 404; return Json(Error(404, "no bundle " + file)); }
-				// Units/c12 → c12.prefab; every art bundle also answers the client's common texture names.
-				content[name.StartsWith("Units/") ? leaf + ".prefab" : leaf] = null;
+				// Units/c12 → c12.prefab, the unit's model (its body a skinned mesh); every art bundle also answers the
+				// client's common texture names.
+				if (name.StartsWith("Units/")) content[leaf + ".prefab"] = new JObject { ["body"] = new JArray("SkinnedMeshRenderer") };
+				else content[leaf] = null;
 				foreach (string n in new[] { "image_full", "image_battle_icon" }) content[n] = null;
 				foreach (JToken n in List(assets["bundles"], name)) content[(string)n] = null;
 			}

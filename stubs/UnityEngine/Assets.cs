@@ -1,7 +1,8 @@
 // Stand-in for Unity's Resources, TextAsset, AssetBundle and Caching (no engine and no art here).
 // Resources.Load reads <output folder>/Resources/<path>.json or .txt; an asset bundle is a JSON document
 // {"assets": {"<name>": <value>}}. From that data a ScriptableObject is read by JsonUtility's rules and a
-// TextAsset takes the text; art (prefabs, textures, sprites, sounds, materials) is a blank placeholder.
+// TextAsset takes the text; art (prefabs, textures, sprites, sounds, materials) is a blank placeholder, a
+// prefab with the children and components its value names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +37,14 @@ namespace UnityEngine
 			} else if (type == typeof(TextAsset) || type == typeof(Object) && text != null) {
 				if (text == null) return null;
 				o = new TextAsset(text);
-			} else return Art(type, name);
+			} else {
+				o = Art(type, name);
+				// A prefab's value names its children and their components: {"<child>": ["<component type>", ...]}.
+				if (o is GameObject prefab && text != null && text.TrimStart().StartsWith("{"))
+					foreach (JProperty child in JObject.Parse(text).Properties())
+						foreach (JToken t in child.Value) prefab.transform.Find(child.Name).gameObject.GetComponent(typeof(GameObject).Assembly.GetType("UnityEngine." + t));
+				return o;
+			}
 			o.name = name;
 			return o;
 		}

@@ -30,6 +30,26 @@ public class QuestTests : PlayerTest
 		return JObject.Parse(http.PostAsync((at ?? server).Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result);
 	}
 
+	/// <summary>A server of its own whose first quest has these waves (and whose units are at that level).</summary>
+	GameServer.Server FirstQuestWith(string waves, int level = 1)
+	{
+		string data = Path.Combine(dataPath, "data");
+		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		var quests = JObject.Parse(File.ReadAllText(Path.Combine(data, "quests.json")));
+		quests["quests"][0]["waves"] = JArray.Parse(waves);
+		File.WriteAllText(Path.Combine(data, "quests.json"), quests.ToString());
+		var player = JObject.Parse(File.ReadAllText(Path.Combine(data, "player.json")));
+		foreach (JToken u in player["info"]["user_unit"]) u["level"] = level;
+		File.WriteAllText(Path.Combine(data, "player.json"), player.ToString());
+		GameServer.Server own = GameServer.Server.Start(0, data);
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", own.Url);
+		return own;
+	}
+
 	[Fact]
 	public void ClearingTheFirstQuestGivesItsRewardsAndDropAndOpensTheNext()
 	{
@@ -59,6 +79,21 @@ public class QuestTests : PlayerTest
 	}
 
 	[Fact]
+	public void AWaveOfFourFoesBringsTheFourthInWhenOneFallsAndIsCleared()
+	{
+		string foe = "{\"unit_id\": 151, \"level\": 1, \"give_exp\": 5, \"give_sz\": 10}";
+		GameServer.Server own = FirstQuestWith("[[" + string.Join(",", foe, foe, foe, foe) + "]]", 20);
+		try {
+			EnterFirstQuest();
+			Assert.Equal(3, BattleUnitManager.Instance.GetNoDeadEnemies().Count);
+			for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
+			Assert.True(Engine.RunUntil(() => Label("lblGetSz") == "40" && Label("lblGetExp") == "20"));
+		} finally {
+			own.Stop();
+		}
+	}
+
+	[Fact]
 	public void RetiringFromTheMenuSpendsTheStaminaAndGivesNothing()
 	{
 		EnterFirstQuest();
@@ -77,17 +112,7 @@ public class QuestTests : PlayerTest
 	public void ALostBattleOffersTheContinueAndItsRetireLeavesTheQuestUncleared()
 	{
 		// A server of its own whose first quest holds a foe far above the new party.
-		string data = Path.Combine(dataPath, "data");
-		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		var quests = JObject.Parse(File.ReadAllText(Path.Combine(data, "quests.json")));
-		quests["quests"][0]["waves"] = JArray.Parse("[[{\"unit_id\": 12, \"level\": 40}]]");
-		File.WriteAllText(Path.Combine(data, "quests.json"), quests.ToString());
-		GameServer.Server strong = GameServer.Server.Start(0, data);
-		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", strong.Url);
+		GameServer.Server strong = FirstQuestWith("[[{\"unit_id\": 12, \"level\": 40}]]");
 		try {
 			EnterFirstQuest();
 			for (int i = 0; i < 100 && !Shown<BtlContinueDialog>(); i++) Tap("BattleUIManager.OnAttackButton");

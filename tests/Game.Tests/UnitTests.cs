@@ -229,14 +229,14 @@ public class UnitTests : PlayerTest
 	}
 
 	[Fact]
-	public void SkillBoardCellsAreLearnedWithCoresForTheUnitsSkillAndStatus()
+	public void SkillBoardCellsAreLearnedWithCoresForTheUnitsStatusAndSkillFrame()
 	{
 		Home();
 		Tap("OnUnit1");
 		Tap("UnitSettingInfoWindow.OnUnitGearBtn");
 		To(SceneType.SkillBoard);
 		Assert.Equal("130", Label("lblHp"));
-		// Cell 3 opens only after an evolution; cell 2 (a skill) is learned with cell 1 (HP+10) before it.
+		// Cell 3 opens only after an evolution; cell 2 (a skill frame) is learned with cell 1 (HP+10) before it.
 		Object.FindObjectsOfType<Sphere>().First(x => x.name == "Sphere_3").OnButton();
 		Assert.True(string.IsNullOrEmpty(Label("lblTitle")));
 		Object.FindObjectsOfType<Sphere>().First(x => x.name == "Sphere_2").OnButton();
@@ -247,12 +247,13 @@ public class UnitTests : PlayerTest
 		Tap("SphereLearnResultWindow.OnLearn");
 		Assert.Equal("140", Label("lblHp"));
 		Assert.Equal(140, Gdm.userUnit.GetUnitData(1).Hp);
-		Assert.Contains(Gdm.masteredSkill.data[1], k => k.type == 1 && k.id == 1);
+		Assert.Equal(2, Gdm.userUnit.GetUnitData(1).abilityFrameCnt);
 		Tap("SkillBoardSceneState.BackButton");
 		To(SceneType.Unit);
 		JObject info = ServerPlayer();
 		Assert.Equal(new[] { 2, 1 }, info["sphere_progress_values"][0]["honeycomb_ids"].Select(t => (int)t));
-		Assert.Equal(new[] { 1, 201 }, info["learn_skill_values"][0]["ability_ids"].Select(t => (int)t));
+		Assert.Equal(new[] { 201 }, info["learn_skill_values"][0]["ability_ids"].Select(t => (int)t));
+		Assert.Equal("2", ((string)info["user_unit"]).Split('@').Select(u => u.Split(',')).First(f => f[0] == "1")[7]);
 		Assert.Contains("29,100001,8,1,1", (string)info["item_box_info"]);
 		Assert.DoesNotContain(",8,2,", (string)info["item_box_info"]);
 	}
