@@ -309,12 +309,13 @@ public static class Scenes
 	}
 
 	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
-	/// <summary>A window's animator controller: the Open parameter plays the open clip, which ends with the event.</summary>
+	/// <summary>A window's animator controller: closed at entry; the Open parameter plays the open clip, which ends with the event.</summary>
 	static RuntimeAnimatorController Opening(string endEvent)
 	{
 		var open = new AnimationClip { name = "Open" };
 		open.AddEvent(new AnimationEvent { functionName = endEvent, time = open.length });
 		var controller = new RuntimeAnimatorController();
+		controller.clips.Add(new AnimationClip { name = "Closed" });
 		controller.clips.Add(open);
 		controller.transitions["Open"] = "Open";
 		return controller;
