@@ -104,9 +104,9 @@ public static class Scenes
 		{ "ArenaTop", c => {
 			if (!(c is ArenaSceneState s)) return;
 			s.name = "SceneState";
-			s.partys = Grow(s.partys, "partys", 5);
-			s.imgIndex = Grow(s.imgIndex, "imgIndex", 5);
-			s.bpIcons = Grow(s.bpIcons, "bpIcons", 5);
+			s.partys = Grow(s.partys, 5);
+			s.imgIndex = Grow(s.imgIndex, 5);
+			s.bpIcons = Grow(s.bpIcons, 5);
 			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
 			s.recoveryBpWindow.gameObject.SetActive(false);
 			foreach (string f in new[] { "MatchingSceneView", "MatchingSceneLabel", "MatchingCancelBtn" })
@@ -251,19 +251,6 @@ public static class Scenes
 		}).ToList();
 	}
 
-	/// <summary>An array of placeholders grown to count by copies of its first (field3, field4, ...).</summary>
-	static T[] Grow<T>(T[] items, string field, int count) where T : UnityEngine.Object
-	{
-		var list = items.ToList();
-		Transform parent = (items[0] as Component)?.transform.parent ?? (items[0] as GameObject)?.transform.parent;
-		while (list.Count < count) {
-			T copy = UnityEngine.Object.Instantiate(items[0], parent);
-			copy.name = field + list.Count;
-			list.Add(copy);
-		}
-		return list.ToArray();
-	}
-
 	static List<GameObject> StarObjects(Component under) { return Parts<UISprite>(under, "star", 5).Select(x => x.gameObject).ToList(); }
 
 	/// <summary>Buttons 0..count-1: a sprite with its BtnLevelInfo, whose tap calls the handler with it.</summary>
@@ -308,7 +295,6 @@ public static class Scenes
 		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
 	}
 
-	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
 	/// <summary>A window's animator controller: closed at entry; the Open parameter plays the open clip, which ends with the event.</summary>
 	static RuntimeAnimatorController Opening(string endEvent)
 	{
@@ -321,6 +307,7 @@ public static class Scenes
 		return controller;
 	}
 
+	/// <summary>A scene array of n objects, those past the placeholders copied from the first one (named name + index).</summary>
 	static T[] Grow<T>(T[] a, int n) where T : UnityEngine.Object
 	{
 		var grown = new T[n];
