@@ -9,16 +9,20 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The start: does Unity's part and no more. Starts the server stand-in (unless a server is given),
 /// loads the first scene, runs frames, and turns typed lines into taps.
-/// Usage: dotnet run --project player [-- --server URL]
+/// Usage: dotnet run --project player [-- --server URL] [--tutorial]
 /// </summary>
 public static class Program
 {
 	const int FramesPerCommand = 30;
 
+	/// <summary>A new player plays the tutorial (the data manager's own default) instead of skipping it.</summary>
+	public static bool Tutorial;
+
 	public static int Main(string[] args)
 	{
 		string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--server") server = args[i + 1];
+		Tutorial = args.Contains("--tutorial");
 		if (string.IsNullOrEmpty(server)) {
 			Directory.CreateDirectory(Application.persistentDataPath);
 			string state = Path.Combine(Application.persistentDataPath, "server-state.json");
@@ -43,8 +47,8 @@ public static class Program
 		SceneManager.LoadScene("SplashScene");
 		Engine.Step();
 		// The title scene's data manager is set, as in its scene, to let a new player skip the
-		// tutorial and choose a name.
-		GameDataManager.Instance.isTutorialSkip = true;
+		// tutorial and choose a name; with --tutorial it keeps its default and the tutorial plays.
+		GameDataManager.Instance.isTutorialSkip = !Tutorial;
 		SceneManager.LoadScene("Title");
 		Engine.Step();
 	}

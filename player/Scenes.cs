@@ -20,8 +20,9 @@ public static class Scenes
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager), typeof(BattleUIManager), typeof(BattleCameraManager), typeof(BattleSkillManager), typeof(BattleDropItemManager), typeof(BattleLoadManager) } },
-		{ "PrologueScene", new[] { typeof(StoryWindow) } },
-		{ "Story", new[] { typeof(StoryWindow) } },
+		// The story scenes: the story window and the state that loads its scenario.
+		{ "PrologueScene", new[] { typeof(StoryWindow), typeof(StorySceneState) } },
+		{ "Story", new[] { typeof(StoryWindow), typeof(StorySceneState) } },
 		// The footer's shop: the stone packages and the box extension window.
 		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
@@ -94,6 +95,9 @@ public static class Scenes
 			w.gameObject.SetActive(false);
 		} },
 		{ "SplashScene", c => { if (c is TutorialManager t) TutorialTexts(t); } },
+		// The story window's two speech bubbles (left, right), hidden templates whose speaking tween plays while a line shows.
+		{ "PrologueScene", c => { if (c is StoryWindow w) Bubbles(w); } },
+		{ "Story", c => { if (c is StoryWindow w) Bubbles(w); } },
 		// The home screen's state object, found by its name when a BP comes back; its tutorial manager.
 		{ "MyPage", c => { if (c is MyPageSceneState) c.name = "SceneState"; if (c is TutorialManager t) TutorialTexts(t); } },
 		// The arena: five parties and their index marks, five BP icons, a rank label for each of the five
@@ -233,16 +237,22 @@ public static class Scenes
 	};
 
 	/// <summary>
-	/// The guides shown at home when co-op (TutorialProgress.Multi) and the arena (Arena) open, in a message
-	/// hidden until a guide shows it; a tap beside the message goes on.
+	/// The tutorial's lines (its text asset: the steps' lines, and the guides shown at home when co-op
+	/// and the arena open), in a message hidden until a step shows it; a tap beside the message goes on.
 	/// </summary>
 	static void TutorialTexts(TutorialManager t)
 	{
 		t.dialogMessage.gameObject.SetActive(false);
 		new GameObject("DialogCloseOutFrame", typeof(DialogCloseOutFrame)).transform.SetParent(t.dialogMessage.transform, false);
-		foreach (var (id, text) in new[] { (TutorialProgress.Multi, "協力バトルが解放されました！"), (TutorialProgress.Multi, "ホームの協力ボタンから、ほかのプレイヤーと一緒にクエストに挑めます。"),
-			(TutorialProgress.Arena, "アリーナが解放されました！"), (TutorialProgress.Arena, "ホームのアリーナボタンから、ほかのプレイヤーと対戦してクラスを上げましょう。") })
-			t.tutorialText.param.Add(new TutorialText.Param { progress_id = (int)id, text = text, char_pattern = "", voice = "" });
+		t.tutorialText = Resources.Load<TutorialText>("TutorialData/tutorial_text");
+	}
+
+	static void Bubbles(StoryWindow w)
+	{
+		foreach (GameObject side in new[] { w.messageWindowIremL, w.messageWindowIremR }) {
+			side.GetComponent<StoryMessageWindowItem>().speakAnim = side.AddComponent<TweenScale>();
+			side.SetActive(false);
+		}
 	}
 
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)

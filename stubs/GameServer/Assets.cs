@@ -1,7 +1,8 @@
 // Stand-in for the game's asset server: the four version lists and the bundles under /AssetBundle/,
 // each an engine asset-bundle document {"assets": {"<name>": <value>}}. MasterData/masterdata holds
-// data/master/*.json (one asset per table); art and sound bundles hold null (blank) assets, named as
-// data/assets.json lists them plus the names the client derives from the bundle's own name.
+// data/master/*.json (one asset per table); Scenario/name holds data/scenario/name.json (a story's
+// tables); art and sound bundles hold null (blank) assets, named as data/assets.json lists them plus
+// the names the client derives from the bundle's own name.
 using System;
 using System.IO;
 using System.Linq;
@@ -31,6 +32,8 @@ namespace GameServer
 			if (name == MasterBundle) {
 				foreach (string table in Directory.GetFiles(Path.Combine(DataDir, "master"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
 					content[Path.GetFileNameWithoutExtension(table)] = JToken.Parse(File.ReadAllText(table));
+			} else if (name.StartsWith("Scenario/") && File.Exists(Path.Combine(DataDir, "scenario", name.Substring(9) + ".json"))) {
+				content = JObject.Parse(File.ReadAllText(Path.Combine(DataDir, "scenario", name.Substring(9) + ".json")));
 			} else {
 				string leaf = name.Substring(name.LastIndexOf('/') + 1);
 				if (leaf == "") { code = 404; return Json(Error(404, "no bundle " + file)); }
