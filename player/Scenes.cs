@@ -45,6 +45,7 @@ public static class Scenes
 			foreach (BtlUiEnemyStatus e in ui.enemyStatus) { e.statusEffectIcons = EffectIcons(e); e.attackTargetIcons = Slots<BtlUiAttackTargetIcon>(e, "targetIcon", 4).ToList(); }
 			ui.bossStatus.statusEffectIcons = EffectIcons(ui.bossStatus);
 			ui.bossStatus.targetIcons = Slots<BtlUiAttackTargetIcon>(ui.bossStatus, "targetIcon", 4).ToList();
+			Commands(ui);
 		} },
 		// The battle result: a unit's group (five stars, six status values and their rises) and an accessory's
 		// group for each unit slot.
@@ -255,15 +256,61 @@ public static class Scenes
 		}
 	}
 
+	/// <summary>The unit slots PlayerUnit (1).. and EnemyUnit (1)..; a tap on an enemy changes the selected unit's target.</summary>
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
 	{
-		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "playerUnit" : "enemyUnit", count).ToList();
+		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "PlayerUnit" : "EnemyUnit", count).ToList();
 		for (int i = 0; i < count; i++) {
+			units[i].name = (isPlayer ? "PlayerUnit (" : "EnemyUnit (") + (i + 1) + ")";
 			units[i].isPlayer = isPlayer;
 			units[i].groupType = isPlayer ? BattleTypes.GroupType.Player : BattleTypes.GroupType.Enemy;
 			units[i].index = i;
+			if (!isPlayer) units[i].gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => BattleUIManager.Instance.OnTargetChange()));
 		}
 		return units;
+	}
+
+	/// <summary>
+	/// The battle's commands, as the tutorial finds them by name: the attack, skill, item and guard buttons (each with
+	/// its image; its tap, a trigger beside the button, calls the manager's handler), the target slider, the menu button
+	/// (UI Root/Menu/imgBtn), and the skill and item dialog (the skill list of two columns whose cell is SkillButton1,
+	/// the items Item1-4, the target Player1 and its back button).
+	/// </summary>
+	static void Commands(BattleUIManager ui)
+	{
+		foreach (var (name, handler) in new (string, EventDelegate.Callback)[] { ("Attack", ui.OnAttackButton), ("Skill", ui.OnSkillButton), ("Item", ui.OnItemButton), ("Guard", ui.OnGuardButton) }) {
+			GameObject btn = Child(ui.transform, name + "Button", typeof(UIButton));
+			btn.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(handler));
+			Child(btn.transform, "img" + name + "Btn", typeof(UISprite), typeof(TweenColor));
+		}
+		Child(ui.transform, "TargetSlider", typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(ui.OnTargetChange));
+		GameObject menu = Child(Child(Child(ui.transform, "UI Root").transform, "Menu").transform, "imgBtn", typeof(UIButton), typeof(UISprite));
+		menu.GetComponent<UIButton>().onClick.Add(new EventDelegate(ui.OnMenuButton));
+		Child(menu.transform, "imgLabel", typeof(UISprite));
+		Transform dialog = Child(ui.transform, "SkillAndItemDialog").transform;
+		ui.skillSelectView.transform.SetParent(dialog, false);
+		ui.itemSelectView.transform.SetParent(dialog, false);
+		FreeScrollGrid grid = ui.skillSelectView.grid;
+		grid.m_Column = 2;
+		grid.listItem.name = "SkillButton1";
+		ListCell<BtlUiSkillSelectItem>(grid);
+		ui.itemSelectView.items = Slots<BtlUiItemSelectItem>(ui.itemSelectView, "Item", 4).Select((item, i) => {
+			item.name = "Item" + (i + 1);
+			item.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(item.OnSelectedItem));
+			return item;
+		}).ToList();
+		Child(dialog, "Player1", typeof(UIButton));
+		GameObject back = Child(Child(Child(dialog, "Windows").transform, "BackGround").transform, "BackButton", typeof(UIButton));
+		back.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => { ui.skillSelectView.Hide(); ui.itemSelectView.Hide(); }));
+		ui.skillSelectView.Hide();
+		ui.itemSelectView.Hide();
+	}
+
+	static GameObject Child(Transform under, string name, params Type[] components)
+	{
+		var go = new GameObject(name, components);
+		go.transform.SetParent(under, false);
+		return go;
 	}
 
 	/// <summary>Ten status effect icons, each with an up and a down arrow for the two strengths.</summary>
@@ -335,7 +382,7 @@ public static class Scenes
 	{
 		if (grid == null) return;
 		T cell = grid.listItem.GetComponent<T>();
-		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : "OnButton"));
+		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : cell is BtlUiSkillSelectItem ? "OnTapItem" : "OnButton"));
 		grid.listItem.SetActive(false);
 		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);

@@ -399,13 +399,15 @@ public class BattleUIManager : SingletonMonoBehaviour<BattleUIManager>
 		itemSelectView.Disp();
 	}
 
-	/// <summary> 攻撃対象を次の敵へ </summary>
+	/// <summary> 攻撃対象を次の敵へ (選択中の味方の targetUnitIndex も) </summary>
 	public void OnTargetChange()
 	{
 		BtlUnitControl unit = SelectingUnit();
 		if (unit == null) return;
 		int next = GetNextAliveEnemy(GetPlayerToEnemyTargetIndex(unit.index));
-		if (next >= 0) SetPlayerToEnemyTargetIndex(unit.index, next);
+		if (next < 0) return;
+		SetPlayerToEnemyTargetIndex(unit.index, next);
+		unit.targetUnitIndex = next;
 	}
 
 	/// <summary> オートの切り替え </summary>

@@ -511,7 +511,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
                 StartCoroutine(SetBanContinuityTapPickUpObj());
             },
 			_pos,
-			_size);
+			_size, false);
 	}
 
 	public void DialogEnable(bool _isActive)

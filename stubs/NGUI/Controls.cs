@@ -102,11 +102,17 @@ public class UIButton : UIButtonColor
 	}
 }
 
-/// <summary>Runs its lists on the press messages.</summary>
+/// <summary>Runs its lists on the press and click messages.</summary>
 public class UIEventTrigger : MonoBehaviour
 {
 	public List<EventDelegate> onPress = new List<EventDelegate>();
 	public List<EventDelegate> onRelease = new List<EventDelegate>();
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	public void OnClick()
+	{
+		if (isActiveAndEnabled) EventDelegate.Execute(onClick);
+	}
 
 	public void OnPress(bool isPressed)
 	{

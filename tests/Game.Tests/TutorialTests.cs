@@ -38,6 +38,64 @@ public class TutorialTests : PlayerTest
 		Assert.Equal(TutorialProgress.Battle1, GameDataManager.Instance.tutorialProgress);
 	}
 
+	/// <summary>The tutorial's message, once it has opened and typed its line: a tap beside it.</summary>
+	static void Next()
+	{
+		DialogMessage m = TutorialManager.Instance.dialogMessage;
+		bool ok = Engine.RunUntil(() => m.gameObject.activeInHierarchy && m.isMessageEnd);
+		var tb = TutorialManager.Instance.processingCallback?.Target;
+		if (!ok) System.IO.File.WriteAllText("/tmp/tut-dbg.txt", "progress " + tb?.GetType().GetField("progress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(tb) + " active " + m.gameObject.activeInHierarchy + " end " + m.isMessageEnd + " wave " + BattleSceneManager.Instance.wave + " " + BattleProgressManager.Instance.Progress + " ui " + TutorialManager.Instance.uiRoot.activeSelf);
+		Assert.True(ok);
+		Engine.Run(15);
+		Tap("DialogCloseOutFrame");
+	}
+
+	static bool Selecting() { return BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect && BattleUnitManager.Instance.selectUnit != null && !BattleUnitManager.Instance.selectUnit.isActionSelected; }
+
+	/// <summary>Attacks (the tutorial's own steps first) until the wave is reached, waiting at its first command.</summary>
+	static void FightTo(int wave)
+	{
+		for (int i = 0; i < 100 && !(BattleSceneManager.Instance.wave == wave && Selecting()); i++) {
+			Assert.True(Engine.RunUntil(Selecting));
+			if (BattleSceneManager.Instance.wave != wave) Tap("AttackButton");
+		}
+	}
+
+	[Fact]
+	public void TheFirstTutorialBattleTeachesTargetsAttacksSkillsAndItems()
+	{
+		StartTutorial();
+		PlayStory();
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && Selecting()));
+		Next();
+		// The target: a tap on another enemy.
+		Assert.True(Engine.RunUntil(() => TutorialManager.Instance.dialogMessage.isMessageEnd));
+		int target = BattleUnitManager.Instance.playerUnits[0].targetUnitIndex;
+		Engine.Run(20);
+		Tap("EnemyUnit (2)");
+		Assert.NotEqual(target, BattleUnitManager.Instance.playerUnits[0].targetUnitIndex);
+		for (int i = 0; i < 3; i++) Tap("AttackButton");
+		FightTo(2);
+		Next();
+		Tap("SkillButton");
+		Assert.True(Engine.RunUntil(() => GameObject.Find("SkillButton1(Clone): 0x0") != null));
+		Tap("SkillButton1(Clone): 0x0");
+		FightTo(3);
+		Next();
+		Next();
+		Tap("ItemButton");
+		Engine.Run(30);
+		Tap("Item1");
+		Tap("Player1");
+		Next();
+		for (int i = 0; i < 30 && SceneControl.NowScene == SceneType.Battle; i++) {
+			Engine.RunUntil(() => Selecting() || SceneControl.NowScene != SceneType.Battle);
+			if (SceneControl.NowScene == SceneType.Battle) Tap("AttackButton");
+		}
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+		Assert.Equal(TutorialProgress.Formation, GameDataManager.Instance.tutorialProgress);
+	}
+
 	[Fact]
 	public void TheLibraryPlaysAnOpenStoryAndComesBack()
 	{
