@@ -48,7 +48,7 @@ public static class Scenes
 			Commands(ui);
 		} },
 		// The battle result: a unit's group (five stars, six status values and their rises) and an accessory's
-		// group for each unit slot.
+		// group for each unit slot; a mission row and its star for each of the quest's three missions.
 		{ "BattleResult", c => {
 			if (!(c is BattleResultSceneState s)) return;
 			s.unitLvUpWindow.unitGroups = Slots<BtlResultUnitGroup>(s.unitLvUpWindow, "unitGroup", 4).Select(g => {
@@ -59,6 +59,8 @@ public static class Scenes
 				return g.gameObject;
 			}).ToList();
 			s.acceLvUpWindow.acceGroups = Slots<BtlResultAcceGroup>(s.acceLvUpWindow, "acceGroup", 4).Select(g => g.gameObject).ToList();
+			s.infoWindow.trophyItems = Slots<GameObject>(s.infoWindow, "trophyItem", 3).ToList();
+			s.infoWindow.trophyStars = Slots<SwitchTabSetting>(s.infoWindow, "trophyStar", 3).ToList();
 		} },
 		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's formation
 		// window: five parties (and a mark for each) of four members (the party and a friend), a slot for each
@@ -240,9 +242,11 @@ public static class Scenes
 	/// <summary>
 	/// The tutorial's lines (its text asset: the steps' lines, and the guides shown at home when co-op
 	/// and the arena open), in a message hidden until a step shows it; a tap beside the message goes on.
+	/// Its UI Root holds what a step picks up.
 	/// </summary>
 	static void TutorialTexts(TutorialManager t)
 	{
+		t.uiRoot.name = "UI Root";
 		t.dialogMessage.gameObject.SetActive(false);
 		new GameObject("DialogCloseOutFrame", typeof(DialogCloseOutFrame)).transform.SetParent(t.dialogMessage.transform, false);
 		t.tutorialText = Resources.Load<TutorialText>("TutorialData/tutorial_text");

@@ -6,7 +6,8 @@ using LitJson;
 
 /// <summary>
 /// イベント進行状態: the progress id reached in each event, keyed by event id. The main story is
-/// event 1; master is its current MasterEventProgress row. event_progress_status is a JSON array
+/// event 1; master is the MasterEventProgress row of its current progress id (null before the
+/// master data or the row is there). event_progress_status is a JSON array
 /// of {"event_id", "progress_id"}.
 /// </summary>
 public class EventProgress
@@ -20,7 +21,13 @@ public class EventProgress
 	}
 
 	public Dictionary<int, EventProgressData> dataList = new Dictionary<int, EventProgressData>();
-	public MasterEventProgress.Param master;
+	public MasterEventProgress.Param master {
+		get {
+			int progressId = GetMainProgressId();
+			MasterEventProgress table = SingletonMonoBehaviour<MasterDataManager>.Instance.master_event_progress;
+			return table == null ? null : table.param.Find(p => p.event_id == MainEventId && p.progress_id == progressId);
+		}
+	}
 
 	public void Construct(string _json)
 	{
@@ -33,13 +40,11 @@ public class EventProgress
 				dataList[data.eventId] = data;
 			}
 		}
-		UpdateMaster();
 	}
 
 	public void ClearData()
 	{
 		dataList.Clear();
-		master = null;
 	}
 
 	/// <summary>
@@ -54,7 +59,6 @@ public class EventProgress
 			dataList.Add(MainEventId, data);
 		}
 		data.eventProgressId = _progressId;
-		UpdateMaster();
 	}
 
 	/// <summary>
@@ -81,12 +85,6 @@ public class EventProgress
 		if (_callback != null) {
 			_callback();
 		}
-	}
-
-	void UpdateMaster()
-	{
-		int progressId = GetMainProgressId();
-		master = SingletonMonoBehaviour<MasterDataManager>.Instance.master_event_progress.param.Find(p => p.event_id == MainEventId && p.progress_id == progressId);
 	}
 }
 

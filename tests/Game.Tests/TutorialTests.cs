@@ -38,16 +38,19 @@ public class TutorialTests : PlayerTest
 		Assert.Equal(TutorialProgress.Battle1, GameDataManager.Instance.tutorialProgress);
 	}
 
-	/// <summary>The tutorial's message, once it has opened and typed its line: a tap beside it.</summary>
-	static void Next()
+	/// <summary>The tutorial's message (its n-th line of the step), once typed: a tap beside it.</summary>
+	static void Next(string step, int n)
 	{
-		DialogMessage m = TutorialManager.Instance.dialogMessage;
-		bool ok = Engine.RunUntil(() => m.gameObject.activeInHierarchy && m.isMessageEnd);
-		var tb = TutorialManager.Instance.processingCallback?.Target;
-		if (!ok) System.IO.File.WriteAllText("/tmp/tut-dbg.txt", "progress " + tb?.GetType().GetField("progress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(tb) + " active " + m.gameObject.activeInHierarchy + " end " + m.isMessageEnd + " wave " + BattleSceneManager.Instance.wave + " " + BattleProgressManager.Instance.Progress + " ui " + TutorialManager.Instance.uiRoot.activeSelf);
-		Assert.True(ok);
+		Say(step, n);
 		Engine.Run(15);
 		Tap("DialogCloseOutFrame");
+	}
+
+	/// <summary>Waits for the tutorial's message to show the n-th line of the step.</summary>
+	static void Say(string step, int n)
+	{
+		DialogMessage m = TutorialManager.Instance.dialogMessage;
+		Assert.True(Engine.RunUntil(() => m.gameObject.activeInHierarchy && m.isMessageEnd && m.lblMessage.text == "（" + step + "の説明 " + n + "）"), step + " " + n);
 	}
 
 	static bool Selecting() { return BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect && BattleUnitManager.Instance.selectUnit != null && !BattleUnitManager.Instance.selectUnit.isActionSelected; }
@@ -67,33 +70,43 @@ public class TutorialTests : PlayerTest
 		StartTutorial();
 		PlayStory();
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && Selecting()));
-		Next();
+		Next("バトル1", 1);
 		// The target: a tap on another enemy.
-		Assert.True(Engine.RunUntil(() => TutorialManager.Instance.dialogMessage.isMessageEnd));
+		Say("バトル1", 2);
 		int target = BattleUnitManager.Instance.playerUnits[0].targetUnitIndex;
 		Engine.Run(20);
 		Tap("EnemyUnit (2)");
 		Assert.NotEqual(target, BattleUnitManager.Instance.playerUnits[0].targetUnitIndex);
+		Say("バトル1", 3);
 		for (int i = 0; i < 3; i++) Tap("AttackButton");
 		FightTo(2);
-		Next();
+		Next("バトル1", 4);
 		Tap("SkillButton");
 		Assert.True(Engine.RunUntil(() => GameObject.Find("SkillButton1(Clone): 0x0") != null));
 		Tap("SkillButton1(Clone): 0x0");
 		FightTo(3);
-		Next();
-		Next();
+		Next("バトル1", 5);
+		Next("バトル1", 6);
 		Tap("ItemButton");
 		Engine.Run(30);
 		Tap("Item1");
 		Tap("Player1");
-		Next();
+		Next("バトル1", 7);
 		for (int i = 0; i < 30 && SceneControl.NowScene == SceneType.Battle; i++) {
 			Engine.RunUntil(() => Selecting() || SceneControl.NowScene != SceneType.Battle);
 			if (SceneControl.NowScene == SceneType.Battle) Tap("AttackButton");
 		}
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
 		Assert.Equal(TutorialProgress.Formation, GameDataManager.Instance.tutorialProgress);
+		System.IO.File.WriteAllText("/tmp/tut-log.txt", "");
+		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log.txt", l + "\n");
+		Engine.Run(60);
+		Tap("BattleResultUserLvUpWindow.OnOkButton");
+		Tap("BattleResultInfoWindow.OnOkButton");
+		Tap("BattleResultUnitLvUpWindow.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World));
+		Engine.Run(60);
+		foreach (string l in Program.Screen()) System.Console.WriteLine("SCREEN " + l);
 	}
 
 	[Fact]
