@@ -97,7 +97,7 @@ public static class Scenes
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
 		} },
-		{ "SplashScene", c => { if (c is TutorialManager t) TutorialTexts(t); } },
+		{ "SplashScene", c => { if (c is TutorialManager t) { TutorialTexts(t); Prefab<HeaderFooter>("HeaderFooter/HeaderFooter", Footer); } } },
 		// The story window's two speech bubbles (left, right), hidden templates whose speaking tween plays while a line shows.
 		{ "PrologueScene", c => { if (c is StoryWindow w) Bubbles(w); } },
 		{ "Story", c => { if (c is StoryWindow w) Bubbles(w); } },
@@ -149,9 +149,12 @@ public static class Scenes
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
-		// The four battle-item slots of the item menu, each with its index and its button.
+		// The four battle-item slots of the item menu, each with its index and its button; its alchemy menu button
+		// (ItemMenuButton (4)) and the noise effect CRTRoot that plays as the screen opens.
 		{ "ItemMenu", c => {
 			if (!(c is ItemMenuSceneState m)) return;
+			Child(m.transform, "ItemMenuButton (4)", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(m.OnAlchemyButton));
+			Child(m.transform, "CRTRoot", typeof(CRTControll));
 			m.itemEquips = Grow(m.itemEquips, 4);
 			for (int i = 0; i < 4; i++) {
 				m.itemEquips[i].index = i;
@@ -261,6 +264,13 @@ public static class Scenes
 	}
 
 	/// <summary>The unit slots PlayerUnit (1).. and EnemyUnit (1)..; a tap on an enemy changes the selected unit's target.</summary>
+	/// <summary>The header and footer prefab: the footer's buttons button1-6 (home, units, items, gacha, shop, friends), in the order of FooterType.</summary>
+	static void Footer(HeaderFooter h)
+	{
+		EventDelegate.Callback[] taps = { h.OnHomeButton, h.OnUnitButton, h.OnTownButton, h.OnGachaButton, h.OnShopButton, h.OnFriendButton };
+		for (int i = 0; i < taps.Length; i++) Child(h.footerGroup.transform, "button" + (i + 1), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(h, taps[i].Method.Name));
+	}
+
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
 	{
 		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "PlayerUnit" : "EnemyUnit", count).ToList();

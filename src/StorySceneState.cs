@@ -5,7 +5,8 @@ using UnityEngine;
 /// named by GameDataManager.scenarioName from its scenario bundle (Scenario/name, holding the
 /// StoryScenario, StoryImage, StoryBg and StoryCutinImage tables), hands the tables to the story
 /// window and plays it. The window's end runs gdm.storyEndCallback; the prologue's end moves the
-/// tutorial on to its first battle.
+/// tutorial on to its first battle. A tutorial taken up again past the prologue goes straight on
+/// to its step.
 /// </summary>
 public class StorySceneState : MonoBehaviour
 {
@@ -14,6 +15,10 @@ public class StorySceneState : MonoBehaviour
 	void Start()
 	{
 		GameDataManager gdm = SingletonMonoBehaviour<GameDataManager>.Instance;
+		if (SceneControl.NowScene == SceneType.Prologue && gdm.tutorialProgress != TutorialProgress.Prologue) {
+			SingletonMonoBehaviour<TutorialManager>.Instance.GoToNextTutorial();
+			return;
+		}
 		if (SceneControl.NowScene == SceneType.Prologue) {
 			gdm.scenarioName = "prologue_1";
 			gdm.storyEndCallback = () => {

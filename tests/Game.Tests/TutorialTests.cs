@@ -19,14 +19,17 @@ public class TutorialTests : PlayerTest
 		return log.text;
 	}
 
-	/// <summary>A new player: start, terms, the tutorial starts with the prologue.</summary>
-	static void StartTutorial()
+	/// <summary>A new player: start, terms, the tutorial starts with the prologue (or at the step the title's test field sets).</summary>
+	static void StartTutorial(TutorialProgress step = TutorialProgress.Prologue)
 	{
 		GameDataManager.Instance.isTutorialSkip = false;
+		TitleSceneState title = Object.FindObjectOfType<TitleSceneState>();
+		title.progress.text = ((int)step).ToString();
+		title.SetProgress();
 		Tap("OnStartButton");
 		Assert.True(Engine.RunUntil(Shown<DialogTermsOfService>));
 		Tap("DialogTermsOfService.OnOkButton");
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Prologue));
+		Assert.Equal(step, GameDataManager.Instance.tutorialProgress);
 	}
 
 	[Fact]
@@ -70,6 +73,8 @@ public class TutorialTests : PlayerTest
 		StartTutorial();
 		PlayStory();
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && Selecting()));
+		System.IO.File.WriteAllText("/tmp/tut-log1.txt", "");
+		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log1.txt", l + "\n");
 		Next("バトル1", 1);
 		// The target: a tap on another enemy.
 		Say("バトル1", 2);
@@ -98,13 +103,53 @@ public class TutorialTests : PlayerTest
 		}
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
 		Assert.Equal(TutorialProgress.Formation, GameDataManager.Instance.tutorialProgress);
-		System.IO.File.WriteAllText("/tmp/tut-log.txt", "");
-		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log.txt", l + "\n");
 		Engine.Run(60);
 		Tap("BattleResultUserLvUpWindow.OnOkButton");
 		Tap("BattleResultInfoWindow.OnOkButton");
 		Tap("BattleResultUnitLvUpWindow.OnOkButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World));
+		Say("フレンド", 1);
+	}
+
+	[Fact]
+	public void TheSecondTutorialBattleThenThePrologueGoOnToTheHomeScreensTutorial()
+	{
+		StartTutorial(TutorialProgress.Battle2);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle));
+		Next("バトル2", 1);
+		Next("バトル2", 2);
+		System.IO.File.WriteAllText("/tmp/tut-log.txt", "");
+		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log.txt", l + "\n");
+		FightTo(3);
+		Next("バトル2", 3);
+		Next("バトル2", 4);
+		Next("バトル2", 5);
+		for (int i = 0; i < 30 && SceneControl.NowScene == SceneType.Battle; i++) {
+			Engine.RunUntil(() => Selecting() || SceneControl.NowScene != SceneType.Battle);
+			if (SceneControl.NowScene == SceneType.Battle) Tap("AttackButton");
+		}
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+		Assert.Equal(TutorialProgress.MyPage, GameDataManager.Instance.tutorialProgress);
+		Engine.Run(60);
+		Tap("BattleResultUserLvUpWindow.OnOkButton");
+		Tap("BattleResultInfoWindow.OnOkButton");
+		Tap("BattleResultUnitLvUpWindow.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Story));
+		Assert.EndsWith("（プロローグ2の台詞 2）", PlayStory());
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage));
+		System.IO.File.WriteAllText("/tmp/tut-log.txt", "");
+		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log.txt", l + "\n");
+		Next("マイページ", 1);
+		Say("マイページ", 2);
+		Tap("button3");
+		Assert.Equal(TutorialProgress.ItemMenu, GameDataManager.Instance.tutorialProgress);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
+		Next("アイテム", 1);
+		Next("アイテム", 2);
+		Next("アイテム", 3);
+		Tap("ItemMenuButton (4)");
+		Assert.Equal(TutorialProgress.Alchemy, GameDataManager.Instance.tutorialProgress);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Alchemy));
 		Engine.Run(60);
 		foreach (string l in Program.Screen()) System.Console.WriteLine("SCREEN " + l);
 	}
