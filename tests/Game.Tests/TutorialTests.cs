@@ -1,10 +1,14 @@
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The new player's tutorial (the title's default, not skipped) and the story player: the prologue
-/// story, the tutorial battles and steps, the library's scenario viewer.
+/// The new player's tutorial (the title's default, not skipped) and the story player: the prologue,
+/// the tutorial battles and the steps after them, the naming window, the library's scenario viewer.
 /// </summary>
 public class TutorialTests : PlayerTest
 {
@@ -19,7 +23,7 @@ public class TutorialTests : PlayerTest
 		return log.text;
 	}
 
-	/// <summary>A new player: start, terms, the tutorial starts with the prologue (or at the step the title's test field sets).</summary>
+	/// <summary>A new player: start and terms; the tutorial starts with the prologue, or at the step the title's test field sets.</summary>
 	static void StartTutorial(TutorialProgress step = TutorialProgress.Prologue)
 	{
 		GameDataManager.Instance.isTutorialSkip = false;
@@ -32,16 +36,14 @@ public class TutorialTests : PlayerTest
 		Assert.Equal(step, GameDataManager.Instance.tutorialProgress);
 	}
 
-	[Fact]
-	public void TheProloguePlaysToItsEndAndTheTutorialMovesOnToTheFirstBattle()
+	/// <summary>Waits for the tutorial's message to show the n-th line of the step (typed out).</summary>
+	static void Say(string step, int n)
 	{
-		StartTutorial();
-		Assert.Equal("語り手\n（プロローグの台詞 1）\n\n仲間\n（プロローグの台詞 2）", PlayStory());
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle));
-		Assert.Equal(TutorialProgress.Battle1, GameDataManager.Instance.tutorialProgress);
+		DialogMessage m = TutorialManager.Instance.dialogMessage;
+		Assert.True(Engine.RunUntil(() => m.gameObject.activeInHierarchy && m.isMessageEnd && m.lblMessage.text == "（" + step + "の説明 " + n + "）"), step + " " + n);
 	}
 
-	/// <summary>The tutorial's message (its n-th line of the step), once typed: a tap beside it.</summary>
+	/// <summary>The tutorial's n-th line of the step, then a tap beside the message.</summary>
 	static void Next(string step, int n)
 	{
 		Say(step, n);
@@ -49,96 +51,89 @@ public class TutorialTests : PlayerTest
 		Tap("DialogCloseOutFrame");
 	}
 
-	/// <summary>Waits for the tutorial's message to show the n-th line of the step.</summary>
-	static void Say(string step, int n)
+	static bool Selecting()
 	{
-		DialogMessage m = TutorialManager.Instance.dialogMessage;
-		Assert.True(Engine.RunUntil(() => m.gameObject.activeInHierarchy && m.isMessageEnd && m.lblMessage.text == "（" + step + "の説明 " + n + "）"), step + " " + n);
+		BtlUnitControl unit = BattleUnitManager.Instance.selectUnit;
+		return BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect && unit != null && !unit.isActionSelected;
 	}
 
-	static bool Selecting() { return BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect && BattleUnitManager.Instance.selectUnit != null && !BattleUnitManager.Instance.selectUnit.isActionSelected; }
-
-	/// <summary>Attacks (the tutorial's own steps first) until the wave is reached, waiting at its first command.</summary>
+	/// <summary>Attacks until the battle reaches the wave (0: its end), waiting there for the first command.</summary>
 	static void FightTo(int wave)
 	{
-		for (int i = 0; i < 100 && !(BattleSceneManager.Instance.wave == wave && Selecting()); i++) {
-			Assert.True(Engine.RunUntil(Selecting));
-			if (BattleSceneManager.Instance.wave != wave) Tap("AttackButton");
+		for (int i = 0; i < 60 && SceneControl.NowScene == SceneType.Battle && !(BattleSceneManager.Instance.wave == wave && Selecting()); i++) {
+			Engine.RunUntil(() => Selecting() || SceneControl.NowScene != SceneType.Battle);
+			if (SceneControl.NowScene == SceneType.Battle && BattleSceneManager.Instance.wave != wave) Tap("AttackButton");
 		}
 	}
 
+	/// <summary>The battle result's windows, each closed with its button.</summary>
+	static void CloseResult()
+	{
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+		Engine.Run(60);
+		Tap("BattleResultUserLvUpWindow.OnOkButton");
+		Tap("BattleResultInfoWindow.OnOkButton");
+		Tap("BattleResultUnitLvUpWindow.OnOkButton");
+	}
+
 	[Fact]
-	public void TheFirstTutorialBattleTeachesTargetsAttacksSkillsAndItems()
+	public void ThePrologueThenTheFirstBattleTeachTargetsAttacksSkillsAndItemsUpToTheFriendStep()
 	{
 		StartTutorial();
-		PlayStory();
+		Assert.Equal("語り手\n（プロローグの台詞 1）\n\n仲間\n（プロローグの台詞 2）", PlayStory());
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && Selecting()));
-		System.IO.File.WriteAllText("/tmp/tut-log1.txt", "");
-		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log1.txt", l + "\n");
+		Assert.Equal(TutorialProgress.Battle1, GameDataManager.Instance.tutorialProgress);
 		Next("バトル1", 1);
 		// The target: a tap on another enemy.
 		Say("バトル1", 2);
 		int target = BattleUnitManager.Instance.playerUnits[0].targetUnitIndex;
-		Engine.Run(20);
 		Tap("EnemyUnit (2)");
 		Assert.NotEqual(target, BattleUnitManager.Instance.playerUnits[0].targetUnitIndex);
+		// Attacks, then the skill list in the second wave, the items in the third.
 		Say("バトル1", 3);
-		for (int i = 0; i < 3; i++) Tap("AttackButton");
 		FightTo(2);
 		Next("バトル1", 4);
 		Tap("SkillButton");
 		Assert.True(Engine.RunUntil(() => GameObject.Find("SkillButton1(Clone): 0x0") != null));
+		Assert.Equal("スキル1", Object.FindObjectOfType<BtlUiSkillSelectItem>().lblSkillName.text);
 		Tap("SkillButton1(Clone): 0x0");
 		FightTo(3);
 		Next("バトル1", 5);
 		Next("バトル1", 6);
 		Tap("ItemButton");
-		Engine.Run(30);
 		Tap("Item1");
 		Tap("Player1");
 		Next("バトル1", 7);
-		for (int i = 0; i < 30 && SceneControl.NowScene == SceneType.Battle; i++) {
-			Engine.RunUntil(() => Selecting() || SceneControl.NowScene != SceneType.Battle);
-			if (SceneControl.NowScene == SceneType.Battle) Tap("AttackButton");
-		}
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+		FightTo(0);
+		CloseResult();
 		Assert.Equal(TutorialProgress.Formation, GameDataManager.Instance.tutorialProgress);
-		Engine.Run(60);
-		Tap("BattleResultUserLvUpWindow.OnOkButton");
-		Tap("BattleResultInfoWindow.OnOkButton");
-		Tap("BattleResultUnitLvUpWindow.OnOkButton");
+		Assert.Equal(14, GameDataManager.Instance.user.data.gold);
+		// The world: the friend step's first line, over the dungeon's quests.
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World));
 		Say("フレンド", 1);
+		Assert.NotNull(GameObject.Find("quest1-2"));
 	}
 
 	[Fact]
-	public void TheSecondTutorialBattleThenThePrologueGoOnToTheHomeScreensTutorial()
+	public void FromTheSecondBattleTheTutorialGoesThroughTheStoryHomeAndItemMenuToAlchemy()
 	{
 		StartTutorial(TutorialProgress.Battle2);
+		// Taken up at the second battle, the first battle's results are there.
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle));
+		Assert.Equal(14, GameDataManager.Instance.user.data.gold);
+		Assert.Equal(0, GameDataManager.Instance.itemFormation.formation[0].itemId);
 		Next("バトル2", 1);
 		Next("バトル2", 2);
-		System.IO.File.WriteAllText("/tmp/tut-log.txt", "");
-		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log.txt", l + "\n");
 		FightTo(3);
 		Next("バトル2", 3);
 		Next("バトル2", 4);
 		Next("バトル2", 5);
-		for (int i = 0; i < 30 && SceneControl.NowScene == SceneType.Battle; i++) {
-			Engine.RunUntil(() => Selecting() || SceneControl.NowScene != SceneType.Battle);
-			if (SceneControl.NowScene == SceneType.Battle) Tap("AttackButton");
-		}
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+		FightTo(0);
+		CloseResult();
 		Assert.Equal(TutorialProgress.MyPage, GameDataManager.Instance.tutorialProgress);
-		Engine.Run(60);
-		Tap("BattleResultUserLvUpWindow.OnOkButton");
-		Tap("BattleResultInfoWindow.OnOkButton");
-		Tap("BattleResultUnitLvUpWindow.OnOkButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Story));
 		Assert.EndsWith("（プロローグ2の台詞 2）", PlayStory());
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage));
-		System.IO.File.WriteAllText("/tmp/tut-log.txt", "");
-		Debug.Sink = l => System.IO.File.AppendAllText("/tmp/tut-log.txt", l + "\n");
 		Next("マイページ", 1);
 		Say("マイページ", 2);
 		Tap("button3");
@@ -150,8 +145,74 @@ public class TutorialTests : PlayerTest
 		Tap("ItemMenuButton (4)");
 		Assert.Equal(TutorialProgress.Alchemy, GameDataManager.Instance.tutorialProgress);
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Alchemy));
-		Engine.Run(60);
-		foreach (string l in Program.Screen()) System.Console.WriteLine("SCREEN " + l);
+		Say("調合", 1);
+	}
+
+	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
+	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
+	{
+		string data = Path.Combine(dataPath, "data");
+		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		var tables = JObject.Parse(File.ReadAllText(Path.Combine(data, "scenario", "prologue_1.json")));
+		tables["StoryScenario"]["param"] = new JArray(rows.Select(r => new JObject { ["command"] = r.cmd, ["arg1"] = r.who, ["arg2"] = r.who == "" ? "" : "通常", ["arg3"] = r.side,
+			["arg4"] = r.arg4, ["arg5"] = "", ["arg6"] = "", ["text"] = r.text, ["voice"] = "" }));
+		tables["StoryBg"]["param"] = JArray.Parse("[{\"name\": \"bg01\", \"bundleName\": \"Scenario/Bg/bg01\", \"fileName\": \"bg01\"}, {\"name\": \"bg02\", \"bundleName\": \"Scenario/Bg/bg02\", \"fileName\": \"bg02\"}]");
+		File.WriteAllText(Path.Combine(data, "scenario", name + ".json"), tables.ToString());
+		GameServer.Server s = GameServer.Server.Start(0, data);
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", s.Url);
+		return s;
+	}
+
+	/// <summary>
+	/// The story window: a line waits for taps (the first finishes its typing, the next goes on); a new
+	/// speaker's bubble changes side and at most three bubbles stay; a dialog row waits for its OK, a wait
+	/// row for its seconds; a background change shows the named background; the skip, once confirmed,
+	/// ends the story and runs its end callback.
+	/// </summary>
+	[Fact]
+	public void TheStoryWindowWaitsForTapsAlternatesBubblesHoldsDialogsAndWaitsAndSkips()
+	{
+		string longLine = new string('あ', 60);
+		GameServer.Server s = ServerWithScenario("rules", ("", "語り手", "左", "", longLine), ("", "語り手", "", "", "a2"), ("", "仲間", "右", "", "b1"), ("", "通行人", "", "", "c1"),
+			("ShowDialog", "", "", "", "お知らせ"), ("Wait", "", "", "2", ""), ("BgChange", "bg02", "", "", ""), ("", "語り手", "", "", "a3"), ("End", "", "", "", ""));
+		try {
+			ReachHome();
+			bool ended = false;
+			GameDataManager.Instance.scenarioName = "rules";
+			GameDataManager.Instance.storyEndCallback = () => ended = true;
+			SceneControl.Load(SceneType.Story);
+			Assert.True(Engine.RunUntil(() => Story() != null && Story().windows.Count == 1));
+			StoryWindow w = Story();
+			Assert.False(w.mainWindow.isMessageEnd);
+			Tap("StoryWindow.OnButtomArea");
+			Assert.True(w.mainWindow.isMessageEnd);
+			Assert.Single(w.windows);
+			for (int i = 0; i < 3; i++) Tap("StoryWindow.OnButtomArea");
+			Assert.Equal(new[] { "a2", "b1", "c1" }, w.windows.Select(b => b.lblMessage.text));
+			Assert.Equal(new[] { "L", "R", "L" }, w.windows.Select(b => b.name.Substring(b.name.IndexOf("Irem") + 4, 1)));
+			// The dialog row: the story waits for its OK, then for the wait row's second.
+			Tap("StoryWindow.OnButtomArea");
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<Dialog>()?.lblMessage.text == "お知らせ"));
+			Engine.Run(60);
+			Assert.Equal(3, w.windows.Count);
+			Tap("Dialog.OnOkButton");
+			Assert.True(w.isWait);
+			Assert.True(Engine.RunUntil(() => !w.isWait));
+			Assert.Equal("bg02", w.texBg.mainTexture.name);
+			Assert.True(Engine.RunUntil(() => w.windows.Last().lblMessage.text == "a3"));
+			// The skip asks first; a confirmed skip ends the story before its last line is read.
+			Tap("StoryWindow.OnSkipButton");
+			Assert.False(ended);
+			Engine.Run(15);
+			Tap("Dialog.OnOkButton");
+			Assert.True(Engine.RunUntil(() => ended));
+		} finally {
+			s.Stop();
+		}
 	}
 
 	[Fact]
@@ -166,5 +227,39 @@ public class TutorialTests : PlayerTest
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Story));
 		Assert.EndsWith("（プロローグの台詞 2）", PlayStory());
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.LibraryScenario));
+	}
+
+	/// <summary>
+	/// The tutorial's naming window refuses an empty name, one over ten letters and one with an NG word;
+	/// a good name is registered and the tutorial ends on the home screen.
+	/// </summary>
+	[Fact]
+	public void TheNamingWindowRefusesBadNamesAndRegistersAGoodOneThenGoesHome()
+	{
+		StartTutorial(TutorialProgress.MyPage);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage));
+		TutorialManager.Instance.OpenNamingWindow();
+		foreach (string bad in new[] { " ", "12345678901", "admin2" }) {
+			Program.Type("TutorialManager.inputName", bad);
+			Tap("TutorialManager.OnNameOkButton");
+			Assert.Contains(Object.FindObjectOfType<Dialog>().lblMessage.text, new[] { GameUtility.voidNickNameMes, GameUtility.invalidMes, "10文字以上入力されています。20文字以下で入力してください。" });
+			Tap("Dialog.OnOkButton");
+			Assert.True(string.IsNullOrEmpty(GameDataManager.Instance.NickName));
+		}
+		Program.Type("TutorialManager.inputName", "Carol");
+		Tap("TutorialManager.OnNameOkButton");
+		Assert.Equal("Carol\nでよろしいですか?", Object.FindObjectOfType<Dialog>().lblMessage.text);
+		Tap("Dialog.OnOkButton");
+		// The opening movie plays while the game loads; the download's end is told.
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<Dialog>()?.lblMessage.text == "ダウンロードが完了しました。"));
+		Engine.Run(15);
+		Tap("Dialog.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Carol"));
+		Assert.Equal(TutorialProgress.BasicTutorialEnd, GameDataManager.Instance.tutorialProgress);
+		using var http = new HttpClient();
+		var body = new StringContent("{\"user_id\":" + GameDataManager.Instance.UserId + "}", Encoding.UTF8, "application/json");
+		JObject user = (JObject)JObject.Parse(http.PostAsync(server.Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result)["user"];
+		Assert.Equal("Carol", (string)user["nickname"]);
+		Assert.True((bool)user["tutorial_end"]);
 	}
 }
