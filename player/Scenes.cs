@@ -98,7 +98,7 @@ public static class Scenes
 			w.gameObject.SetActive(false);
 		} },
 		{ "SplashScene", c => { if (c is TutorialManager t) { TutorialTexts(t); Prefab<HeaderFooter>("HeaderFooter/HeaderFooter", Footer); } } },
-		// The story window's two speech bubbles (left, right), hidden templates whose speaking tween plays while a line shows.
+		// The story scenes: the story window's speech bubbles.
 		{ "PrologueScene", c => { if (c is StoryWindow w) Bubbles(w); } },
 		{ "Story", c => { if (c is StoryWindow w) Bubbles(w); } },
 		// The home screen's state object, found by its name when a BP comes back; its tutorial manager.
@@ -255,6 +255,7 @@ public static class Scenes
 		t.tutorialText = Resources.Load<TutorialText>("TutorialData/tutorial_text");
 	}
 
+	/// <summary>The story window's speech bubble templates (left, right), hidden, each with its speaking tween.</summary>
 	static void Bubbles(StoryWindow w)
 	{
 		foreach (GameObject side in new[] { w.messageWindowIremL, w.messageWindowIremR }) {
@@ -263,7 +264,6 @@ public static class Scenes
 		}
 	}
 
-	/// <summary>The unit slots PlayerUnit (1).. and EnemyUnit (1)..; a tap on an enemy changes the selected unit's target.</summary>
 	/// <summary>The header and footer prefab: the footer's buttons button1-6 (home, units, items, gacha, shop, friends), in the order of FooterType.</summary>
 	static void Footer(HeaderFooter h)
 	{
@@ -271,6 +271,7 @@ public static class Scenes
 		for (int i = 0; i < taps.Length; i++) Child(h.footerGroup.transform, "button" + (i + 1), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(h, taps[i].Method.Name));
 	}
 
+	/// <summary>The unit slots PlayerUnit (1).. and EnemyUnit (1)..; a tap on an enemy changes the selected unit's target.</summary>
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
 	{
 		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "PlayerUnit" : "EnemyUnit", count).ToList();

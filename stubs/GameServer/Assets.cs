@@ -32,7 +32,7 @@ namespace GameServer
 			if (name == MasterBundle) {
 				foreach (string table in Directory.GetFiles(Path.Combine(DataDir, "master"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
 					content[Path.GetFileNameWithoutExtension(table)] = JToken.Parse(File.ReadAllText(table));
-			} else if (name.StartsWith("Scenario/") && File.Exists(Path.Combine(DataDir, "scenario", name.Substring(9) + ".json"))) {
+			} else if (name.StartsWith("Scenario/") && name.IndexOf('/', 9) < 0 && !name.Contains("..") && File.Exists(Path.Combine(DataDir, "scenario", name.Substring(9) + ".json"))) {
 				content = JObject.Parse(File.ReadAllText(Path.Combine(DataDir, "scenario", name.Substring(9) + ".json")));
 			} else {
 				string leaf = name.Substring(name.LastIndexOf('/') + 1);
