@@ -20,8 +20,9 @@ public static class Scenes
 		{ "MultiTop", new[] { typeof(MultiTopController) } },
 		{ "MultiMatching", new[] { typeof(MultiMatchingCtrl) } },
 		{ "Battle", new[] { typeof(BattleSceneManager), typeof(BattleUnitManager), typeof(BattleUIManager), typeof(BattleCameraManager), typeof(BattleSkillManager), typeof(BattleDropItemManager), typeof(BattleLoadManager) } },
-		{ "PrologueScene", new[] { typeof(StoryWindow) } },
-		{ "Story", new[] { typeof(StoryWindow) } },
+		// The story scenes: the story window and the state that loads its scenario.
+		{ "PrologueScene", new[] { typeof(StoryWindow), typeof(StorySceneState) } },
+		{ "Story", new[] { typeof(StoryWindow), typeof(StorySceneState) } },
 		// The footer's shop: the stone packages and the box extension window.
 		{ "Shop", new[] { typeof(ShopPurchaseSceneState), typeof(ShopAddFrameWindow) } },
 		{ "Option", new[] { typeof(OptionSceneState), typeof(SoundSettingGroup) } },
@@ -44,9 +45,11 @@ public static class Scenes
 			foreach (BtlUiEnemyStatus e in ui.enemyStatus) { e.statusEffectIcons = EffectIcons(e); e.attackTargetIcons = Slots<BtlUiAttackTargetIcon>(e, "targetIcon", 4).ToList(); }
 			ui.bossStatus.statusEffectIcons = EffectIcons(ui.bossStatus);
 			ui.bossStatus.targetIcons = Slots<BtlUiAttackTargetIcon>(ui.bossStatus, "targetIcon", 4).ToList();
+			Commands(ui);
 		} },
 		// The battle result: the drop box (five rarity stars for an item, five for a unit), a unit's group (five
-		// stars, six status values and their rises) and an accessory's group for each unit slot.
+		// stars, six status values and their rises) and an accessory's group for each unit slot; a mission row
+		// and its star for each of the quest's three missions.
 		{ "BattleResult", c => {
 			if (!(c is BattleResultSceneState s)) return;
 			var box = s.infoWindow.rewardItemOrigin.GetComponent<BtlResultDropBox>();
@@ -60,6 +63,8 @@ public static class Scenes
 				return g.gameObject;
 			}).ToList();
 			s.acceLvUpWindow.acceGroups = Slots<BtlResultAcceGroup>(s.acceLvUpWindow, "acceGroup", 4).Select(g => g.gameObject).ToList();
+			s.infoWindow.trophyItems = Slots<GameObject>(s.infoWindow, "trophyItem", 3).ToList();
+			s.infoWindow.trophyStars = Slots<SwitchTabSetting>(s.infoWindow, "trophyStar", 3).ToList();
 		} },
 		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's formation
 		// window: five parties (and a mark for each) of four members (the party and a friend), a slot for each
@@ -96,7 +101,10 @@ public static class Scenes
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
 		} },
-		{ "SplashScene", c => { if (c is TutorialManager t) TutorialTexts(t); } },
+		{ "SplashScene", c => { if (c is TutorialManager t) { TutorialTexts(t); Prefab<HeaderFooter>("HeaderFooter/HeaderFooter", Footer); } } },
+		// The story scenes: the story window's speech bubbles.
+		{ "PrologueScene", c => { if (c is StoryWindow w) Bubbles(w); } },
+		{ "Story", c => { if (c is StoryWindow w) Bubbles(w); } },
 		// The home screen's state object, found by its name when a BP comes back; its tutorial manager.
 		{ "MyPage", c => { if (c is MyPageSceneState) c.name = "SceneState"; if (c is TutorialManager t) TutorialTexts(t); } },
 		// The arena: five parties and their index marks, five BP icons, a rank label for each of the five
@@ -145,9 +153,12 @@ public static class Scenes
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
-		// The four battle-item slots of the item menu, each with its index and its button.
+		// The four battle-item slots of the item menu, each with its index and its button; its alchemy menu button
+		// (ItemMenuButton (4)) and the noise effect CRTRoot that plays as the screen opens.
 		{ "ItemMenu", c => {
 			if (!(c is ItemMenuSceneState m)) return;
+			Child(m.transform, "ItemMenuButton (4)", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(m.OnAlchemyButton));
+			Child(m.transform, "CRTRoot", typeof(CRTControll));
 			m.itemEquips = Grow(m.itemEquips, 4);
 			for (int i = 0; i < 4; i++) {
 				m.itemEquips[i].index = i;
@@ -208,27 +219,89 @@ public static class Scenes
 	};
 
 	/// <summary>
-	/// The guides shown at home when co-op (TutorialProgress.Multi) and the arena (Arena) open, in a message
-	/// hidden until a guide shows it; a tap beside the message goes on.
+	/// The tutorial's lines (its text asset: the steps' lines, and the guides shown at home when co-op
+	/// and the arena open), in a message hidden until a step shows it; a tap beside the message goes on.
+	/// Its UI Root holds what a step picks up.
 	/// </summary>
 	static void TutorialTexts(TutorialManager t)
 	{
+		t.uiRoot.name = "UI Root";
 		t.dialogMessage.gameObject.SetActive(false);
 		new GameObject("DialogCloseOutFrame", typeof(DialogCloseOutFrame)).transform.SetParent(t.dialogMessage.transform, false);
-		foreach (var (id, text) in new[] { (TutorialProgress.Multi, "協力バトルが解放されました！"), (TutorialProgress.Multi, "ホームの協力ボタンから、ほかのプレイヤーと一緒にクエストに挑めます。"),
-			(TutorialProgress.Arena, "アリーナが解放されました！"), (TutorialProgress.Arena, "ホームのアリーナボタンから、ほかのプレイヤーと対戦してクラスを上げましょう。") })
-			t.tutorialText.param.Add(new TutorialText.Param { progress_id = (int)id, text = text, char_pattern = "", voice = "" });
+		t.tutorialText = Resources.Load<TutorialText>("TutorialData/tutorial_text");
 	}
 
+	/// <summary>The story window's speech bubble templates (left, right), hidden, each with its speaking tween.</summary>
+	static void Bubbles(StoryWindow w)
+	{
+		foreach (GameObject side in new[] { w.messageWindowIremL, w.messageWindowIremR }) {
+			side.GetComponent<StoryMessageWindowItem>().speakAnim = side.AddComponent<TweenScale>();
+			side.SetActive(false);
+		}
+	}
+
+	/// <summary>The header and footer prefab: the footer's buttons button1-6 (home, units, items, gacha, shop, friends), in the order of FooterType.</summary>
+	static void Footer(HeaderFooter h)
+	{
+		EventDelegate.Callback[] taps = { h.OnHomeButton, h.OnUnitButton, h.OnTownButton, h.OnGachaButton, h.OnShopButton, h.OnFriendButton };
+		for (int i = 0; i < taps.Length; i++) Child(h.footerGroup.transform, "button" + (i + 1), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(h, taps[i].Method.Name));
+	}
+
+	/// <summary>The unit slots PlayerUnit (1).. and EnemyUnit (1)..; a tap on an enemy changes the selected unit's target.</summary>
 	static List<BtlUnitControl> Units(Component root, bool isPlayer, int count)
 	{
-		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "playerUnit" : "enemyUnit", count).ToList();
+		List<BtlUnitControl> units = Slots<BtlUnitControl>(root, isPlayer ? "PlayerUnit" : "EnemyUnit", count).ToList();
 		for (int i = 0; i < count; i++) {
+			units[i].name = (isPlayer ? "PlayerUnit (" : "EnemyUnit (") + (i + 1) + ")";
 			units[i].isPlayer = isPlayer;
 			units[i].groupType = isPlayer ? BattleTypes.GroupType.Player : BattleTypes.GroupType.Enemy;
 			units[i].index = i;
+			if (!isPlayer) units[i].gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => BattleUIManager.Instance.OnTargetChange()));
 		}
 		return units;
+	}
+
+	/// <summary>
+	/// The battle's commands, as the tutorial finds them by name: the attack, skill, item and guard buttons (each with
+	/// its image; its tap, a trigger beside the button, calls the manager's handler), the target slider, the menu button
+	/// (UI Root/Menu/imgBtn), and the skill and item dialog (the skill list of two columns whose cell is SkillButton1,
+	/// the items Item1-4, the target Player1 and its back button).
+	/// </summary>
+	static void Commands(BattleUIManager ui)
+	{
+		foreach (var (name, handler) in new (string, EventDelegate.Callback)[] { ("Attack", ui.OnAttackButton), ("Skill", ui.OnSkillButton), ("Item", ui.OnItemButton), ("Guard", ui.OnGuardButton) }) {
+			GameObject btn = Child(ui.transform, name + "Button", typeof(UIButton));
+			btn.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(handler));
+			Child(btn.transform, "img" + name + "Btn", typeof(UISprite), typeof(TweenColor));
+		}
+		Child(ui.transform, "TargetSlider", typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(ui.OnTargetChange));
+		GameObject menu = Child(Child(Child(ui.transform, "UI Root").transform, "Menu").transform, "imgBtn", typeof(UIButton), typeof(UISprite));
+		menu.GetComponent<UIButton>().onClick.Add(new EventDelegate(ui.OnMenuButton));
+		Child(menu.transform, "imgLabel", typeof(UISprite));
+		Transform dialog = Child(ui.transform, "SkillAndItemDialog").transform;
+		ui.skillSelectView.transform.SetParent(dialog, false);
+		ui.itemSelectView.transform.SetParent(dialog, false);
+		FreeScrollGrid grid = ui.skillSelectView.grid;
+		grid.m_Column = 2;
+		grid.listItem.name = "SkillButton1";
+		ListCell<BtlUiSkillSelectItem>(grid);
+		ui.itemSelectView.items = Slots<BtlUiItemSelectItem>(ui.itemSelectView, "Item", 4).Select((item, i) => {
+			item.name = "Item" + (i + 1);
+			item.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(item.OnSelectedItem));
+			return item;
+		}).ToList();
+		Child(dialog, "Player1", typeof(UIButton));
+		GameObject back = Child(Child(Child(dialog, "Windows").transform, "BackGround").transform, "BackButton", typeof(UIButton));
+		back.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => { ui.skillSelectView.Hide(); ui.itemSelectView.Hide(); }));
+		ui.skillSelectView.Hide();
+		ui.itemSelectView.Hide();
+	}
+
+	static GameObject Child(Transform under, string name, params Type[] components)
+	{
+		var go = new GameObject(name, components);
+		go.transform.SetParent(under, false);
+		return go;
 	}
 
 	/// <summary>Ten status effect icons, each with an up and a down arrow for the two strengths.</summary>
@@ -287,7 +360,7 @@ public static class Scenes
 	{
 		if (grid == null) return;
 		T cell = grid.listItem.GetComponent<T>();
-		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : "OnButton"));
+		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : cell is BtlUiSkillSelectItem ? "OnTapItem" : "OnButton"));
 		grid.listItem.SetActive(false);
 		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
