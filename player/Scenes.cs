@@ -66,20 +66,43 @@ public static class Scenes
 			s.infoWindow.trophyItems = Slots<GameObject>(s.infoWindow, "trophyItem", 3).ToList();
 			s.infoWindow.trophyStars = Slots<SwitchTabSetting>(s.infoWindow, "trophyStar", 3).ToList();
 		} },
-		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's formation
-		// window: five parties (and a mark for each) of four members (the party and a friend), a slot for each
-		// of the four battle items.
+		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's friend
+		// selection (its row friendListItem, five rarity stars, tapped to choose) and formation window: five
+		// parties (and a mark for each) of four members (the party and a friend), the four battle-item slots
+		// item (1)..(4) (each tapped to choose its item from the list, then its count dialog's OkButton),
+		// the GoButton to the quest.
 		{ "World", c => {
 			if (!(c is WorldSceneState w)) return;
 			w.worldDungeons = Slots<WorldDungeon>(w, "WorldDungeon", 5).ToList();
 			w.ageEraList = Slots<GameObject>(w, "ageEra", 5).ToList();
-			w.questWindowOrigin = Prefab<QuestList>("QuestList", q => q.formationWindowOrigin = Prefab<FormationWindow>("FormationWindow", f => {
-				f.partys = Slots<PartyGroup>(f, "party", 5);
-				foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
-				f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
-				f.setupItemWindow.itemEquips = Slots<ItemEquipInfo>(f.setupItemWindow, "itemEquip", 4);
+			GameObject friends = Prefab<FriendBattleSelectWindow>("FriendBattleSelectWindow", f => {
+				f.listItemOrigin = Prefab<BtlFriendListItem>("friendListItem", i => {
+					i.rankStars = StarObjects(i).ToArray();
+					i.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(i, "OnButton"));
+				}).gameObject;
 				f.multiSettingPanel.SetActive(false);
-			}).gameObject).gameObject;
+			}).gameObject;
+			w.questWindowOrigin = Prefab<QuestList>("QuestList", q => {
+				q.friendBattleSelectWindowOrigin = friends;
+				q.formationWindowOrigin = Prefab<FormationWindow>("FormationWindow", f => {
+					f.friendBattleSelectWindow = friends;
+					f.partys = Slots<PartyGroup>(f, "party", 5);
+					foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
+					f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
+					SingleSetupItem items = f.setupItemWindow;
+					items.itemEquips = Slots<ItemEquipInfo>(items, "item", 4);
+					for (int i = 0; i < 4; i++) {
+						items.itemEquips[i].name = "item (" + (i + 1) + ")";
+						items.itemEquips[i].index = i;
+						items.itemEquips[i].gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(items.itemEquips[i], "OnButton"));
+					}
+					items.grid.listItem = Resources.Load<GameObject>("listItem");
+					ListCell<ItemListItem>(items.grid);
+					items.selectNumWindow = Prefab<DialogItemNumber>("DialogItemNumber", d => Child(d.transform, "OkButton", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(d, "OnOkButton"))).gameObject;
+					Child(f.transform, "GoButton", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(w, "OnChallengeQuest"));
+					f.multiSettingPanel.SetActive(false);
+				}).gameObject;
+			}).gameObject;
 		} },
 		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
 		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
@@ -355,12 +378,16 @@ public static class Scenes
 		grid.listItem.SetActive(false);
 	}
 
-	/// <summary>The cell component on a grid's cell prefab, kept inactive in the scene; its button taps the cell.</summary>
+	/// <summary>
+	/// The cell component on a grid's cell prefab, kept inactive in the scene; its button (whose click list the
+	/// tutorial takes over) and beside it the trigger that taps the cell.
+	/// </summary>
 	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
 	{
 		if (grid == null) return;
 		T cell = grid.listItem.GetComponent<T>();
-		grid.listItem.AddComponent<UIButton>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : cell is BtlUiSkillSelectItem ? "OnTapItem" : "OnButton"));
+		grid.listItem.AddComponent<UIButton>();
+		grid.listItem.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(cell, cell is AlchemyListItem ? "OnListBtn" : cell is BtlUiSkillSelectItem ? "OnTapItem" : "OnButton"));
 		grid.listItem.SetActive(false);
 		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
@@ -391,7 +418,7 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// A unit list's prefabs: the cell (a star for each rarity, its tap the cell's OnButton), the unit info window (four skill
+	/// A unit list's prefabs: the cell (a star for each rarity, its tap (a trigger beside its button) the cell's OnButton), the unit info window (four skill
 	/// slots, the stars, three forms in the evolution tree, its accessory list), the sort dialog (a button for each sort
 	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
 	/// </summary>
@@ -399,7 +426,8 @@ public static class Scenes
 	{
 		grid.listItem = Prefab<UnitListItem>("unitListItem", c => {
 			c.imgRankStars = StarObjects(c).ToArray();
-			c.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(c, "OnButton"));
+			c.gameObject.AddComponent<UIButton>();
+			c.gameObject.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(c, "OnButton"));
 		}).gameObject;
 		infoWindow = Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
 			w.stars = StarObjects(w);

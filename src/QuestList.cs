@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// クエスト一覧: the quests of a dungeon (its progress rows), one row "questD-Q" each with a
-/// DetailButton for the quest's details. Choosing a quest opens the formation window for it.
+/// DetailButton for the quest's details. Choosing a quest (the row's trigger) opens the friend
+/// selection for it, then the formation window.
 /// </summary>
 public class QuestList : MonoBehaviour
 {
@@ -13,6 +14,7 @@ public class QuestList : MonoBehaviour
 	public GameObject questItemOrigin;
 	public UIGrid grid;
 	public GameObject formationWindowOrigin;
+	public GameObject friendBattleSelectWindowOrigin;
 	public GameObject questInfoDialogOrigin;
 	public Action closeCallback;
 
@@ -38,9 +40,10 @@ public class QuestList : MonoBehaviour
 		row.transform.SetParent(grid.transform, false);
 		row.SetActive(true);
 		row.GetComponentInChildren<UILabel>().text = _quest.name + "  " + _quest.cost;
-		UIButton btn = row.GetComponent<UIButton>();
-		if (btn == null) { btn = row.AddComponent<UIButton>(); }
-		EventDelegate.Set(btn.onClick, () => SelectQuest(_quest));
+		if (row.GetComponent<UIButton>() == null) { row.AddComponent<UIButton>(); }
+		UIEventTrigger trigger = row.GetComponent<UIEventTrigger>();
+		if (trigger == null) { trigger = row.AddComponent<UIEventTrigger>(); }
+		EventDelegate.Set(trigger.onClick, () => SelectQuest(_quest));
 
 		Transform detail = row.transform.Find("DetailButton");
 		GameObject detailObj = (detail != null) ? detail.gameObject : new GameObject("DetailButton");
@@ -55,7 +58,29 @@ public class QuestList : MonoBehaviour
 	{
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("quest_choice");
 		gdm.selectQuest = _quest;
-		OpenFormation();
+		OpenFriendSelect();
+	}
+
+	/// <summary>
+	/// 助っ人選択: a friend chosen (or none) opens the formation; back shows the list again. In the
+	/// tutorial its step fills the list itself.
+	/// </summary>
+	void OpenFriendSelect()
+	{
+		GameObject obj = Instantiate(friendBattleSelectWindowOrigin, Vector3.zero, Quaternion.identity) as GameObject;
+		obj.transform.localScale = Vector3.one;
+		FriendBattleSelectWindow win = obj.GetComponent<FriendBattleSelectWindow>();
+		win.endCallback = () => listGroup.SetActive(true);
+		System.Action show = () => listGroup.SetActive(false);
+		System.Action remove = () => { gdm.battleFriend = null; gdm.battleFriendDetail = null; OpenFormation(); };
+		if (gdm.tutorialProgress == TutorialProgress.Formation) {
+			win.callback = OpenFormation;
+			win.callbackRemove = remove;
+			win.callbackShow = show;
+			obj.SetActive(true);
+		} else {
+			win.Show(OpenFormation, remove, show);
+		}
 	}
 
 	void OpenFormation()

@@ -38,14 +38,17 @@ public class EventDelegate
 		return false;
 	}
 
-	/// <summary>Runs every call of the list, in order, on a copy (a call may change the list); one-shot calls leave it.</summary>
+	/// <summary>Runs every call of the list, in order (a call added while it runs runs in the same pass); one-shot calls leave it.</summary>
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
-		foreach (EventDelegate d in list.ToArray()) {
+		for (int i = 0; i < list.Count; i++) {
+			EventDelegate d = list[i];
 			if (d == null) continue;
 			d.Execute();
-			if (d.oneShot) list.Remove(d);
+			int at = list.IndexOf(d);
+			if (d.oneShot && at >= 0) list.RemoveAt(at);
+			i = at >= 0 ? at - (d.oneShot ? 1 : 0) : i - 1;
 		}
 	}
 

@@ -203,10 +203,12 @@ public class ArenaTests : PlayerTest
 		Tap("DungeonButton.OnButton");
 		// The first quest is not played co-op: its formation's co-op button opens nothing.
 		Tap("quest1-1");
+		Tap("FriendBattleSelectWindow.OnButton");
 		Tap("FormationWindow.SettingMultiBattle");
 		Assert.False(UnityEngine.Object.FindObjectOfType<FormationWindow>().multiSettingPanel.activeSelf);
 		Tap("FormationWindow.OnBackButton");
 		Tap("quest1-3");
+		Tap("FriendBattleSelectWindow.OnButton");
 		Tap("FormationWindow.SettingMultiBattle");
 		Assert.True(UnityEngine.Object.FindObjectOfType<FormationWindow>().multiSettingPanel.activeSelf);
 

@@ -18,7 +18,9 @@ public class QuestTests : PlayerTest
 		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
 		Tap("DungeonButton.OnButton");
 		Tap("quest1-1");
-		Tap("WorldSceneState.OnChallengeQuest");
+		// No helper (the server lists none): on to the formation.
+		Tap("FriendBattleSelectWindow.OnButton");
+		Tap("GoButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
 	}
 

@@ -148,6 +148,37 @@ public class TutorialTests : PlayerTest
 		Say("調合", 1);
 	}
 
+	[Fact]
+	public void TheFriendStepChoosesAHelperAndABattleItemThenGoesToTheSecondBattle()
+	{
+		StartTutorial(TutorialProgress.Formation);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World));
+		// The first battle's results (its items used), as the tutorial sets them when taken up later.
+		TutorialManager.Instance.TutorialBattle1();
+		Next("フレンド", 1);
+		Tap("quest1-2");
+		// The helpers are the tutorial's own; one is chosen.
+		Next("フレンド", 2);
+		Assert.Equal("（助っ人）", Object.FindObjectOfType<BtlFriendListItem>().lblName.text);
+		Tap("friendListItem(Clone)0");
+		Assert.True(Engine.RunUntil(Shown<FormationWindow>));
+		Assert.Equal(121, GameDataManager.Instance.battleFriend.unitId);
+		Next("フレンド", 3);
+		Next("フレンド", 4);
+		// The first item slot takes the cure item, as many as it may hold.
+		Tap("item (1)");
+		Next("フレンド", 5);
+		Tap("listItem(Clone): 0");
+		Tap("OkButton");
+		Assert.Equal(1, GameDataManager.Instance.itemFormation.formation[0].itemId);
+		Next("フレンド", 6);
+		Say("フレンド", 7);
+		Tap("GoButton");
+		Assert.Equal(TutorialProgress.Battle2, GameDataManager.Instance.tutorialProgress);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && Selecting()));
+		Assert.Equal(4, BattleUnitManager.Instance.playerUnits.Count(u => u.unitData != null));
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
