@@ -194,7 +194,19 @@ public static class Scenes
 		{ "ItemSale", c => ListCell<ItemListItem>((c as ItemSaleSceneState)?.grid) },
 		{ "PreparationMaterialList", c => ListCell<ItemListItem>((c as PreparationMaterialListSceneState)?.grid) },
 		{ "PreparationMaterialSale", c => ListCell<ItemListItem>((c as PreparationMaterialSaleSceneState)?.grid) },
-		{ "Alchemy", c => ListCell<AlchemyListItem>((c as AlchemySceneState)?.grid) },
+		// Alchemy: its state object (found by name), the recipe cell, the crafting window's count arrows and OK
+		// (LeftBtn/RightBtn/OkBtn(nomalButton)), the scene's back button imgBtn.
+		{ "Alchemy", c => {
+			if (!(c is AlchemySceneState s)) return;
+			s.name = "SceneState";
+			ListCell<AlchemyListItem>(s.grid);
+			AlchemyResultWindow r = s.resultWindow;
+			foreach (var (go, name, handler) in new[] { (r.addLeftButton, "LeftBtn", "OnLeftButton"), (r.addRightButton, "RightBtn", "OnRightButton"), (r.alchemyButton, "OkBtn", "OnAlchemy") }) {
+				go.name = name + "(nomalButton)";
+				go.GetComponent<UIButton>().onClick.Add(new EventDelegate(r, handler));
+			}
+			Button(s.transform, "imgBtn", s.BackButton);
+		} },
 		// The accessory list also holds its sort dialog (a button for each SortType) and filter dialog (a button for each rarity).
 		{ "AccessoryList", c => {
 			if (!(c is AccessoryListSceneState s)) return;
@@ -221,23 +233,60 @@ public static class Scenes
 		{ "SkillBoard", c => { if (c is SkillBoardSceneState s) { s.spheres = Board(s, s.learnWindow, s.unitWindow); s.unitWindow.rareStars = StarObjects(s.unitWindow).ToArray(); } } },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
-		{ "Unit", c => { if (c is UnitSceneState s) { s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6); s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray(); } } },
+		// The unit menu also holds its noise effect CRTRoot and the buttons the tutorial finds by name (each tap a
+		// trigger beside its button): the party members btnUnit1-5, strengthening and evolution.
+		{ "Unit", c => {
+			if (!(c is UnitSceneState s)) return;
+			s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6);
+			s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray();
+			Child(s.transform, "CRTRoot", typeof(CRTControll));
+			EventDelegate.Callback[] members = { s.OnUnit1, s.OnUnit2, s.OnUnit3, s.OnUnit4, s.OnUnit5 };
+			for (int i = 0; i < members.Length; i++) Trigger(s.transform, "btnUnit" + (i + 1), members[i]);
+			Trigger(s.transform, "BtnUnitUpGrade", s.OnUnitUpGradeButton);
+			Trigger(s.transform, "BtnUnitEvo", s.OnUnitEvoButton);
+		} },
 		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
-		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		// The unit selections' state objects are found by name (SceneState); the list's slide in ends with the
+		// end of the opening (OnInitShowEnd); the material selection's OK is a trigger beside its button.
+		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) {
+			s.name = "SceneState";
+			s.tpListGroup.onFinished.Add(new EventDelegate(s, "OnInitShowEnd"));
+			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
+		} } },
 		{ "UnitExpMaterialSelect", c => { if (c is UnitExpMaterialSelectSceneState s) {
+			s.name = "SceneState";
+			s.tpListGroup.onFinished.Add(new EventDelegate(s, "OnInitShowEnd"));
 			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
 			s.itemGrid.listItem = Prefab<UnitExpMaterialItemListItem>("itemListItem").gameObject;
+			Trigger(s.transform, "OkBtn(nomalButton)", s.OnSelectOk);
 		} } },
-		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) {
+			s.name = "SceneState";
+			s.tpListGroup.onFinished.Add(new EventDelegate(s, "OnInitShowEnd"));
+			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
+		} } },
 		{ "UnitSell", c => { if (c is UnitSellSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		{ "UnitFormationList", c => { if (c is UnitFormationListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
+		// Strengthening: each material slot's button materialBtn1-5 (a trigger beside it) opens the material
+		// selection; the power-up button StrengthButton (1) and the back button imgBtn.
 		{ "UnitStrengthening", c => { if (c is StrengtheningSceneState s) {
 			s.unitInfo.rareStars = StarObjects(s.unitInfo).ToArray();
 			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
-			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
+			for (int i = 0; i < 5; i++) {
+				s.materials[i].rareStars = StarObjects(s.materials[i]);
+				Trigger(s.materials[i].transform, "materialBtn" + (i + 1), s.OnMaterialBtn);
+			}
+			Button(s.transform, "StrengthButton (1)", s.OnPowUpButton);
+			Button(s.transform, "imgBtn", s.BackButton);
 		} } },
 		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
-		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) { s.beforeRares = StarObjects(s); s.afterRares = StarObjects(s); } } },
+		// Evolution: the material slots' buttons materialBtn1-3 and the evolution button evoButton(nomalButton).
+		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) {
+			s.beforeRares = StarObjects(s);
+			s.afterRares = StarObjects(s);
+			for (int i = 0; i < s.materials.Length; i++) Child(s.materials[i].transform, "materialBtn" + (i + 1), typeof(UIButton));
+			Button(s.transform, "evoButton(nomalButton)", s.OnEvolutionBtn);
+		} } },
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 	};
 
@@ -369,6 +418,12 @@ public static class Scenes
 		go.GetComponent<UIButton>().onClick.Add(new EventDelegate(call));
 	}
 
+	/// <summary>A button under a scene object whose tap, a trigger beside it, calls the handler (the tutorial takes over its click list).</summary>
+	static void Trigger(Transform under, string name, EventDelegate.Callback call)
+	{
+		Child(under, name, typeof(UIButton), typeof(UIEventTrigger)).GetComponent<UIEventTrigger>().onClick.Add(new EventDelegate(call));
+	}
+
 	/// <summary>A grid placed in its group, and the cell component on its (hidden) cell prefab, whose tap is the cell's OnButton.</summary>
 	static void CellPrefab<T>(FreeScrollGrid grid, GameObject group) where T : FreeScrollViewCell
 	{
@@ -418,12 +473,13 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// A unit list's prefabs: the cell (a star for each rarity, its tap (a trigger beside its button) the cell's OnButton), the unit info window (four skill
+	/// A unit list of five columns and its prefabs: the cell (a star for each rarity, its tap a trigger beside its button calling the cell's OnButton), the unit info window (four skill
 	/// slots, the stars, three forms in the evolution tree, its accessory list), the sort dialog (a button for each sort
 	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
 	/// </summary>
 	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
 	{
+		grid.m_Column = 5;
 		grid.listItem = Prefab<UnitListItem>("unitListItem", c => {
 			c.imgRankStars = StarObjects(c).ToArray();
 			c.gameObject.AddComponent<UIButton>();

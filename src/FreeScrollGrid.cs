@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// 自由スクロールのグリッド: keeps the list's rows (FreeCellData), makes one cell from the cell
 /// prefab for each row, lays the cells out in m_Column columns and binds each to its row.
-/// Cells are named "prefab(Clone): index", or "prefab(Clone): rowxcolumn" in a grid of several
+/// Cells are named "prefab(Clone): index", or "prefab(Clone): columnxrow" in a grid of several
 /// columns.
 /// </summary>
 public class FreeScrollGrid : MonoBehaviour
@@ -106,7 +106,7 @@ public class FreeScrollGrid : MonoBehaviour
 		for (int i = 0; i < cells.Count; i++) {
 			FreeScrollViewCell cell = cells[i];
 			int row = i / column, col = i % column;
-			cell.gameObject.name = listItem.name + "(Clone): " + (column > 1 ? row + "x" + col : i.ToString());
+			cell.gameObject.name = listItem.name + "(Clone): " + (column > 1 ? col + "x" + row : i.ToString());
 			cell.transform.localPosition = new Vector3(col * m_CellWidth, -row * m_CellHeight, 0f);
 			cell.m_callback = itemCallback;
 			cell.m_callback_long_tap = itemCallbackLongTap;

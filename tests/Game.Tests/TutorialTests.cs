@@ -179,6 +179,92 @@ public class TutorialTests : PlayerTest
 		Assert.Equal(4, BattleUnitManager.Instance.playerUnits.Count(u => u.unitData != null));
 	}
 
+	[Fact]
+	public void TheAlchemyStepCraftsACureAidAndGoesOnToTheUnitMenu()
+	{
+		StartTutorial(TutorialProgress.Alchemy);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Alchemy));
+		Next("調合", 1);
+		Next("調合", 2);
+		// The recipe opens the crafting window; its OK makes the item (the tutorial's own craft).
+		Tap("listItem(Clone): 0");
+		Assert.Equal("キュアエイド", Object.FindObjectOfType<AlchemyResultWindow>().lblItemName.text);
+		Tap("OkBtn(nomalButton)");
+		Assert.True(Engine.RunUntil(Shown<AlchemyCompleteDialog>));
+		Engine.Run(30);
+		Tap("AlchemyCompleteDialog.OnOkButton");
+		Next("調合", 3);
+		Say("調合", 4);
+		Tap("imgBtn");
+		Assert.Equal(SceneType.Alchemy, SceneControl.NowScene);
+		int cures = GameDataManager.Instance.itemBox.GetItemData(6, 1).count;
+		Tap("button2");
+		Assert.Equal(TutorialProgress.UnitUp, GameDataManager.Instance.tutorialProgress);
+		Assert.Equal(cures + 1, GameDataManager.Instance.itemBox.GetItemData(6, 1).count);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Say("料理", 1);
+	}
+
+	[Fact]
+	public void TheUnitStrengtheningStepFeedsAMaterialUnit()
+	{
+		StartTutorial(TutorialProgress.UnitUp);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Next("料理", 1);
+		Tap("BtnUnitUpGrade");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.UnitStrengtheningSelect));
+		Engine.Run(60);
+		Tap("unitListItem(Clone): 0x0");
+		Engine.Run(60);
+		Tap("materialBtn1");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.UnitExpMaterialSelect));
+		Engine.Run(60);
+		Tap("unitListItem(Clone): 2x0");
+		Tap("OkBtn(nomalButton)");
+		Next("料理", 2);
+		Next("料理", 3);
+		Say("料理", 4);
+		Tap("StrengthButton (1)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.UnitStrengtheningResult));
+		for (int i = 0; i < 5 && SceneControl.NowScene == SceneType.UnitStrengtheningResult; i++) { Engine.Run(300); Tap("OnTouchWindow"); }
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.UnitStrengthening));
+		Next("料理", 5);
+		Next("料理", 6);
+		Tap("imgBtn");
+		Assert.Equal(TutorialProgress.UnitEvo, GameDataManager.Instance.tutorialProgress);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		// The leader is at its highest level; the material unit is gone.
+		UnitData leader = GameDataManager.Instance.userUnit.GetUnitData(1);
+		Assert.Equal(leader.maxLv, leader.lv);
+		Assert.Null(GameDataManager.Instance.userUnit.GetUnitData(101));
+	}
+
+	[Fact]
+	public void TheUnitEvolutionStepEvolvesTheLeader()
+	{
+		StartTutorial(TutorialProgress.UnitEvo);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Engine.Run(30);
+		Tap("BtnUnitEvo");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.UnitEvolutionSelect));
+		Engine.Run(60);
+		Tap("unitListItem(Clone): 0x0");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.UnitEvolution));
+		Next("錬成", 1);
+		Say("錬成", 2);
+		Tap("evoButton(nomalButton)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.EvolutionEffect));
+		Engine.Run(150);
+		Tap("OnTapWindow");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.EvolutionResult));
+		Next("錬成", 3);
+		Next("錬成", 4);
+		Assert.Equal(TutorialProgress.UnitGear, GameDataManager.Instance.tutorialProgress);
+		Assert.Equal(12, GameDataManager.Instance.userUnit.GetUnitData(1).unitId);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Say("ジェム", 1);
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
