@@ -226,20 +226,32 @@ public static class Scenes
 		} },
 		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
 		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarObjects(s); } },
-		// The skill boards (accessory and unit): seven cells Sphere_1..7 side by side, each with a line to every
-		// other (unlinked until the board is set up), the learn window's five material slots, the info window's
-		// two-state status and skill tab buttons and, for a unit, its five rarity stars.
+		// The skill boards (accessory and unit): seven cells Sphere_1..7 side by side (each tapped by a trigger
+		// beside its button), each with a line to every other (unlinked until the board is set up), the learn
+		// window's five material slots, the info window's two-state status and skill tab buttons and, for a unit,
+		// its five rarity stars, its state object (SceneState), the learn button LearningBtn (1) (a trigger) and
+		// the learn result's OkBtn(nomalButton).
 		{ "AccessorySkillBoard", c => { if (c is AccessorySkillBoardSceneState s) s.spheres = Board(s, s.learnWindow, s.unitWindow); } },
-		{ "SkillBoard", c => { if (c is SkillBoardSceneState s) { s.spheres = Board(s, s.learnWindow, s.unitWindow); s.unitWindow.rareStars = StarObjects(s.unitWindow).ToArray(); } } },
+		{ "SkillBoard", c => { if (c is SkillBoardSceneState s) {
+			s.name = "SceneState";
+			s.spheres = Board(s, s.learnWindow, s.unitWindow);
+			s.unitWindow.rareStars = StarObjects(s.unitWindow).ToArray();
+			Trigger(s.learnWindow.transform, "LearningBtn (1)", s.learnWindow.OnLearnButton);
+			Button(s.learnResultWindow.transform, "OkBtn(nomalButton)", s.learnResultWindow.OnLearn);
+		} } },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
-		// The unit menu also holds its noise effect CRTRoot and the buttons the tutorial finds by name (each tap a
-		// trigger beside its button): the party members btnUnit1-5, strengthening and evolution.
+		// The unit menu: its state object (SceneState), its noise effect CRTRoot and the buttons the tutorial finds
+		// by name (each tap a trigger beside its button): the party members btnUnit1-5, strengthening, evolution,
+		// and the unit window's skill board and equipment buttons.
 		{ "Unit", c => {
 			if (!(c is UnitSceneState s)) return;
 			s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6);
 			s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray();
+			s.name = "SceneState";
 			Child(s.transform, "CRTRoot", typeof(CRTControll));
+			Trigger(s.unitInfo.transform, "BtnGear(nomalButton)", s.unitInfo.OnUnitGearBtn);
+			Trigger(s.unitInfo.transform, "BtnEquip(nomalButton)", s.unitInfo.OnUnitEquipBtn);
 			EventDelegate.Callback[] members = { s.OnUnit1, s.OnUnit2, s.OnUnit3, s.OnUnit4, s.OnUnit5 };
 			for (int i = 0; i < members.Length; i++) Trigger(s.transform, "btnUnit" + (i + 1), members[i]);
 			Trigger(s.transform, "BtnUnitUpGrade", s.OnUnitUpGradeButton);
@@ -520,7 +532,8 @@ public static class Scenes
 			GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sphere"), board.transform);
 			go.name = "Sphere_" + i;
 			Sphere sphere = go.GetComponent<Sphere>();
-			sphere.SetBtnOwn();
+			go.GetComponent<UIButton>();
+			go.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(sphere, "OnButton"));
 			// Links are made when the board is set up: none in the scene.
 			UnityEngine.Object.Destroy(sphere.parentSphere.gameObject);
 			UnityEngine.Object.Destroy(sphere.myLine.gameObject);

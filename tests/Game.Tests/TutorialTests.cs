@@ -265,6 +265,29 @@ public class TutorialTests : PlayerTest
 		Say("ジェム", 1);
 	}
 
+	[Fact]
+	public void TheSkillBoardStepLearnsTheLeadersFirstCell()
+	{
+		StartTutorial(TutorialProgress.UnitGear);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Next("ジェム", 1);
+		Next("ジェム", 2);
+		Tap("btnUnit1");
+		Next("ジェム", 3);
+		Tap("BtnGear(nomalButton)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.SkillBoard));
+		Next("ジェム", 4);
+		Tap("Sphere_1");
+		Tap("LearningBtn (1)");
+		Tap("OkBtn(nomalButton)");
+		Next("ジェム", 5);
+		Assert.Equal(TutorialProgress.Equip, GameDataManager.Instance.tutorialProgress);
+		// The cell's core is spent.
+		Assert.Null(GameDataManager.Instance.itemBox.GetItemData(8, 1));
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Say("装備", 1);
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
