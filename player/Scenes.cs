@@ -252,6 +252,7 @@ public static class Scenes
 			Child(s.transform, "CRTRoot", typeof(CRTControll));
 			Trigger(s.unitInfo.transform, "BtnGear(nomalButton)", s.unitInfo.OnUnitGearBtn);
 			Trigger(s.unitInfo.transform, "BtnEquip(nomalButton)", s.unitInfo.OnUnitEquipBtn);
+			s.unitInfo.unitInfoWindow = InfoWindow();
 			EventDelegate.Callback[] members = { s.OnUnit1, s.OnUnit2, s.OnUnit3, s.OnUnit4, s.OnUnit5 };
 			for (int i = 0; i < members.Length; i++) Trigger(s.transform, "btnUnit" + (i + 1), members[i]);
 			Trigger(s.transform, "BtnUnitUpGrade", s.OnUnitUpGradeButton);
@@ -436,6 +437,12 @@ public static class Scenes
 		Child(under, name, typeof(UIButton), typeof(UIEventTrigger)).GetComponent<UIEventTrigger>().onClick.Add(new EventDelegate(call));
 	}
 
+	/// <summary>The same in a prefab: the trigger names its target's method, so that a copy calls its own.</summary>
+	static void Trigger(Transform under, string name, MonoBehaviour target, string method)
+	{
+		Child(under, name, typeof(UIButton), typeof(UIEventTrigger)).GetComponent<UIEventTrigger>().onClick.Add(new EventDelegate(target, method));
+	}
+
 	/// <summary>A grid placed in its group, and the cell component on its (hidden) cell prefab, whose tap is the cell's OnButton.</summary>
 	static void CellPrefab<T>(FreeScrollGrid grid, GameObject group) where T : FreeScrollViewCell
 	{
@@ -447,7 +454,8 @@ public static class Scenes
 
 	/// <summary>
 	/// The cell component on a grid's cell prefab, kept inactive in the scene; its button (whose click list the
-	/// tutorial takes over) and beside it the trigger that taps the cell.
+	/// tutorial takes over) and beside it the trigger that taps the cell. Accessory cells are acceListItem, five
+	/// to a row.
 	/// </summary>
 	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
 	{
@@ -458,7 +466,7 @@ public static class Scenes
 		grid.listItem.SetActive(false);
 		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
-		if (cell is AccessoryListItem acc) acc.imgStars = Grow(acc.imgStars, 5);
+		if (cell is AccessoryListItem acc) { acc.imgStars = Grow(acc.imgStars, 5); grid.listItem.name = "acceListItem"; grid.m_Column = 5; }
 		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
 	}
 
@@ -497,14 +505,7 @@ public static class Scenes
 			c.gameObject.AddComponent<UIButton>();
 			c.gameObject.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(c, "OnButton"));
 		}).gameObject;
-		infoWindow = Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
-			w.stars = StarObjects(w);
-			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
-			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
-			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
-			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
-			w.accessoryEquipList = Prefab<AcceEquipListWindow>("AcceEquipListWindow", AcceEquipList).gameObject;
-		}).gameObject;
+		infoWindow = InfoWindow();
 		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
 		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
 			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
@@ -512,7 +513,39 @@ public static class Scenes
 		}).gameObject;
 	}
 
-	/// <summary>The accessory list of the unit window: its cell, and the change window's stars and six status rows.</summary>
+	/// <summary>
+	/// The unit info window prefab: five stars and trust stars, its four skill slots EquipSkill (1)-(4) (each tapped
+	/// by a trigger beside its button), three forms in the evolution tree, the accessory button Equip (a trigger) and
+	/// list, the skill list, the back button BottomGroup/BackButton/imgBtn.
+	/// </summary>
+	static GameObject InfoWindow()
+	{
+		return Prefab<UnitInfoWindow>("UnitInfoWindow", w => {
+			w.stars = StarObjects(w);
+			w.imgTrustStars = Slots<UISprite>(w, "TrustStar", 5);
+			w.equipSkill = Slots<UnitEquipSkillItem>(w, "EquipSkill", 4);
+			for (int i = 0; i < 4; i++) {
+				w.equipSkill[i].name = "EquipSkill (" + (i + 1) + ")";
+				w.equipSkill[i].index = i;
+				w.equipSkill[i].GetComponent<UIButton>();
+				w.equipSkill[i].gameObject.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(w.equipSkill[i], "OnButton"));
+			}
+			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
+			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			Trigger(w.transform, "Equip", w, "OnEquipButton");
+			w.accessoryEquipList = Prefab<AcceEquipListWindow>("AcceEquipListWindow", AcceEquipList).gameObject;
+			w.skillEquipList = Prefab<AbilityEquipListWindow>("AbilityEquipListWindow", a => {
+				a.grid.listItem = Resources.Load<GameObject>("listItem (2)");
+				a.grid.m_Column = 5;
+				ListCell<UnitSkillListItem>(a.grid);
+				Trigger(a.skillChangeWindow.transform, "OkButton", a.skillChangeWindow, "OnOkButton");
+			}).gameObject;
+			Transform back = Child(Child(w.transform, "BottomGroup").transform, "BackButton").transform;
+			Child(back, "imgBtn", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(w, "BackButton"));
+		}).gameObject;
+	}
+
+	/// <summary>The accessory list of the unit window: its cell, the change window's stars, six status rows and OkButton (a trigger).</summary>
 	static void AcceEquipList(AcceEquipListWindow e)
 	{
 		ListCell<AccessoryListItem>(e.grid);
@@ -521,6 +554,7 @@ public static class Scenes
 		c.newRares = StarObjects(c);
 		c.imgStUpList = Grow(c.imgStUpList, 6);
 		c.lblChangeParamList = Grow(c.lblChangeParamList, 6);
+		Trigger(c.transform, "OkButton", c, "OnOkButton");
 	}
 
 	/// <summary>A skill board's cells, their lines, and its windows' slots (see the skill board scenes).</summary>

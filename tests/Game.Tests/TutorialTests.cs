@@ -288,6 +288,35 @@ public class TutorialTests : PlayerTest
 		Say("装備", 1);
 	}
 
+	[Fact]
+	public void TheEquipmentStepEquipsAnAccessoryAndASkillOnTheLeader()
+	{
+		StartTutorial(TutorialProgress.Equip);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Next("装備", 1);
+		Tap("btnUnit1");
+		Tap("BtnEquip(nomalButton)");
+		Next("装備", 2);
+		Tap("Equip");
+		Engine.Run(30);
+		Tap("acceListItem(Clone): 0x0");
+		Tap("OkButton");
+		Next("装備", 3);
+		Next("装備", 4);
+		Tap("EquipSkill (1)");
+		Next("装備", 5);
+		Tap("listItem (2)(Clone): 0x0");
+		Tap("OkButton");
+		Next("装備", 6);
+		Next("装備", 7);
+		Tap("imgBtn");
+		Assert.Equal(TutorialProgress.Gacha, GameDataManager.Instance.tutorialProgress);
+		UnitData leader = GameDataManager.Instance.userUnit.GetUnitData(1);
+		Assert.Equal(1, leader.equipAcceId);
+		Assert.Equal(1, leader.equipAbilityUniqueIds[0]);
+		Say("ガチャ", 1);
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
