@@ -104,16 +104,24 @@ public static class Scenes
 				}).gameObject;
 			}).gameObject;
 		} },
-		// The gacha reveal, result cards and unit window: five rarity stars, four skill slots.
+		// The gacha: its state object (SceneState), the view's single draw button imgSingleBtn (a trigger beside
+		// it) and its confirmation's OkButton.
+		{ "Gacha", c => {
+			if (!(c is GachaSceneState s)) return;
+			s.name = "SceneState";
+			GachaView v = s.gachaViewOrigin.GetComponent<GachaView>();
+			v.imgBtnSingleBtn.name = "imgSingleBtn";
+			v.imgBtnSingleBtn.gameObject.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(v, "SingleButton"));
+			GachaConfirmation ok = v.confirmationDialog.GetComponent<GachaConfirmation>();
+			Child(ok.transform, "OkButton", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(ok, "OnOkButton"));
+		} },
+		// The gacha reveal, result cards and unit window: five rarity stars, the unit info window.
 		{ "GachaResultEffect", c => { if (c is GachaResultEffectSceneState s) s.imgStars = StarObjects(s); } },
 		{ "GachaResult", c => {
 			if (!(c is GachaResultSceneState s)) return;
 			var u = s.unitOrigin.GetComponent<GachaResultUnit>();
 			u.stars = StarObjects(u);
-			var w = s.unitInfoWindow.GetComponent<UnitInfoWindow>();
-			w.stars = StarObjects(w);
-			w.longTapEquipSkills = Parts<UIButtonLongTapComponent>(w, "skill", 4);
-			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
+			s.unitInfoWindow = InfoWindow();
 			s.unitOrigin.SetActive(false);
 		} },
 		// The shop's box extension buttons open the window for units or accessories; it starts closed, its slider sets the count.
@@ -325,11 +333,11 @@ public static class Scenes
 		}
 	}
 
-	/// <summary>The header and footer prefab: the footer's buttons button1-6 (home, units, items, gacha, shop, friends), in the order of FooterType.</summary>
+	/// <summary>The header and footer prefab: the footer's buttons button1-6 (home, units, items, gacha, shop, friends), in the order of FooterType, each tapped by a trigger beside it.</summary>
 	static void Footer(HeaderFooter h)
 	{
 		EventDelegate.Callback[] taps = { h.OnHomeButton, h.OnUnitButton, h.OnTownButton, h.OnGachaButton, h.OnShopButton, h.OnFriendButton };
-		for (int i = 0; i < taps.Length; i++) Child(h.footerGroup.transform, "button" + (i + 1), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(h, taps[i].Method.Name));
+		for (int i = 0; i < taps.Length; i++) Trigger(h.footerGroup.transform, "button" + (i + 1), h, taps[i].Method.Name);
 	}
 
 	/// <summary>The unit slots PlayerUnit (1).. and EnemyUnit (1)..; a tap on an enemy changes the selected unit's target.</summary>

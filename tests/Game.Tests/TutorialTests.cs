@@ -317,6 +317,30 @@ public class TutorialTests : PlayerTest
 		Say("ガチャ", 1);
 	}
 
+	[Fact]
+	public void TheGachaStepDrawsTheTutorialsUnit()
+	{
+		StartTutorial(TutorialProgress.Gacha);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Next("ガチャ", 1);
+		Tap("button4");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Gacha));
+		Next("ガチャ", 2);
+		Next("ガチャ", 3);
+		Tap("imgSingleBtn");
+		Tap("OkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.GachaResultEffect));
+		Tap("GachaResultEffectSceneState.OnSkipButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.GachaResult));
+		Next("ガチャ", 4);
+		Tap("imgBtn");
+		Tap("button2");
+		Assert.Equal(TutorialProgress.UnitFormation, GameDataManager.Instance.tutorialProgress);
+		Assert.Contains(GameDataManager.Instance.userUnit.units, u => u.unitId == GameDataManager.Instance.TutorialGachaUnitId);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Say("編成", 1);
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
