@@ -104,14 +104,16 @@ public static class Scenes
 				}).gameObject;
 			}).gameObject;
 		} },
-		// The gacha: its state object (SceneState), the view's single draw button imgSingleBtn (a trigger beside
-		// it) and its confirmation's OkButton.
+		// The gacha: its state object (SceneState), the view (a hidden template) with its single draw button
+		// imgSingleBtn (a trigger beside it) and its confirmation (a hidden template) with its OkButton.
 		{ "Gacha", c => {
 			if (!(c is GachaSceneState s)) return;
 			s.name = "SceneState";
+			s.gachaViewOrigin.SetActive(false);
 			GachaView v = s.gachaViewOrigin.GetComponent<GachaView>();
 			v.imgBtnSingleBtn.name = "imgSingleBtn";
 			v.imgBtnSingleBtn.gameObject.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(v, "SingleButton"));
+			v.confirmationDialog.SetActive(false);
 			GachaConfirmation ok = v.confirmationDialog.GetComponent<GachaConfirmation>();
 			Child(ok.transform, "OkButton", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(ok, "OnOkButton"));
 		} },
@@ -251,7 +253,7 @@ public static class Scenes
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
 		// The unit menu: its state object (SceneState), its noise effect CRTRoot and the buttons the tutorial finds
 		// by name (each tap a trigger beside its button): the party members btnUnit1-5, strengthening, evolution,
-		// and the unit window's skill board and equipment buttons.
+		// and the unit window's skill board, equipment and member change buttons.
 		{ "Unit", c => {
 			if (!(c is UnitSceneState s)) return;
 			s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6);
@@ -260,6 +262,7 @@ public static class Scenes
 			Child(s.transform, "CRTRoot", typeof(CRTControll));
 			Trigger(s.unitInfo.transform, "BtnGear(nomalButton)", s.unitInfo.OnUnitGearBtn);
 			Trigger(s.unitInfo.transform, "BtnEquip(nomalButton)", s.unitInfo.OnUnitEquipBtn);
+			Trigger(s.unitInfo.transform, "BtnChange(nomalButton)", s.unitInfo.OnUnitChangeBtn);
 			s.unitInfo.unitInfoWindow = InfoWindow();
 			EventDelegate.Callback[] members = { s.OnUnit1, s.OnUnit2, s.OnUnit3, s.OnUnit4, s.OnUnit5 };
 			for (int i = 0; i < members.Length; i++) Trigger(s.transform, "btnUnit" + (i + 1), members[i]);

@@ -341,6 +341,24 @@ public class TutorialTests : PlayerTest
 		Say("編成", 1);
 	}
 
+	[Fact]
+	public void TheFormationStepPutsTheDrawnUnitInThePartyAndOpensTheNamingWindow()
+	{
+		StartTutorial(TutorialProgress.UnitFormation);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Next("編成", 1);
+		Tap("btnUnit3");
+		Tap("BtnChange(nomalButton)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.UnitFormationList));
+		Engine.Run(60);
+		Tap("unitListItem(Clone): 3x0");
+		Next("編成", 2);
+		Next("編成", 3);
+		Assert.True(Engine.RunUntil(() => TutorialManager.Instance.NamingWindow.activeInHierarchy));
+		Assert.Equal(SceneType.Unit, SceneControl.NowScene);
+		Assert.Equal(GameDataManager.Instance.TutorialGachaUnitId, GameDataManager.Instance.userUnit.GetUnitData(GameDataManager.Instance.unitFormation.GetFormation()[2].unique_unit_id).unitId);
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
