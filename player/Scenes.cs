@@ -187,10 +187,13 @@ public static class Scenes
 		} },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
 		// The four battle-item slots of the item menu, each with its index and its button; its alchemy menu button
-		// (ItemMenuButton (4)) and the noise effect CRTRoot that plays as the screen opens.
+		// (ItemMenuButton (4)), the accessory list, strengthening and evolution buttons AcceMenuButton (1)-(3)
+		// (triggers) and the noise effect CRTRoot that plays as the screen opens.
 		{ "ItemMenu", c => {
 			if (!(c is ItemMenuSceneState m)) return;
 			Child(m.transform, "ItemMenuButton (4)", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(m.OnAlchemyButton));
+			EventDelegate.Callback[] acce = { m.OnAccessoryButton, m.OnAccessoryStUpButton, m.OnAccessoryEvoButton };
+			for (int i = 0; i < acce.Length; i++) Trigger(m.transform, "AcceMenuButton (" + (i + 1) + ")", acce[i]);
 			Child(m.transform, "CRTRoot", typeof(CRTControll));
 			m.itemEquips = Grow(m.itemEquips, 4);
 			for (int i = 0; i < 4; i++) {
@@ -227,15 +230,28 @@ public static class Scenes
 		{ "AccessorySale", c => ListCell<AccessoryListItem>((c as AccessorySaleSceneState)?.grid) },
 		{ "AccessoryStrengtheningSelect", c => ListCell<AccessoryListItem>((c as AccessoryStrengtheningSelectSceneState)?.grid) },
 		{ "AccessoryEvolutionSelect", c => ListCell<AccessoryListItem>((c as AccessoryEvolutionSelectSceneState)?.grid) },
-		// The strengthening screen: five material slots; the preview and each slot show up to five stars.
+		// The strengthening screen: five material slots (each with its button materialBtn1-5, a trigger opening the
+		// material selection), the power-up button StrengthButton(nomalButton); the preview and each slot show up
+		// to five stars. The material selection's state object (SceneState) and OK (a trigger).
 		{ "AccessoryStrengthening", c => {
 			if (!(c is AccessoryStrengtheningSceneState s)) return;
 			s.materials = Slots<StrengtheningMaterialItem>(s, "Material", 5);
-			foreach (StrengtheningMaterialItem m in s.materials) m.rareStars = StarObjects(m);
+			for (int i = 0; i < 5; i++) {
+				s.materials[i].rareStars = StarObjects(s.materials[i]);
+				Trigger(s.materials[i].transform, "materialBtn" + (i + 1), s.OnMaterialBtn);
+			}
 			s.acceInfo.rareStars = StarObjects(s.acceInfo).ToArray();
+			Button(s.transform, "StrengthButton(nomalButton)", s.OnPowUpButton);
 		} },
 		{ "AccessoryStrengtheningResult", c => { if (c is AccessoryStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
-		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) s.rareStars = StarObjects(s); } },
+		// Accessory evolution: its state object (SceneState), its first material's button materialBtn1 and the
+		// evolution button evoButton(nomalButton).
+		{ "AccessoryEvolution", c => { if (c is AccessoryEvolutionSceneState s) {
+			s.name = "SceneState";
+			s.rareStars = StarObjects(s);
+			Child(s.transform, "materialBtn1", typeof(UIButton));
+			Button(s.transform, "evoButton(nomalButton)", s.OnEvolution);
+		} } },
 		// The skill boards (accessory and unit): seven cells Sphere_1..7 side by side (each tapped by a trigger
 		// beside its button), each with a line to every other (unlinked until the board is set up), the learn
 		// window's five material slots, the info window's two-state status and skill tab buttons and, for a unit,
@@ -249,7 +265,12 @@ public static class Scenes
 			Trigger(s.learnWindow.transform, "LearningBtn (1)", s.learnWindow.OnLearnButton);
 			Button(s.learnResultWindow.transform, "OkBtn(nomalButton)", s.learnResultWindow.OnLearn);
 		} } },
-		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) { ListCell<AccessoryListItem>(s.grid); ListCell<UnitExpMaterialItemListItem>(s.itemGrid); } } },
+		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) {
+			s.name = "SceneState";
+			ListCell<AccessoryListItem>(s.grid);
+			ListCell<UnitExpMaterialItemListItem>(s.itemGrid);
+			Trigger(s.transform, "OkBtn(nomalButton)", s.OnSelectOk);
+		} } },
 		// The unit screens: the list cell and unit info window prefabs, a star for each of the five rarities, six status labels, five material slots.
 		// The unit menu: its state object (SceneState), its noise effect CRTRoot and the buttons the tutorial finds
 		// by name (each tap a trigger beside its button): the party members btnUnit1-5, strengthening, evolution,

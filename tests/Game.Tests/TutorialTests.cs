@@ -359,6 +359,50 @@ public class TutorialTests : PlayerTest
 		Assert.Equal(GameDataManager.Instance.TutorialGachaUnitId, GameDataManager.Instance.userUnit.GetUnitData(GameDataManager.Instance.unitFormation.GetFormation()[2].unique_unit_id).unitId);
 	}
 
+	/// <summary>
+	/// The accessory steps (taken up by the title's resume; the alchemy step goes on to the unit steps). The
+	/// strengthening step runs to the strengthening screen's line; it then highlights materialBtn1 five frames
+	/// after the list's tap, while the list still fades out, so that button is not yet there.
+	/// </summary>
+	[Fact]
+	public void TheAccessoryStrengtheningStepOpensTheFirstAccessorysStrengthening()
+	{
+		StartTutorial(TutorialProgress.AcceUp);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
+		Say("魔石強化", 1);
+		Tap("AcceMenuButton (2)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.AccessoryStrengtheningSelect));
+		Say("魔石強化", 2);
+		Tap("acceListItem(Clone): 0x0");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.AccessoryStrengthening));
+		Say("魔石強化", 3);
+		Assert.Equal(1, GameDataManager.Instance.SelectAcce.uniqueId);
+	}
+
+	[Fact]
+	public void TheAccessoryEvolutionStepEvolvesTheFirstAccessory()
+	{
+		StartTutorial(TutorialProgress.AcceEvo);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
+		Say("魔石進化", 1);
+		Tap("AcceMenuButton (3)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.AccessoryEvolutionSelect));
+		Say("魔石進化", 2);
+		Tap("acceListItem(Clone): 0x0");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.AccessoryEvolution));
+		Next("魔石進化", 3);
+		Say("魔石進化", 4);
+		Tap("evoButton(nomalButton)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.EvolutionEffect));
+		Engine.Run(150);
+		Tap("OnTapWindow");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.EvolutionResult));
+		Next("魔石進化", 5);
+		Assert.Equal(TutorialProgress.AcceGear, GameDataManager.Instance.tutorialProgress);
+		Assert.True(GameDataManager.Instance.userAccessory.GetAccessoryData(1).isEvo);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
