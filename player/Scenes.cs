@@ -220,10 +220,12 @@ public static class Scenes
 			}
 			Button(s.transform, "imgBtn", s.BackButton);
 		} },
-		// The accessory list also holds its sort dialog (a button for each SortType) and filter dialog (a button for each rarity).
+		// The accessory list also holds its sort dialog (a button for each SortType) and filter dialog (a button for each rarity),
+		// and its info window's skill board button btnGear(nomalButton) (a trigger).
 		{ "AccessoryList", c => {
 			if (!(c is AccessoryListSceneState s)) return;
 			ListCell<AccessoryListItem>(s.grid);
+			s.accessoryInfoWindow = Prefab<AccessoryInfo>("AccessoryInfoWindow", i => Trigger(i.transform, "btnGear(nomalButton)", i, "OnGearBtn")).gameObject;
 			s.prefabAcceSortDialog = Prefab<AllSortDialog>("AcceSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
 			s.prefabAcceFilterDialog = Prefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6))).gameObject;
 		} },
@@ -255,9 +257,13 @@ public static class Scenes
 		// The skill boards (accessory and unit): seven cells Sphere_1..7 side by side (each tapped by a trigger
 		// beside its button), each with a line to every other (unlinked until the board is set up), the learn
 		// window's five material slots, the info window's two-state status and skill tab buttons and, for a unit,
-		// its five rarity stars, its state object (SceneState), the learn button LearningBtn (1) (a trigger) and
-		// the learn result's OkBtn(nomalButton).
-		{ "AccessorySkillBoard", c => { if (c is AccessorySkillBoardSceneState s) s.spheres = Board(s, s.learnWindow, s.unitWindow); } },
+		// its five rarity stars; their state objects (SceneState), the learn button LearningBtn (1) (a trigger) and
+		// the unit learn result's OkBtn(nomalButton).
+		{ "AccessorySkillBoard", c => { if (c is AccessorySkillBoardSceneState s) {
+			s.name = "SceneState";
+			s.spheres = Board(s, s.learnWindow, s.unitWindow);
+			Trigger(s.learnWindow.transform, "LearningBtn (1)", s.learnWindow.OnLearnButton);
+		} } },
 		{ "SkillBoard", c => { if (c is SkillBoardSceneState s) {
 			s.name = "SceneState";
 			s.spheres = Board(s, s.learnWindow, s.unitWindow);

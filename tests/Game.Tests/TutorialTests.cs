@@ -403,6 +403,44 @@ public class TutorialTests : PlayerTest
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
 	}
 
+	[Fact]
+	public void TheAccessorySkillBoardStepLearnsTheFirstAccessorysCell()
+	{
+		StartTutorial(TutorialProgress.AcceGear);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
+		Next("魔石獣の加護", 1);
+		Next("魔石獣の加護", 2);
+		Tap("AcceMenuButton (1)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.AccessoryList));
+		Next("魔石獣の加護", 3);
+		Tap("acceListItem(Clone): 0x0");
+		Next("魔石獣の加護", 4);
+		Tap("btnGear(nomalButton)");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.AccessorySkillBoard));
+		Next("魔石獣の加護", 5);
+		Tap("Sphere_1");
+		Tap("LearningBtn (1)");
+		Next("魔石獣の加護", 6);
+		Next("魔石獣の加護", 7);
+		Assert.Equal(TutorialProgress.AcceAwake, GameDataManager.Instance.tutorialProgress);
+		Assert.Null(GameDataManager.Instance.itemBox.GetItemData(9, 1));
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
+	}
+
+	[Fact]
+	public void TheAwakeningStepTalksThenGoesOnToTheUnitMenu()
+	{
+		StartTutorial(TutorialProgress.AcceAwake);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ItemMenu));
+		Next("覚醒", 1);
+		Next("覚醒", 2);
+		Next("覚醒", 3);
+		Tap("button2");
+		Assert.Equal(TutorialProgress.UnitUp, GameDataManager.Instance.tutorialProgress);
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Unit));
+		Say("料理", 1);
+	}
+
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
