@@ -44,7 +44,10 @@ public abstract class UITweener : MonoBehaviour
 			factor = Mathf.Clamp01(factor);
 			OnUpdate(factor);
 			enabled = false;
-			EventDelegate.Execute(onFinished);
+			// The calls held at the end run; one set by them waits for the next end.
+			EventDelegate[] ended = onFinished.ToArray();
+			EventDelegate.Execute(new List<EventDelegate>(ended));
+			foreach (EventDelegate d in ended) if (d != null && d.oneShot) onFinished.Remove(d);
 		} else {
 			OnUpdate(factor);
 		}
