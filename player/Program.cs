@@ -30,10 +30,12 @@ public static class Program
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
 		Console.WriteLine("server: " + server);
+		// Photon's rooms: the room service of this server, unless the setting names another.
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PHOTON_SERVER_URL"))) Environment.SetEnvironmentVariable("PHOTON_SERVER_URL", server);
 
 		Start();
 		Engine.Run(FramesPerCommand);
-		Console.WriteLine("commands: tap <object or handler>, type <input> <text>, run <frames>, screen, scene, quit");
+		Console.WriteLine("commands: tap <object or handler>, type <input> <text>, open <url>, run <frames>, screen, scene, quit");
 		for (string line; !Application.QuitRequested && (line = Console.ReadLine()) != null;) {
 			if (!Command(line.Trim())) break;
 		}
@@ -64,6 +66,8 @@ public static class Program
 		case "screen": foreach (string s in Screen()) Console.WriteLine(s); return true;
 		case "tap": if (w.Length > 1) Console.WriteLine(Tap(line.Substring(4).Trim())); break;
 		case "type": if (w.Length > 1) Console.WriteLine(Type(w[1], w.Length > 2 ? w[2] : "")); break;
+		// The OS's part: a URL opened with the app goes to its URL receiver.
+		case "open": if (w.Length > 1) GameObject.Find("UrlReceiver").SendMessage("OnOpenUrl", w[1]); break;
 		default: Console.WriteLine("unknown command: " + w[0]); return true;
 		}
 		Engine.Run(FramesPerCommand);

@@ -153,6 +153,8 @@ public static class Scenes
 			foreach (string f in new[] { "MatchingSceneView", "MatchingSceneLabel", "MatchingCancelBtn" })
 				((GameObject)typeof(ArenaTopController).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s.atc)).SetActive(false);
 		} },
+		// The co-op top: a room's cell, whose tap joins the room.
+		{ "MultiTop", c => { if (c is MultiTopController m) m.grid.listItem = Prefab<MultiQuestButton>("MultiQuestButton", b => b.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(b, "SelectQuest"))).gameObject; } },
 		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
 		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
 		// Contact: a mail button for each subject (0-6); account records: a label for each of the 31 records.

@@ -1883,6 +1883,7 @@ public class BattleSceneManager : Photon.MonoBehaviour
 	/// <summary>
 	/// バトル実行
 	/// </summary>
+	[PunRPC]
 	public void MultiBattleStart()
 	{
 		if (PhotonNetwork.isMasterClient == false) {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -56,20 +57,30 @@ public class MultiMatchingCtrl : MonoBehaviour
 	void Start()
 	{
 		AddPlayer(userData);
-		pv.RPC("AddPlayerRPC", PhotonTargets.Others, userData.userId, userData.nickName, userData.userLv, userData.mainUnitId);
+		SendUserData();
 		fade.SetFadeAlpha(1f);
 		fade.FadeIn(0.35f);
+	}
+
+	/// <summary>
+	/// 自分のデータ (and the leader unit it brings to the battle) to the other members
+	/// </summary>
+	void SendUserData()
+	{
+		MultiMatchingUnitData leader = userData.unitDatas[0];
+		pv.RPC("AddPlayerRPC", PhotonTargets.Others, userData.userId, userData.nickName, userData.userLv, userData.mainUnitId, leader.unitLv, leader.uniqueUnitId);
 	}
 
 	/// <summary>
 	/// メンバーの入室 (a member not known yet gets this player's data back)
 	/// </summary>
 	[PunRPC]
-	public void AddPlayerRPC(string _userId, string _nickName, string _userLv, string _mainUnitId)
+	public void AddPlayerRPC(string _userId, string _nickName, string _userLv, string _mainUnitId, string _unitLv, string _uniqueUnitId)
 	{
 		if (mutchingPlayerInfo.ContainsKey(_userId)) { return; }
-		AddPlayer(new MultiMatchingUserData { userId = _userId, nickName = _nickName, userLv = _userLv, mainUnitId = _mainUnitId, unitDatas = new List<MultiMatchingUnitData>() });
-		pv.RPC("AddPlayerRPC", PhotonTargets.Others, userData.userId, userData.nickName, userData.userLv, userData.mainUnitId);
+		MultiMatchingUnitData leader = new MultiMatchingUnitData { unitId = _mainUnitId, unitLv = _unitLv, uniqueUnitId = _uniqueUnitId };
+		AddPlayer(new MultiMatchingUserData { userId = _userId, nickName = _nickName, userLv = _userLv, mainUnitId = _mainUnitId, unitDatas = new List<MultiMatchingUnitData> { leader } });
+		SendUserData();
 	}
 
 	void AddPlayer(MultiMatchingUserData _data)
@@ -113,7 +124,29 @@ public class MultiMatchingCtrl : MonoBehaviour
 	{
 		isBtn = true;
 		gdm.battleMode = GameDataManager.BattleMode.Multi;
+		// each member's leader, in the order they entered the room
+		gdm.battleUnits = new List<UnitData>();
+		foreach (PhotonPlayer p in PhotonNetwork.playerList.OrderBy(x => x.ID)) {
+			MultiMatchingUserData data;
+			if (mutchingPlayerInfo.TryGetValue(p.customProperties["userId"] as string ?? string.Empty, out data)) { gdm.battleUnits.Add(LeaderUnit(data)); }
+		}
 		fade.FadeOut(0.35f, () => SceneControl.Load(SceneType.Battle));
+	}
+
+	/// <summary>
+	/// A member's leader, built alike on every client (as the arena builds both parties)
+	/// </summary>
+	UnitData LeaderUnit(MultiMatchingUserData _data)
+	{
+		MultiMatchingUnitData leader = _data.unitDatas[0];
+		UnitData unit = new UnitData();
+		unit.CreateUnitData(int.Parse(leader.unitId), int.Parse(leader.unitLv));
+		unit.userId = uint.Parse(_data.userId);
+		unit.uniqueId = int.Parse(leader.uniqueUnitId);
+		unit.userName = _data.nickName;
+		unit.masterdSkillIds = new List<int>();
+		unit.MathUpStatusToFriend();
+		return unit;
 	}
 
 	public void OnBackButton()

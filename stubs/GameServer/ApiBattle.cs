@@ -106,6 +106,8 @@ namespace GameServer
 				}
 				drops["wave_" + w] = dropList;
 			}
+			// The drops of all ten waves, as the co-op battle's master hands them on (an empty list for each wave past the last).
+			for (int w = waves.Count + 1; withDrops && w <= 10; w++) drops["wave_" + w] = new JArray();
 			var res = new JObject { ["status"] = 0, ["party_member"] = "", ["enemies"] = enemies, ["drop_item"] = drops,
 				["enterable_quest_list"] = EnterableQuests() };
 			if (withDrops) {

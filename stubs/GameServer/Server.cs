@@ -1,6 +1,7 @@
 // Stand-in for the game's server (the real one can't be had): a small HTTP server on 127.0.0.1 that
 // answers the API paths the client posts, the target/host request and the asset-bundle files, from
-// one player's state kept in memory (seeded from data/, saved to a state file when one is given).
+// one player's state kept in memory (seeded from data/, saved to a state file when one is given), and
+// hosts the room service that stands in for Photon's cloud (Rooms.cs) at /photon.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,7 @@ namespace GameServer
 		readonly HttpListener listener = new HttpListener();
 		readonly Dictionary<string, Func<JObject, JObject>> api = new Dictionary<string, Func<JObject, JObject>>();
 		readonly object gate = new object();
+		readonly Rooms rooms = new Rooms();
 		public string Url { get; private set; }
 		public string DataDir { get; private set; }
 
@@ -64,6 +66,7 @@ namespace GameServer
 
 		void Handle(HttpListenerContext ctx)
 		{
+			if (ctx.Request.IsWebSocketRequest && ctx.Request.Url.AbsolutePath == "/photon") { rooms.Accept(ctx); return; }
 			int code = 200;
 			byte[] body;
 			try {

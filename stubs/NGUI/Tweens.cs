@@ -44,10 +44,10 @@ public abstract class UITweener : MonoBehaviour
 			factor = Mathf.Clamp01(factor);
 			OnUpdate(factor);
 			enabled = false;
-			// The calls held at the end run; one set by them waits for the next end.
-			EventDelegate[] ended = onFinished.ToArray();
+			// The calls held at the end run; one set by them waits for the next end (a list they emptied to null stays so).
+			EventDelegate[] ended = onFinished?.ToArray() ?? new EventDelegate[0];
 			EventDelegate.Execute(new List<EventDelegate>(ended));
-			foreach (EventDelegate d in ended) if (d != null && d.oneShot) onFinished.Remove(d);
+			foreach (EventDelegate d in ended) if (d != null && d.oneShot) onFinished?.Remove(d);
 		} else {
 			OnUpdate(factor);
 		}

@@ -1,13 +1,16 @@
-// Stand-in for Photon PUN's PhotonNetwork (no network here). One in-process "cloud" holds the rooms
-// created in this process. Connecting, creating and joining take effect on a later frame, and then the
-// callbacks (OnJoinedLobby, OnCreatedRoom, OnJoinedRoom, OnPhotonJoinRoomFailed, OnLeftRoom,
-// OnDisconnectedFromPhoton, ...) are sent, as PUN sends them, to every active MonoBehaviour that
-// defines them. Offline mode keeps a local room that no one else sees. Engine.Reset starts afresh.
+// Stand-in for Photon PUN's PhotonNetwork. Online, it is a client of the room service that the setting
+// PHOTON_SERVER_URL names (PhotonLink.cs), shared by every player process pointed at it; with no setting,
+// one in-process "cloud" holds the rooms created in this process. Connecting, creating and joining take
+// effect on a later frame, and then the callbacks (OnJoinedLobby, OnCreatedRoom, OnJoinedRoom,
+// OnPhotonJoinRoomFailed, OnPhotonPlayerConnected, OnPhotonPlayerDisconnected, OnMasterClientSwitched,
+// OnLeftRoom, OnDisconnectedFromPhoton, ...) are sent, as PUN sends them, to every active MonoBehaviour
+// that defines them. Offline mode keeps a local room that no one else sees. Engine.Reset starts afresh.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -21,6 +24,10 @@ public static class PhotonNetwork
 		public bool offline, connected, connecting, inLobby;
 		public Room room;
 		public int epoch;
+		/// <summary>The link to the room service (null: the in-process cloud), its lobby list and the RPCs waiting for their view.</summary>
+		public PhotonLink link;
+		public RoomInfo[] listed = new RoomInfo[0];
+		public readonly List<JObject> held = new List<JObject>();
 	}
 	static Session session;
 	static readonly Dictionary<(Type, string), MethodInfo> callbacks = new Dictionary<(Type, string), MethodInfo>();
@@ -58,15 +65,24 @@ public static class PhotonNetwork
 	public static PhotonPlayer player { get { return S.player; } }
 	public static PhotonPlayer[] playerList { get { Session s = S; return s.room != null ? s.room.players.ToArray() : new[] { s.player }; } }
 	public static bool isMasterClient { get { Session s = S; return s.offline || s.room != null && s.room.masterId == s.player.ID; } }
-	public static string playerName { get { return S.player.NickName; } set { S.player.NickName = value ?? ""; } }
+	public static string playerName
+	{
+		get { return S.player.NickName; }
+		set { S.player.NickName = value ?? ""; Tell("player", new JObject { ["name"] = S.player.NickName }); }
+	}
 
-	public static void SetPlayerCustomProperties(Hashtable customProperties) { S.player.props.MergeFrom(customProperties); }
+	public static void SetPlayerCustomProperties(Hashtable customProperties)
+	{
+		S.player.props.MergeFrom(customProperties);
+		Tell("player", new JObject { ["props"] = PhotonLink.Props(customProperties) });
+	}
 
 	/// <summary>The rooms of the cloud, as the lobby lists them (empty outside the lobby).</summary>
 	public static RoomInfo[] GetRoomList()
 	{
 		Session s = S;
 		if (!s.inLobby) return new RoomInfo[0];
+		if (s.link != null) return s.listed;
 		Prune(s);
 		return s.cloud.Where(r => r.IsVisible).Select(r => new RoomInfo(r)).ToArray();
 	}
@@ -80,7 +96,21 @@ public static class PhotonNetwork
 		s.offline = false;
 		s.room = null;
 		s.connecting = true;
-		Later(s, () => { s.connecting = false; s.connected = true; s.inLobby = true; Send("OnJoinedLobby"); });
+		string url = Environment.GetEnvironmentVariable("PHOTON_SERVER_URL");
+		if (string.IsNullOrEmpty(url)) {
+			Later(s, () => { s.connecting = false; s.connected = true; s.inLobby = true; Send("OnJoinedLobby"); });
+			return true;
+		}
+		try {
+			s.link = PhotonLink.Open(url);
+		} catch (Exception e) {
+			Debug.LogError("Photon: no room service at " + url + ": " + e.Message);
+			s.connecting = false;
+			SendLater("OnFailedToConnectToPhoton");
+			return false;
+		}
+		s.link.Send(new JObject { ["op"] = "lobby" });
+		Poll(s);
 		return true;
 	}
 
@@ -90,6 +120,8 @@ public static class PhotonNetwork
 		bool was = s.offline || s.connected || s.connecting;
 		s.epoch++;
 		if (s.room != null) { LeaveNow(s); SendLater("OnLeftRoom"); }
+		s.link?.Close();
+		s.link = null;
 		s.offline = s.connected = s.connecting = s.inLobby = false;
 		if (was) SendLater("OnDisconnectedFromPhoton");
 	}
@@ -99,6 +131,13 @@ public static class PhotonNetwork
 	{
 		Session s = S;
 		if (!CanEnter(s, "CreateRoom")) return false;
+		if (Linked(s)) {
+			RoomOptions o = roomOptions ?? new RoomOptions();
+			s.link.Send(new JObject { ["op"] = "create", ["name"] = roomName ?? Guid.NewGuid().ToString(), ["open"] = o.IsOpen, ["visible"] = o.IsVisible,
+				["max"] = o.MaxPlayers, ["ttl"] = o.EmptyRoomTtl, ["props"] = PhotonLink.Props(o.CustomRoomProperties),
+				["lobby"] = new JArray(o.CustomRoomPropertiesForLobby ?? new string[0]), ["player"] = PhotonLink.Me(s.player) });
+			return true;
+		}
 		Later(s, () => {
 			string name = roomName ?? Guid.NewGuid().ToString();
 			if (!s.offline) {
@@ -118,6 +157,7 @@ public static class PhotonNetwork
 	{
 		Session s = S;
 		if (!CanEnter(s, "JoinRoom")) return false;
+		if (Linked(s)) { s.link.Send(new JObject { ["op"] = "join", ["name"] = roomName, ["player"] = PhotonLink.Me(s.player) }); return true; }
 		Later(s, () => {
 			if (s.offline) { Enter(s, new Room(roomName, null)); Send("OnJoinedRoom"); return; }
 			Prune(s);
@@ -135,6 +175,10 @@ public static class PhotonNetwork
 	{
 		Session s = S;
 		if (!CanEnter(s, "JoinRandomRoom")) return false;
+		if (Linked(s)) {
+			s.link.Send(new JObject { ["op"] = "random", ["props"] = PhotonLink.Props(expectedCustomRoomProperties), ["max"] = expectedMaxPlayers, ["player"] = PhotonLink.Me(s.player) });
+			return true;
+		}
 		Later(s, () => {
 			if (s.offline) { Enter(s, new Room(null, null)); Send("OnJoinedRoom"); return; }
 			Prune(s);
@@ -154,7 +198,8 @@ public static class PhotonNetwork
 		if (s.room == null) { Debug.LogWarning("PhotonNetwork.LeaveRoom() failed: not in a room."); return false; }
 		LeaveNow(s);
 		SendLater("OnLeftRoom");
-		if (!s.offline) Later(s, () => { if (s.connected && s.room == null) { s.inLobby = true; Send("OnJoinedLobby"); } });
+		if (Linked(s)) s.link.Send(new JObject { ["op"] = "lobby" });
+		else if (!s.offline) Later(s, () => { if (s.connected && s.room == null) { s.inLobby = true; Send("OnJoinedLobby"); } });
 		return true;
 	}
 	#endregion
@@ -176,6 +221,7 @@ public static class PhotonNetwork
 
 	static void LeaveNow(Session s)
 	{
+		if (s.link != null) { s.link.Send(new JObject { ["op"] = "leave" }); s.link.Forget(); s.held.Clear(); }
 		s.room.Remove(s.player);
 		s.room = null;
 		s.player.ID = -1;
@@ -193,6 +239,105 @@ public static class PhotonNetwork
 	{
 		int epoch = s.epoch;
 		LaterDriver.Run(() => { if (session == s && s.epoch == epoch) answer(); });
+	}
+	#endregion
+
+	#region room service
+	static bool Linked(Session s) { return s.link != null && !s.offline; }
+
+	/// <summary>Tells the room service of a change to this client's player ("player") or room ("room").</summary>
+	internal static void Tell(string op, JObject change)
+	{
+		Session s = S;
+		if (!Linked(s) || op == "room" && s.room == null) return;
+		change["op"] = op;
+		s.link.Send(change);
+	}
+
+	/// <summary>Sends an RPC to the other clients its target names (this one has run it already if it is among them).</summary>
+	internal static void SendRpc(string view, string method, PhotonTargets target, object[] args)
+	{
+		Session s = S;
+		if (!Linked(s) || s.room == null || target == PhotonTargets.MasterClient && isMasterClient) return;
+		s.link.Send(new JObject { ["op"] = "rpc", ["view"] = view, ["method"] = method, ["target"] = target.ToString(), ["args"] = PhotonLink.Args(args) });
+	}
+
+	/// <summary>Each frame while linked: the service's messages, the RPCs still waiting for their view, the clocks.</summary>
+	static void Poll(Session s)
+	{
+		Later(s, () => {
+			while (s.link != null && s.link.TryTake(out JObject m)) Receive(s, m);
+			if (s.link == null) return;
+			s.held.RemoveAll(m => PhotonView.Receive((string)m["view"], (string)m["method"], PhotonLink.Args(m["args"])));
+			if (s.room != null && s.room.players.Count > 1) s.link.Pace(Time.unscaledTime, s.room.players.Where(p => p != s.player).Select(p => p.ID));
+			Poll(s);
+		});
+	}
+
+	static void Receive(Session s, JObject m)
+	{
+		Room r = s.room;
+		PhotonPlayer p = r?.players.FirstOrDefault(x => x.ID == (int?)m["actor"]);
+		switch ((string)m["ev"]) {
+		case "lobby":
+			s.connecting = false;
+			s.connected = s.inLobby = true;
+			s.listed = m["rooms"].Select(PhotonLink.ListedRoom).ToArray();
+			Send("OnJoinedLobby");
+			break;
+		case "rooms":
+			s.listed = m["rooms"].Select(PhotonLink.ListedRoom).ToArray();
+			break;
+		case "joined":
+			s.room = PhotonLink.JoinedRoom(m["room"], s.player, (int)m["actor"]);
+			s.inLobby = false;
+			if ((bool)m["created"]) Send("OnCreatedRoom");
+			Send("OnJoinedRoom");
+			break;
+		case "failed":
+			Failed((string)m["callback"], (short)m["code"], (string)m["message"]);
+			break;
+		case "entered":
+			if (r == null) break;
+			p = PhotonLink.Player(m["player"]);
+			r.players.Add(p);
+			Send("OnPhotonPlayerConnected", p);
+			break;
+		case "left":
+			if (p == null) break;
+			s.link.Forget(p.ID);
+			int was = r.masterId;
+			r.masterId = (int)m["master"];
+			if (was != r.masterId) Send("OnMasterClientSwitched", r.players.First(x => x.ID == r.masterId));
+			r.players.Remove(p);
+			Send("OnPhotonPlayerDisconnected", p);
+			break;
+		case "room":
+			if (r == null) break;
+			r.isOpen = (bool)m["open"];
+			if (m["props"] is JObject props) {
+				Hashtable changed = PhotonLink.Props(props);
+				r.CustomProperties.MergeFrom(changed);
+				Send("OnPhotonCustomRoomPropertiesChanged", changed);
+			}
+			break;
+		case "player":
+			if (p == null) break;
+			p.NickName = (string)m["name"];
+			if (m["props"] is JObject changes) {
+				Hashtable changed = PhotonLink.Props(changes);
+				p.props.MergeFrom(changed);
+				Send("OnPhotonPlayerPropertiesChanged", new object[] { new object[] { p, changed } });
+			}
+			break;
+		case "rpc":
+			if (r != null && !PhotonView.Receive((string)m["view"], (string)m["method"], PhotonLink.Args(m["args"]))) s.held.Add(m);
+			break;
+		case "closed":
+			Debug.LogError("Photon: the room service closed the connection.");
+			Disconnect();
+			break;
+		}
 	}
 	#endregion
 

@@ -1,6 +1,8 @@
 // Stand-in for Photon PUN's PhotonView, PunRPC, PhotonTargets, PhotonStream, PhotonMessageInfo and
-// Photon.MonoBehaviour (no network here). An RPC runs the [PunRPC] methods of that name on the view's
-// GameObject for each target in this process: there is no other client, so "Others" reach no one.
+// Photon.MonoBehaviour. An RPC runs the [PunRPC] method of that name on the view's GameObject here when
+// this client is among its targets, and goes through the room service (when PhotonNetwork is linked to
+// one) to the same view, the object of the same path in the scene, on each other client it targets. One
+// that comes before its view is there waits for it while the client stays in the room.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,6 +29,21 @@ public class PhotonView : MonoBehaviour
 		if (!PhotonNetwork.offlineMode && !PhotonNetwork.inRoom) { Debug.LogError("RPC " + methodName + " not sent: the client is in no room."); return; }
 		bool toMe = target == PhotonTargets.MasterClient ? PhotonNetwork.isMasterClient : target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered;
 		if (toMe) Execute(methodName, parameters ?? new object[0]);
+		PhotonNetwork.SendRpc(Path(transform), methodName, target, parameters ?? new object[0]);
+	}
+
+	static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+
+	/// <summary>An RPC from another client, run on the active view of that path; false while there is none.</summary>
+	internal static bool Receive(string view, string methodName, object[] parameters)
+	{
+		// A Photon.MonoBehaviour's object has its view, as the editor would have put one there.
+		GameObject go = FindObjectsOfType<PhotonView>().Select(x => x.gameObject).Concat(FindObjectsOfType<Photon.MonoBehaviour>().Select(x => x.gameObject))
+			.FirstOrDefault(x => Path(x.transform) == view);
+		if (go == null) return false;
+		PhotonView v = go.GetComponent<PhotonView>() ?? go.AddComponent<PhotonView>();
+		try { v.Execute(methodName, parameters); } catch (Exception e) { Debug.LogException(e); }
+		return true;
 	}
 
 	void Execute(string methodName, object[] parameters)

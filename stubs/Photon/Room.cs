@@ -1,5 +1,6 @@
-// Stand-in for Photon PUN's rooms and players (no network here): RoomInfo, Room, RoomOptions,
-// TypedLobby, PhotonPlayer, ServerSettings and ExitGames' Hashtable, holding what they are given.
+// Stand-in for Photon PUN's rooms and players: RoomInfo, Room, RoomOptions, TypedLobby, PhotonPlayer,
+// ServerSettings and ExitGames' Hashtable, holding what they are given (a room's changes go to the room
+// service when PhotonNetwork is linked to one).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -33,6 +34,10 @@ public class RoomInfo
 	internal int maxPlayerCount, playerCountValue;
 
 	internal RoomInfo() { }
+	internal RoomInfo(string name, bool open, bool visible, int max, int count, ExitGames.Client.Photon.Hashtable listed)
+	{
+		roomName = name; isOpen = open; isVisible = visible; maxPlayerCount = max; playerCountValue = count; props = listed;
+	}
 	internal RoomInfo(Room room)
 	{
 		roomName = room.Name; isOpen = room.IsOpen; isVisible = room.IsVisible;
@@ -71,13 +76,14 @@ public class Room : RoomInfo
 		lobbyKeys = o.CustomRoomPropertiesForLobby ?? new string[0];
 	}
 
-	public new bool IsOpen { get { return isOpen; } set { isOpen = value; } }
+	public new bool IsOpen { get { return isOpen; } set { isOpen = value; PhotonNetwork.Tell("room", new Newtonsoft.Json.Linq.JObject { ["open"] = value }); } }
 	public override int PlayerCount { get { return players.Count; } }
 	internal bool Full { get { return maxPlayerCount > 0 && players.Count >= maxPlayerCount; } }
 
 	public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
 	{
 		props.MergeFrom(propertiesToSet);
+		PhotonNetwork.Tell("room", new Newtonsoft.Json.Linq.JObject { ["props"] = PhotonLink.Props(propertiesToSet) });
 		PhotonNetwork.SendLater("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
 	}
 

@@ -1,0 +1,162 @@
+// Stand-in for Photon's client connection (the PhotonPeer that PUN sends its operations over). When the
+// setting PHOTON_SERVER_URL names a server stand-in (e.g. http://127.0.0.1:5123), PhotonNetwork's
+// stand-in connects to the room service there (a WebSocket at /photon) and sends it its operations; the
+// answers and events are read on a thread of their own and handed to the game on the next frames.
+// Property values and RPC arguments travel with their types. While this client shares a room with
+// others, a frame waits (at most its own length in real time) for the others' clocks to come near, so
+// that their game times keep pace as those of devices do.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+internal class PhotonLink
+{
+	/// <summary>How far (seconds of game time) this client's clock may run ahead of another's in its room.</summary>
+	const double Lead = 0.1;
+
+	readonly ClientWebSocket ws = new ClientWebSocket();
+	readonly ConcurrentQueue<JObject> inbox = new ConcurrentQueue<JObject>();
+	readonly Dictionary<int, double> clocks = new Dictionary<int, double>(), offsets = new Dictionary<int, double>();
+
+	/// <summary>Connects to the room service of the server at url (scheme http or ws, host and port).</summary>
+	public static PhotonLink Open(string url)
+	{
+		var link = new PhotonLink();
+		var u = new Uri(url);
+		link.ws.ConnectAsync(new Uri("ws://" + u.Host + ":" + u.Port + "/photon"), CancellationToken.None).GetAwaiter().GetResult();
+		new Thread(link.Read) { IsBackground = true, Name = "PhotonLink" }.Start();
+		return link;
+	}
+
+	public void Send(JObject m)
+	{
+		byte[] bytes = Encoding.UTF8.GetBytes(m.ToString(Formatting.None));
+		try {
+			lock (ws) ws.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None).GetAwaiter().GetResult();
+		} catch (Exception) { }
+	}
+
+	public bool TryTake(out JObject m) { return inbox.TryDequeue(out m); }
+
+	public void Close()
+	{
+		try { ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(1000); } catch (Exception) { }
+	}
+
+	/// <summary>Reads the service's messages; clocks are kept at once, the rest waits for the game's frames. A lost link says "closed".</summary>
+	void Read()
+	{
+		var buffer = new byte[8192];
+		var text = new StringBuilder();
+		try {
+			while (ws.State == WebSocketState.Open) {
+				WebSocketReceiveResult r = ws.ReceiveAsync(buffer, CancellationToken.None).GetAwaiter().GetResult();
+				if (r.MessageType == WebSocketMessageType.Close) break;
+				text.Append(Encoding.UTF8.GetString(buffer, 0, r.Count));
+				if (!r.EndOfMessage) continue;
+				JObject m = JObject.Parse(text.ToString());
+				text.Clear();
+				if ((string)m["ev"] != "tick") { inbox.Enqueue(m); continue; }
+				lock (clocks) { clocks[(int)m["actor"]] = (double)m["t"]; Monitor.PulseAll(clocks); }
+			}
+		} catch (Exception) { }
+		inbox.Enqueue(new JObject { ["ev"] = "closed" });
+	}
+
+	#region clocks
+	/// <summary>
+	/// Waits, at most a frame's length in real time, while another player's clock (counted from when this
+	/// client first heard it) is behind this one's by more than the lead; then tells the others this clock.
+	/// </summary>
+	public void Pace(double now, IEnumerable<int> others)
+	{
+		int[] actors = others.ToArray();
+		DateTime until = DateTime.UtcNow.AddSeconds(UnityEngine.Engine.FrameStep);
+		lock (clocks) {
+			foreach (int a in actors) if (clocks.ContainsKey(a) && !offsets.ContainsKey(a)) offsets[a] = clocks[a] - now;
+			while (actors.Any(a => offsets.ContainsKey(a) && clocks[a] - offsets[a] < now - Lead)) {
+				TimeSpan left = until - DateTime.UtcNow;
+				if (left <= TimeSpan.Zero || !Monitor.Wait(clocks, left)) break;
+			}
+		}
+		Send(new JObject { ["op"] = "tick", ["t"] = now });
+	}
+
+	/// <summary>Forgets the clock of a player who left (all of them when this client leaves).</summary>
+	public void Forget(int actor = 0)
+	{
+		lock (clocks) {
+			if (actor == 0) { clocks.Clear(); offsets.Clear(); }
+			else { clocks.Remove(actor); offsets.Remove(actor); }
+		}
+	}
+	#endregion
+
+	#region values
+	/// <summary>A value with its type: [type name, value].</summary>
+	public static JToken Encode(object v)
+	{
+		return v == null ? JValue.CreateNull() : new JArray(v.GetType().FullName, JToken.FromObject(v));
+	}
+
+	public static object Decode(JToken t)
+	{
+		if (!(t is JArray a)) return null;
+		return ((JValue)a[1]).ToObject(Type.GetType((string)a[0]));
+	}
+
+	public static JObject Props(Hashtable h)
+	{
+		var o = new JObject();
+		if (h != null) foreach (var e in h) o[e.Key.ToString()] = Encode(e.Value);
+		return o;
+	}
+
+	public static Hashtable Props(JToken o)
+	{
+		var h = new Hashtable();
+		foreach (JProperty p in ((JObject)o).Properties()) h[p.Name] = Decode(p.Value);
+		return h;
+	}
+
+	public static JArray Args(object[] args) { return new JArray(args.Select(Encode)); }
+
+	public static object[] Args(JToken a) { return ((JArray)a).Select(Decode).ToArray(); }
+	#endregion
+
+	#region rooms
+	public static RoomInfo ListedRoom(JToken r)
+	{
+		return new RoomInfo((string)r["name"], (bool)r["open"], (bool)r["visible"], (int)r["max"], (int)r["count"], Props(r["props"]));
+	}
+
+	/// <summary>The room as the service gave it on entering, with this client's player among its players.</summary>
+	public static Room JoinedRoom(JToken r, PhotonPlayer me, int actor)
+	{
+		var room = new Room((string)r["name"], null) { isOpen = (bool)r["open"], isVisible = (bool)r["visible"], maxPlayerCount = (int)r["max"],
+			lobbyKeys = r["lobby"].Select(k => (string)k).ToArray(), masterId = (int)r["master"] };
+		room.CustomProperties.MergeFrom(Props(r["props"]));
+		me.ID = actor;
+		foreach (JToken p in r["players"]) room.players.Add((int)p["actor"] == actor ? me : Player(p));
+		return room;
+	}
+
+	public static PhotonPlayer Player(JToken p)
+	{
+		var player = new PhotonPlayer { ID = (int)p["actor"], NickName = (string)p["name"] };
+		player.props.MergeFrom(Props(p["props"]));
+		return player;
+	}
+
+	/// <summary>This client's player as the service keeps it: its name and properties.</summary>
+	public static JObject Me(PhotonPlayer me) { return new JObject { ["name"] = me.NickName, ["props"] = Props(me.props) }; }
+	#endregion
+}
