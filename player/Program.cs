@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The start: does Unity's part and no more. Starts the server stand-in (unless a server is given),
 /// loads the first scene, runs frames, and turns typed lines into taps.
-/// Usage: dotnet run --project player [-- --server URL] [--tutorial]
+/// Usage: dotnet run --project player [-- --server URL] [--tutorial] [--open URL]
 /// </summary>
 public static class Program
 {
@@ -17,12 +17,15 @@ public static class Program
 
 	/// <summary>A new player plays the tutorial (the data manager's own default) instead of skipping it.</summary>
 	public static bool Tutorial;
+	/// <summary>The URL the app is started with (the OS hands it to the first scene's URL receiver).</summary>
+	public static string OpenUrl;
 
 	public static int Main(string[] args)
 	{
 		string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--server") server = args[i + 1];
 		Tutorial = args.Contains("--tutorial");
+		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--open") OpenUrl = args[i + 1];
 		if (string.IsNullOrEmpty(server)) {
 			Directory.CreateDirectory(Application.persistentDataPath);
 			string state = Path.Combine(Application.persistentDataPath, "server-state.json");
@@ -48,6 +51,7 @@ public static class Program
 		Scenes.Register();
 		SceneManager.LoadScene("SplashScene");
 		Engine.Step();
+		if (!string.IsNullOrEmpty(OpenUrl)) Open(OpenUrl);
 		// The title scene's data manager is set, as in its scene, to let a new player skip the
 		// tutorial and choose a name; with --tutorial it keeps its default and the tutorial plays.
 		GameDataManager.Instance.isTutorialSkip = !Tutorial;
@@ -66,13 +70,15 @@ public static class Program
 		case "screen": foreach (string s in Screen()) Console.WriteLine(s); return true;
 		case "tap": if (w.Length > 1) Console.WriteLine(Tap(line.Substring(4).Trim())); break;
 		case "type": if (w.Length > 1) Console.WriteLine(Type(w[1], w.Length > 2 ? w[2] : "")); break;
-		// The OS's part: a URL opened with the app goes to its URL receiver.
-		case "open": if (w.Length > 1) GameObject.Find("UrlReceiver").SendMessage("OnOpenUrl", w[1]); break;
+		case "open": if (w.Length > 1) Open(w[1]); break;
 		default: Console.WriteLine("unknown command: " + w[0]); return true;
 		}
 		Engine.Run(FramesPerCommand);
 		return true;
 	}
+
+	/// <summary>The OS's part for a URL opened with the app: it goes to the URL receiver.</summary>
+	static void Open(string url) { GameObject.Find("UrlReceiver").SendMessage("OnOpenUrl", url); }
 
 	/// <summary>Taps an active object by name (its OnClick), else calls a handler (a public method) of the screen.</summary>
 	public static string Tap(string name)

@@ -1815,7 +1815,7 @@ public class GameDataManager:SingletonMonoBehaviour<GameDataManager> {
             return;
         }
 
-        // On Title or Load, only the room id is stored, for a later step to use. Only this branch
+        // On Title or Load, only the room id is stored, for the home screen to use. Only this branch
         // invokes _callback.
         if (SceneControl.NowScene == SceneType.Title || SceneControl.NowScene == SceneType.Load)
         {

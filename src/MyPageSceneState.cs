@@ -46,6 +46,8 @@ public class MyPageSceneState : MonoBehaviour
 		SetButton(ButtonArena, OnArenaButton);
 		fade.SetFadeAlpha(1f);
 		fade.FadeIn(0.35f);
+		// 招待URLのルーム (kept on the title or the load) is entered from here.
+		gdm.GoToMultiRoom(PlayerPrefs.GetString("GoToMultiRoomId"));
 
 		if (gdm.tutorialProgress == TutorialProgress.MyPage) {
 			SingletonMonoBehaviour<TutorialManager>.Instance.Initialize(TutorialProgress.MyPage);
