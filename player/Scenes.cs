@@ -155,6 +155,8 @@ public static class Scenes
 		} },
 		// The co-op top: a room's cell, whose tap joins the room.
 		{ "MultiTop", c => { if (c is MultiTopController m) m.grid.listItem = Prefab<MultiQuestButton>("MultiQuestButton", b => b.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(b, "SelectQuest"))).gameObject; } },
+		// The arena result: its win, lose and draw banners hidden until the result shows one.
+		{ "BattleResultArena", c => { if (c is BattleResultArenaSceneState s) foreach (GameObject g in new[] { s.fastPage.objWin, s.fastPage.objLose, s.fastPage.objDraw }) g.SetActive(false); } },
 		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
 		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
 		// Contact: a mail button for each subject (0-6); account records: a label for each of the 31 records.

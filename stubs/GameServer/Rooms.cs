@@ -2,8 +2,9 @@
 // service that the Photon stand-in of each player process joins over a WebSocket at /photon on the server
 // stand-in's address. It lists the lobby's rooms, creates, joins and leaves them, keeps their properties
 // and players (the first in is the master; when the master leaves, the earliest still there), and hands
-// property changes, RPCs and the players' clocks on to the other players of a room. Messages are JSON
-// objects: an "op" from a client, an "ev" to it.
+// property changes, RPCs and the players' clocks on to the other players of a room. A room's clock counts
+// each player's frames there (a newcomer starts at the count of those there); what a player sends is
+// stamped with its count. Messages are JSON objects: an "op" from a client, an "ev" to it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +23,7 @@ namespace GameServer
 		{
 			public WebSocket ws;
 			public Room room;
-			public int actor;
+			public int actor, clock;
 			public bool inLobby;
 			public JObject player = new JObject { ["name"] = "", ["props"] = new JObject() };
 		}
@@ -114,23 +115,23 @@ namespace GameServer
 			case "player":
 				c.player["name"] = m["name"] ?? c.player["name"];
 				Merge((JObject)c.player["props"], (JObject)m["props"]);
-				if (r != null) Others(c, new JObject { ["ev"] = "player", ["actor"] = c.actor, ["name"] = c.player["name"], ["props"] = m["props"] });
+				if (r != null) Others(c, new JObject { ["ev"] = "player", ["actor"] = c.actor, ["clock"] = c.clock, ["name"] = c.player["name"], ["props"] = m["props"] });
 				break;
 			case "room":
 				if (r == null) break;
 				Merge(r.props, (JObject)m["props"]);
 				if (m["open"] != null) r.open = (bool)m["open"];
-				Others(c, new JObject { ["ev"] = "room", ["props"] = m["props"], ["open"] = r.open });
+				Others(c, new JObject { ["ev"] = "room", ["clock"] = c.clock, ["props"] = m["props"], ["open"] = r.open });
 				Lobby();
 				break;
 			case "rpc":
 				if (r == null) break;
-				var rpc = new JObject { ["ev"] = "rpc", ["actor"] = c.actor, ["view"] = m["view"], ["method"] = m["method"], ["args"] = m["args"] };
+				var rpc = new JObject { ["ev"] = "rpc", ["actor"] = c.actor, ["clock"] = c.clock, ["view"] = m["view"], ["method"] = m["method"], ["args"] = m["args"] };
 				if ((string)m["target"] == "MasterClient") { if (r.master != c.actor) Send(r.players.First(p => p.actor == r.master), rpc); }
 				else Others(c, rpc);
 				break;
 			case "tick":
-				if (r != null) Others(c, new JObject { ["ev"] = "tick", ["actor"] = c.actor, ["t"] = m["t"] });
+				if (r != null) Others(c, new JObject { ["ev"] = "tick", ["actor"] = c.actor, ["clock"] = ++c.clock });
 				break;
 			}
 		}
@@ -141,14 +142,15 @@ namespace GameServer
 			c.inLobby = false;
 			c.room = r;
 			c.actor = r.next++;
+			c.clock = r.players.Count == 0 ? 0 : r.players.Max(p => p.clock);
 			if (m["player"] is JObject p) { c.player["name"] = p["name"]; Merge((JObject)c.player["props"], (JObject)p["props"]); }
 			if (r.players.Count == 0) r.master = c.actor;
 			r.players.Add(c);
 			var players = new JArray(r.players.Select(Player));
-			Send(c, new JObject { ["ev"] = "joined", ["created"] = created, ["actor"] = c.actor, ["room"] = new JObject {
+			Send(c, new JObject { ["ev"] = "joined", ["created"] = created, ["actor"] = c.actor, ["room"] = new JObject { ["clock"] = c.clock,
 				["name"] = r.name, ["open"] = r.open, ["visible"] = r.visible, ["max"] = r.max, ["props"] = r.props, ["lobby"] = r.lobby,
 				["master"] = r.master, ["players"] = players } });
-			Others(c, new JObject { ["ev"] = "entered", ["player"] = Player(c) });
+			Others(c, new JObject { ["ev"] = "entered", ["clock"] = c.clock, ["player"] = Player(c) });
 			Lobby();
 		}
 
@@ -159,11 +161,11 @@ namespace GameServer
 			r.players.Remove(c);
 			if (r.players.Count == 0) r.emptySince = DateTime.UtcNow;
 			else if (r.master == c.actor) r.master = r.players.Min(p => p.actor);
-			foreach (Client p in r.players) Send(p, new JObject { ["ev"] = "left", ["actor"] = c.actor, ["master"] = r.master });
+			foreach (Client p in r.players) Send(p, new JObject { ["ev"] = "left", ["actor"] = c.actor, ["clock"] = c.clock, ["master"] = r.master });
 			Lobby();
 		}
 
-		static JObject Player(Client c) { return new JObject { ["actor"] = c.actor, ["name"] = c.player["name"], ["props"] = c.player["props"] }; }
+		static JObject Player(Client c) { return new JObject { ["actor"] = c.actor, ["clock"] = c.clock, ["name"] = c.player["name"], ["props"] = c.player["props"] }; }
 
 		static bool Full(Room r) { return r.max > 0 && r.players.Count >= r.max; }
 

@@ -2,9 +2,11 @@
 // setting PHOTON_SERVER_URL names a server stand-in (e.g. http://127.0.0.1:5123), PhotonNetwork's
 // stand-in connects to the room service there (a WebSocket at /photon) and sends it its operations; the
 // answers and events are read on a thread of their own and handed to the game on the next frames.
-// Property values and RPC arguments travel with their types. While this client shares a room with
-// others, a frame waits (at most its own length in real time) for the others' clocks to come near, so
-// that their game times keep pace as those of devices do.
+// Property values and RPC arguments travel with their types. In a room, each frame of each client counts
+// on the room's clock (the service starts a newcomer at the count of those there); a frame waits (at most
+// its own length in real time) while another player's count is behind this one's by more than a few, so
+// that their game times keep pace as those of devices do, and what another player sent is seen some
+// frames after it was sent, as on devices.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -19,12 +21,15 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 internal class PhotonLink
 {
-	/// <summary>How far (seconds of game time) this client's clock may run ahead of another's in its room.</summary>
-	const double Lead = 0.1;
+	/// <summary>How many frames this client may run ahead of another in its room, and how many later it sees what was sent.</summary>
+	const int Lead = 3, Latency = 3;
 
 	readonly ClientWebSocket ws = new ClientWebSocket();
 	readonly ConcurrentQueue<JObject> inbox = new ConcurrentQueue<JObject>();
-	readonly Dictionary<int, double> clocks = new Dictionary<int, double>(), offsets = new Dictionary<int, double>();
+	readonly Queue<JObject> arrived = new Queue<JObject>();
+	/// <summary>The other players' counts on the room's clock; this client's own.</summary>
+	readonly Dictionary<int, int> clocks = new Dictionary<int, int>();
+	public int clock;
 
 	/// <summary>Connects to the room service of the server at url (scheme http or ws, host and port).</summary>
 	public static PhotonLink Open(string url)
@@ -44,7 +49,13 @@ internal class PhotonLink
 		} catch (Exception) { }
 	}
 
-	public bool TryTake(out JObject m) { return inbox.TryDequeue(out m); }
+	/// <summary>The next message, if any; in a room, one another player sent waits for its latency on the room's clock.</summary>
+	public bool TryTake(bool inRoom, out JObject m)
+	{
+		while (inbox.TryDequeue(out JObject x)) arrived.Enqueue(x);
+		m = arrived.Count > 0 && (!inRoom || arrived.Peek()["clock"] == null || (int)arrived.Peek()["clock"] + Latency <= clock) ? arrived.Dequeue() : null;
+		return m != null;
+	}
 
 	public void Close()
 	{
@@ -65,38 +76,41 @@ internal class PhotonLink
 				JObject m = JObject.Parse(text.ToString());
 				text.Clear();
 				if ((string)m["ev"] != "tick") { inbox.Enqueue(m); continue; }
-				lock (clocks) { clocks[(int)m["actor"]] = (double)m["t"]; Monitor.PulseAll(clocks); }
+				Heard((int)m["actor"], (int)m["clock"]);
 			}
 		} catch (Exception) { }
 		inbox.Enqueue(new JObject { ["ev"] = "closed" });
 	}
 
 	#region clocks
+	/// <summary>A player's count on the room's clock (it only goes forward).</summary>
+	public void Heard(int actor, int count)
+	{
+		lock (clocks) { clocks[actor] = Math.Max(count, clocks.TryGetValue(actor, out int c) ? c : count); Monitor.PulseAll(clocks); }
+	}
+
 	/// <summary>
-	/// Waits, at most a frame's length in real time, while another player's clock (counted from when this
-	/// client first heard it) is behind this one's by more than the lead; then tells the others this clock.
+	/// A frame in a room: waits, at most a frame's length in real time, while another player's count is
+	/// behind this one's by more than the lead; then counts this frame and tells the others.
 	/// </summary>
-	public void Pace(double now, IEnumerable<int> others)
+	public void Pace(IEnumerable<int> others)
 	{
 		int[] actors = others.ToArray();
 		DateTime until = DateTime.UtcNow.AddSeconds(UnityEngine.Engine.FrameStep);
 		lock (clocks) {
-			foreach (int a in actors) if (clocks.ContainsKey(a) && !offsets.ContainsKey(a)) offsets[a] = clocks[a] - now;
-			while (actors.Any(a => offsets.ContainsKey(a) && clocks[a] - offsets[a] < now - Lead)) {
+			while (actors.Any(a => clocks.TryGetValue(a, out int c) && c < clock - Lead)) {
 				TimeSpan left = until - DateTime.UtcNow;
 				if (left <= TimeSpan.Zero || !Monitor.Wait(clocks, left)) break;
 			}
 		}
-		Send(new JObject { ["op"] = "tick", ["t"] = now });
+		clock++;
+		Send(new JObject { ["op"] = "tick" });
 	}
 
 	/// <summary>Forgets the clock of a player who left (all of them when this client leaves).</summary>
 	public void Forget(int actor = 0)
 	{
-		lock (clocks) {
-			if (actor == 0) { clocks.Clear(); offsets.Clear(); }
-			else { clocks.Remove(actor); offsets.Remove(actor); }
-		}
+		lock (clocks) { if (actor == 0) clocks.Clear(); else clocks.Remove(actor); }
 	}
 	#endregion
 
@@ -139,8 +153,9 @@ internal class PhotonLink
 	}
 
 	/// <summary>The room as the service gave it on entering, with this client's player among its players.</summary>
-	public static Room JoinedRoom(JToken r, PhotonPlayer me, int actor)
+	public Room JoinedRoom(JToken r, PhotonPlayer me, int actor)
 	{
+		clock = (int)r["clock"];
 		var room = new Room((string)r["name"], null) { isOpen = (bool)r["open"], isVisible = (bool)r["visible"], maxPlayerCount = (int)r["max"],
 			lobbyKeys = r["lobby"].Select(k => (string)k).ToArray(), masterId = (int)r["master"] };
 		room.CustomProperties.MergeFrom(Props(r["props"]));
@@ -149,8 +164,9 @@ internal class PhotonLink
 		return room;
 	}
 
-	public static PhotonPlayer Player(JToken p)
+	public PhotonPlayer Player(JToken p)
 	{
+		Heard((int)p["actor"], (int)p["clock"]);
 		var player = new PhotonPlayer { ID = (int)p["actor"], NickName = (string)p["name"] };
 		player.props.MergeFrom(Props(p["props"]));
 		return player;

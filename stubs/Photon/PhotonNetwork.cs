@@ -266,10 +266,10 @@ public static class PhotonNetwork
 	static void Poll(Session s)
 	{
 		Later(s, () => {
-			while (s.link != null && s.link.TryTake(out JObject m)) Receive(s, m);
+			while (s.link != null && s.link.TryTake(s.room != null, out JObject m)) Receive(s, m);
 			if (s.link == null) return;
 			s.held.RemoveAll(m => PhotonView.Receive((string)m["view"], (string)m["method"], PhotonLink.Args(m["args"])));
-			if (s.room != null && s.room.players.Count > 1) s.link.Pace(Time.unscaledTime, s.room.players.Where(p => p != s.player).Select(p => p.ID));
+			if (s.room != null) s.link.Pace(s.room.players.Where(p => p != s.player).Select(p => p.ID));
 			Poll(s);
 		});
 	}
@@ -289,7 +289,7 @@ public static class PhotonNetwork
 			s.listed = m["rooms"].Select(PhotonLink.ListedRoom).ToArray();
 			break;
 		case "joined":
-			s.room = PhotonLink.JoinedRoom(m["room"], s.player, (int)m["actor"]);
+			s.room = s.link.JoinedRoom(m["room"], s.player, (int)m["actor"]);
 			s.inLobby = false;
 			if ((bool)m["created"]) Send("OnCreatedRoom");
 			Send("OnJoinedRoom");
@@ -299,7 +299,7 @@ public static class PhotonNetwork
 			break;
 		case "entered":
 			if (r == null) break;
-			p = PhotonLink.Player(m["player"]);
+			p = s.link.Player(m["player"]);
 			r.players.Add(p);
 			Send("OnPhotonPlayerConnected", p);
 			break;
