@@ -339,6 +339,30 @@ public static class Scenes
 			Button(s.transform, "evoButton(nomalButton)", s.OnEvolutionBtn);
 		} } },
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
+		// The library's list: each section's cell (five rarity stars, its tap the cell's OnButton); the hidden details a
+		// tapped entry opens (five stars each, the three forms of a unit's evolution tree) and the item popup's stars.
+		{ "LibraryList", c => {
+			if (!(c is LibraryListSceneState s)) return;
+			ListCell<LibraryUnitListItem>(s.unitView.grid);
+			ListCell<LibraryMonsterListItem>(s.monsterView.grid);
+			ListCell<LibraryAcceListItem>(s.acceView.grid);
+			ListCell<LibraryItemListItem>(s.itemView.grid);
+			ListCell<LibrarySkillListItem>(s.skillGrid);
+			foreach (FreeScrollViewCell cell in new FreeScrollGrid[] { s.unitView.grid, s.monsterView.grid, s.acceView.grid, s.itemView.grid, s.skillGrid }.Select(g => g.listItem.GetComponent<FreeScrollViewCell>()))
+				cell.GetType().GetField("imgRankStars").SetValue(cell, StarObjects(cell).ToArray());
+			var unit = s.unitDetailOrigin.GetComponent<LibraryUnitDetail>();
+			unit.stars = StarObjects(unit).ToArray();
+			unit.imgTrustStars = StarObjects(unit).ToArray();
+			var monster = s.monsterDetailOrigin.GetComponent<LibraryMonsterDetail>();
+			monster.stars = StarObjects(monster).ToArray();
+			foreach (UnitEvoRootItem r in unit.rootUnits.Concat(monster.rootUnits)) r.stars = StarObjects(r).ToArray();
+			var item = s.itemDetailOrigin.GetComponent<LibraryItemDetail>();
+			item.stars = StarObjects(item).ToArray();
+			var skill = s.skillDetailOrigin.GetComponent<LibrarySkillDetail>();
+			skill.stars = StarObjects(skill).ToArray();
+			foreach (GameObject origin in new[] { s.unitDetailOrigin, s.monsterDetailOrigin, s.itemDetailOrigin, s.skillDetailOrigin }) origin.SetActive(false);
+			Prefab<DialogLibraryPopup>("Dialog/DialogLibraryPopup", d => d.stars = StarObjects(d));
+		} },
 	};
 
 	/// <summary>
