@@ -363,6 +363,13 @@ public static class Scenes
 			foreach (GameObject origin in new[] { s.unitDetailOrigin, s.monsterDetailOrigin, s.itemDetailOrigin, s.skillDetailOrigin }) origin.SetActive(false);
 			Prefab<DialogLibraryPopup>("Dialog/DialogLibraryPopup", d => d.stars = StarObjects(d));
 		} },
+		// The arena's ranking rows and class reward rows (hidden templates); a reward row's received mark.
+		{ "ArenaRanking", c => { if (c is ArenaRankingSceneState s) { s.grid.listItem.GetComponent<RankingListItem>(); s.grid.listItem.SetActive(false); } } },
+		{ "ArenaClassReward", c => {
+			if (!(c is ArenaClassRewardSceneState s)) return;
+			Child(s.listItemOrigin.transform, "imgReceived", typeof(UISprite)).GetComponent<UISprite>().spriteName = "received";
+			s.listItemOrigin.SetActive(false);
+		} },
 	};
 
 	/// <summary>

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// マイページ (the home screen): the header and footer, the raid and arena life, and the
-/// buttons to the quests, arena, co-op, missions, presents and news. It starts the tutorials
-/// that run here (MyPage, then co-op and arena once they are released).
+/// buttons to the quests, arena, co-op, missions and news (the present box has no screen). It
+/// starts the tutorials that run here (MyPage, then co-op and arena once they are released).
 /// </summary>
 public class MyPageSceneState : MonoBehaviour
 {
@@ -110,11 +110,6 @@ public class MyPageSceneState : MonoBehaviour
 	public void OnMissionButton()
 	{
 		MoveScene(SceneType.Mission);
-	}
-
-	public void OnPresentButton()
-	{
-		MoveScene(SceneType.Present);
 	}
 
 	public void OnInformationButton()

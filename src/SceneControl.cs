@@ -202,8 +202,9 @@ public static class SceneControl
 		//いまのシーンがアリーナならかつ行き先がユニット編成シーン以外ならアリーナ状態を解除する
 		if(NowScene == SceneType.ArenaTop || NowScene == SceneType.ArenaClassReward || NowScene == SceneType.ArenaRanking){
 			// UnitFormationList keeps arena state so team editing from an arena screen still uses
-			// arena stats; any other destination clears the flag and recomputes.
-			if (_type != SceneType.UnitFormationList) {
+			// arena stats, and ArenaTop has just set it; any other destination clears the flag and
+			// recomputes.
+			if (_type != SceneType.UnitFormationList && _type != SceneType.ArenaTop) {
 				Debug.Log ("++ アリーナ状態 **false**");
 				SingletonMonoBehaviour<GameDataManager>.Instance.isArenaScene = false;
 				SingletonMonoBehaviour<GameDataManager>.Instance.userUnit.AllUnitMathUpStatus ();

@@ -82,6 +82,39 @@ public class ArenaTests : PlayerTest
 	}
 
 	[Fact]
+	public void TheRankingShowsEachListOfPvpTopAndGoesBackToTheArena()
+	{
+		StartArenaPlayer(point: 60);
+		OpenArena();
+		Tap("ArenaSceneState.OnRankingButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaRanking && Label("lblName") == "Alice"));
+		Assert.Equal(("1", "1", "60"), (Label("lblRank"), Label("lblLv"), Label("lblPoint")));
+		Tap("ArenaRankingSceneState.OnFriendRankingButton");
+		Assert.Null(Label("lblName"));
+		Tap("ArenaRankingSceneState.OnTopRankingButton");
+		Assert.Equal("Alice", Label("lblName"));
+		Tap("HeaderFooter.OnBackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaTop && Label("lblArenaPoint") == "60"));
+		Assert.True(Gdm.isArenaScene);
+	}
+
+	[Fact]
+	public void TheClassRewardsListEachClassWithItsRewardAndMarkTheReceivedOne()
+	{
+		StartFrom((s, u) => { u["tutorial_status"] = 3; s["info"]["arena_received_class_reward"] = "1"; });
+		OpenArena();
+		Tap("ArenaSceneState.OnDetailsButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaClassReward && Label("lblClassName") != null));
+		ArenaRewardListItem[] rows = UnityEngine.Object.FindObjectsOfType<ArenaRewardListItem>();
+		string ClassOf(ArenaRewardListItem r) { return r.transform.Find("lblClassName").GetComponent<UILabel>().text; }
+		Assert.Equal(new[] { "ブロンズ スカイゴールド x10", "シルバー スカイゴールド x20", "ゴールド スカイゴールド x30", "プラチナ スカイゴールド x40", "ダイヤモンド スカイゴールド x50" },
+			rows.Select(r => ClassOf(r) + " " + r.lblName.text + " " + r.lblCount.text));
+		Assert.Equal(new[] { "ブロンズ" }, rows.Where(r => r.transform.Find("imgReceived").gameObject.activeSelf).Select(ClassOf));
+		Tap("HeaderFooter.OnBackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaTop && Label("lblArenaPoint") != null));
+	}
+
+	[Fact]
 	public void MatchingOpensARoomForItsClassPointsAndWithNoOpponentGivesUpAfterItsWait()
 	{
 		StartArenaPlayer(point: 60);

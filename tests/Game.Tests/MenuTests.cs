@@ -246,6 +246,30 @@ public class MenuTests : PlayerTest
 	}
 
 	[Fact]
+	public void EachLibraryListShowsThePlayersGuideAndOpensAndClosesADetail()
+	{
+		Home();
+		Menu("OnBtnLibraryUnit", SceneType.LibraryList);
+		// Three of the nine units have been seen; the first is opened.
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UILabel>().Count(l => l.name == "lblNo" && l.text != ""));
+		Tap("listItem(Clone): 0");
+		Assert.Equal("アルト", Label("lblName"));
+		Tap("LibraryUnitDetail.OnBackButton");
+		Assert.Null(Label("lblName"));
+		Open("HeaderFooter.OnBackButton", SceneType.Menu);
+		Open("MenuSceneState.OnBtnLibrary", SceneType.Library);
+		foreach (var (section, name, close) in new[] { ("Monster", "ガルム", "LibraryMonsterDetail.OnBackButton"), ("Acce", "見習いの指輪", "LibraryItemDetail.OnBackButton"),
+			("Item", "キュアエイド", "DialogLibraryPopup.OnOkButton"), ("Skill", "スキル1", "LibrarySkillDetail.OnBackButton") }) {
+			Open("LibrarySceneState.On" + section + "Button", SceneType.LibraryList);
+			Tap("listItem(Clone): 0");
+			Assert.Equal(name, Label("lblName"));
+			Tap(close);
+			Assert.Null(Label("lblName"));
+			Open("HeaderFooter.OnBackButton", SceneType.Library);
+		}
+	}
+
+	[Fact]
 	public void MenuPagesOpenOneAtATimeAndContactWritesAMail()
 	{
 		Home();
