@@ -37,6 +37,8 @@ public static class Program
 		for (string line; !Application.QuitRequested && (line = Console.ReadLine()) != null;) {
 			if (!Command(line.Trim())) break;
 		}
+		// Quit, or the end of the typed lines, ends the app as Unity's quit does (PlayerPrefs written).
+		Engine.Quit();
 		return 0;
 	}
 

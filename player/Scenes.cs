@@ -67,10 +67,10 @@ public static class Scenes
 			s.infoWindow.trophyStars = Slots<SwitchTabSetting>(s.infoWindow, "trophyStar", 3).ToList();
 		} },
 		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's friend
-		// selection (its row friendListItem, five rarity stars, tapped to choose) and formation window: five
-		// parties (and a mark for each) of four members (the party and a friend), the four battle-item slots
-		// item (1)..(4) (each tapped to choose its item from the list, then its count dialog's OkButton),
-		// the GoButton to the quest.
+		// selection (its row friendListItem, five rarity stars, tapped to choose; its sort dialog) and formation
+		// window: five parties (and a mark for each) of four members (the party and a friend), the member info,
+		// the four battle-item slots item (1)..(4) (each tapped to choose its item from the list, then its count
+		// dialog's OkButton), the GoButton to the quest.
 		{ "World", c => {
 			if (!(c is WorldSceneState w)) return;
 			w.worldDungeons = Slots<WorldDungeon>(w, "WorldDungeon", 5).ToList();
@@ -81,6 +81,7 @@ public static class Scenes
 					i.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(i, "OnButton"));
 				}).gameObject;
 				f.multiSettingPanel.SetActive(false);
+				f.prefabDialogFriendSort = SortDialog("FriendSortDialog");
 			}).gameObject;
 			w.questWindowOrigin = Prefab<QuestList>("QuestList", q => {
 				q.friendBattleSelectWindowOrigin = friends;
@@ -89,6 +90,7 @@ public static class Scenes
 					f.partys = Slots<PartyGroup>(f, "party", 5);
 					foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
 					f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
+					SettingInfo(f.unitInfo);
 					SingleSetupItem items = f.setupItemWindow;
 					items.itemEquips = Slots<ItemEquipInfo>(items, "item", 4);
 					for (int i = 0; i < 4; i++) {
@@ -134,7 +136,12 @@ public static class Scenes
 				EventDelegate.Set(new GameObject("btnExtend" + t, typeof(UIButton)).GetComponent<UIButton>().onClick, () => w.Set(t));
 			w.gameObject.SetActive(false);
 		} },
-		{ "SplashScene", c => { if (c is TutorialManager t) { TutorialTexts(t); Prefab<HeaderFooter>("HeaderFooter/HeaderFooter", Footer); } } },
+		// The first scene: the tutorial's texts, the header and footer, the library popup's five rarity stars.
+		{ "SplashScene", c => { if (c is TutorialManager t) {
+			TutorialTexts(t);
+			Prefab<HeaderFooter>("HeaderFooter/HeaderFooter", Footer);
+			Prefab<DialogLibraryPopup>("Dialog/DialogLibraryPopup", d => d.stars = StarObjects(d));
+		} } },
 		// The story scenes: the story window's speech bubbles.
 		{ "PrologueScene", c => { if (c is StoryWindow w) Bubbles(w); } },
 		{ "Story", c => { if (c is StoryWindow w) Bubbles(w); } },
@@ -177,14 +184,18 @@ public static class Scenes
 		} },
 		// The notice and mission lists: each grid in its tab's group, with its cell prefab.
 		{ "Information", c => { if (c is InformationSceneState s) { CellPrefab<InformationListItem>(s.grid, s.infoGroup); CellPrefab<InformationListItem>(s.oldGrid, s.oldInfoGroup); CellPrefab<InformationListItem>(s.eventGrid, s.eventInfoGroup); } } },
-		// Friends: the detail window's five rarity stars and four skill slots.
+		// Friends: the detail window's five rarity stars and four skill slots, the sort dialog.
 		{ "FriendList", c => {
 			if (!(c is FriendListSceneState s)) return;
+			s.prefabDialogFriendSort = SortDialog("FriendSortDialog");
 			var d = s.detailOrigin.GetComponent<FriendDetail>();
 			d.rankStars = StarObjects(d).ToArray();
 			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 		} },
+		// The library's story and movie lists: their rows scenarioListItem and movieListItem.
+		{ "LibraryScenario", c => { if (c is LibraryScenarioSceneState s) Row<ScenarioListItem>(s.listItemOrigin, "scenarioListItem"); } },
+		{ "LibraryMovie", c => { if (c is LibraryMovieSceneState s) Row<MovieListItem>(s.listItemOrigin, "movieListItem"); } },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
 		// The four battle-item slots of the item menu, each with its index and its button; its alchemy menu button
 		// (ItemMenuButton (4)), the accessory list, strengthening and evolution buttons AcceMenuButton (1)-(3)
@@ -201,12 +212,12 @@ public static class Scenes
 				m.itemEquips[i].gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(m.itemEquips[i], "OnButton"));
 			}
 		} },
-		// The item and accessory lists: their grids' cell prefabs (each cell has five rarity stars).
-		{ "ItemFormationList", c => ListCell<ItemListItem>((c as ItemFormationListSceneState)?.grid) },
-		{ "ItemList", c => ListCell<ItemListItem>((c as ItemListSceneState)?.grid) },
-		{ "ItemSale", c => ListCell<ItemListItem>((c as ItemSaleSceneState)?.grid) },
-		{ "PreparationMaterialList", c => ListCell<ItemListItem>((c as PreparationMaterialListSceneState)?.grid) },
-		{ "PreparationMaterialSale", c => ListCell<ItemListItem>((c as PreparationMaterialSaleSceneState)?.grid) },
+		// The item and accessory lists: their grids' cell prefabs (each cell has five rarity stars), their sort and filter dialogs.
+		{ "ItemFormationList", c => { if (c is ItemFormationListSceneState s) Sorted<ItemListItem>(s.grid, "Item", out s.prefabDialogSortItem, out s.prefabDialogFilterItem); } },
+		{ "ItemList", c => { if (c is ItemListSceneState s) Sorted<ItemListItem>(s.grid, "Item", out s.prefabDialogSortItem, out s.prefabDialogFilterItem); } },
+		{ "ItemSale", c => { if (c is ItemSaleSceneState s) Sorted<ItemListItem>(s.grid, "Item", out s.prefabDialogSortItem, out s.prefabDialogFilterItem); } },
+		{ "PreparationMaterialList", c => { if (c is PreparationMaterialListSceneState s) Sorted<ItemListItem>(s.grid, "Item", out s.prefabDialogSortItem, out s.prefabDialogFilterItem); } },
+		{ "PreparationMaterialSale", c => { if (c is PreparationMaterialSaleSceneState s) Sorted<ItemListItem>(s.grid, "Item", out s.prefabDialogSortItem, out s.prefabDialogFilterItem); } },
 		// Alchemy: its state object (found by name), the recipe cell, the crafting window's count arrows and OK
 		// (LeftBtn/RightBtn/OkBtn(nomalButton)), the scene's back button imgBtn.
 		{ "Alchemy", c => {
@@ -220,18 +231,16 @@ public static class Scenes
 			}
 			Button(s.transform, "imgBtn", s.BackButton);
 		} },
-		// The accessory list also holds its sort dialog (a button for each SortType) and filter dialog (a button for each rarity),
-		// and its info window's skill board button btnGear(nomalButton) (a trigger).
+		// The accessory lists also hold their sort and filter dialogs; the list's info window has its skill board
+		// button btnGear(nomalButton) (a trigger).
 		{ "AccessoryList", c => {
 			if (!(c is AccessoryListSceneState s)) return;
-			ListCell<AccessoryListItem>(s.grid);
+			Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog);
 			s.accessoryInfoWindow = Prefab<AccessoryInfo>("AccessoryInfoWindow", i => Trigger(i.transform, "btnGear(nomalButton)", i, "OnGearBtn")).gameObject;
-			s.prefabAcceSortDialog = Prefab<AllSortDialog>("AcceSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
-			s.prefabAcceFilterDialog = Prefab<AllFilterDialog>("AcceFilterDialog", d => d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6))).gameObject;
 		} },
-		{ "AccessorySale", c => ListCell<AccessoryListItem>((c as AccessorySaleSceneState)?.grid) },
-		{ "AccessoryStrengtheningSelect", c => ListCell<AccessoryListItem>((c as AccessoryStrengtheningSelectSceneState)?.grid) },
-		{ "AccessoryEvolutionSelect", c => ListCell<AccessoryListItem>((c as AccessoryEvolutionSelectSceneState)?.grid) },
+		{ "AccessorySale", c => { if (c is AccessorySaleSceneState s) Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog); } },
+		{ "AccessoryStrengtheningSelect", c => { if (c is AccessoryStrengtheningSelectSceneState s) Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog); } },
+		{ "AccessoryEvolutionSelect", c => { if (c is AccessoryEvolutionSelectSceneState s) Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog); } },
 		// The strengthening screen: five material slots (each with its button materialBtn1-5, a trigger opening the
 		// material selection), the power-up button StrengthButton(nomalButton); the preview and each slot show up
 		// to five stars. The material selection's state object (SceneState) and OK (a trigger).
@@ -273,7 +282,7 @@ public static class Scenes
 		} } },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) {
 			s.name = "SceneState";
-			ListCell<AccessoryListItem>(s.grid);
+			Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog);
 			ListCell<UnitExpMaterialItemListItem>(s.itemGrid);
 			Trigger(s.transform, "OkBtn(nomalButton)", s.OnSelectOk);
 		} } },
@@ -283,14 +292,12 @@ public static class Scenes
 		// and the unit window's skill board, equipment and member change buttons.
 		{ "Unit", c => {
 			if (!(c is UnitSceneState s)) return;
-			s.unitInfo.lblStatus = Slots<UILabel>(s.unitInfo, "lblStatus", 6);
-			s.unitInfo.imgRaritys = StarObjects(s.unitInfo).ToArray();
+			SettingInfo(s.unitInfo);
 			s.name = "SceneState";
 			Child(s.transform, "CRTRoot", typeof(CRTControll));
 			Trigger(s.unitInfo.transform, "BtnGear(nomalButton)", s.unitInfo.OnUnitGearBtn);
 			Trigger(s.unitInfo.transform, "BtnEquip(nomalButton)", s.unitInfo.OnUnitEquipBtn);
 			Trigger(s.unitInfo.transform, "BtnChange(nomalButton)", s.unitInfo.OnUnitChangeBtn);
-			s.unitInfo.unitInfoWindow = InfoWindow();
 			EventDelegate.Callback[] members = { s.OnUnit1, s.OnUnit2, s.OnUnit3, s.OnUnit4, s.OnUnit5 };
 			for (int i = 0; i < members.Length; i++) Trigger(s.transform, "btnUnit" + (i + 1), members[i]);
 			Trigger(s.transform, "BtnUnitUpGrade", s.OnUnitUpGradeButton);
@@ -298,7 +305,7 @@ public static class Scenes
 		} },
 		{ "UnitList", c => { if (c is UnitListSceneState s) UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog); } },
 		// The unit selections' state objects are found by name (SceneState); the list's slide in ends with the
-		// end of the opening (OnInitShowEnd); the material selection's OK is a trigger beside its button.
+		// end of the opening (OnInitShowEnd); the material selection's crystal cells and OK are tapped by triggers beside their buttons.
 		{ "UnitStrengtheningSelect", c => { if (c is UnitStrengtheningSelectSceneState s) {
 			s.name = "SceneState";
 			s.tpListGroup.onFinished.Add(new EventDelegate(s, "OnInitShowEnd"));
@@ -308,7 +315,7 @@ public static class Scenes
 			s.name = "SceneState";
 			s.tpListGroup.onFinished.Add(new EventDelegate(s, "OnInitShowEnd"));
 			UnitList(s.grid, out s.unitInfoWindow, out s.prefabUnitSortDialog, out s.prefabUnitFilterDialog);
-			s.itemGrid.listItem = Prefab<UnitExpMaterialItemListItem>("itemListItem").gameObject;
+			ListCell<UnitExpMaterialItemListItem>(s.itemGrid);
 			Trigger(s.transform, "OkBtn(nomalButton)", s.OnSelectOk);
 		} } },
 		{ "UnitEvolutionSelect", c => { if (c is UnitEvolutionSelectSceneState s) {
@@ -330,6 +337,10 @@ public static class Scenes
 			Button(s.transform, "StrengthButton (1)", s.OnPowUpButton);
 			Button(s.transform, "imgBtn", s.BackButton);
 		} } },
+		// The ability list: its cells, its sort and filter dialogs.
+		{ "AbilityList", c => { if (c is AbilityListSceneState s) Sorted<UnitSkillListItem>(s.grid, "Skill", out s.prefabDialogSkillSort, out s.prefabDialogSkillFilter); } },
+		// The strengthening effect: an image and an animation for each of the five materials.
+		{ "StrengtheningEffect", c => { if (c is StrengtheningEffectSceneState s) { s.textures = Grow(s.textures, 5); s.materials = Grow(s.materials, 5); } } },
 		{ "UnitStrengtheningResult", c => { if (c is UnitStrengtheningResultSceneState s) s.rareStars = StarObjects(s); } },
 		// Evolution: the material slots' buttons materialBtn1-3 and the evolution button evoButton(nomalButton).
 		{ "UnitEvolution", c => { if (c is UnitEvolutionSceneState s) {
@@ -490,10 +501,18 @@ public static class Scenes
 		grid.listItem.SetActive(false);
 	}
 
+	/// <summary>A list's row template, hidden in the scene, with the row component T, whose button's tap is the row's OnButton.</summary>
+	static void Row<T>(GameObject origin, string name) where T : MonoBehaviour
+	{
+		origin.name = name;
+		origin.AddComponent<UIButton>().onClick.Add(new EventDelegate(origin.GetComponent<T>(), "OnButton"));
+		origin.SetActive(false);
+	}
+
 	/// <summary>
 	/// The cell component on a grid's cell prefab, kept inactive in the scene; its button (whose click list the
 	/// tutorial takes over) and beside it the trigger that taps the cell. Accessory cells are acceListItem, five
-	/// to a row.
+	/// to a row; experience crystal cells itemListItem.
 	/// </summary>
 	static void ListCell<T>(FreeScrollGrid grid) where T : FreeScrollViewCell
 	{
@@ -505,7 +524,7 @@ public static class Scenes
 		if (cell is ItemListItem i) i.stars = Grow(i.stars, 5);
 		if (cell is AlchemyListItem a) a.stars = Grow(a.stars, 5);
 		if (cell is AccessoryListItem acc) { acc.imgStars = Grow(acc.imgStars, 5); grid.listItem.name = "acceListItem"; grid.m_Column = 5; }
-		if (cell is UnitExpMaterialItemListItem u) u.stars = Grow(u.stars, 5);
+		if (cell is UnitExpMaterialItemListItem u) { u.stars = Grow(u.stars, 5); grid.listItem.name = "itemListItem"; }
 	}
 
 	/// <summary>A window's animator controller: closed at entry; the Open parameter plays the open clip, which ends with the event.</summary>
@@ -532,8 +551,7 @@ public static class Scenes
 
 	/// <summary>
 	/// A unit list of five columns and its prefabs: the cell (a star for each rarity, its tap a trigger beside its button calling the cell's OnButton), the unit info window (four skill
-	/// slots, the stars, three forms in the evolution tree, its accessory list), the sort dialog (a button for each sort
-	/// type, numbered as SortType) and the filter dialog (a button for each rarity and element).
+	/// slots, the stars, three forms in the evolution tree, its accessory list), the sort and filter dialogs.
 	/// </summary>
 	static void UnitList(FreeScrollGrid grid, out GameObject infoWindow, out GameObject sortDialog, out GameObject filterDialog)
 	{
@@ -544,11 +562,7 @@ public static class Scenes
 			c.gameObject.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(c, "OnButton"));
 		}).gameObject;
 		infoWindow = InfoWindow();
-		sortDialog = Prefab<AllSortDialog>("UnitSortDialog", d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16)).ToList()).gameObject;
-		filterDialog = Prefab<AllFilterDialog>("UnitFilterDialog", d => {
-			d.imgRares = Numbered(Slots<UISprite>(d, "imgRare", 6));
-			d.imgElements = Numbered(Slots<UISprite>(d, "imgElement", 6));
-		}).gameObject;
+		Dialogs("Unit", out sortDialog, out filterDialog);
 	}
 
 	/// <summary>
@@ -575,7 +589,7 @@ public static class Scenes
 			w.skillEquipList = Prefab<AbilityEquipListWindow>("AbilityEquipListWindow", a => {
 				a.grid.listItem = Resources.Load<GameObject>("listItem (2)");
 				a.grid.m_Column = 5;
-				ListCell<UnitSkillListItem>(a.grid);
+				Sorted<UnitSkillListItem>(a.grid, "Skill", out a.prefabDialogSkillSort, out a.prefabDialogSkillFilter);
 				Trigger(a.skillChangeWindow.transform, "OkButton", a.skillChangeWindow, "OnOkButton");
 			}).gameObject;
 			Transform back = Child(Child(w.transform, "BottomGroup").transform, "BackButton").transform;
@@ -583,10 +597,18 @@ public static class Scenes
 		}).gameObject;
 	}
 
+	/// <summary>A party member's info (unit menu, quest formation): six status labels, five stars, the unit info window.</summary>
+	static void SettingInfo(UnitSettingInfoWindow i)
+	{
+		i.lblStatus = Slots<UILabel>(i, "lblStatus", 6);
+		i.imgRaritys = StarObjects(i).ToArray();
+		i.unitInfoWindow = InfoWindow();
+	}
+
 	/// <summary>The accessory list of the unit window: its cell, the change window's stars, six status rows and OkButton (a trigger).</summary>
 	static void AcceEquipList(AcceEquipListWindow e)
 	{
-		ListCell<AccessoryListItem>(e.grid);
+		Sorted<AccessoryListItem>(e.grid, "Acce", out e.prefabAcceSortDialog, out e.prefabAcceFilterDialog);
 		EquipChangeWindow c = e.changeWindow;
 		c.nowRares = StarObjects(c);
 		c.newRares = StarObjects(c);
@@ -628,11 +650,39 @@ public static class Scenes
 		return spheres;
 	}
 
-	/// <summary>Buttons numbered in order (the BtnLevelInfo each hands to its handler).</summary>
-	static T[] Numbered<T>(T[] buttons) where T : UnityEngine.Object
+	/// <summary>Buttons numbered in order, each tap handing its BtnLevelInfo to the target's handler (named, so that a copy calls its own).</summary>
+	static T[] Numbered<T>(T[] buttons, MonoBehaviour target, string handler) where T : UnityEngine.Object
 	{
-		for (int i = 0; i < buttons.Length; i++) ((buttons[i] as GameObject) ?? ((Component)(object)buttons[i]).gameObject).GetComponent<BtnLevelInfo>().levelNo = i;
+		for (int i = 0; i < buttons.Length; i++) {
+			GameObject go = (buttons[i] as GameObject) ?? ((Component)(object)buttons[i]).gameObject;
+			BtnLevelInfo info = go.GetComponent<BtnLevelInfo>();
+			info.levelNo = i;
+			go.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, handler) { parameters = new[] { new EventDelegate.Parameter(info) } });
+		}
 		return buttons;
+	}
+
+	/// <summary>A list with its cell prefab (see ListCell) and its sort and filter dialogs.</summary>
+	static void Sorted<T>(FreeScrollGrid grid, string kind, out GameObject sortDialog, out GameObject filterDialog) where T : FreeScrollViewCell
+	{
+		ListCell<T>(grid);
+		Dialogs(kind, out sortDialog, out filterDialog);
+	}
+
+	/// <summary>A list's sort dialog (kind + SortDialog: a button btnSort0-15 for each SortType, tapped to choose it) and filter dialog.</summary>
+	static void Dialogs(string kind, out GameObject sortDialog, out GameObject filterDialog)
+	{
+		sortDialog = SortDialog(kind + "SortDialog");
+		filterDialog = Prefab<AllFilterDialog>(kind + "FilterDialog", d => {
+			// A button for each flag of each group (imgRare0-5, imgType0-2, imgElement0-5, ...), tapped to turn it on or off.
+			foreach (var (group, count) in new[] { ("Rare", 6), ("Type", 3), ("Element", 6), ("Brood", 8), ("ResistEle", 6), ("Resist", 10), ("Trust", 2), ("Equip", 2), ("SkillEquip", 4), ("ItemType", 4), ("MaterialType", 5), ("SkillType", 6) })
+				typeof(AllFilterDialog).GetField("img" + group + "s").SetValue(d, Numbered(Slots<UISprite>(d, "img" + group, count), d, "OnFilterWith" + group));
+		}).gameObject;
+	}
+
+	static GameObject SortDialog(string name)
+	{
+		return Prefab<AllSortDialog>(name, d => d.btns = Numbered(Slots<GameObject>(d, "btnSort", 16), d, "OnButton").ToList()).gameObject;
 	}
 
 	/// <summary>A prefab asset with its component T, set up the first time it is loaded.</summary>

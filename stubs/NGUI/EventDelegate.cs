@@ -1,5 +1,6 @@
 // Stands in for NGUI's EventDelegate: a call kept in a list (a C# callback, or a target component and
-// the name of its method, as the inspector wires them) and the list helpers the game uses.
+// the name of its method with the objects it is handed, as the inspector wires them) and the list helpers
+// the game uses.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -14,7 +15,18 @@ public class EventDelegate
 	public string methodName;
 	/// <summary>Taken off its list once it has run.</summary>
 	public bool oneShot;
+	/// <summary>What the named method is handed, one for each of its parameters.</summary>
+	public Parameter[] parameters;
 	[NonSerialized] Callback callback;
+
+	/// <summary>An argument of the named method: an object of the scene or prefab (copied with it).</summary>
+	[Serializable]
+	public class Parameter
+	{
+		public UnityEngine.Object obj;
+		public Parameter() { }
+		public Parameter(UnityEngine.Object obj) { this.obj = obj; }
+	}
 
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { callback = call; }
@@ -22,19 +34,20 @@ public class EventDelegate
 
 	public bool isValid { get { return callback != null || (target != null && !string.IsNullOrEmpty(methodName)); } }
 
-	/// <summary>Runs the call: the callback, or the named method of the target (public or not, no arguments).</summary>
+	/// <summary>Runs the call: the callback, or the named method of the target (public or not) with its parameters.</summary>
 	public bool Execute()
 	{
 		if (callback != null) { callback(); return true; }
 		if (target == null || string.IsNullOrEmpty(methodName)) return false;
+		Parameter[] args = parameters ?? new Parameter[0];
 		for (Type t = target.GetType(); t != null; t = t.BaseType) {
-			MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+			MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Array.ConvertAll(args, a => a.obj.GetType()), null);
 			if (m == null) continue;
-			try { m.Invoke(target, null); }
+			try { m.Invoke(target, Array.ConvertAll(args, a => (object)a.obj)); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			return true;
 		}
-		Debug.LogError("EventDelegate: " + target.GetType().Name + " has no method " + methodName + "()");
+		Debug.LogError("EventDelegate: " + target.GetType().Name + " has no method " + methodName + "(" + string.Join(", ", Array.ConvertAll(args, a => a.obj.GetType().Name)) + ")");
 		return false;
 	}
 

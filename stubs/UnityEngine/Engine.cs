@@ -84,12 +84,17 @@ namespace UnityEngine
 			RunCoroutines(true);
 			EndOfFrame?.Invoke();
 			RunDestroys();
-			if (Application.QuitRequested && !quitSent) {
-				quitSent = true;
-				foreach (MonoBehaviour mb in behaviours.ToArray()) if (!mb.destroyed) Call(mb, "OnApplicationQuit");
-				PlayerPrefs.Save();
-			}
+			if (Application.QuitRequested) Quit();
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; BuildScene(s); }
+		}
+
+		/// <summary>The app's end (Application.Quit, or the host's own end): OnApplicationQuit to every behaviour and PlayerPrefs written, once, as Unity does.</summary>
+		public static void Quit()
+		{
+			if (quitSent) return;
+			quitSent = true;
+			foreach (MonoBehaviour mb in behaviours.ToArray()) if (!mb.destroyed) Call(mb, "OnApplicationQuit");
+			PlayerPrefs.Save();
 		}
 
 		#region objects
