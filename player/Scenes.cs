@@ -231,16 +231,11 @@ public static class Scenes
 			}
 			Button(s.transform, "imgBtn", s.BackButton);
 		} },
-		// The accessory lists also hold their sort and filter dialogs; the list's info window has its skill board
-		// button btnGear(nomalButton) (a trigger).
-		{ "AccessoryList", c => {
-			if (!(c is AccessoryListSceneState s)) return;
-			Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog);
-			s.accessoryInfoWindow = Prefab<AccessoryInfo>("AccessoryInfoWindow", i => Trigger(i.transform, "btnGear(nomalButton)", i, "OnGearBtn")).gameObject;
-		} },
-		{ "AccessorySale", c => { if (c is AccessorySaleSceneState s) Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog); } },
-		{ "AccessoryStrengtheningSelect", c => { if (c is AccessoryStrengtheningSelectSceneState s) Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog); } },
-		{ "AccessoryEvolutionSelect", c => { if (c is AccessoryEvolutionSelectSceneState s) Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog); } },
+		// The accessory lists (see AcceList).
+		{ "AccessoryList", c => { if (c is AccessoryListSceneState s) AcceList(s.grid, out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog, out s.accessoryInfoWindow); } },
+		{ "AccessorySale", c => { if (c is AccessorySaleSceneState s) AcceList(s.grid, out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog, out s.accessoryInfoWindow); } },
+		{ "AccessoryStrengtheningSelect", c => { if (c is AccessoryStrengtheningSelectSceneState s) AcceList(s.grid, out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog, out s.accessoryInfoWindow); } },
+		{ "AccessoryEvolutionSelect", c => { if (c is AccessoryEvolutionSelectSceneState s) AcceList(s.grid, out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog, out s.accessoryInfoWindow); } },
 		// The strengthening screen: five material slots (each with its button materialBtn1-5, a trigger opening the
 		// material selection), the power-up button StrengthButton(nomalButton); the preview and each slot show up
 		// to five stars. The material selection's state object (SceneState) and OK (a trigger).
@@ -282,7 +277,7 @@ public static class Scenes
 		} } },
 		{ "AccessoryExpMaterialSelect", c => { if (c is AccessoryExpMaterialSelectSceneState s) {
 			s.name = "SceneState";
-			Sorted<AccessoryListItem>(s.grid, "Acce", out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog);
+			AcceList(s.grid, out s.prefabAcceSortDialog, out s.prefabAcceFilterDialog, out s.accessoryInfoWindow);
 			ListCell<UnitExpMaterialItemListItem>(s.itemGrid);
 			Trigger(s.transform, "OkBtn(nomalButton)", s.OnSelectOk);
 		} } },
@@ -567,8 +562,9 @@ public static class Scenes
 
 	/// <summary>
 	/// The unit info window prefab: five stars and trust stars, its four skill slots EquipSkill (1)-(4) (each tapped
-	/// by a trigger beside its button), three forms in the evolution tree, the accessory button Equip (a trigger) and
-	/// list, the skill list, the back button BottomGroup/BackButton/imgBtn.
+	/// by a trigger beside its button), its six ailment icons (each tapped to explain its ailment), three forms in the
+	/// evolution tree, the accessory button Equip (a trigger) and list, the skill list, the back button
+	/// BottomGroup/BackButton/imgBtn.
 	/// </summary>
 	static GameObject InfoWindow()
 	{
@@ -583,6 +579,7 @@ public static class Scenes
 				w.equipSkill[i].gameObject.AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(w.equipSkill[i], "OnButton"));
 			}
 			w.longTapEquipSkills = w.equipSkill.Select(e => e.GetComponent<UIButtonLongTapComponent>()).ToList();
+			Numbered(new[] { w.imgPoison, w.imgParalyze, w.imgDarkness, w.imgSilence, w.imgFog, w.imgSleep }, w, "OnBtnAbnormalIcon");
 			foreach (UnitEvoRootItem r in w.detail.rootUnits) r.stars = StarObjects(r).ToArray();
 			Trigger(w.transform, "Equip", w, "OnEquipButton");
 			w.accessoryEquipList = Prefab<AcceEquipListWindow>("AcceEquipListWindow", AcceEquipList).gameObject;
@@ -597,6 +594,19 @@ public static class Scenes
 		}).gameObject;
 	}
 
+	/// <summary>
+	/// An accessory list: its cells, sort and filter dialogs and the accessory info window prefab (its skill board button
+	/// btnGear(nomalButton), a trigger, and its six ailment icons, each tapped to explain its ailment).
+	/// </summary>
+	static void AcceList(FreeScrollGrid grid, out GameObject sortDialog, out GameObject filterDialog, out GameObject infoWindow)
+	{
+		Sorted<AccessoryListItem>(grid, "Acce", out sortDialog, out filterDialog);
+		infoWindow = Prefab<AccessoryInfo>("AccessoryInfoWindow", i => {
+			Trigger(i.btnGear.transform, "btnGear(nomalButton)", i, "OnGearBtn");
+			Numbered(new[] { i.imgPoison, i.imgParalyze, i.imgDarkness, i.imgSilence, i.imgFog, i.imgSleep }, i, "OnBtnAbnormalIcon");
+		}).gameObject;
+	}
+
 	/// <summary>A party member's info (unit menu, quest formation): six status labels, five stars, the unit info window.</summary>
 	static void SettingInfo(UnitSettingInfoWindow i)
 	{
@@ -608,7 +618,7 @@ public static class Scenes
 	/// <summary>The accessory list of the unit window: its cell, the change window's stars, six status rows and OkButton (a trigger).</summary>
 	static void AcceEquipList(AcceEquipListWindow e)
 	{
-		Sorted<AccessoryListItem>(e.grid, "Acce", out e.prefabAcceSortDialog, out e.prefabAcceFilterDialog);
+		AcceList(e.grid, out e.prefabAcceSortDialog, out e.prefabAcceFilterDialog, out e.accessoryInfoWindow);
 		EquipChangeWindow c = e.changeWindow;
 		c.nowRares = StarObjects(c);
 		c.newRares = StarObjects(c);

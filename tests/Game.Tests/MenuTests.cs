@@ -236,10 +236,10 @@ public class MenuTests : PlayerTest
 		// The open movie plays and ends; the locked one does not start.
 		var scene = UnityEngine.Object.FindObjectOfType<LibraryMovieSceneState>();
 		CriMana.Player player = scene.movieTexture.player;
-		UnityEngine.Object.FindObjectsOfType<MovieListItem>().Single(i => i.lblName.text == "ストーリー進行で開放").OnButton();
+		UnityEngine.Object.FindObjectsOfType<MovieListItem>().Single(i => i.lblName.text == "ストーリー進行で開放").GetComponent<UIButton>().OnClick();
 		Engine.Run(5);
 		Assert.Equal(CriMana.Player.Status.Stop, player.status);
-		UnityEngine.Object.FindObjectsOfType<MovieListItem>().Single(i => i.lblName.text == "オープニング").OnButton();
+		UnityEngine.Object.FindObjectsOfType<MovieListItem>().Single(i => i.lblName.text == "オープニング").GetComponent<UIButton>().OnClick();
 		Assert.True(Engine.RunUntil(() => player.status == CriMana.Player.Status.Playing));
 		Assert.True(Engine.RunUntil(() => player.status == CriMana.Player.Status.Stop));
 		Assert.Equal(0f, scene.movieTexture.GetComponent<UITexture>().alpha);

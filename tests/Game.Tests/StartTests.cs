@@ -13,12 +13,27 @@ public class StartTests : PlayerTest
 		uint id = GameDataManager.Instance.UserId;
 		Assert.NotEqual(0u, id);
 
-		Engine.Reset();
-		Program.Start();
-		Engine.Run(10);
+		Restart();
 		Assert.Equal("ID:" + id, Label("lblUserId"));
 		Tap("OnStartButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Alice"));
+
+		// The title's user data clear, kept when the game quits: the next start is a new player's.
+		Restart();
+		Tap("TitleSceneState.OnUserDataClearButton");
+		Tap("Dialog.OnOkButton");
+		Engine.Quit();
+		Restart();
+		Assert.NotEqual("ID:" + id, Label("lblUserId"));
+		Tap("OnStartButton");
+		Assert.True(Engine.RunUntil(Shown<DialogTermsOfService>));
+	}
+
+	static void Restart()
+	{
+		Engine.Reset();
+		Program.Start();
+		Engine.Run(10);
 	}
 
 	[Fact]

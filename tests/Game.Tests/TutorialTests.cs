@@ -516,7 +516,7 @@ public class TutorialTests : PlayerTest
 		Tap("MenuSceneState.OnBtnLibraryScenario");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.LibraryScenario));
 		Engine.Run(30);
-		Object.FindObjectsOfType<ScenarioListItem>().Single(i => i.lblTitle.text == "プロローグ").OnButton();
+		Object.FindObjectsOfType<ScenarioListItem>().Single(i => i.lblTitle.text == "プロローグ").GetComponent<UIButton>().OnClick();
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Story));
 		Assert.EndsWith("（プロローグの台詞 2）", PlayStory());
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.LibraryScenario));

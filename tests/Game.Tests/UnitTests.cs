@@ -77,6 +77,7 @@ public class UnitTests : PlayerTest
 
 	static void To(SceneType scene) { Assert.True(Engine.RunUntil(() => SceneControl.NowScene == scene), "not at " + scene); Engine.Run(30); }
 
+	/// <summary>Five materials (two units, three experience crystals tapped in their tab) strengthen the base unit to the result screen.</summary>
 	[Fact]
 	public void StrengtheningFeedsMaterialsToTheBaseUnit()
 	{
@@ -89,22 +90,25 @@ public class UnitTests : PlayerTest
 		To(SceneType.UnitExpMaterialSelect);
 		TapCell(6);
 		TapCell(7);
+		Tap("OnChangeTab");
+		for (int i = 0; i < 3; i++) Tap("itemListItem(Clone): " + i);
 		Tap("OnSelectOk");
 		To(SceneType.UnitStrengthening);
 		Tap("OnPowUpButton");
 		Tap("Dialog.OnOkButton");
 		To(SceneType.UnitStrengtheningResult);
 		Engine.Run(600);
-		Assert.Equal("7", Label("lblLv"));
-		Assert.Equal("77", Label("lblExp"));
+		Assert.Equal("9", Label("lblLv"));
+		Assert.Equal("131", Label("lblExp"));
 		Assert.Equal("5.0%", Label("lblTrust"));
-		Assert.Equal(7, Gdm.userUnit.GetUnitData(1).lv);
+		Assert.Equal(9, Gdm.userUnit.GetUnitData(1).lv);
 		Assert.Null(Gdm.userUnit.GetUnitData(6));
-		Assert.Equal(9800, Gdm.user.data.gold);
+		Assert.Equal(9500, Gdm.user.data.gold);
 		var units = ServerUnits();
-		Assert.Equal(new[] { 11, 7, 1000, 0 }, units[1]);
+		Assert.Equal(new[] { 11, 9, 1900, 0 }, units[1]);
 		Assert.False(units.ContainsKey(6) || units.ContainsKey(7));
-		Assert.Equal(9800, ServerGold());
+		Assert.Equal(9500, ServerGold());
+		Assert.Contains("25,100001,5,1,7", ((string)ServerPlayer()["item_box_info"]).Split('@'));
 		Tap("OnTouchWindow");
 		To(SceneType.UnitStrengthening);
 	}
@@ -214,10 +218,8 @@ public class UnitTests : PlayerTest
 		Assert.Equal("Lv", Label("lblSort"));
 		Assert.Equal(new[] { 9, 7, 8, 3, 2, 6, 1 }, Shown());
 		Tap("UnitListSceneState.OnFilterButton");
-		var filter = Object.FindObjectOfType<AllFilterDialog>();
-		filter.OnFilterWithElement(filter.imgElements[1].GetComponent<BtnLevelInfo>());
-		filter.OnOkButton();
-		Engine.Run(30);
+		Tap("imgElement1");
+		Tap("AllFilterDialog.OnOkButton");
 		Assert.Equal(new[] { 9, 7, 2 }, Shown());
 		Assert.Equal("3/50", Label("lblUnitCnt"));
 
@@ -226,6 +228,64 @@ public class UnitTests : PlayerTest
 		Tap("OnUnitListButton");
 		To(SceneType.UnitList);
 		Assert.Equal(new[] { 9, 7, 2 }, Shown());
+	}
+
+	/// <summary>
+	/// Every list's sort dialog, from the screens as the player reaches them: a key's button, descending and OK reorder
+	/// the list and change its sort label (a list with nothing to order only its label).
+	/// </summary>
+	[Fact]
+	public void EveryListIsReorderedByTheKeyTappedInItsSortDialog()
+	{
+		Home();
+		var lists = new (string taps, string screen, SortType key)[] {
+			("UnitSceneState.OnUnitListButton", "UnitListSceneState", SortType.Lv),
+			("HeaderFooter.OnUnitButton UnitSceneState.OnUnitUpGradeButton", "UnitStrengtheningSelectSceneState", SortType.Hp),
+			("HeaderFooter.OnUnitButton UnitSceneState.OnUnitEvoButton", "UnitEvolutionSelectSceneState", SortType.Lv),
+			("HeaderFooter.OnUnitButton UnitSceneState.OnUnitSellButton", "UnitSellSceneState", SortType.Hp),
+			("HeaderFooter.OnUnitButton UnitSceneState.OnUnitFormationButton", "UnitFormationListSceneState", SortType.Lv),
+			("UnitFormationListSceneState.OnBackButton UnitSceneState.OnUnitUpGradeButton unitListItem(Clone):_0x0 OnMaterialBtn", "UnitExpMaterialSelectSceneState", SortType.Hp),
+			("HeaderFooter.OnFriendButton", "FriendListSceneState", SortType.LoginTime),
+			("HeaderFooter.OnTownButton ItemMenuSceneState.OnItemButton", "ItemListSceneState", SortType.Name),
+			("ItemListSceneState.OnSaleButton", "ItemSaleSceneState", SortType.Name),
+			("HeaderFooter.OnTownButton ItemMenuSceneState.OnMaterialButton", "PreparationMaterialListSceneState", SortType.Rare),
+			("PreparationMaterialListSceneState.OnSaleButton", "PreparationMaterialSaleSceneState", SortType.Name),
+			("HeaderFooter.OnTownButton ItemMenuSceneState.OnSkillButton", "AbilityListSceneState", SortType.Rare),
+			("HeaderFooter.OnTownButton ItemEquipInfo.OnButton", "ItemFormationListSceneState", SortType.Name),
+			("ItemFormationListSceneState.BackButton ItemMenuSceneState.OnAccessoryButton", "AccessoryListSceneState", SortType.Lv),
+			("AccessoryListSceneState.OnSaleButton", "AccessorySaleSceneState", SortType.Hp),
+			("HeaderFooter.OnTownButton ItemMenuSceneState.OnAccessoryEvoButton", "AccessoryEvolutionSelectSceneState", SortType.Lv),
+			("HeaderFooter.OnTownButton ItemMenuSceneState.OnAccessoryStUpButton", "AccessoryStrengtheningSelectSceneState", SortType.Hp),
+			("acceListItem(Clone):_0x0 materialBtn1", "AccessoryExpMaterialSelectSceneState", SortType.Lv),
+			("HeaderFooter.OnUnitButton UnitSceneState.OnUnit1 UnitSettingInfoWindow.OnUnitEquipBtn Equip", "AcceEquipListWindow", SortType.Hp),
+			("AcceEquipListWindow.OnBackButton EquipSkill_(1)", "AbilityEquipListWindow", SortType.Name),
+			("UnitInfoWindow.BackButton HeaderFooter.OnHomeButton MyPageSceneState.OnQuestButton DungeonButton.OnButton quest1-1", "FriendBattleSelectWindow", SortType.UserLv),
+		};
+		foreach (var (taps, screen, key) in lists) {
+			foreach (string tap in taps.Split(' ')) Tap(tap.Replace('_', ' '));
+			Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<MonoBehaviour>().Any(m => m.GetType().Name == screen)), screen);
+			Engine.Run(30);
+			MonoBehaviour list = Object.FindObjectsOfType<MonoBehaviour>().Last(m => m.GetType().Name == screen);
+			UILabel label = (UILabel)(list.GetType().GetField("lblSort") ?? list.GetType().GetField("lblSortType")).GetValue(list);
+			var grid = list.GetType().GetField("grid")?.GetValue(list) as FreeScrollGrid;
+			string before = label.text, order = Order(grid);
+			Tap(screen + ".OnSortButton");
+			Tap("btnSort" + (int)key);
+			Tap("AllSortDialog.OnBtnDescending");
+			Tap("AllSortDialog.OnBtnOk");
+			Assert.True(before != label.text, screen);
+			Assert.True(grid == null || grid.MaxCellData < 2 || order != Order(grid), screen + ": " + order);
+		}
+	}
+
+	/// <summary>The unique ids (and item ids) of a list's entries (units, items, accessories or abilities), in list order.</summary>
+	static string Order(FreeScrollGrid grid)
+	{
+		return grid == null ? "" : string.Join(",", Enumerable.Range(0, grid.MaxCellData).Select(i => {
+			object cell = grid.GetCellData(i);
+			object data = cell.GetType().GetFields().Select(f => f.GetValue(cell)).First(v => v?.GetType().GetField("uniqueId") != null);
+			return data.GetType().GetField("uniqueId").GetValue(data) + "/" + data.GetType().GetField("itemId")?.GetValue(data);
+		}));
 	}
 
 	[Fact]
