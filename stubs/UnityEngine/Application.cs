@@ -1,8 +1,8 @@
 // Stand-in for Unity's Application, PlayerPrefs, Input, Random, Screen and SystemInfo (no device here).
 // persistentDataPath is the setting GAME_DATA_PATH (default ~/.game-data); PlayerPrefs live in
-// PlayerPrefs.json there, written by Save and at the end (Engine.Quit) and read again whenever that folder changes. OpenURL only
-// records the address and Quit only raises a flag, both for the host to read; no touches unless the
-// host sets them.
+// PlayerPrefs.json there, written by Save and when the app ends (Engine.Quit), and read again whenever
+// that folder changes. OpenURL only records the address and Quit only raises a flag, both for the host to
+// read; no touches unless the host sets them.
 using System;
 using System.Collections.Generic;
 using System.IO;

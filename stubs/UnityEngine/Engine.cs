@@ -1,9 +1,9 @@
 // The frame loop of the Unity stand-in (Unity itself is not here). A host (the player or a test)
 // hands in the scene table, loads the first scene and steps frames: (waiting for web requests in
 // flight up to a frame's length) Start, FixedUpdate, Update, Invoke, coroutines, animations,
-// LateUpdate, end of frame, destroys, OnApplicationQuit after Application.Quit, then a pending scene
-// load. A scene is built from its table entry (one root object for each component type), with a
-// blank placeholder for every serialized reference that the editor would have wired.
+// LateUpdate, end of frame, destroys, OnApplicationQuit after Application.Quit (or at the host's end,
+// Quit), then a pending scene load. A scene is built from its table entry (one root object for each
+// component type), with a blank placeholder for every serialized reference that the editor would have wired.
 using System;
 using System.Collections;
 using System.Collections.Generic;
