@@ -346,7 +346,7 @@ public static class Scenes
 		} } },
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 		// The library's list: each section's cell (five rarity stars, its tap the cell's OnButton); the hidden details a
-		// tapped entry opens (five stars each, the three forms of a unit's evolution tree) and the item popup's stars.
+		// tapped entry opens (five stars each, the three forms of a unit's evolution tree).
 		{ "LibraryList", c => {
 			if (!(c is LibraryListSceneState s)) return;
 			ListCell<LibraryUnitListItem>(s.unitView.grid);
@@ -367,7 +367,6 @@ public static class Scenes
 			var skill = s.skillDetailOrigin.GetComponent<LibrarySkillDetail>();
 			skill.stars = StarObjects(skill).ToArray();
 			foreach (GameObject origin in new[] { s.unitDetailOrigin, s.monsterDetailOrigin, s.itemDetailOrigin, s.skillDetailOrigin }) origin.SetActive(false);
-			Prefab<DialogLibraryPopup>("Dialog/DialogLibraryPopup", d => d.stars = StarObjects(d));
 		} },
 		// The arena's ranking rows and class reward rows (hidden templates); a reward row's received mark.
 		{ "ArenaRanking", c => { if (c is ArenaRankingSceneState s) { s.grid.listItem.GetComponent<RankingListItem>(); s.grid.listItem.SetActive(false); } } },
