@@ -1,5 +1,5 @@
 // Stand-in for the game's server: quest battles (enemies from data/quests.json, drops from the master's
-// MasterDropItemRate), their results and retires, raids, the arena and friends (the one player has none).
+// MasterDropItemRate), their results and retires, raids, the arena's matches and results.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,10 +25,9 @@ namespace GameServer
 			api["battle_session/delete"] = req => { state.Remove("battle"); return Ok(); };
 			api["check_battle_session/check"] = req => new JObject { ["status"] = 0, ["is_battling"] = state["battle"] != null };
 
-			// The one player ranks first everywhere.
-			api["pvp/top"] = req => new JObject { ["status"] = 0, ["my_ranking"] = MyRanking(), ["my_around_ranking"] = MyRanking(), ["friend_ranking"] = "",
-				["top_ranking"] = MyRanking(), ["class_ranking"] = MyRanking(), ["arena_status"] = ArenaStatus(),
-				["arena_received_class_reward"] = S(Info, "arena_received_class_reward") };
+			// The rankings over all players.
+			api["pvp/top"] = req => Rankings(new JObject { ["status"] = 0, ["arena_status"] = ArenaStatus(),
+				["arena_received_class_reward"] = S(Info, "arena_received_class_reward") });
 			// A match spends a BP; the refill counts from the first BP below the cap.
 			api["pvp/start"] = req => {
 				RefillBp();
@@ -39,14 +38,6 @@ namespace GameServer
 			api["pvp/result"] = ArenaResult;
 			api["pvp/retire"] = req => Ok();
 
-			// The one player has no friends and nobody else to meet.
-			api["friend/index"] = req => new JObject { ["status"] = 0, ["names"] = new JArray(), ["comments"] = new JArray(),
-				["values"] = "", ["options"] = "", ["unit_sp"] = "", ["accessory_sp"] = "" };
-			api["friend/battle"] = req => new JObject { ["status"] = 0, ["name"] = new JArray(), ["comment"] = new JArray(),
-				["values"] = "", ["options"] = "", ["unit_sp"] = "", ["accessory_sp"] = "" };
-			api["friend/status"] = req => new JObject { ["status"] = 0, ["friends"] = new JArray() };
-			api["friend/apply"] = req => (uint)I(req, "friend_id") == UserId ? Error(177, "not to oneself") : Error(176, "no such user");
-			api["friend/accept"] = req => Error(178, "no such request");
 		}
 
 		static string QuestKey(JToken q) { return I(q, "event_id") + "_" + I(q, "world_id") + "_" + I(q, "dungeon_id") + "_" + I(q, "quest_id"); }
@@ -240,11 +231,11 @@ namespace GameServer
 		}
 
 		/// <summary>The player's ranking record: user id, rank, nickname, level, leader unit, its rarity, arena point and class (\x01 apart).</summary>
-		string MyRanking()
+		string RankingRecord(int rank)
 		{
 			JToken leader = List(Info, "edit_group").FirstOrDefault(g => I(g, "edit_type") == 2 && I(g, "group_id") == Math.Max(1, I(state, "main_party_2")) && I(g, "no") == 1);
 			int unitId = I(Unit(I(leader, "unique_unit_id")), "unit_id");
-			return string.Join("\u0001", UserId, 1, S(User, "nickname"), I(User, "level"), unitId, I(Row("MasterUnit", "unit_id", unitId), "rarity"),
+			return string.Join("\u0001", UserId, rank, S(User, "nickname"), I(User, "level"), unitId, I(Row("MasterUnit", "unit_id", unitId), "rarity"),
 				I(User, "arena_point"), ArenaClass());
 		}
 
@@ -261,8 +252,7 @@ namespace GameServer
 			bool win = theirs != null && Down(theirs) && !(mine != null && Down(mine)), lose = !win && mine != null && Down(mine);
 			int cls = ArenaClass(), point = I(User, "arena_point");
 			string result = string.Join("@", I(User, "current_bp"), win ? 1 : 0, lose ? 1 : 0, win || lose ? 0 : 1, cls, cls, 0, 0, point, point, 0, 0);
-			return new JObject { ["status"] = 0, ["result"] = result, ["my_ranking"] = MyRanking(), ["my_around_ranking"] = MyRanking(), ["friend_ranking"] = "",
-				["top_ranking"] = MyRanking(), ["class_ranking"] = MyRanking(), ["class_reward"] = "" };
+			return Rankings(new JObject { ["status"] = 0, ["result"] = result, ["class_reward"] = "" });
 		}
 	}
 }

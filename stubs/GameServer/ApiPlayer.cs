@@ -18,18 +18,23 @@ namespace GameServer
 			RegisterUnits();
 			RegisterShop();
 			RegisterBattle();
+			RegisterFriends();
 		}
 
 		void RegisterPlayer()
 		{
-			// A new device: the one player's id with fresh tokens, and the unit of the tutorial draw.
+			// A new device: a new player with its id and tokens, and the unit of the tutorial draw.
 			api["authenticate/create"] = req => {
+				state = NewPlayer();
 				state["guid"] = S(req, "guid");
 				NewTokens();
 				return new JObject { ["status"] = 0, ["user_id"] = UserId, ["token"] = state["token"], ["refresh_token"] = state["refresh_token"],
 					["unit_id"] = I(state, "tutorial_unit_id"), ["tutorial"] = S(state, "tutorial") };
 			};
+			// New tokens for the player of the id and refresh token the device keeps.
 			api["authenticate/update"] = req => {
+				state = Player(L(req, "user_id"));
+				if (state == null || S(req, "refresh_token") != S(state, "refresh_token")) return Error(1001, "this account is not on this device");
 				NewTokens();
 				return new JObject { ["status"] = 0, ["user_id"] = UserId, ["token"] = state["token"], ["refresh_token"] = state["refresh_token"] };
 			};
@@ -63,8 +68,10 @@ namespace GameServer
 				string limit = (Now() + 7 * 24 * 3600).ToString();
 				return new JObject { ["status"] = 0, ["code"] = state["transfer_code"], ["limit_at"] = limit };
 			};
+			// The account moves to the device that gives its id and code: new tokens, so the old device's no longer answer.
 			api["authenticate/change/execute"] = req => {
-				if ((uint)I(req, "user_id") != UserId || S(req, "code") == "" || S(req, "code") != S(state, "transfer_code"))
+				state = Player(L(req, "user_id"));
+				if (state == null || S(req, "code") == "" || S(req, "code") != S(state, "transfer_code"))
 					return Error(102, "ID or code does not match");
 				state["guid"] = S(req, "guid");
 				state["transfer_code"] = "";
@@ -97,9 +104,10 @@ namespace GameServer
 			api["set_ability/set_for_arena"] = req => SetAbility(req, "_for_arena");
 			api["party/edit"] = PartyEdit;
 			api["battle_item_format/edit"] = BattleItemEdit;
+			// Room ids are the server's, one count for all players.
 			api["room/create"] = req => {
-				state["room_id"] = I(state, "room_id") + 1;
-				return new JObject { ["status"] = 0, ["room_id"] = state["room_id"] };
+				all["room_id"] = I(all, "room_id") + 1;
+				return new JObject { ["status"] = 0, ["room_id"] = all["room_id"] };
 			};
 		}
 
@@ -160,6 +168,8 @@ namespace GameServer
 			res["arena_status"] = ArenaStatus();
 			var read = List(state, "info_read").Select(t => (int)t).ToList();
 			res["notification_num_of_info"] = Table("MasterInfo").Count(r => !read.Contains(I(r, "id")));
+			res["user"]["current_friend_count"] = FriendCount(UserId);
+			res["notification_num_of_friend"] = Relations.Count(r => FriendStatus(r, UserId) == 1);
 			return res;
 		}
 

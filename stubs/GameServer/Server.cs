@@ -1,9 +1,11 @@
 // Stand-in for the game's server (the real one can't be had): a small HTTP server on 127.0.0.1 that
-// answers the API paths the client posts, the target/host request and the asset-bundle files, from
-// one player's state kept in memory (seeded from data/, saved to a state file when one is given).
+// answers the API paths the client posts, the target/host request and the asset-bundle files, each
+// for the player whose token it carries, from the players' state kept in memory (each seeded from
+// data/, all saved to one state file when one is given).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -69,7 +71,8 @@ namespace GameServer
 			try {
 				string path = ctx.Request.Url.AbsolutePath;
 				string text = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-				lock (gate) body = Answer(path, text, out code);
+				string token = ctx.Request.Headers["X-Fenvebex-Authorization"] ?? "";
+				lock (gate) body = Answer(path, text, token, out code);
 			} catch (Exception e) {
 				Console.Error.WriteLine("GameServer: " + e);
 				code = 500;
@@ -83,7 +86,10 @@ namespace GameServer
 			} catch (Exception) { }
 		}
 
-		byte[] Answer(string path, string text, out int code)
+		/// <summary>The paths that sign a device in: they find their player from the request, not from a token.</summary>
+		static readonly string[] SignIn = { "authenticate/create", "authenticate/update", "authenticate/change/execute" };
+
+		byte[] Answer(string path, string text, string token, out int code)
 		{
 			code = 200;
 			if (path.EndsWith("/api/target/host"))
@@ -97,11 +103,19 @@ namespace GameServer
 				return Json(Error(100, "unknown path " + route));
 			}
 			JObject req = string.IsNullOrWhiteSpace(text) || !text.TrimStart().StartsWith("{") ? new JObject() : JObject.Parse(text);
-			// A call that fails or answers an error leaves the player as it was.
-			var before = (JObject)state.DeepClone();
+			// The player whose token the request carries; a token that is no player's (the account has
+			// moved to another device) gets 1001, on which the client clears its data.
+			state = token == "" ? null : Players.OfType<JObject>().FirstOrDefault(p => S(p, "token") == token);
+			if (state == null && !SignIn.Contains(route)) {
+				code = 400;
+				return Json(Error(1001, "this account is not on this device"));
+			}
+			if (state != null) state["played_at"] = Now();
+			// A call that fails or answers an error leaves every player as it was.
+			var before = (JObject)all.DeepClone();
 			JObject res;
-			try { res = handler(req); } catch (Exception) { state = before; throw; }
-			if (res["error"] != null) { code = 400; state = before; }
+			try { res = handler(req); } catch (Exception) { all = before; throw; }
+			if (res["error"] != null) { code = 400; all = before; }
 			else { res["status"] ??= 0; SaveState(); }
 			return Json(res);
 		}

@@ -1,5 +1,5 @@
-// Stand-in for the game's server: the one player's state (seeded from data/player.json, saved to the
-// state file after each call), the master tables it reads (data/master/<Table>.json) and the packed
+// Stand-in for the game's server: the players' state (each seeded from data/player.json, all saved to
+// the state file after each call), the master tables it reads (data/master/<Table>.json) and the packed
 // strings the client parses (records split by '@', fields by ',').
 using System;
 using System.Collections.Generic;
@@ -13,17 +13,43 @@ namespace GameServer
 {
 	public partial class Server
 	{
+		/// <summary>The state file: every player, the friend relations between them, the room count.</summary>
+		JObject all;
+		/// <summary>The player the current request is for.</summary>
 		JObject state;
 		string stateFile;
 		readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-		/// <summary>The state file when it exists (a restarted client), else the seed player.</summary>
+		/// <summary>The state file when it exists (a restarted server), else no players yet.</summary>
 		void LoadState(string stateFile)
 		{
 			this.stateFile = stateFile;
-			string file = stateFile != null && File.Exists(stateFile) ? stateFile : Path.Combine(DataDir, "player.json");
-			state = JObject.Parse(File.ReadAllText(file));
+			all = stateFile != null && File.Exists(stateFile) ? JObject.Parse(File.ReadAllText(stateFile)) : new JObject();
+			if (!(all["players"] is JArray)) all = new JObject { ["players"] = new JArray() };
+		}
+
+		JArray Players { get { return (JArray)all["players"]; } }
+
+		/// <summary>A new player seeded from data/player.json, numbered after the last one (the first takes the seed's id).</summary>
+		JObject NewPlayer()
+		{
+			var p = JObject.Parse(File.ReadAllText(Path.Combine(DataDir, "player.json")));
+			int id = Players.Count == 0 ? I(p, "user_id") : Players.Max(x => I(x, "user_id")) + 1;
+			p["user_id"] = id;
+			p["info"]["user"]["user_id"] = id;
+			Players.Add(p);
+			return p;
+		}
+
+		JObject Player(long userId) { return Players.OfType<JObject>().FirstOrDefault(p => L(p, "user_id") == userId); }
+
+		/// <summary>Runs f for another player (its state in place of the caller's).</summary>
+		T For<T>(JObject player, Func<T> f)
+		{
+			JObject me = state;
+			state = player;
+			try { return f(); } finally { state = me; }
 		}
 
 		void SaveState()
@@ -32,7 +58,7 @@ namespace GameServer
 			string dir = Path.GetDirectoryName(Path.GetFullPath(stateFile));
 			Directory.CreateDirectory(dir);
 			string tmp = stateFile + ".tmp";
-			File.WriteAllText(tmp, state.ToString(Formatting.Indented));
+			File.WriteAllText(tmp, all.ToString(Formatting.Indented));
 			File.Move(tmp, stateFile, true);
 		}
 

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,15 +21,11 @@ public class ArenaTests : PlayerTest
 	/// <summary>The game started afresh on a server whose player is the seed player changed by edit (state, user).</summary>
 	GameServer.Server StartFrom(Action<JObject, JObject> edit)
 	{
-		var state = JObject.Parse(File.ReadAllText(Path.Combine(GameServer.Server.FindDataDir(), "player.json")));
-		edit(state, (JObject)state["info"]["user"]);
 		Engine.Reset();
 		own?.Stop();
 		Directory.Delete(dataPath, true);
 		Directory.CreateDirectory(dataPath);
-		string file = Path.Combine(dataPath, "server-state.json");
-		File.WriteAllText(file, state.ToString());
-		own = GameServer.Server.Start(0, GameServer.Server.FindDataDir(), file);
+		own = GameServer.Server.Start(0, DataWith(state => edit(state, (JObject)state["info"]["user"])));
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", own.Url);
 		Program.Start();
 		Engine.Run(10);
@@ -44,12 +38,7 @@ public class ArenaTests : PlayerTest
 		StartFrom((s, u) => { u["tutorial_status"] = 3; u["arena_point"] = point; u["current_bp"] = bp; u["free_stone_count"] = stones; s["bp_at"] = bpAt; });
 	}
 
-	JObject ServerUser()
-	{
-		using var http = new HttpClient();
-		var body = new StringContent("{\"user_id\":" + Gdm.UserId + "}", Encoding.UTF8, "application/json");
-		return (JObject)JObject.Parse(http.PostAsync(own.Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result)["user"];
-	}
+	JObject ServerUser() { return (JObject)Post(own, "player/info/")["user"]; }
 
 	static int Shown(string prefix) { return UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith(prefix) && t.gameObject.activeInHierarchy); }
 

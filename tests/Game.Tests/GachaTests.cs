@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,12 +9,7 @@ public class GachaTests : PlayerTest
 	static GameDataManager Gdm { get { return GameDataManager.Instance; } }
 
 	/// <summary>The player as the server holds it.</summary>
-	JObject ServerUser()
-	{
-		using var http = new HttpClient();
-		var body = new StringContent("{\"user_id\":" + Gdm.UserId + "}", Encoding.UTF8, "application/json");
-		return (JObject)JObject.Parse(http.PostAsync(server.Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result)["user"];
-	}
+	JObject ServerUser() { return (JObject)Post(server, "player/info/")["user"]; }
 
 	/// <summary>Home, the gacha footer button, a tab and its first banner.</summary>
 	static void OpenGacha(bool zeny = false)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -46,11 +45,7 @@ public class ItemTests : PlayerTest
 	static string[] Labels(string name) { return UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray(); }
 
 	/// <summary>What the server now holds for the player.</summary>
-	JObject Server()
-	{
-		using var http = new HttpClient();
-		return JObject.Parse(http.PostAsync(server.Url + "/api/v1/player/info", new StringContent("{}")).Result.Content.ReadAsStringAsync().Result);
-	}
+	JObject Server() { return Post(server, "player/info"); }
 
 	long ServerGold() { return (long)Server()["user"]["gold"]; }
 

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,12 +11,7 @@ using Xunit;
 public class MenuTests : PlayerTest
 {
 	/// <summary>What the server holds now: its answer to a path, as the client would post it.</summary>
-	JObject Ask(string path)
-	{
-		using var http = new HttpClient();
-		var res = http.PostAsync(server.Url + "/api/v1/" + path, new StringContent("{\"user_id\":100001}", Encoding.UTF8, "application/json")).Result;
-		return JObject.Parse(res.Content.ReadAsStringAsync().Result);
-	}
+	JObject Ask(string path) { return Post(server, path); }
 
 	static string Sprite(string name)
 	{
@@ -300,7 +293,8 @@ public class MenuTests : PlayerTest
 	[Fact]
 	public void TransferInputIsCheckedAndACodeWorksOnce()
 	{
-		string code = (string)Ask("authenticate/change/show")["code"];
+		string token = (string)Post(server, "authenticate/create", "{}", "")["token"];
+		string code = (string)Post(server, "authenticate/change/show", "{}", token)["code"];
 		Tap("TitleSceneState.OnBackupButton");
 		foreach (var (id, typed, message) in new[] {
 			("", code, "IDが入力されていません。"),

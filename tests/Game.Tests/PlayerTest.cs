@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +27,29 @@ public abstract class PlayerTest : GameTest
 	{
 		base.Dispose();
 		server.Stop();
+	}
+
+	/// <summary>A server's answer to a path posted as the game posts it, with the player's token (by default the game's).</summary>
+	protected static JObject Post(GameServer.Server at, string path, string body = "{}", string token = null)
+	{
+		using var http = new HttpClient();
+		http.DefaultRequestHeaders.Add("X-Fenvebex-Authorization", token ?? GameDataManager.Instance.Token);
+		return JObject.Parse(http.PostAsync(at.Url + "/api/v1/" + path, new StringContent(body, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	/// <summary>A copy of data/ in the test's folder, its seed player changed by edit; its path.</summary>
+	protected string DataWith(Action<JObject> edit)
+	{
+		string data = Path.Combine(dataPath, "data");
+		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		var player = JObject.Parse(File.ReadAllText(Path.Combine(data, "player.json")));
+		edit(player);
+		File.WriteAllText(Path.Combine(data, "player.json"), player.ToString());
+		return data;
 	}
 
 	/// <summary>The text of the active label of that name.</summary>

@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,28 +23,15 @@ public class QuestTests : PlayerTest
 	}
 
 	/// <summary>What the server holds for the player (its player/info answer).</summary>
-	JObject ServerPlayer(GameServer.Server at = null)
-	{
-		using var http = new HttpClient();
-		var body = new StringContent("{\"user_id\":" + GameDataManager.Instance.UserId + "}", Encoding.UTF8, "application/json");
-		return JObject.Parse(http.PostAsync((at ?? server).Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result);
-	}
+	JObject ServerPlayer(GameServer.Server at = null) { return Post(at ?? server, "player/info/"); }
 
 	/// <summary>A server of its own whose first quest has these waves (and whose units are at that level).</summary>
 	GameServer.Server FirstQuestWith(string waves, int level = 1)
 	{
-		string data = Path.Combine(dataPath, "data");
-		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = DataWith(player => { foreach (JToken u in player["info"]["user_unit"]) u["level"] = level; });
 		var quests = JObject.Parse(File.ReadAllText(Path.Combine(data, "quests.json")));
 		quests["quests"][0]["waves"] = JArray.Parse(waves);
 		File.WriteAllText(Path.Combine(data, "quests.json"), quests.ToString());
-		var player = JObject.Parse(File.ReadAllText(Path.Combine(data, "player.json")));
-		foreach (JToken u in player["info"]["user_unit"]) u["level"] = level;
-		File.WriteAllText(Path.Combine(data, "player.json"), player.ToString());
 		GameServer.Server own = GameServer.Server.Start(0, data);
 		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", own.Url);
 		return own;

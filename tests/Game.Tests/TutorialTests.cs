@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -444,12 +442,7 @@ public class TutorialTests : PlayerTest
 	/// <summary>A server of its own whose scenario bundle Scenario/name holds the given rows (command, speaker, side, arg4, text).</summary>
 	GameServer.Server ServerWithScenario(string name, params (string cmd, string who, string side, string arg4, string text)[] rows)
 	{
-		string data = Path.Combine(dataPath, "data");
-		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = DataWith(player => { });
 		var tables = JObject.Parse(File.ReadAllText(Path.Combine(data, "scenario", "prologue_1.json")));
 		tables["StoryScenario"]["param"] = new JArray(rows.Select(r => new JObject { ["command"] = r.cmd, ["arg1"] = r.who, ["arg2"] = r.who == "" ? "" : "通常", ["arg3"] = r.side,
 			["arg4"] = r.arg4, ["arg5"] = "", ["arg6"] = "", ["text"] = r.text, ["voice"] = "" }));
@@ -549,9 +542,7 @@ public class TutorialTests : PlayerTest
 		Tap("Dialog.OnOkButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage && Label("lblUserName") == "Carol"));
 		Assert.Equal(TutorialProgress.BasicTutorialEnd, GameDataManager.Instance.tutorialProgress);
-		using var http = new HttpClient();
-		var body = new StringContent("{\"user_id\":" + GameDataManager.Instance.UserId + "}", Encoding.UTF8, "application/json");
-		JObject user = (JObject)JObject.Parse(http.PostAsync(server.Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result)["user"];
+		JObject user = (JObject)Post(server, "player/info/")["user"];
 		Assert.Equal("Carol", (string)user["nickname"]);
 		Assert.True((bool)user["tutorial_end"]);
 	}

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -18,16 +15,15 @@ public class UnitTests : PlayerTest
 	/// </summary>
 	public UnitTests()
 	{
-		JObject player = JObject.Parse(File.ReadAllText(Path.Combine(server.DataDir, "player.json")));
-		JToken info = player["info"];
-		foreach (int[] u in new[] { new[] { 6, 11, 1, 0 }, new[] { 7, 121, 5, 300 }, new[] { 8, 151, 1, 0 }, new[] { 9, 121, 40, 98527 } })
-			((JArray)info["user_unit"]).Add(new JObject { ["unique_id"] = u[0], ["unit_id"] = u[1], ["level"] = u[2], ["experience"] = u[3], ["abilityFrameCnt"] = 1 });
-		((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 10, ["item_type"] = 3, ["item_id"] = 1, ["count"] = 3 });
-		((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 11, ["item_type"] = 5, ["item_id"] = 1, ["count"] = 3 });
-		player["next_unique_id"] = 20;
-		string state = Path.Combine(dataPath, "units-player.json");
-		File.WriteAllText(state, player.ToString());
-		seeded = GameServer.Server.Start(0, server.DataDir, state);
+		string data = DataWith(player => {
+			JToken info = player["info"];
+			foreach (int[] u in new[] { new[] { 6, 11, 1, 0 }, new[] { 7, 121, 5, 300 }, new[] { 8, 151, 1, 0 }, new[] { 9, 121, 40, 98527 } })
+				((JArray)info["user_unit"]).Add(new JObject { ["unique_id"] = u[0], ["unit_id"] = u[1], ["level"] = u[2], ["experience"] = u[3], ["abilityFrameCnt"] = 1 });
+			((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 10, ["item_type"] = 3, ["item_id"] = 1, ["count"] = 3 });
+			((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 11, ["item_type"] = 5, ["item_id"] = 1, ["count"] = 3 });
+			player["next_unique_id"] = 20;
+		});
+		seeded = GameServer.Server.Start(0, data);
 		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", seeded.Url);
 	}
 
@@ -38,12 +34,7 @@ public class UnitTests : PlayerTest
 	}
 
 	/// <summary>The player as the server holds it now.</summary>
-	JObject ServerPlayer()
-	{
-		using var http = new HttpClient();
-		var res = http.PostAsync(seeded.Url + "/api/v1/player/info", new StringContent("{\"user_id\":100001}", Encoding.UTF8, "application/json")).Result;
-		return JObject.Parse(res.Content.ReadAsStringAsync().Result);
-	}
+	JObject ServerPlayer() { return Post(seeded, "player/info"); }
 
 	/// <summary>The server's units: unique id → (unit id, level, experience, lock flag).</summary>
 	Dictionary<int, int[]> ServerUnits()
