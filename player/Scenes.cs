@@ -49,7 +49,8 @@ public static class Scenes
 		} },
 		// The battle result: the drop box (five rarity stars for an item, five for a unit), a unit's group (five
 		// stars, six status values and their rises) and an accessory's group for each unit slot; a mission row
-		// and its star for each of the quest's three missions.
+		// and its star for each of the quest's three missions; the friend window's three partner groups (five
+		// stars, their four request buttons off until one is shown).
 		{ "BattleResult", c => {
 			if (!(c is BattleResultSceneState s)) return;
 			var box = s.infoWindow.rewardItemOrigin.GetComponent<BtlResultDropBox>();
@@ -65,6 +66,11 @@ public static class Scenes
 			s.acceLvUpWindow.acceGroups = Slots<BtlResultAcceGroup>(s.acceLvUpWindow, "acceGroup", 4).Select(g => g.gameObject).ToList();
 			s.infoWindow.trophyItems = Slots<GameObject>(s.infoWindow, "trophyItem", 3).ToList();
 			s.infoWindow.trophyStars = Slots<SwitchTabSetting>(s.infoWindow, "trophyStar", 3).ToList();
+			s.friendWindow.friendGroup = Slots<BtlResultFriendGroup>(s.friendWindow, "friendGroup", 3).ToList();
+			foreach (BtlResultFriendGroup g in s.friendWindow.friendGroup) {
+				g.stars = StarObjects(g);
+				foreach (GameObject b in new[] { g.btnFriendRegist, g.btnFriendCancel, g.btnFriendApproval, g.btnFriend }) b.SetActive(false);
+			}
 		} },
 		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's friend
 		// selection (its row friendListItem, five rarity stars, tapped to choose) and formation window: five
@@ -177,9 +183,14 @@ public static class Scenes
 		} },
 		// The notice and mission lists: each grid in its tab's group, with its cell prefab.
 		{ "Information", c => { if (c is InformationSceneState s) { CellPrefab<InformationListItem>(s.grid, s.infoGroup); CellPrefab<InformationListItem>(s.oldGrid, s.oldInfoGroup); CellPrefab<InformationListItem>(s.eventGrid, s.eventInfoGroup); } } },
-		// Friends: the detail window's five rarity stars and four skill slots.
+		// Friends: the detail window's five rarity stars and four skill slots; the friend, approval and applying
+		// lists each in its group, their rows (five rarity stars) tapped to open the detail.
 		{ "FriendList", c => {
 			if (!(c is FriendListSceneState s)) return;
+			foreach (var (grid, group) in new[] { (s.grid, s.listGroup), (s.approvalGrid, s.approvalListGroup), (s.applyingGrid, s.applyingListGroup) }) {
+				CellPrefab<FriendListItem>(grid, group);
+				grid.listItem.GetComponent<FriendListItem>().rankStars = Grow(grid.listItem.GetComponent<FriendListItem>().rankStars, 5);
+			}
 			var d = s.detailOrigin.GetComponent<FriendDetail>();
 			d.rankStars = StarObjects(d).ToArray();
 			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
