@@ -193,6 +193,69 @@ public class MenuTests : PlayerTest
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<FriendListSceneState>());
 	}
 
+	/// <summary>A tap that asks first, its confirmation, and the message the answer shows.</summary>
+	static void Confirm(string handler, string message)
+	{
+		Tap(handler);
+		Tap("Dialog.OnOkButton");
+		Assert.True(Engine.RunUntil(() => Label("lblMessage") == message));
+		Tap("Dialog.OnOkButton");
+	}
+
+	/// <summary>The names in the rows the friend list shows.</summary>
+	static string Rows() { return string.Join(",", UnityEngine.Object.FindObjectsOfType<FriendListItem>().Select(i => i.lblName.text)); }
+
+	[Fact]
+	public void AnotherPlayerIsAHelperAndARequestAcceptedMakesFriendsUntilReleasedAndADeniedOneLeavesNone()
+	{
+		Home();
+		// The second player's own requests go to the server directly, with its token.
+		string bob = (string)Post(server, "authenticate/create", "{}", "")["token"];
+		Post(server, "regist/user", "{\"nickname\":\"Bob\"}", bob);
+		string Bob(string path) { return Post(server, path, "{\"friend_id\":100001}", bob).ToString(Newtonsoft.Json.Formatting.None); }
+		Tap("MyPageSceneState.OnQuestButton");
+		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
+		Tap("DungeonButton.OnButton");
+		Tap("quest1-1");
+		Tap("friendListItem(Clone)0");
+		Assert.Equal(100002u, GameDataManager.Instance.battleFriend.userId);
+
+		Bob("friend/apply");
+		Assert.Contains("\"code\":174", Bob("friend/apply"));
+		Open("HeaderFooter.OnFriendButton", SceneType.FriendList);
+		Tap("FriendListSceneState.OnApprovalTab");
+		Assert.Equal("Bob", Rows());
+		Confirm("FriendListItem.OnApprovalButton", "フレンド申請を承認しました。");
+		Tap("FriendListSceneState.OnFriendTab");
+		Assert.Equal(("1", "Bob"), (Label("lblCountNow"), Rows()));
+		Assert.Contains("\"names\":[\"Alice\"]", Bob("friend/index"));
+		Assert.Contains("\"code\":173", Bob("friend/apply"));
+		Confirm("FriendListItem.OnReleaseButton", "フレンドを解除しました。");
+		Assert.Contains("\"names\":[]", Bob("friend/index"));
+
+		Bob("friend/apply");
+		Open("HeaderFooter.OnHomeButton", SceneType.MyPage);
+		Open("HeaderFooter.OnFriendButton", SceneType.FriendList);
+		Tap("FriendListSceneState.OnApprovalTab");
+		Confirm("FriendListItem.OnDenialButton", "フレンド申請を拒否しました。");
+		Tap("FriendListSceneState.OnFriendTab");
+		Assert.Equal(("0", ""), (Label("lblCountNow"), Rows()));
+		Assert.Contains("\"names\":[]", Bob("friend/index"));
+	}
+
+	[Fact]
+	public void AnAccountMovedToAnotherDeviceIsClearedHereAtItsNextRequest()
+	{
+		Home();
+		string code = (string)Ask("authenticate/change/show")["code"];
+		Post(server, "authenticate/change/execute", "{\"user_id\":100001,\"code\":\"" + code + "\",\"guid\":\"other\"}", "");
+		Tap("HeaderFooter.OnFriendButton");
+		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "別の端末に引き継がれています。\nデータを初期化してタイトルに戻ります"));
+		Tap("Dialog.OnOkButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Title && Shown<TitleSceneState>()));
+		Assert.Equal(0u, GameDataManager.Instance.UserId);
+	}
+
 	[Fact]
 	public void LoginBonusShowsTheBoxesTaken()
 	{
