@@ -33,10 +33,16 @@ public static class Scenes
 	static readonly Dictionary<string, Action<Component>> inspector = new Dictionary<string, Action<Component>> {
 		// The battle: four player slots (the party and a friend) and three enemy slots, a status for each (ten
 		// status effect icons with their up and down arrows, a target mark for each player slot); the continue
-		// dialog hidden until a defeat; the scene manager's PhotonView for the multi and arena RPCs.
+		// dialog hidden until a defeat; the scene manager's PhotonView for the multi and arena RPCs. The skill
+		// behaviour's caster and target are set when a skill runs: none in the scene (it ends when it has no child).
 		{ "Battle", c => {
 			if (c is BattleUnitManager m) { m.playerUnits = Units(m, true, 4); m.enemyUnits = Units(m, false, 3); }
 			if (c is BattleSceneManager) c.gameObject.AddComponent<PhotonView>();
+			if (c is BattleSkillManager sk) {
+				UnityEngine.Object.Destroy(sk.sb.invoker.gameObject);
+				UnityEngine.Object.Destroy(sk.sb.target.gameObject);
+				sk.sb.invoker = sk.sb.target = null;
+			}
 			if (!(c is BattleUIManager ui)) return;
 			ui.continueDialog.gameObject.SetActive(false);
 			ui.playerWindows = Slots<BtlUiPlayerStatusWindow>(ui, "playerWindow", 4).ToList();

@@ -155,6 +155,24 @@ public class BattleUIManager : SingletonMonoBehaviour<BattleUIManager>
 		ChangeAutoImg(BattleSceneManager.Instance.isAuto);
 		if (battleDescObj != null) battleDescObj.SetActive(false);
 		if (enemyStamp != null) enemyStamp.gameObject.SetActive(false);
+		SetBattleItems();
+	}
+
+	/// <summary>
+	/// 編成のアイテムをバトル用に写す (再開時はこの後で個数を保存から戻す)
+	/// </summary>
+	private void SetBattleItems()
+	{
+		ItemFormation itemFormation = GameDataManager.Instance.itemFormation;
+		List<ItemData> battleItems = new List<ItemData>();
+		foreach (ItemData item in itemFormation.formation)
+		{
+			ItemData battleItem = new ItemData();
+			battleItem.DataCopy(item);
+			battleItem.userId = item.userId;
+			battleItems.Add(battleItem);
+		}
+		itemFormation.battleFormation = battleItems;
 	}
 
 	/// <summary>

@@ -24,6 +24,15 @@ public class QuestTests : PlayerTest
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
 	}
 
+	/// <summary>The first quest entered and fought with one command until the party falls; the continue dialog.</summary>
+	static BtlContinueDialog LoseFirstQuest(string command)
+	{
+		EnterFirstQuest();
+		for (int i = 0; i < 300 && !Shown<BtlContinueDialog>(); i++) Tap(command);
+		Assert.True(Engine.RunUntil(Shown<BtlContinueDialog>));
+		return Object.FindObjectOfType<BtlContinueDialog>();
+	}
+
 	/// <summary>What the server holds for the player (its player/info answer).</summary>
 	JObject ServerPlayer(GameServer.Server at = null)
 	{
@@ -116,20 +125,64 @@ public class QuestTests : PlayerTest
 		// A server of its own whose first quest holds a foe far above the new party.
 		GameServer.Server strong = FirstQuestWith("[[{\"unit_id\": 12, \"level\": 40}]]");
 		try {
-			EnterFirstQuest();
-			for (int i = 0; i < 100 && !Shown<BtlContinueDialog>(); i++) Tap("BattleUIManager.OnAttackButton");
-			Assert.True(Engine.RunUntil(Shown<BtlContinueDialog>));
+			BtlContinueDialog dialog = LoseFirstQuest("BattleUIManager.OnAttackButton");
 			Assert.Equal(BattleTypes.ProgressType.GameOver, BattleProgressManager.Instance.Progress);
 			Assert.True(BattleUnitManager.Instance.CheckPlayerGroupDeath());
 
 			// The retire button of the dialog, then its confirmation.
-			BtlContinueDialog dialog = Object.FindObjectOfType<BtlContinueDialog>();
 			dialog.ToRetireConfirmation();
 			dialog.RetireAction();
 			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-1") != null));
 			Assert.Equal("1\t1\t1\t1\t1\t0", (string)ServerPlayer(strong)["user_quest"]);
 		} finally {
 			strong.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheSkillSpendsItsSpAndTheFormationsBattleItemIsUsedAndCountedDown()
+	{
+		EnterFirstQuest();
+		BtlUnitControl alto = BattleUnitManager.Instance.playerUnits[0];
+		int sp = alto.status.now.sp;
+		Assert.True(Engine.RunUntil(() => BattleUnitManager.Instance.selectUnit == alto));
+		Tap("SkillButton");
+		Assert.True(Engine.RunUntil(() => GameObject.Find("SkillButton1(Clone): 0x0") != null));
+		Tap("SkillButton1(Clone): 0x0");
+		// The next unit takes the formation's cure aid (one of it); the third attacks.
+		Tap("ItemButton");
+		Assert.Equal("キュアエイド", Label("lblName"));
+		Assert.Equal("x1", Label("lblItemCount"));
+		Tap("Item1");
+		Tap("AttackButton");
+		Assert.True(Engine.RunUntil(() => BattleSceneManager.Instance.turnCnt == 1 && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
+		Assert.Equal(sp - 5, alto.status.now.sp);
+		Assert.Equal(0, GameDataManager.Instance.itemFormation.battleFormation[0].count);
+
+		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+		Assert.Equal(0, (int)ServerPlayer()["battle_item"][0]["item_count"]);
+		Assert.Equal(0, GameDataManager.Instance.itemFormation.formation[0].count);
+	}
+
+	[Fact]
+	public void ALostBattleIsContinuedWithStonesAndFoughtOnToItsResult()
+	{
+		GameServer.Server own = FirstQuestWith("[[{\"unit_id\": 12, \"level\": 4}]]");
+		try {
+			// Only guarding, the party falls. The continue, its confirmation: 100 of the 150 free stones; the party stands again.
+			BtlContinueDialog dialog = LoseFirstQuest("BattleUIManager.OnGuardButton");
+			dialog.ToRecoveryConfirmation();
+			dialog.ContinueActionUserProcessing();
+			Assert.True(Engine.RunUntil(() => BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
+			Assert.False(BattleUnitManager.Instance.CheckPlayerGroupDeathOne());
+			Assert.Equal(50, (int)ServerPlayer(own)["user"]["free_stone_count"]);
+
+			for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
+			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+			Assert.Equal("1\t1\t1\t1\t1\t1", (string)ServerPlayer(own)["user_quest"]);
+		} finally {
+			own.Stop();
 		}
 	}
 
