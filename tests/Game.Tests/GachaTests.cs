@@ -53,12 +53,12 @@ public class GachaTests : PlayerTest
 		Assert.Equal("10", Label("lblSingleValue"));
 		Draw("SingleButton");
 		Assert.Equal(140, Gdm.user.GetGoldValue());
-		Assert.Equal(4, Gdm.userUnit.units.Count);
-		UnitData drawn = Gdm.userUnit.units[3];
+		Assert.Equal(5, Gdm.userUnit.units.Count);
+		UnitData drawn = Gdm.userUnit.units[4];
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<UILabel>(), l => l.name == "lblName" && l.text == drawn.name);
 		JObject user = ServerUser();
 		Assert.Equal(140, (int)user["free_stone_count"]);
-		Assert.Equal(4, (int)user["current_unit_count"]);
+		Assert.Equal(5, (int)user["current_unit_count"]);
 		BackToGacha();
 		Assert.Equal("140", Label("lblGold"));
 	}
@@ -76,8 +76,8 @@ public class GachaTests : PlayerTest
 		Tap("GachaResultEffectSceneState.OnSkipButton");
 		Assert.True(Engine.RunUntil(() => Shown<GachaResultSceneState>() && UnityEngine.Object.FindObjectsOfType<GachaResultUnit>().Length >= 10));
 		Assert.Equal(50, Gdm.user.data.free_stone_count);
-		Assert.Equal(13, Gdm.userUnit.units.Count);
-		Assert.Equal(13, (int)ServerUser()["current_unit_count"]);
+		Assert.Equal(14, Gdm.userUnit.units.Count);
+		Assert.Equal(14, (int)ServerUser()["current_unit_count"]);
 
 		Engine.Run(400);
 		Tap("GachaResultSceneState.OnBackButton");
@@ -90,7 +90,7 @@ public class GachaTests : PlayerTest
 		Tap("PurchaseListItem.OnButton");
 		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "購入に失敗しました。"));
 		Assert.Equal(50, (int)ServerUser()["free_stone_count"]);
-		Assert.Equal(13, Gdm.userUnit.units.Count);
+		Assert.Equal(14, Gdm.userUnit.units.Count);
 	}
 
 	[Fact]
@@ -114,7 +114,7 @@ public class GachaTests : PlayerTest
 		Assert.Equal("終了", Label("lblSingleValue"));
 		Tap("GachaView.SingleButton");
 		Assert.Equal("本日の召喚は終了しました。", Label("lblMessage"));
-		Assert.Equal(5, (int)ServerUser()["current_unit_count"]);
+		Assert.Equal(6, (int)ServerUser()["current_unit_count"]);
 	}
 
 	[Fact]

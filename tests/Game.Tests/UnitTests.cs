@@ -13,16 +13,15 @@ public class UnitTests : PlayerTest
 	readonly GameServer.Server seeded;
 
 	/// <summary>
-	/// The seed player with more units (materials of the base's own and other groups, a unit at its
-	/// max level), evolution stones and experience crystals, on a server of its own.
+	/// The seed player (with its unit 9 at its max level and its evolution stones) with more units
+	/// (materials of the base's own and other groups) and experience crystals, on a server of its own.
 	/// </summary>
 	public UnitTests()
 	{
 		JObject player = JObject.Parse(File.ReadAllText(Path.Combine(server.DataDir, "player.json")));
 		JToken info = player["info"];
-		foreach (int[] u in new[] { new[] { 6, 11, 1, 0 }, new[] { 7, 121, 5, 300 }, new[] { 8, 151, 1, 0 }, new[] { 9, 121, 40, 98527 } })
+		foreach (int[] u in new[] { new[] { 6, 11, 1, 0 }, new[] { 7, 121, 5, 300 }, new[] { 8, 151, 1, 0 } })
 			((JArray)info["user_unit"]).Add(new JObject { ["unique_id"] = u[0], ["unit_id"] = u[1], ["level"] = u[2], ["experience"] = u[3], ["abilityFrameCnt"] = 1 });
-		((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 10, ["item_type"] = 3, ["item_id"] = 1, ["count"] = 3 });
 		((JArray)info["item_box_info"]).Add(new JObject { ["id"] = 11, ["item_type"] = 5, ["item_id"] = 1, ["count"] = 3 });
 		player["next_unique_id"] = 20;
 		string state = Path.Combine(dataPath, "units-player.json");
