@@ -160,15 +160,15 @@ public class QuestTests : PlayerTest
 		Assert.Equal(0, GameDataManager.Instance.itemFormation.battleFormation[0].count);
 
 		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
-		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+		// The result hands the server's count back to the formation.
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult && GameDataManager.Instance.itemFormation.formation[0].count == 0));
 		Assert.Equal(0, (int)ServerPlayer()["battle_item"][0]["item_count"]);
-		Assert.Equal(0, GameDataManager.Instance.itemFormation.formation[0].count);
 	}
 
 	[Fact]
 	public void ALostBattleIsContinuedWithStonesAndFoughtOnToItsResult()
 	{
-		GameServer.Server own = FirstQuestWith("[[{\"unit_id\": 12, \"level\": 4}]]");
+		GameServer.Server own = FirstQuestWith("[[{\"unit_id\": 12, \"level\": 2}]]");
 		try {
 			// Only guarding, the party falls. The continue, its confirmation: 100 of the 150 free stones; the party stands again.
 			BtlContinueDialog dialog = LoseFirstQuest("BattleUIManager.OnGuardButton");
