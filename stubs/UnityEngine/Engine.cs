@@ -1,9 +1,9 @@
 // The frame loop of the Unity stand-in (Unity itself is not here). A host (the player or a test)
 // hands in the scene table, loads the first scene and steps frames: (waiting for web requests in
 // flight up to a frame's length) Start, FixedUpdate, Update, Invoke, coroutines, animations,
-// LateUpdate, end of frame, destroys, OnApplicationQuit after Application.Quit, then a pending scene
-// load. A scene is built from its table entry (one root object for each component type), with a
-// blank placeholder for every serialized reference that the editor would have wired.
+// LateUpdate, end of frame, destroys, OnApplicationQuit after Application.Quit (or at the host's end,
+// Quit), then a pending scene load. A scene is built from its table entry (one root object for each
+// component type), with a blank placeholder for every serialized reference that the editor would have wired.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -84,12 +84,17 @@ namespace UnityEngine
 			RunCoroutines(true);
 			EndOfFrame?.Invoke();
 			RunDestroys();
-			if (Application.QuitRequested && !quitSent) {
-				quitSent = true;
-				foreach (MonoBehaviour mb in behaviours.ToArray()) if (!mb.destroyed) Call(mb, "OnApplicationQuit");
-				PlayerPrefs.Save();
-			}
+			if (Application.QuitRequested) Quit();
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; BuildScene(s); }
+		}
+
+		/// <summary>The app's end (Application.Quit, or the host's own end): OnApplicationQuit to every behaviour and PlayerPrefs written, once, as Unity does.</summary>
+		public static void Quit()
+		{
+			if (quitSent) return;
+			quitSent = true;
+			foreach (MonoBehaviour mb in behaviours.ToArray()) if (!mb.destroyed) Call(mb, "OnApplicationQuit");
+			PlayerPrefs.Save();
 		}
 
 		#region objects

@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -24,29 +22,25 @@ public class QuestTests : PlayerTest
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
 	}
 
-	/// <summary>What the server holds for the player (its player/info answer).</summary>
-	JObject ServerPlayer(GameServer.Server at = null)
+	/// <summary>The first quest entered and fought with one command until the party falls; the continue dialog.</summary>
+	static BtlContinueDialog LoseFirstQuest(string command)
 	{
-		using var http = new HttpClient();
-		var body = new StringContent("{\"user_id\":" + GameDataManager.Instance.UserId + "}", Encoding.UTF8, "application/json");
-		return JObject.Parse(http.PostAsync((at ?? server).Url + "/api/v1/player/info/", body).Result.Content.ReadAsStringAsync().Result);
+		EnterFirstQuest();
+		for (int i = 0; i < 300 && !Shown<BtlContinueDialog>(); i++) Tap(command);
+		Assert.True(Engine.RunUntil(Shown<BtlContinueDialog>));
+		return Object.FindObjectOfType<BtlContinueDialog>();
 	}
+
+	/// <summary>What the server holds for the player (its player/info answer).</summary>
+	JObject ServerPlayer(GameServer.Server at = null) { return Post(at ?? server, "player/info/"); }
 
 	/// <summary>A server of its own whose first quest has these waves (and whose units are at that level).</summary>
 	GameServer.Server FirstQuestWith(string waves, int level = 1)
 	{
-		string data = Path.Combine(dataPath, "data");
-		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = DataWith(player => { foreach (JToken u in player["info"]["user_unit"]) u["level"] = level; });
 		var quests = JObject.Parse(File.ReadAllText(Path.Combine(data, "quests.json")));
 		quests["quests"][0]["waves"] = JArray.Parse(waves);
 		File.WriteAllText(Path.Combine(data, "quests.json"), quests.ToString());
-		var player = JObject.Parse(File.ReadAllText(Path.Combine(data, "player.json")));
-		foreach (JToken u in player["info"]["user_unit"]) u["level"] = level;
-		File.WriteAllText(Path.Combine(data, "player.json"), player.ToString());
 		GameServer.Server own = GameServer.Server.Start(0, data);
 		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", own.Url);
 		return own;
@@ -116,20 +110,64 @@ public class QuestTests : PlayerTest
 		// A server of its own whose first quest holds a foe far above the new party.
 		GameServer.Server strong = FirstQuestWith("[[{\"unit_id\": 12, \"level\": 40}]]");
 		try {
-			EnterFirstQuest();
-			for (int i = 0; i < 100 && !Shown<BtlContinueDialog>(); i++) Tap("BattleUIManager.OnAttackButton");
-			Assert.True(Engine.RunUntil(Shown<BtlContinueDialog>));
+			BtlContinueDialog dialog = LoseFirstQuest("BattleUIManager.OnAttackButton");
 			Assert.Equal(BattleTypes.ProgressType.GameOver, BattleProgressManager.Instance.Progress);
 			Assert.True(BattleUnitManager.Instance.CheckPlayerGroupDeath());
 
 			// The retire button of the dialog, then its confirmation.
-			BtlContinueDialog dialog = Object.FindObjectOfType<BtlContinueDialog>();
 			dialog.ToRetireConfirmation();
 			dialog.RetireAction();
 			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-1") != null));
 			Assert.Equal("1\t1\t1\t1\t1\t0", (string)ServerPlayer(strong)["user_quest"]);
 		} finally {
 			strong.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheSkillSpendsItsSpAndTheFormationsBattleItemIsUsedAndCountedDown()
+	{
+		EnterFirstQuest();
+		BtlUnitControl alto = BattleUnitManager.Instance.playerUnits[0];
+		int sp = alto.status.now.sp;
+		Assert.True(Engine.RunUntil(() => BattleUnitManager.Instance.selectUnit == alto));
+		Tap("SkillButton");
+		Assert.True(Engine.RunUntil(() => GameObject.Find("SkillButton1(Clone): 0x0") != null));
+		Tap("SkillButton1(Clone): 0x0");
+		// The next unit takes the formation's cure aid (one of it); the third attacks.
+		Tap("ItemButton");
+		Assert.Equal("キュアエイド", Label("lblName"));
+		Assert.Equal("x1", Label("lblItemCount"));
+		Tap("Item1");
+		Tap("AttackButton");
+		Assert.True(Engine.RunUntil(() => BattleSceneManager.Instance.turnCnt == 1 && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
+		Assert.Equal(sp - 5, alto.status.now.sp);
+		Assert.Equal(0, GameDataManager.Instance.itemFormation.battleFormation[0].count);
+
+		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
+		// The result hands the server's count back to the formation.
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult && GameDataManager.Instance.itemFormation.formation[0].count == 0));
+		Assert.Equal(0, (int)ServerPlayer()["battle_item"][0]["item_count"]);
+	}
+
+	[Fact]
+	public void ALostBattleIsContinuedWithStonesAndFoughtOnToItsResult()
+	{
+		GameServer.Server own = FirstQuestWith("[[{\"unit_id\": 12, \"level\": 2}]]");
+		try {
+			// Only guarding, the party falls. The continue, its confirmation: 100 of the 150 free stones; the party stands again.
+			BtlContinueDialog dialog = LoseFirstQuest("BattleUIManager.OnGuardButton");
+			dialog.ToRecoveryConfirmation();
+			dialog.ContinueActionUserProcessing();
+			Assert.True(Engine.RunUntil(() => BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
+			Assert.False(BattleUnitManager.Instance.CheckPlayerGroupDeathOne());
+			Assert.Equal(50, (int)ServerPlayer(own)["user"]["free_stone_count"]);
+
+			for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
+			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+			Assert.Equal("1\t1\t1\t1\t1\t1", (string)ServerPlayer(own)["user_quest"]);
+		} finally {
+			own.Stop();
 		}
 	}
 
