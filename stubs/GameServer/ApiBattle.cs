@@ -28,11 +28,15 @@ namespace GameServer
 			// The rankings over all players.
 			api["pvp/top"] = req => Rankings(new JObject { ["status"] = 0, ["arena_status"] = ArenaStatus(),
 				["arena_received_class_reward"] = S(Info, "arena_received_class_reward") });
-			// A match spends a BP; the refill counts from the first BP below the cap.
+			// A match spends a BP of each of its players (the room's master posts it); the refill counts from
+			// the first BP below the cap.
 			api["pvp/start"] = req => {
-				RefillBp();
-				if (I(User, "current_bp") >= I(User, "max_bp")) state["bp_at"] = Now();
-				User["current_bp"] = Math.Max(0, I(User, "current_bp") - 1);
+				foreach (JObject p in List(req, "user_ids").Select(id => Player((long)id)).Where(p => p != null))
+					For(p, () => {
+						RefillBp();
+						if (I(User, "current_bp") >= I(User, "max_bp")) state["bp_at"] = Now();
+						return User["current_bp"] = Math.Max(0, I(User, "current_bp") - 1);
+					});
 				return Ok();
 			};
 			api["pvp/result"] = ArenaResult;
@@ -107,9 +111,14 @@ namespace GameServer
 				if (I(User, "current_lp") >= I(User, "max_lp")) state["lp_at"] = Now();
 				User["current_lp"] = Math.Max(0, I(User, "current_lp") - I(mq, "cost"));
 				res["stamina"] = Stamina();
-				JObject rec = QuestRecord(req);
-				rec["challenge_count"] = I(rec, "challenge_count") + 1;
-				state["battle"] = new JObject { ["quest"] = QuestKey(req), ["enemies"] = session, ["drops"] = drops };
+				var battle = new JObject { ["quest"] = QuestKey(req), ["enemies"] = session, ["drops"] = drops };
+				// The co-op party's other members (the room's master posts this) fight the same battle.
+				foreach (JObject p in new[] { state }.Concat(List(req, "party_member").Select(id => Player((long)id)).Where(p => p != null)))
+					For(p, () => {
+						JObject rec = QuestRecord(req);
+						rec["challenge_count"] = I(rec, "challenge_count") + 1;
+						return state["battle"] = battle.DeepClone();
+					});
 			}
 			return res;
 		}

@@ -14,8 +14,9 @@ using Xunit;
 /// </summary>
 public class TwoPlayerTests : PlayerTest
 {
-	GameServer.Server shared, bobServer;
+	GameServer.Server shared;
 	SecondPlayer bob;
+	string serverState;
 
 	static GameDataManager Gdm { get { return GameDataManager.Instance; } }
 
@@ -24,7 +25,6 @@ public class TwoPlayerTests : PlayerTest
 		bob?.Dispose();
 		base.Dispose();
 		shared?.Stop();
-		bobServer?.Stop();
 		Environment.SetEnvironmentVariable("PHOTON_SERVER_URL", null);
 	}
 
@@ -34,25 +34,13 @@ public class TwoPlayerTests : PlayerTest
 	/// </summary>
 	void BothAtHome()
 	{
-		string data = Path.Combine(dataPath, "data");
-		foreach (string f in Directory.GetFiles(server.DataDir, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(data, Path.GetRelativePath(server.DataDir, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		var seed = JObject.Parse(File.ReadAllText(Path.Combine(data, "player.json")));
-		seed["progress_id"] = 20;
-		seed["info"]["user"]["tutorial_status"] = 3;
-		foreach (JToken u in seed["info"]["user_unit"]) u["level"] = 20;
-		File.WriteAllText(Path.Combine(data, "player.json"), seed.ToString());
-		shared = GameServer.Server.Start(0, data);
-		// TODO(i20): one server for both; until then Bob's own server, with its own user id.
-		seed["user_id"] = 100002;
-		seed["info"]["user"]["user_id"] = 100002;
-		string bobData = Path.Combine(dataPath, "bob-data");
-		Directory.CreateDirectory(bobData);
-		File.WriteAllText(Path.Combine(bobData, "state.json"), seed.ToString());
-		bobServer = GameServer.Server.Start(0, data, Path.Combine(bobData, "state.json"));
+		string data = DataWith(seed => {
+			seed["progress_id"] = 20;
+			seed["info"]["user"]["tutorial_status"] = 3;
+			foreach (JToken u in seed["info"]["user_unit"]) u["level"] = 20;
+		});
+		serverState = Path.Combine(dataPath, "server-state.json");
+		shared = GameServer.Server.Start(0, data, serverState);
 
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", shared.Url);
 		Environment.SetEnvironmentVariable("PHOTON_SERVER_URL", shared.Url);
@@ -60,11 +48,17 @@ public class TwoPlayerTests : PlayerTest
 		Program.Start();
 		Engine.Run(10);
 		ReachHome("Alice");
-		bob = new SecondPlayer(bobServer.Url, Path.Combine(dataPath, "bob"));
+		bob = new SecondPlayer(shared.Url, Path.Combine(dataPath, "bob"));
 		bob.Type("tap OnStartButton");
 		bob.Until("tap DialogTermsOfService.OnOkButton", "tapped");
 		foreach (string line in new[] { "type TitleSceneState.inputName Bob", "tap TitleSceneState.OnNameOkButton", "tap Dialog.OnOkButton" }) bob.Type(line);
 		bob.Until("run 30", "scene: MyPage");
+	}
+
+	/// <summary>The server's record of the player of that name (from its state file).</summary>
+	JObject ServerPlayer(string name)
+	{
+		return JObject.Parse(File.ReadAllText(serverState))["players"].OfType<JObject>().Single(p => (string)p["info"]["user"]["nickname"] == name);
 	}
 
 	[Fact]
@@ -94,6 +88,8 @@ public class TwoPlayerTests : PlayerTest
 		BattleResultArenaFastPage page = UnityEngine.Object.FindObjectOfType<BattleResultArenaFastPage>();
 		Assert.True(Engine.RunUntil(() => page.objWin.activeSelf || page.objLose.activeSelf));
 		Assert.Equal(result.win_flag == 1, page.objWin.activeSelf);
+		// The match took a BP of each.
+		Assert.Equal(new[] { 4, 4 }, new[] { "Alice", "Bob" }.Select(n => (int)ServerPlayer(n)["info"]["user"]["current_bp"]));
 
 		Tap("BattleResultArenaRankingPage.OnNextButton");
 		bob.Until("tap BattleResultArenaRankingPage.OnNextButton", "scene: ArenaTop");
@@ -111,7 +107,7 @@ public class TwoPlayerTests : PlayerTest
 
 		// Bob is started again by the invitation's URL: through his title and home into the room.
 		bob.Dispose();
-		bob = new SecondPlayer(bobServer.Url, Path.Combine(dataPath, "bob"), "--open", "game://open?room=" + Gdm.selectRoomId);
+		bob = new SecondPlayer(shared.Url, Path.Combine(dataPath, "bob"), "--open", "game://open?room=" + Gdm.selectRoomId);
 		bob.Until("run 30", "scene: MultiMatching");
 		bob.RunUntil(() => Label("lblMembers1") == "Bob  Lv1");
 		bob.UntilShown("label lblMembers1: Alice  Lv1");
@@ -128,6 +124,8 @@ public class TwoPlayerTests : PlayerTest
 		bob.Until("tap BattleUIManager.OnAutoButton", "tapped");
 		bob.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult, 400);
 		bob.Until("run 30", "scene: BattleResult");
+		// Both results reached the server: the quest counts as cleared once for each.
+		Assert.Equal(new[] { 1, 1 }, new[] { "Alice", "Bob" }.Select(n => (int)ServerPlayer(n)["info"]["user_quest"].Single()["clear_count"]));
 	}
 
 	/// <summary>
