@@ -1,7 +1,8 @@
 // Stand-in for Photon's client connection (the PhotonPeer that PUN sends its operations over). When the
 // setting PHOTON_SERVER_URL names a server stand-in (e.g. http://127.0.0.1:5123), PhotonNetwork's
 // stand-in connects to the room service there (a WebSocket at /photon) and sends it its operations; the
-// answers and events are read on a thread of their own and handed to the game on the next frames.
+// answers and events are read on a thread of their own and handed to the game on the next frames; while
+// an operation awaits its answer, a frame waits for it up to its own length in real time, as WWW does.
 // Property values and RPC arguments travel with their types. In a room, each frame of each client counts
 // on the room's clock (the service starts a newcomer at the count of those there); a frame waits (at most
 // its own length in real time) while another player's count is behind this one's by more than a few, so
@@ -24,7 +25,12 @@ internal class PhotonLink
 	/// <summary>How many frames this client may run ahead of another in its room, and how many later it sees what was sent.</summary>
 	const int Lead = 3, Latency = 3;
 
+	/// <summary>The operations answered by the service (the lobby's list, the room entered, or a failure).</summary>
+	static readonly string[] Asks = { "lobby", "create", "join", "random" }, Answers = { "lobby", "joined", "failed", "closed" };
+
 	readonly ClientWebSocket ws = new ClientWebSocket();
+	readonly object answered = new object();
+	int pending;
 	readonly ConcurrentQueue<JObject> inbox = new ConcurrentQueue<JObject>();
 	readonly Queue<JObject> arrived = new Queue<JObject>();
 	/// <summary>The other players' counts on the room's clock; this client's own.</summary>
@@ -43,10 +49,17 @@ internal class PhotonLink
 
 	public void Send(JObject m)
 	{
+		if (Asks.Contains((string)m["op"])) lock (answered) pending++;
 		byte[] bytes = Encoding.UTF8.GetBytes(m.ToString(Formatting.None));
 		try {
 			lock (ws) ws.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None).GetAwaiter().GetResult();
 		} catch (Exception) { }
+	}
+
+	/// <summary>Waits, at most a frame's length in real time, while an operation awaits its answer.</summary>
+	public void Await()
+	{
+		lock (answered) if (pending > 0) Monitor.Wait(answered, TimeSpan.FromSeconds(UnityEngine.Engine.FrameStep));
 	}
 
 	/// <summary>The next message, if any; in a room, one another player sent waits for its latency on the room's clock.</summary>
@@ -75,11 +88,17 @@ internal class PhotonLink
 				if (!r.EndOfMessage) continue;
 				JObject m = JObject.Parse(text.ToString());
 				text.Clear();
-				if ((string)m["ev"] != "tick") { inbox.Enqueue(m); continue; }
+				if ((string)m["ev"] != "tick") { Enqueue(m); continue; }
 				Heard((int)m["actor"], (int)m["clock"]);
 			}
 		} catch (Exception) { }
-		inbox.Enqueue(new JObject { ["ev"] = "closed" });
+		Enqueue(new JObject { ["ev"] = "closed" });
+	}
+
+	void Enqueue(JObject m)
+	{
+		inbox.Enqueue(m);
+		if (Answers.Contains((string)m["ev"])) lock (answered) { pending = Math.Max(0, pending - 1); Monitor.PulseAll(answered); }
 	}
 
 	#region clocks

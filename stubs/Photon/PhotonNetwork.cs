@@ -266,6 +266,7 @@ public static class PhotonNetwork
 	static void Poll(Session s)
 	{
 		Later(s, () => {
+			s.link.Await();
 			while (s.link != null && s.link.TryTake(s.room != null, out JObject m)) Receive(s, m);
 			if (s.link == null) return;
 			s.held.RemoveAll(m => PhotonView.Receive((string)m["view"], (string)m["method"], PhotonLink.Args(m["args"])));
