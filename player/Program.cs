@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The start: does Unity's part and no more. Starts the server stand-in (unless a server is given),
 /// loads the first scene, runs frames, and turns typed lines into taps.
-/// Usage: dotnet run --project player [-- --server URL] [--tutorial]
+/// Usage: dotnet run --project player [-- --server URL] [--tutorial] [--open URL]
 /// </summary>
 public static class Program
 {
@@ -17,12 +17,15 @@ public static class Program
 
 	/// <summary>A new player plays the tutorial (the data manager's own default) instead of skipping it.</summary>
 	public static bool Tutorial;
+	/// <summary>The URL the app is started with (the OS hands it to the first scene's URL receiver).</summary>
+	public static string OpenUrl;
 
 	public static int Main(string[] args)
 	{
 		string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--server") server = args[i + 1];
 		Tutorial = args.Contains("--tutorial");
+		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--open") OpenUrl = args[i + 1];
 		if (string.IsNullOrEmpty(server)) {
 			Directory.CreateDirectory(Application.persistentDataPath);
 			string state = Path.Combine(Application.persistentDataPath, "server-state.json");
@@ -30,10 +33,12 @@ public static class Program
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
 		Console.WriteLine("server: " + server);
+		// Photon's rooms: the room service of this server, unless the setting names another.
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PHOTON_SERVER_URL"))) Environment.SetEnvironmentVariable("PHOTON_SERVER_URL", server);
 
 		Start();
 		Engine.Run(FramesPerCommand);
-		Console.WriteLine("commands: tap <object or handler>, type <input> <text>, run <frames>, screen, scene, quit");
+		Console.WriteLine("commands: tap <object or handler>, type <input> <text>, open <url>, run <frames>, screen, scene, quit");
 		for (string line; !Application.QuitRequested && (line = Console.ReadLine()) != null;) {
 			if (!Command(line.Trim())) break;
 		}
@@ -48,6 +53,7 @@ public static class Program
 		Scenes.Register();
 		SceneManager.LoadScene("SplashScene");
 		Engine.Step();
+		if (!string.IsNullOrEmpty(OpenUrl)) Open(OpenUrl);
 		// The title scene's data manager is set, as in its scene, to let a new player skip the
 		// tutorial and choose a name; with --tutorial it keeps its default and the tutorial plays.
 		GameDataManager.Instance.isTutorialSkip = !Tutorial;
@@ -66,11 +72,15 @@ public static class Program
 		case "screen": foreach (string s in Screen()) Console.WriteLine(s); return true;
 		case "tap": if (w.Length > 1) Console.WriteLine(Tap(line.Substring(4).Trim())); break;
 		case "type": if (w.Length > 1) Console.WriteLine(Type(w[1], w.Length > 2 ? w[2] : "")); break;
+		case "open": if (w.Length > 1) Open(w[1]); break;
 		default: Console.WriteLine("unknown command: " + w[0]); return true;
 		}
 		Engine.Run(FramesPerCommand);
 		return true;
 	}
+
+	/// <summary>The OS's part for a URL opened with the app: it goes to the URL receiver.</summary>
+	static void Open(string url) { GameObject.Find("UrlReceiver").SendMessage("OnOpenUrl", url); }
 
 	/// <summary>Taps an active object by name (its OnClick), else calls a handler (a public method) of the screen.</summary>
 	public static string Tap(string name)
