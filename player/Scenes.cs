@@ -113,10 +113,13 @@ public static class Scenes
 					items.grid.listItem = Resources.Load<GameObject>("listItem");
 					ListCell<ItemListItem>(items.grid);
 					items.selectNumWindow = Prefab<DialogItemNumber>("DialogItemNumber", d => Child(d.transform, "OkButton", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(d, "OnOkButton"))).gameObject;
-					Child(f.transform, "GoButton", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(w, "OnChallengeQuest"));
+					Child(f.transform, "GoButton", typeof(UIButton));
 					f.multiSettingPanel.SetActive(false);
 				}).gameObject;
 			}).gameObject;
+			// The quest window's prefab is kept across loads of the map: its GoButton calls the map of this load.
+			Transform go = w.questWindowOrigin.GetComponent<QuestList>().formationWindowOrigin.transform.Find("GoButton");
+			EventDelegate.Set(go.GetComponent<UIButton>().onClick, w.OnChallengeQuest);
 		} },
 		// The gacha: its state object (SceneState), the view (a hidden template) with its single draw button
 		// imgSingleBtn (a trigger beside it) and its confirmation (a hidden template) with its OkButton.

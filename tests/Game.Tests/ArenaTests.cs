@@ -175,24 +175,36 @@ public class ArenaTests : PlayerTest
 	}
 
 	[Fact]
-	public void ArenaAndCoopStayLockedForANewPlayerAndTheArenaOpensWithItsGuideOnceProgressReachesIt()
+	public void ArenaAndCoopStayLockedForANewPlayerAndOpenWithTheirGuidesOnceTheFirstTwoQuestsAreCleared()
 	{
 		ReachHome();
 		Tap("MyPageSceneState.OnArenaButton");
 		Tap("MyPageSceneState.OnMultiButton");
 		Assert.Equal(SceneType.MyPage, SceneControl.NowScene);
 
-		// Past the arena's progress, with the co-op guide seen (tutorial_status 2).
-		StartFrom((s, u) => { s["progress_id"] = 20; u["tutorial_status"] = 2; });
-		ReachHome();
-		foreach (string line in new[] { "アリーナが解放されました！", "ホームのアリーナボタンから" }) {
+		// The first two quests cleared on auto bring the story to step 3, where both open.
+		Tap("MyPageSceneState.OnQuestButton");
+		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
+		Tap("DungeonButton.OnButton");
+		foreach (string quest in new[] { "quest1-1", "quest1-2" }) {
+			Tap(quest);
+			Tap("FriendBattleSelectWindow.OnButton");
+			Tap("GoButton");
+			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
+			Tap("BattleUIManager.OnAutoButton");
+			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.BattleResult));
+			foreach (string ok in new[] { "BattleResultUserLvUpWindow.OnOkButton", "BattleResultInfoWindow.OnOkButton", "BattleResultUnitLvUpWindow.OnOkButton" }) Tap(ok);
+			Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Shown<QuestList>()));
+		}
+		Tap("HeaderFooter.OnHomeButton");
+		foreach (string line in new[] { "協力バトルが解放されました！", "ホームの協力ボタンから", "アリーナが解放されました！", "ホームのアリーナボタンから" }) {
 			// The guide takes taps once it has opened (half a second) and typed its line.
 			Assert.True(Engine.RunUntil(() => Label("lblMessage")?.StartsWith(line) == true && TutorialManager.Instance.dialogMessage.isMessageEnd));
 			Engine.Run(15);
 			Tap("DialogCloseOutFrame");
 		}
-		Assert.True(Engine.RunUntil(() => Gdm.isArenaOpen));
-		Assert.Equal(3, (int)ServerUser()["tutorial_status"]);
+		Assert.True(Engine.RunUntil(() => Gdm.isArenaOpen && Gdm.isMultiOpen));
+		Assert.Equal(3, (int)Post(server, "player/info/")["user"]["tutorial_status"]);
 		Tap("MyPageSceneState.OnArenaButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaTop));
 	}
@@ -218,7 +230,7 @@ public class ArenaTests : PlayerTest
 	[Fact]
 	public void ACoopRoomIsOpenedForACoopQuestWaitedInAloneAndLeft()
 	{
-		StartFrom((s, u) => { s["progress_id"] = 20; u["tutorial_status"] = 3; });
+		StartFrom((s, u) => { s["progress_id"] = 3; u["tutorial_status"] = 3; });
 		ReachHome();
 		Tap("MyPageSceneState.OnQuestButton");
 		Assert.True(Engine.RunUntil(Shown<DungeonButton>));

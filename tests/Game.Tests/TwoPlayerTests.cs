@@ -29,13 +29,13 @@ public class TwoPlayerTests : PlayerTest
 	}
 
 	/// <summary>
-	/// A server whose seed player has seen the co-op and arena guides, is past the co-op quest and has its units
+	/// A server whose seed player has seen the co-op and arena guides, is at the co-op quest's step and has its units
 	/// at level 20; Alice registered here, Bob in his process, both at home.
 	/// </summary>
 	void BothAtHome()
 	{
 		string data = DataWith(seed => {
-			seed["progress_id"] = 20;
+			seed["progress_id"] = 3;
 			seed["info"]["user"]["tutorial_status"] = 3;
 			foreach (JToken u in seed["info"]["user_unit"]) u["level"] = 20;
 		});
