@@ -55,8 +55,8 @@ public static class Scenes
 		} },
 		// The battle result: the drop box (five rarity stars for an item, five for a unit), a unit's group (five
 		// stars, six status values and their rises) and an accessory's group for each unit slot; a mission row
-		// and its star for each of the quest's three missions; the friend window's three partner groups (five
-		// stars, their four request buttons off until one is shown).
+		// and its star for each of the quest's three missions; the friend window (hidden until it has partners) and its
+		// three partner groups (five stars, their four request buttons off until one is shown).
 		{ "BattleResult", c => {
 			if (!(c is BattleResultSceneState s)) return;
 			var box = s.infoWindow.rewardItemOrigin.GetComponent<BtlResultDropBox>();
@@ -72,6 +72,7 @@ public static class Scenes
 			s.acceLvUpWindow.acceGroups = Slots<BtlResultAcceGroup>(s.acceLvUpWindow, "acceGroup", 4).Select(g => g.gameObject).ToList();
 			s.infoWindow.trophyItems = Slots<GameObject>(s.infoWindow, "trophyItem", 3).ToList();
 			s.infoWindow.trophyStars = Slots<SwitchTabSetting>(s.infoWindow, "trophyStar", 3).ToList();
+			s.friendWindow.gameObject.SetActive(false);
 			s.friendWindow.friendGroup = Slots<BtlResultFriendGroup>(s.friendWindow, "friendGroup", 3).ToList();
 			foreach (BtlResultFriendGroup g in s.friendWindow.friendGroup) {
 				g.stars = StarObjects(g);
@@ -79,8 +80,9 @@ public static class Scenes
 			}
 		} },
 		// The world map: a dungeon layer and an era mark for each of the five ages; the quest list's friend
-		// selection (its row friendListItem, five rarity stars, tapped to choose; its sort dialog) and formation
-		// window: five parties (and a mark for each) of four members (the party and a friend), the member info,
+		// selection (its row friendListItem, five rarity stars, tapped to choose; its sort dialog; the unit info window) and
+		// formation window: five parties (and a mark for each) of four members (the party and a friend), the member info and
+		// the full unit info window,
 		// the four battle-item slots item (1)..(4) (each tapped to choose its item from the list, then its count
 		// dialog's OkButton), the GoButton to the quest.
 		{ "World", c => {
@@ -94,6 +96,7 @@ public static class Scenes
 				}).gameObject;
 				f.multiSettingPanel.SetActive(false);
 				f.prefabDialogFriendSort = SortDialog("FriendSortDialog");
+				f.unitInfoWindow = InfoWindow();
 			}).gameObject;
 			w.questWindowOrigin = Prefab<QuestList>("QuestList", q => {
 				q.friendBattleSelectWindowOrigin = friends;
@@ -103,6 +106,7 @@ public static class Scenes
 					foreach (PartyGroup p in f.partys) p.members = Slots<MemberInfo>(p, "member", 4);
 					f.imgIndexs = Slots<UISprite>(f, "imgIndex", 5);
 					SettingInfo(f.unitInfo);
+					f.unitInfoWindow = InfoWindow();
 					SingleSetupItem items = f.setupItemWindow;
 					items.itemEquips = Slots<ItemEquipInfo>(items, "item", 4);
 					for (int i = 0; i < 4; i++) {
@@ -163,7 +167,7 @@ public static class Scenes
 		// The home screen's state object, found by its name when a BP comes back; its tutorial manager.
 		{ "MyPage", c => { if (c is MyPageSceneState) c.name = "SceneState"; if (c is TutorialManager t) TutorialTexts(t); } },
 		// The arena: five parties and their index marks, five BP icons, a rank label for each of the five
-		// classes; the BP refill window and the matching view start hidden.
+		// classes, the member info and the full unit info window; the BP refill window and the matching view start hidden.
 		{ "ArenaTop", c => {
 			if (!(c is ArenaSceneState s)) return;
 			s.name = "SceneState";
@@ -171,14 +175,24 @@ public static class Scenes
 			s.imgIndex = Grow(s.imgIndex, 5);
 			s.bpIcons = Grow(s.bpIcons, 5);
 			s.lblRanks = Parts<UILabel>(s, "lblRank", 5);
+			SettingInfo(s.unitInfo);
+			s.unitInfoWindow = InfoWindow();
 			s.recoveryBpWindow.gameObject.SetActive(false);
 			foreach (string f in new[] { "MatchingSceneView", "MatchingSceneLabel", "MatchingCancelBtn" })
 				((GameObject)typeof(ArenaTopController).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s.atc)).SetActive(false);
 		} },
 		// The co-op top: a room's cell, whose tap joins the room.
 		{ "MultiTop", c => { if (c is MultiTopController m) m.grid.listItem = Prefab<MultiQuestButton>("MultiQuestButton", b => b.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(b, "SelectQuest"))).gameObject; } },
-		// The arena result: its win, lose and draw banners hidden until the result shows one.
-		{ "BattleResultArena", c => { if (c is BattleResultArenaSceneState s) foreach (GameObject g in new[] { s.fastPage.objWin, s.fastPage.objLose, s.fastPage.objDraw }) g.SetActive(false); } },
+		// The arena result: its win, lose and draw banners hidden until the result shows one; the reward dialog's five
+		// item slots and their detail rows (a name and a count label each); the ranking page's row (hidden template).
+		{ "BattleResultArena", c => { if (c is BattleResultArenaSceneState s) {
+			BattleResultArenaFastPage f = s.fastPage;
+			foreach (GameObject g in new[] { f.objWin, f.objLose, f.objDraw }) g.SetActive(false);
+			f.rewardItems = Slots<ArenaRewardListItem>(f.rewardItemsObj.transform, "rewardItem", 5).Select(i => i.gameObject).ToList();
+			f.rewardDetails = Slots<GameObject>(f.rewardDetailsObj.transform, "rewardDetail", 5).Select(d => { Parts<UILabel>(d.transform, "lblReward", 2); return d; }).ToList();
+			s.rankingPage.topGrid.listItem.GetComponent<RankingListItem>();
+			s.rankingPage.topGrid.listItem.SetActive(false);
+		} } },
 		// Options: an off (0) and an on (1) button for each channel, each tap handing its level to the group.
 		{ "Option", c => { if (c is SoundSettingGroup g) { g.seBtns = LevelButtons(g, "se", 2, g.OnBtnSelectSe); g.bgmBtns = LevelButtons(g, "bgm", 2, g.OnBtnSelectBgm); g.voiceBtns = LevelButtons(g, "voice", 2, g.OnBtnSelectVoice); } } },
 		// Contact: a mail button for each subject (0-6); account records: a label for each of the 31 records.
@@ -203,7 +217,7 @@ public static class Scenes
 		} },
 		// The notice and mission lists: each grid in its tab's group, with its cell prefab.
 		{ "Information", c => { if (c is InformationSceneState s) { CellPrefab<InformationListItem>(s.grid, s.infoGroup); CellPrefab<InformationListItem>(s.oldGrid, s.oldInfoGroup); CellPrefab<InformationListItem>(s.eventGrid, s.eventInfoGroup); } } },
-		// Friends: the detail window's five rarity stars and four skill slots, the sort dialog; the friend, approval
+		// Friends: the detail window's five rarity stars, four skill slots and unit info window, the sort dialog; the friend, approval
 		// and applying lists each in its group, their rows (five rarity stars) tapped to open the detail.
 		{ "FriendList", c => {
 			if (!(c is FriendListSceneState s)) return;
@@ -216,6 +230,7 @@ public static class Scenes
 			d.rankStars = StarObjects(d).ToArray();
 			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
+			d.unitInfoWindow = InfoWindow();
 		} },
 		// The library's story and movie lists: their rows scenarioListItem and movieListItem.
 		{ "LibraryScenario", c => { if (c is LibraryScenarioSceneState s) Row<ScenarioListItem>(s.listItemOrigin, "scenarioListItem"); } },
@@ -370,7 +385,7 @@ public static class Scenes
 		} } },
 		{ "EvolutionResult", c => { if (c is EvolutionResultSceneState s) s.rareStars = StarObjects(s); } },
 		// The library's list: each section's cell (five rarity stars, its tap the cell's OnButton); the hidden details a
-		// tapped entry opens (five stars each, the three forms of a unit's evolution tree).
+		// tapped entry opens (five stars each, the three forms of a unit's evolution tree, in the unit detail and its unit part).
 		{ "LibraryList", c => {
 			if (!(c is LibraryListSceneState s)) return;
 			ListCell<LibraryUnitListItem>(s.unitView.grid);
@@ -385,7 +400,7 @@ public static class Scenes
 			unit.imgTrustStars = StarObjects(unit).ToArray();
 			var monster = s.monsterDetailOrigin.GetComponent<LibraryMonsterDetail>();
 			monster.stars = StarObjects(monster).ToArray();
-			foreach (UnitEvoRootItem r in unit.rootUnits.Concat(monster.rootUnits)) r.stars = StarObjects(r).ToArray();
+			foreach (UnitEvoRootItem r in unit.rootUnits.Concat(monster.rootUnits).Concat(unit.detail.rootUnits)) r.stars = StarObjects(r).ToArray();
 			var item = s.itemDetailOrigin.GetComponent<LibraryItemDetail>();
 			item.stars = StarObjects(item).ToArray();
 			var skill = s.skillDetailOrigin.GetComponent<LibrarySkillDetail>();

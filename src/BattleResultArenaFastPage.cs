@@ -592,7 +592,7 @@ public class BattleResultArenaFastPage : MonoBehaviour
 			RewardItemData data = new RewardItemData();
 			data.Set(rewardItemData.item_type,rewardItemData.item_id,rewardItemData.item_count);
 
-			UILabel[] labels = rewardDetails[i].GetComponentsInChildren<UILabel>();
+			UILabel[] labels = rewardDetails[i].GetComponentsInChildren<UILabel>(true);
 			labels[0].text = data.name;
 			labels[1].text = "x" + data.item_count;
 			rewardDetails[i].SetActive(true);

@@ -993,10 +993,12 @@ public class WorldSceneState : Photon.MonoBehaviour {
 		if(gdm.selectDungeon == null) {
 			return;
 		}
-		// Unlike in DungeonBtnCallback, rows here are not filtered by current progress.
 		var progressList = SingletonMonoBehaviour<MasterDataManager>.Instance.GetEventProgress(gdm.selectDungeon.event_id, gdm.selectDungeon.world_id, gdm.selectDungeon.dungeon_id);
 		this.dicDestination = new Dictionary<int,List<MasterEventProgress.Param>>();
 		foreach(var item in progressList) {
+			if(item.progress_id > gdm.progress.master.progress_id) {
+				continue;
+			}
 			if(this.dicDestination.ContainsKey(item.destination_id)) {
 				this.dicDestination[item.destination_id].Add(item);
 			}

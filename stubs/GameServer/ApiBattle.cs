@@ -11,6 +11,8 @@ namespace GameServer
 	public partial class Server
 	{
 		const int BattleItemKind = 6;
+		/// <summary>The arena points a match adds to its winner and takes from its loser: the stand-in's own step, a class's width in the master data.</summary>
+		const int ArenaStep = 50;
 		JArray quests;
 
 		void RegisterBattle()
@@ -251,8 +253,11 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Won when every enemy unit is down, lost when every own unit is; the result as BtlArenaResultData
-		/// reads it (bp, win, lose, draw, class before/after, points added/taken, before/after, up, down).
+		/// Won when every enemy unit is down, lost when every own unit is; the winner gains the step, the loser
+		/// loses it (not below 0), and the class follows the points. The rewards of the classes reached that the
+		/// player has not received are given and recorded. The result as BtlArenaResultData reads it (bp, win,
+		/// lose, draw, class before/after, points added/taken, before/after, up, down); the rewards as
+		/// ArenaResultRewardData reads them (classes apart by \x02, rows by \x01, fields by tab).
 		/// </summary>
 		JObject ArenaResult(JObject req)
 		{
@@ -262,8 +267,18 @@ namespace GameServer
 			JToken theirs = logs.FirstOrDefault(l => l != mine);
 			bool win = theirs != null && Down(theirs) && !(mine != null && Down(mine)), lose = !win && mine != null && Down(mine);
 			int cls = ArenaClass(), point = I(User, "arena_point");
-			string result = string.Join("@", I(User, "current_bp"), win ? 1 : 0, lose ? 1 : 0, win || lose ? 0 : 1, cls, cls, 0, 0, point, point, 0, 0);
-			return Rankings(new JObject { ["status"] = 0, ["result"] = result, ["class_reward"] = "" });
+			int add = win ? ArenaStep : 0, sub = lose ? Math.Min(ArenaStep, point) : 0;
+			User["arena_point"] = point + add - sub;
+			int after = ArenaClass();
+			var received = S(Info, "arena_received_class_reward").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+			var rewards = Rows("MasterArenaClassReward", r => I(r, "class_id") > cls && I(r, "class_id") <= after && !received.Contains(I(r, "class_id"))).ToList();
+			foreach (JObject r in rewards) GiveReward(I(r, "item_type"), I(r, "item_id"), I(r, "item_count"));
+			Info["arena_received_class_reward"] = string.Join(",", received.Concat(rewards.Select(r => I(r, "class_id")).Distinct()));
+			string result = string.Join("@", I(User, "current_bp"), win ? 1 : 0, lose ? 1 : 0, win || lose ? 0 : 1, cls, after, add, sub, point, I(User, "arena_point"),
+				after > cls ? 1 : 0, after < cls ? 1 : 0);
+			string classReward = string.Join("\u0002", rewards.GroupBy(r => I(r, "class_id")).Select(g => string.Join("\u0001",
+				g.Select(r => string.Join("\t", I(r, "arena_id"), I(r, "class_id"), I(r, "item_type"), I(r, "item_id"), I(r, "item_count"))))));
+			return Rankings(new JObject { ["status"] = 0, ["result"] = result, ["class_reward"] = classReward });
 		}
 	}
 }

@@ -123,15 +123,19 @@ namespace GameServer
 				JObject m = List(Info, "mission").OfType<JObject>().FirstOrDefault(x => I(x, "mission_id") == id);
 				if (m == null || I(m, "is_received") != 0 || I(m, "value") < I(m, "complete_value")) { ng.Add(id); continue; }
 				m["is_received"] = 1;
-				int type = I(m, "reward_type_id"), item = I(m, "reward_item_id"), count = I(m, "reward_item_count");
-				// Type 12: stones (1), zeny (2), stamina (4); any other type goes into the box.
-				if (type != 12) GiveDrop(type, item, count);
-				else if (item == 1) User["free_stone_count"] = I(User, "free_stone_count") + count;
-				else if (item == 2) AddGold(count);
-				else if (item == 4) User["current_lp"] = I(User, "current_lp") + count;
+				GiveReward(I(m, "reward_type_id"), I(m, "reward_item_id"), I(m, "reward_item_count"));
 				done.Add(id);
 			}
 			return new JObject { ["status"] = 0, ["new_missions"] = "", ["ng_missions"] = string.Join(",", ng), ["received_reward_missions"] = string.Join(",", done) };
+		}
+
+		/// <summary>A reward (a mission's, an arena class's): type 12 is stones (1), zeny (2), stamina (4); any other type goes into the box.</summary>
+		void GiveReward(int type, int item, int count)
+		{
+			if (type != 12) GiveDrop(type, item, count);
+			else if (item == 1) User["free_stone_count"] = I(User, "free_stone_count") + count;
+			else if (item == 2) AddGold(count);
+			else if (item == 4) User["current_lp"] = I(User, "current_lp") + count;
 		}
 
 		void NewTokens()

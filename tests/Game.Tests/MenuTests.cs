@@ -310,6 +310,8 @@ public class MenuTests : PlayerTest
 		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UILabel>().Count(l => l.name == "lblNo" && l.text != ""));
 		Tap("listItem(Clone): 0");
 		Assert.Equal("アルト", Label("lblName"));
+		// Its evolution root: the three forms of its group.
+		Assert.Equal(new[] { "11", "12", "13" }, UnityEngine.Object.FindObjectOfType<LibraryUnitDetail>().rootUnits.Select(r => r.imgUnit.spriteName));
 		Tap("LibraryUnitDetail.OnBackButton");
 		Assert.Null(Label("lblName"));
 		Open("HeaderFooter.OnBackButton", SceneType.Menu);

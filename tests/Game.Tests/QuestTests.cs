@@ -7,8 +7,8 @@ using Xunit;
 /// <summary>The quest: home → world map → quest list → battle → result → world, and the retire.</summary>
 public class QuestTests : PlayerTest
 {
-	/// <summary>Home to the first quest's battle, waiting for the first command.</summary>
-	static void EnterFirstQuest()
+	/// <summary>Home to the first quest's battle (what is done in its formation first), waiting for the first command.</summary>
+	static void EnterFirstQuest(System.Action inFormation = null)
 	{
 		ReachHome();
 		Engine.Run(30);
@@ -18,6 +18,7 @@ public class QuestTests : PlayerTest
 		Tap("quest1-1");
 		// No helper (the server lists none): on to the formation.
 		Tap("FriendBattleSelectWindow.OnButton");
+		inFormation?.Invoke();
 		Tap("GoButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Battle && BattleProgressManager.Instance.Progress == BattleTypes.ProgressType.ActionSelect));
 	}
@@ -52,6 +53,8 @@ public class QuestTests : PlayerTest
 		EnterFirstQuest();
 		for (int i = 0; i < 200 && SceneControl.NowScene == SceneType.Battle; i++) Tap("BattleUIManager.OnAttackButton");
 		Assert.True(Engine.RunUntil(() => Label("lblGetSz") == "150" && Label("lblGetExp") == "30"));
+		// No helper: no friend window.
+		Assert.False(Shown<BattleResultFriendWindow>());
 		// The second wave's Garum (3 of its group's 5 stars) drops itself.
 		Assert.Equal(new[] { "chr_rarity_star", "chr_rarity_star", "chr_rarity_star", "chr_rarity_star_back", "chr_rarity_star_back" },
 			Object.FindObjectsOfType<BtlResultDropBox>().SelectMany(b => b.unitRareStars).Where(x => x.activeSelf).Select(x => x.GetComponent<UISprite>().spriteName).Where(n => n != null && n != ""));
@@ -92,10 +95,19 @@ public class QuestTests : PlayerTest
 	[Fact]
 	public void RetiringFromTheMenuSpendsTheStaminaAndGivesNothing()
 	{
-		EnterFirstQuest();
+		// A member tapped twice in the formation: its info, then its full info window, closed again.
+		EnterFirstQuest(() => {
+			Tap("FormationWindow.OnUnit2");
+			Tap("FormationWindow.OnUnit2");
+			Assert.Equal("水の術を使う少女。", Label("lblDescription"));
+			Tap("UnitInfoWindow.BackButton");
+			Assert.True(Engine.RunUntil(() => !Shown<UnitInfoWindow>() && Shown<FormationWindow>()));
+		});
 		Tap("BattleUIManager.OnMenuButton");
 		Tap("BtlUiMenuDialog.OnBtnRetire");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.World && Label("quest1-1") != null));
+		// The map's list holds only what the player has reached.
+		Assert.Null(Label("quest1-2"));
 		Assert.Equal("10000", Label("lblZeny"));
 
 		JObject player = ServerPlayer();

@@ -29,14 +29,15 @@ public class TwoPlayerTests : PlayerTest
 	}
 
 	/// <summary>
-	/// A server whose seed player has seen the co-op and arena guides, is at the co-op quest's step and has its units
-	/// at level 20; Alice registered here, Bob in his process, both at home.
+	/// A server whose seed player has seen the co-op and arena guides, is at the co-op quest's step, has its units
+	/// at level 20 and 60 arena points (silver); Alice registered here, Bob in his process, both at home.
 	/// </summary>
 	void BothAtHome()
 	{
 		string data = DataWith(seed => {
 			seed["progress_id"] = 3;
 			seed["info"]["user"]["tutorial_status"] = 3;
+			seed["info"]["user"]["arena_point"] = 60;
 			foreach (JToken u in seed["info"]["user_unit"]) u["level"] = 20;
 		});
 		serverState = Path.Combine(dataPath, "server-state.json");
@@ -88,12 +89,34 @@ public class TwoPlayerTests : PlayerTest
 		BattleResultArenaFastPage page = UnityEngine.Object.FindObjectOfType<BattleResultArenaFastPage>();
 		Assert.True(Engine.RunUntil(() => page.objWin.activeSelf || page.objLose.activeSelf));
 		Assert.Equal(result.win_flag == 1, page.objWin.activeSelf);
-		// The match took a BP of each.
+		// The match took a BP of each; the winner gained 50 points (gold, and its reward), the loser lost 50 (bronze).
+		bool won = result.win_flag == 1;
 		Assert.Equal(new[] { 4, 4 }, new[] { "Alice", "Bob" }.Select(n => (int)ServerPlayer(n)["info"]["user"]["current_bp"]));
+		Assert.Equal(won ? new[] { 110, 10 } : new[] { 10, 110 }, new[] { "Alice", "Bob" }.Select(n => (int)ServerPlayer(n)["info"]["user"]["arena_point"]));
+		Assert.Equal(won ? new[] { "3", "" } : new[] { "", "3" }, new[] { "Alice", "Bob" }.Select(n => (string)ServerPlayer(n)["info"]["arena_received_class_reward"]));
 
+		// Alice's pages: the class up to gold and its reward, or the class down to bronze; then the ranking.
+		Tap("BattleResultArenaFastPage.OnTapSkipTopAnim");
+		Tap("BattleResultArenaFastPage.OnTapNextRankUp");
+		if (won) {
+			Assert.True(Engine.RunUntil(() => page.touchScreenRankUp.activeSelf && Label("lblAfterRankUp") == "ゴールド"));
+			Tap("BattleResultArenaFastPage.OnOkBtnToRankUp");
+			Assert.True(Engine.RunUntil(() => page.touchScreenReward.activeSelf));
+			Assert.Equal(("スカイゴールド", "x30"), (Label("lblReward1"), Label("lblReward2")));
+			Tap("BattleResultArenaFastPage.OnOkBtnToReward");
+		} else {
+			Assert.True(Engine.RunUntil(() => page.touchScreenRankDown.activeSelf && Label("lblAfterRankDown") == "ブロンズ"));
+			Tap("BattleResultArenaFastPage.OnOkBtnToRankDown");
+		}
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BattleResultArenaRankingPage>().touchScreen.activeSelf));
 		Tap("BattleResultArenaRankingPage.OnNextButton");
 		bob.Until("tap BattleResultArenaRankingPage.OnNextButton", "scene: ArenaTop");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaTop));
+		// Gold's reward is marked received for the winner.
+		Tap("ArenaSceneState.OnDetailsButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.ArenaClassReward && Label("lblClassName") != null));
+		Assert.Equal(won ? new[] { "ゴールド" } : new string[0], UnityEngine.Object.FindObjectsOfType<ArenaRewardListItem>()
+			.Where(r => r.transform.Find("imgReceived").gameObject.activeSelf).Select(r => r.transform.Find("lblClassName").GetComponent<UILabel>().text));
 	}
 
 	[Fact]
