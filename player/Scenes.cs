@@ -236,6 +236,19 @@ public static class Scenes
 		{ "LibraryScenario", c => { if (c is LibraryScenarioSceneState s) Row<ScenarioListItem>(s.listItemOrigin, "scenarioListItem"); } },
 		{ "LibraryMovie", c => { if (c is LibraryMovieSceneState s) Row<MovieListItem>(s.listItemOrigin, "movieListItem"); } },
 		{ "Mission", c => { if (c is MissionSceneState s) { CellPrefab<MissionListItem>(s.challengeGrid, s.challengeGroup); CellPrefab<MissionListItem>(s.completeGrid, s.completeGroup); } } },
+		// The present box: its rows (five rarity stars), the dialog of what was received with its hidden row and the
+		// label shown when nothing was left to receive.
+		{ "Present", c => {
+			if (!(c is PresentSceneState s)) return;
+			CellPrefab<PresentListItem>(s.grid, s.gameObject);
+			var row = s.grid.listItem.GetComponent<PresentListItem>();
+			row.imgRankStars = Grow(row.imgRankStars, 5);
+			s.prefabDialogPresentAllGet = Prefab<DialogPresentAllGet>("DialogPresentAllGet", d => {
+				d.listItemOrigin.name = "presentGetListItem";
+				d.listItemOrigin.SetActive(false);
+				d.lblNonGetItem.text = "受け取れるプレゼントはありません。";
+			}).gameObject;
+		} },
 		// The four battle-item slots of the item menu, each with its index and its button; its alchemy menu button
 		// (ItemMenuButton (4)), the accessory list, strengthening and evolution buttons AcceMenuButton (1)-(3)
 		// (triggers) and the noise effect CRTRoot that plays as the screen opens.

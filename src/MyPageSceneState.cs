@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// マイページ (the home screen): the header and footer, the raid and arena life, and the
-/// buttons to the quests, arena, co-op, missions and news (the present box has no screen). It
+/// buttons to the quests, arena, co-op, missions, news and the present box. It
 /// starts the tutorials that run here (MyPage, then co-op and arena once they are released).
 /// </summary>
 public class MyPageSceneState : MonoBehaviour
@@ -117,6 +117,14 @@ public class MyPageSceneState : MonoBehaviour
 	public void OnInformationButton()
 	{
 		MoveScene(SceneType.Information);
+	}
+
+	/// <summary>
+	/// プレゼントボックス
+	/// </summary>
+	public void OnPresentButton()
+	{
+		MoveScene(SceneType.Present);
 	}
 	#endregion
 

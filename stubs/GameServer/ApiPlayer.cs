@@ -12,6 +12,9 @@ namespace GameServer
 	{
 		static JObject Ok() { return new JObject { ["status"] = 0 }; }
 
+		/// <summary>How long a received present stays in the box (the stand-in's own limit): 30 days.</summary>
+		const long PresentKeepSeconds = 30 * 24 * 3600;
+
 		void RegisterApi()
 		{
 			RegisterPlayer();
@@ -89,6 +92,9 @@ namespace GameServer
 				return Ok();
 			};
 			api["mission/done"] = MissionDone;
+			// The present box: every present, received ones kept (their getFlag 1) until their keeping limit.
+			api["present/list"] = req => new JObject { ["status"] = 0, ["presents"] = (JArray)List(state, "presents") };
+			api["present/get"] = PresentGet;
 
 			api["lock/unit"] = req => {
 				foreach (JToken l in List(req, "locker")) { JObject u = Unit(I(l, "unique_unit_id")); if (u != null) u["unit_lock_flag"] = I(l, "is_lock"); }
@@ -129,7 +135,26 @@ namespace GameServer
 			return new JObject { ["status"] = 0, ["new_missions"] = "", ["ng_missions"] = string.Join(",", ng), ["received_reward_missions"] = string.Join(",", done) };
 		}
 
-		/// <summary>A reward (a mission's, an arena class's): type 12 is stones (1), zeny (2), stamina (4); any other type goes into the box.</summary>
+		/// <summary>
+		/// Receives the presents at the places asked for (a place with no present, or one already received,
+		/// gives nothing): each given as a reward, then kept PresentKeepSeconds. Answers every present.
+		/// </summary>
+		JObject PresentGet(JObject req)
+		{
+			var presents = List(state, "presents").OfType<JObject>().ToList();
+			foreach (int i in List(req, "indexes").Select(t => (int)t)) {
+				if (i < 0 || i >= presents.Count || I(presents[i], "getFlag") == 1) continue;
+				GiveReward(I(presents[i], "itemType"), I(presents[i], "itemId"), I(presents[i], "count"));
+				presents[i]["getFlag"] = 1;
+				presents[i]["getItemTime"] = Now() + PresentKeepSeconds;
+			}
+			int left = presents.Count(p => I(p, "getFlag") == 0);
+			User["current_present_count"] = left;
+			Info["notification_num_of_present"] = left;
+			return new JObject { ["status"] = 0, ["presents"] = (JArray)List(state, "presents"), ["notification_num_of_present"] = left };
+		}
+
+		/// <summary>A reward (a mission's, an arena class's, a present): type 12 is stones (1), zeny (2), stamina (4); any other type goes into the box.</summary>
 		void GiveReward(int type, int item, int count)
 		{
 			if (type != 12) GiveDrop(type, item, count);

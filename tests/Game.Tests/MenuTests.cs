@@ -154,6 +154,43 @@ public class MenuTests : PlayerTest
 	}
 
 	[Fact]
+	public void PresentsAreReceivedOneThenAllAndAreThenThePlayers()
+	{
+		Home();
+		Open("MyPageSceneState.OnPresentButton", SceneType.Present);
+		Assert.Equal(new[] { "新しい仲間", "サービス開始記念", "サービス開始記念" }, Titles(3));
+		Assert.Equal("サービス開始を記念してスカイゴールドを50個お届けします。", Label(Cell(1), "lblDescription"));
+		Assert.Equal(("x2", "受け取り期限:無期限"), (Label(Cell(2), "lblCount"), Label(Cell(2), "lblTime")));
+		Func<string> received = () => string.Join(",", UnityEngine.Object.FindObjectsOfType<PresentGetListItem>().Select(i => i.lblName.text + i.lblCnt.text));
+		Tap(Cell(0));
+		Assert.True(Engine.RunUntil(() => received() == "アルト・ブレイブx1"));
+		Assert.StartsWith("保存期限:あと", Label(Cell(0), "lblTime"));
+		Tap("DialogPresentAllGet.OnOkButton");
+		// A received row's button does nothing.
+		Tap(Cell(0));
+		Assert.False(Shown<DialogPresentAllGet>());
+
+		Tap("PresentSceneState.OnAllGetButton");
+		Assert.True(Engine.RunUntil(() => received() == "スカイゴールドx50,進化の結晶x2"));
+		Assert.False(UnityEngine.Object.FindObjectOfType<DialogPresentAllGet>().lblNonGetItem.gameObject.activeSelf);
+		Tap("DialogPresentAllGet.OnOkButton");
+		Tap("PresentSceneState.OnAllGetButton");
+		Assert.True(Engine.RunUntil(() => Label("lblNonGetItem") == "受け取れるプレゼントはありません。" && received() == ""));
+		Tap("DialogPresentAllGet.OnOkButton");
+		Assert.Contains(GameDataManager.Instance.userUnit.units, u => u.unitId == 12);
+		Assert.Equal(5, GameDataManager.Instance.itemBox.GetEvoMaterial(3, 1).count);
+		Open("PresentSceneState.BackButton", SceneType.MyPage);
+		Assert.Equal("200", Label("lblGold"));
+
+		JObject info = Ask("player/info");
+		Assert.Equal(200, (int)info["user"]["free_stone_count"]);
+		Assert.Equal(0, (int)info["notification_num_of_present"]);
+		Assert.Contains(",12,1,", (string)info["user_unit"]);
+		Assert.Contains("10,100001,3,1,5", ((string)info["item_box_info"]).Split('@'));
+		Assert.All(Ask("present/list")["presents"], p => Assert.Equal(1, (int)p["getFlag"]));
+	}
+
+	[Fact]
 	public void NoticeIsReadFromTheList()
 	{
 		Home();
