@@ -218,7 +218,8 @@ public static class Scenes
 		// The notice and mission lists: each grid in its tab's group, with its cell prefab.
 		{ "Information", c => { if (c is InformationSceneState s) { CellPrefab<InformationListItem>(s.grid, s.infoGroup); CellPrefab<InformationListItem>(s.oldGrid, s.oldInfoGroup); CellPrefab<InformationListItem>(s.eventGrid, s.eventInfoGroup); } } },
 		// Friends: the detail window's five rarity stars, four skill slots and unit info window, the sort dialog; the friend, approval
-		// and applying lists each in its group, their rows (five rarity stars) tapped to open the detail.
+		// and applying lists each in its group, their rows (five rarity stars) tapped to open the detail; the search group's
+		// component with its ID input (inputUserId) and its search button btnSearch.
 		{ "FriendList", c => {
 			if (!(c is FriendListSceneState s)) return;
 			s.prefabDialogFriendSort = SortDialog("FriendSortDialog");
@@ -231,6 +232,8 @@ public static class Scenes
 			d.imgSkills = Parts<UISprite>(d, "imgSkill", 4).ToArray();
 			d.imgLocks = Parts<UISprite>(d, "imgLock", 4).ToArray();
 			d.unitInfoWindow = InfoWindow();
+			var search = s.SearchGroup.GetComponent<FriendSearchGroup>();
+			Button(search.transform, "btnSearch", search.OnSearchButton);
 		} },
 		// The library's story and movie lists: their rows scenarioListItem and movieListItem.
 		{ "LibraryScenario", c => { if (c is LibraryScenarioSceneState s) Row<ScenarioListItem>(s.listItemOrigin, "scenarioListItem"); } },

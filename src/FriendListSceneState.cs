@@ -518,6 +518,37 @@ public class FriendListSceneState : MonoBehaviour {
 			return;
 		}
 
+		foreach(var friend in ReadFriendData(_list)){
+			// Status 0 is a request this user sent, 1 one awaiting this user's approval, 2 an
+			// established friend; other values land only in allData. A duplicate userId throws
+			// from Dictionary.Add.
+			switch(friend.status){
+					// 申請中
+				case 0:
+					applying.Add(friend.userId, friend);
+					break;
+					// 承認待ち
+				case 1:
+					approval.Add(friend.userId, friend);
+					break;
+					// フレンド
+				case 2:
+					friends.Add(friend.userId, friend);
+					break;
+			}
+			allData.Add(friend.userId, friend);
+		}
+
+		// The header badge count is taken from the approval list size on every full rebuild.
+		gdm.playerInfo.notification_num_of_friend = approval.Count;
+	}
+
+	/// <summary>
+	/// The users of a friend/index answer (or the one of a friend/search answer), one FriendData
+	/// each, in the order of the response.
+	/// </summary>
+	public List<FriendData> ReadFriendData(ResFriendList _list){
+		List<FriendData> list = new List<FriendData>();
 		List<string[]> values = new List<string[]>();
 		List<string[]> options = new List<string[]>();
 		List<string[]> unit_sp = new List<string[]>();
@@ -617,29 +648,10 @@ public class FriendListSceneState : MonoBehaviour {
 				}
 			}
 
-			// Status 0 is a request this user sent, 1 one awaiting this user's approval, 2 an
-			// established friend; other values land only in allData. A duplicate userId throws
-			// from Dictionary.Add.
-			switch(friend.status){
-					// 申請中
-				case 0:
-					applying.Add(friend.userId, friend);
-					break;
-					// 承認待ち
-				case 1:
-					approval.Add(friend.userId, friend);
-					break;
-					// フレンド
-				case 2:
-					friends.Add(friend.userId, friend);
-					break;
-			}
-			allData.Add(friend.userId, friend);
+			list.Add(friend);
 			c++;
 		}
-
-		// The header badge count is taken from the approval list size on every full rebuild.
-		gdm.playerInfo.notification_num_of_friend = approval.Count;
+		return list;
 	}
 
 	/// <summary>

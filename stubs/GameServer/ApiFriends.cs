@@ -1,4 +1,4 @@
-// Stand-in for the game's server: friends between the players (requests, approvals, removals, the
+// Stand-in for the game's server: friends between the players (a player found by id, requests, approvals, removals, the
 // friend cap), the helpers offered for a quest and the arena rankings over all players.
 using System;
 using System.Collections.Generic;
@@ -21,6 +21,7 @@ namespace GameServer
 			// The co-op partners of a battle, one row each.
 			api["friend/status"] = req => new JObject { ["status"] = 0,
 				["friends"] = new JArray(List(req, "friend_ids").Select(id => Registered().FirstOrDefault(p => L(p, "user_id") == (long)id)).Where(p => p != null).Select(FriendRow)) };
+			api["friend/search"] = Search;
 			api["friend/apply"] = Apply;
 			api["friend/accept"] = Accept;
 		}
@@ -80,6 +81,16 @@ namespace GameServer
 			var res = new JObject { ["status"] = 0, [names] = new JArray(rows.Select(r => r["names"])), [comments] = new JArray(rows.Select(r => r["comments"])) };
 			foreach (string f in new[] { "values", "options", "unit_sp", "accessory_sp" }) res[f] = string.Join("@", rows.Select(r => (string)r[f]));
 			return res;
+		}
+
+		/// <summary>The registered player of that id, one row as friend/index packs it, with its relation to me (3 none); 176 for an id of no player, 177 for mine.</summary>
+		JObject Search(JObject req)
+		{
+			long id = L(req, "friend_id");
+			if (id == UserId) return Error(177, "not to oneself");
+			JObject player = Registered().FirstOrDefault(p => L(p, "user_id") == id);
+			if (player == null) return Error(176, "no such user");
+			return FriendList(new[] { player }, "names", "comments");
 		}
 
 		/// <summary>A request to another player, refused with the friend error codes the client shows (NetworkErrorCheck.CheckFriendErrorCode).</summary>

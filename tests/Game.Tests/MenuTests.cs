@@ -241,6 +241,44 @@ public class MenuTests : PlayerTest
 		Tap("FriendListSceneState.OnFriendTab");
 		Assert.Equal(("0", ""), (Label("lblCountNow"), Rows()));
 		Assert.Contains("\"names\":[]", Bob("friend/index"));
+
+		// The search tab: an ID of no player, an empty field and her own ID are refused; Bob's opens his
+		// detail, whose button applies; found again, his detail cancels her request, and released once he
+		// has accepted it.
+		Tap("FriendListSceneState.OnSearchTab");
+		foreach (var (id, message) in new[] { ("999999", "ユーザーが見つかりません。"), ("", "ユーザーが見つかりません。"), ("100001", "自分自身には申請できません。") }) {
+			Search(id);
+			Assert.True(Engine.RunUntil(() => Label("lblMessage") == message));
+			Tap("Dialog.OnOkButton");
+		}
+		FriendDetail detail = Found("100002");
+		Assert.Equal(("Bob", "Lv.1", "ID : 100002"), (detail.lblName.text, detail.lblLv.text, detail.lblId.text));
+		Assert.False(string.IsNullOrEmpty(detail.lblUnitName.text));
+		Assert.True(detail.registrationBtn.activeSelf);
+		Confirm("FriendDetail.OnRegistrationButton", "フレンド申請をしました。");
+		Tap("FriendListSceneState.OnApplyingTab");
+		Assert.Equal(("1", "Bob"), (Label("lblCountNow"), Rows()));
+		Assert.Contains("\"names\":[\"Alice\"]", Bob("friend/index"));
+		Tap("FriendListSceneState.OnSearchTab");
+		Assert.True(Found("100002").cancelBtn.activeSelf);
+		Tap("FriendDetail.BackButton");
+		Post(server, "friend/accept", "{\"accepts\":[100001]}", bob);
+		Assert.True(Found("100002").releaseBtn.activeSelf);
+	}
+
+	/// <summary>An ID typed in the search tab and searched.</summary>
+	static void Search(string id)
+	{
+		Program.Type("FriendSearchGroup.inputUserId", id);
+		Tap("btnSearch");
+	}
+
+	/// <summary>The detail window that a search opens (beside the scene's origin of it).</summary>
+	static FriendDetail Found(string id)
+	{
+		Search(id);
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<FriendDetail>().Length == 2));
+		return UnityEngine.Object.FindObjectsOfType<FriendDetail>().Last();
 	}
 
 	[Fact]
