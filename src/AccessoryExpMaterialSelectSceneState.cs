@@ -374,14 +374,11 @@ public class AccessoryExpMaterialSelectSceneState : MonoBehaviour {
 			{
 				if(data.acceData.accessoryId != gdm.SelectAcce.accessoryId)
 				{
-					foreach(UpgradeMaterial material in gdm.upgradeMaterials)
+					UpgradeMaterial material = gdm.upgradeMaterials.Find(p => p.item_type == AcceItemType && p.unique_item_id == data.acceData.uniqueId);
+					if(material == null)
 					{
-						if(material.item_type == AcceItemType && material.unique_item_id != data.acceData.uniqueId)
-						{
-							data.isDisable = true;
-							data.isUpdate = true;
-							break;
-						}
+						data.isDisable = true;
+						data.isUpdate = true;
 					}
 				}
 			}
