@@ -389,11 +389,15 @@ public class AccessoryInfo : MonoBehaviour
 		
 		// トラスト情報
 		trustData = SingletonMonoBehaviour<MasterDataManager>.Instance.GetAccessoryTrustData(acceData.accessoryId);
+		lblTrustName.text = "";
+		imgTrust.spriteName = "";
+		imgTrust.GetComponent<UIButton>().normalSprite = imgTrust.spriteName;
+		SetTrustStar(0);
 		if (trustData != null)
 		{
 			imgTrust.atlas = SingletonMonoBehaviour<GameDataManager>.Instance.skillListAtlas;
 			// Types 1 and 10 read from the skill table, 2 and 11 from the passive table; any other
-			// type leaves the previous item's name, icon and stars.
+			// type leaves the name, icon and stars empty.
 			if (trustData.ability_type == 1 || trustData.ability_type == 10)
 			{
 				var skillMaster = SingletonMonoBehaviour<MasterDataManager>.Instance.GetSkill(trustData.ability_id);
@@ -998,7 +1002,11 @@ public class AccessoryInfo : MonoBehaviour
 				type = 11;
 			}
 		}
-		// trustData is read here even when it is null.
+		// No popup opens when there is no trust data.
+		if (trustData == null)
+		{
+			return;
+		}
 		SingletonMonoBehaviour<DialogManager>.Instance.OpenLibraryPopup (type, trustData.ability_id, null, 0);
 	}
 }
