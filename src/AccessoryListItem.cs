@@ -248,10 +248,6 @@ public class AccessoryListItem : FreeScrollViewCell
         {
             imgNew.SetActive(acceData.isNewGet);
         }
-        else
-        {
-            imgNew.SetActive(false);
-        }
 
         imgLock.alpha = (acceData.isLock) ? 1 : 0;
 
