@@ -27,7 +27,7 @@ public class AccessorySaleSceneState : MonoBehaviour
 
     private int totalZeny;
     /// <summary>
-    /// Gold at the time the scene opened. It is put back if the server refuses or the request
+    /// Gold at the time the scene opened or the last sale was accepted. It is put back if the server refuses or the request
     /// fails, which undoes the local credit added in CreateReqSaleData.
     /// </summary>
     private long nowZeny;
@@ -574,11 +574,14 @@ public class AccessorySaleSceneState : MonoBehaviour
                         }
 
                         gdm.UpdateAdjust(AdjustTokenType.AccessorySale);
+
+                        nowZeny = gdm.user.data.gold;
                     }
 
                     isBtn = false;
                     gdm.reqSaleAcce.accessories.Clear();
                     gdm.reqSaleAcce = null;
+                    SceneControl.callback = null;
                 },
                 (ResStatus _error) =>
                 {
