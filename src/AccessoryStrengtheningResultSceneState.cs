@@ -395,8 +395,7 @@ public class AccessoryStrengtheningResultSceneState : MonoBehaviour {
 			isEnd 						= true;
 			lblTrust.text = gdm.upgradeAcceResponse.log.to_trust_per.ToString("F1")+"%";
 		} else {
-			int lastIndex				= upList.Count - 1;			// 最後リストインデックス
-			endExp						= upList [lastIndex].MathNextLvExp ((int)upList [lastIndex].lv);
+			endExp						= upList [index].MathNextLvExp ((int)upList [index].lv);
 			lblExp.text					= endExp.ToString();
 		}
 
