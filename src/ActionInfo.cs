@@ -410,6 +410,15 @@ public class ActionInfo                     // 行動情報クラス
                     if (cnt == 0)
                     {
                         key = str1;
+
+                        //アリーナは攻撃側と防御側が逆になっているため逆を設定する
+                        if (isArena)
+                        {
+                            string[] keyParts = str1.Split('_');
+                            GroupType keyGroup = (GroupType)int.Parse(keyParts[0]);
+                            keyGroup = (keyGroup == GroupType.Enemy) ? GroupType.Player : GroupType.Enemy;
+                            key = (int)keyGroup + "_" + keyParts[1];
+                        }
                     }
                     else
                     {
