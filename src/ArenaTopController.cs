@@ -776,7 +776,7 @@ public class ArenaTopController : Photon.MonoBehaviour
         result.userLv = userLv;
         result.unitDatas = new List<ArenaMatchingUnitData>();
 
-        string[] unitDataParams = unitDatas.Split('@');
+        string[] unitDataParams = unitDatas.Split(new[] { '@' }, System.StringSplitOptions.RemoveEmptyEntries);
         foreach(string param in unitDataParams)
         {
             ArenaMatchingUnitData arenaMatchingUnitData = new ArenaMatchingUnitData();
