@@ -58,9 +58,10 @@ public class AuthenticateInputWindow : MonoBehaviour
             return;
         }
 
-        // The ID must be at most 10 characters and all digits, because it is later read with
+        // The ID must be at most 10 digits and fit in a uint, because it is later read with
         // uint.Parse.
-        if (userId.Length > 10 || !GameUtility.RegularIsNumbers(userId))
+        uint parsedUserId;
+        if (userId.Length > 10 || !GameUtility.RegularIsNumbers(userId) || !uint.TryParse(userId, out parsedUserId))
         {
             DialogManager.Instance.OpenSingle("IDは数字で入力してください", () => this.isBtn = false);
             return;
