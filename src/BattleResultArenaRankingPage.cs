@@ -177,6 +177,12 @@ public class BattleResultArenaRankingPage : MonoBehaviour
         Debug.Log("SetTween");
 		
         // Uses targetIndex even if no row matched the player, in which case it stays 0.
+        if (targetIndex >= listDataList.Count || listDataList[targetIndex].recieveItem == null)
+        {
+            touchScreen.SetActive(true);
+            soundTrig.enabled = true;
+            yield break;
+        }
         GameObject obj = listDataList[targetIndex].recieveItem.gameObject;
         obj.SetActive(false);
 
