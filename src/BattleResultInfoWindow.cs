@@ -431,6 +431,7 @@ public class BattleResultInfoWindow : MonoBehaviour
                 StopCoroutine(remainingExpMovingCoroutine);
                 remainingExpMovingCoroutine = null;
             }
+            iTween.Stop(sliderExp.gameObject);
 
             // トロフィー判定
             int aStarCnt = 0;
@@ -583,7 +584,7 @@ public class BattleResultInfoWindow : MonoBehaviour
                                 "easeType", iTween.EaseType.linear
                     ));
                     
-                    StartCoroutine(remainingExpMoving(fastExp, 0, actionTime, false));
+                    remainingExpMovingCoroutine = StartCoroutine(remainingExpMoving(fastExp, 0, actionTime, false));
                     yield return new WaitForSeconds(actionTime);
 
                     // レベルアップ音の後に鳴ってほしいので鳴らす音を変える
@@ -621,7 +622,7 @@ public class BattleResultInfoWindow : MonoBehaviour
                     "easeType", iTween.EaseType.linear
                 ));
 
-                StartCoroutine(remainingExpMoving(fastExp, userData.MathNextLvExp(), actionTime, true));
+                remainingExpMovingCoroutine = StartCoroutine(remainingExpMoving(fastExp, userData.MathNextLvExp(), actionTime, true));
             }
             else
             {
@@ -637,7 +638,7 @@ public class BattleResultInfoWindow : MonoBehaviour
                     "easeType", iTween.EaseType.linear
                 ));
 
-                StartCoroutine(remainingExpMoving(fastExp, userData.MathNextLvExp(), actionTime, true));
+                remainingExpMovingCoroutine = StartCoroutine(remainingExpMoving(fastExp, userData.MathNextLvExp(), actionTime, true));
             }
         }
 
