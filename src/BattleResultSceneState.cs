@@ -179,8 +179,8 @@ public class BattleResultSceneState : MonoBehaviour
 
 	void GetDropItemData( RespResultDropItem item )
 	{
-		// unique_ids is a comma list; for types 1, 2, 10 and 11 empty entries are skipped, so a
-		// trailing comma such as "5,6," adds two records.
+		// unique_ids is a comma list; empty entries are skipped, so a trailing comma such as
+		// "5,6," adds two records.
 		if( item.item_type == 2 )
 		{
 			string[] accessoryArray = item.unique_ids.Split(',');
@@ -219,14 +219,15 @@ public class BattleResultSceneState : MonoBehaviour
 		}
 		else
 		{
-			// For the remaining types an empty unique_ids adds nothing, but empty entries inside a
-			// non-empty list are not skipped and reach int.Parse.
+			// For the remaining types an empty unique_ids adds nothing, and empty entries inside a
+			// non-empty list are skipped.
 			if( !string.IsNullOrEmpty( item.unique_ids ) )
 			{
 				string[] uniqueArray = item.unique_ids.Split(',');
 				foreach( string str in uniqueArray )
 				{
-					gdm.itemBox.AddData( int.Parse( str ), item.item_id, ( byte )item.item_type, item.item_count, item.is_unique );
+					if( str != string.Empty )
+						gdm.itemBox.AddData( int.Parse( str ), item.item_id, ( byte )item.item_type, item.item_count, item.is_unique );
 				}
 			}
 		}
