@@ -133,6 +133,9 @@ public class BattleUnitManager : MonoBehaviour {
 				if(_callback != null)_callback();
 
 				BattleLoadManager.Instance.UpdateLoadProgress();
+			}else{
+				Debug.LogError("LoadUnitsBundle : " + _error);
+				DialogManager.Instance.OpenSingle("ダウンロードに失敗しました。\n※通信環境の\nいい場所で実行してください。", () => LoadUnitsBundle(_callback));
 			}
 		});
 	}
