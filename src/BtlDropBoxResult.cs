@@ -118,8 +118,8 @@ public class BtlDropBoxResult : MonoBehaviour
     /// <param name="_list">ドロップ品リスト</param>
     public void Set(List<BtlDropItemData> _list)
     {
-        // The texture getter and info setter are chosen once, from the first entry, and kept for
-        // the whole list; later entries of another kind still go through them.
+        // The texture getter and info setter are chosen here from the first entry; ResetDropView
+        // chooses them again for each later entry.
         items = _list;
         if (items[index].itemData != null)
         {
@@ -234,6 +234,7 @@ public class BtlDropBoxResult : MonoBehaviour
         if (index < items.Count - 1)
         {
             index++;
+            SelectDelegates(items[index]);
             UpdateDropView(items[index]);
             UpdateInfo(items[index]);
             Invoke("DropView", 0.5f);
@@ -329,7 +330,31 @@ public class BtlDropBoxResult : MonoBehaviour
     {
         // The icon uses the same texture as the moving picture.
         texItemIcon.mainTexture = GetTexture(_data);
+        ResetStars();
         infoSetCallback(_data);
+    }
+
+    /// <summary>
+    /// Chooses the texture getter and info setter for the given entry.
+    /// </summary>
+    /// <param name="_data">ドロップ品情報</param>
+    private void SelectDelegates(BtlDropItemData _data)
+    {
+        if (_data.itemData != null)
+        {
+            GetTexture = GetItemTexture;
+            infoSetCallback = SetItemInfo;
+        }
+        if (_data.acceData != null)
+        {
+            GetTexture = GetAcceTexture;
+            infoSetCallback = SetAcceInfo;
+        }
+        if (_data.unitData != null)
+        {
+            GetTexture = GetUnitTexture;
+            infoSetCallback = SetUnitInfo;
+        }
     }
 
     /// <summary>
