@@ -186,6 +186,7 @@ public class BtlFriendListItem : MonoBehaviour
 		itemGroup.SetActive(true);
 		removeGroup.SetActive(false);
 		isRemove = false;
+		isMulti = false;
 
 		friendDetailData = _detail;
 
