@@ -314,11 +314,10 @@ public class BtlPassiveAbility  {
 	/// <param name="_data">Data.</param>
 	public void EnemyDownPassive(BtlActionValueData _data)
 	{
-		// -1 marks "nothing gathered". The totals are written to _data only when they end above
-		// -1. A field still at -1 is set to 0 before adding, so the sentinel is not summed into
-		// it.
-		int healHp = -1;
-		int healSp = -1;
+		// The totals start at 0 and are written to _data only when they end above 0. A field
+		// still at -1 is set to 0 before adding, so the sentinel is not summed into it.
+		int healHp = 0;
+		int healSp = 0;
 		Debug.Log( "<color=lime>敵撃破時のパッシブ</color>");
 		// Every enemy-down ability is used here, whatever its type.
 		foreach (var item in this.enemyDownAbilities)
@@ -357,7 +356,7 @@ public class BtlPassiveAbility  {
 		}
 		Debug.Log( "Hp吸収値 : " + healHp);
 		Debug.Log( "Sp吸収値 : " + healSp);
-		if(healHp > -1)
+		if(healHp > 0)
 		{
 			if(_data.absorptionHpValue == -1)
 			{
@@ -365,7 +364,7 @@ public class BtlPassiveAbility  {
 			}
 			_data.absorptionHpValue += healHp;
 		}
-		if(healSp > -1)
+		if(healSp > 0)
 		{
 			if(_data.absorptionSpValue == -1)
 			{
@@ -607,8 +606,8 @@ public class BtlPassiveAbility  {
 	public void DamageHealPassive(BtlActionValueData _data)
 	{
 		Debug.Log( "<color=lime>ダメージ時回復のパッシブ</color>");
-		int healHp = -1;
-		int healSp = -1;
+		int healHp = 0;
+		int healSp = 0;
 		foreach (var item in this.damageAbilities)
 		{
 			if(item.type != AbilityTypes.Recovery)
@@ -652,9 +651,9 @@ public class BtlPassiveAbility  {
 		}
 		Debug.Log( "Hp回復値 : " + healHp);
 		Debug.Log( "Sp回復値 : " + healSp);
-		// The -1 sentinel works as in EnemyDownPassive, but the total is assigned here rather than
+		// The totals are checked as in EnemyDownPassive, but the total is assigned here rather than
 		// added.
-		if(healHp > -1)
+		if(healHp > 0)
 		{
 			if(_data.healHpValue == -1)
 			{
@@ -662,7 +661,7 @@ public class BtlPassiveAbility  {
 			}
 			_data.healHpValue = healHp;
 		}
-		if(healSp > -1)
+		if(healSp > 0)
 		{
 			if(_data.healSpValue == -1)
 			{
@@ -795,8 +794,8 @@ public class BtlPassiveAbility  {
 	/// </summary>
 	public void AbsorptionPassive(int _damage, BtlActionValueData _data)
 	{
-		int healHp = -1;
-		int healSp = -1;
+		int healHp = 0;
+		int healSp = 0;
 		Debug.Log( "<color=lime>攻撃時吸収系パッシブ</color>");
 		foreach (var item in this.attackAbilities)
 		{
@@ -836,7 +835,7 @@ public class BtlPassiveAbility  {
 		}
 		Debug.Log( "Hp吸収値 : " + healHp);
 		Debug.Log( "Sp吸収値 : " + healSp);
-		if(healHp > -1)
+		if(healHp > 0)
 		{
 			if(_data.absorptionHpValue == -1)
 			{
@@ -844,7 +843,7 @@ public class BtlPassiveAbility  {
 			}
 			_data.absorptionHpValue += healHp;
 		}
-		if(healSp > -1)
+		if(healSp > 0)
 		{
 			if(_data.absorptionSpValue == -1)
 			{
