@@ -343,8 +343,7 @@ public class BtlPassiveAbilityData
                     status.avoidance += dicAddValue[id];
                     break;
                 case UnitTypes.Status.Hate:
-                    // Hate is assigned the stored amount rather than added to it.
-                    status.hate = dicAddValue[id];
+                    status.hate += dicAddValue[id];
                     break;
             }
         }
@@ -429,8 +428,7 @@ public class BtlPassiveAbilityData
                     status.avoidance -= dicAddValue[id];
                     break;
                 case UnitTypes.Status.Hate:
-                    // Hate is reset to baseHate instead of having the amount subtracted.
-                    status.hate = status.baseHate;
+                    status.hate -= dicAddValue[id];
                     break;
             }
         }
