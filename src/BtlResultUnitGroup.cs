@@ -495,6 +495,7 @@ public class BtlResultUnitGroup : MonoBehaviour
                 imgUserExpSlider.transform.localScale = new Vector3((1f), 1f, 1f);
                 lblGetExp.text = "---";
             }
+            type = StagingType.Trust;
             return;
         }
         if (gaugeTime == 0f)
