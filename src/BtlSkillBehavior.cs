@@ -748,9 +748,9 @@ public class BtlSkillBehavior : MonoBehaviour
                 moveEffects.Add( bea );
 
                 // エンドタイミングで表示するエンドエフェクトがある場合
-                if ( sbData.endTypes [ i ] == (int)SkillTypes.TimingType.EndTiming ) {
+                if ( sbData.endTypes [ 0 ] == (int)SkillTypes.TimingType.EndTiming ) {
                     //移動先のコールバックで該当するエンドエフェクトを表示する
-                    Debug.Log ( "<color=lime>sbData.endTypes[ index ] </color>" + sbData.endTypes[ i ] );
+                    Debug.Log ( "<color=lime>sbData.endTypes[ index ] </color>" + sbData.endTypes[ 0 ] );
                     bea.moveEndCallback = ( int _index) =>{
                         endEffects[_index].isView = true;
                     };
@@ -1324,11 +1324,12 @@ public class BtlSkillBehavior : MonoBehaviour
 
             List<BtlActionValueData> bavd = data.dicValueData[key];
 
-            // Unlike HitAllAtk, every queued value for each unit is applied on a single hit and
-            // none are removed.
-            foreach(BtlActionValueData bavd2 in bavd)
+            // Like HitAllAtk, each hit applies one queued value to every unit that still has one
+            // and removes it.
+            if (bavd.Count > 0)
             {
-                _target.AbsorptionDamage(result, data, bavd2);
+                _target.AbsorptionDamage(result, data, bavd[0]);
+                bavd.RemoveAt(0);
             }
         }
     }
