@@ -94,8 +94,11 @@ public class BtlUiMenuDialog : MonoBehaviour
 		this.gameObject.SetActive(true);
 		AllPageNoDisplay();
 		mainPage.SetActive(true);
-		// Gold and exp are refreshed on every open, because drops accumulate during battle.
-		UpdateDropGoldExpValue();
+		// Gold and exp are refreshed on every open outside arena, because drops accumulate during battle.
+		if (SingletonMonoBehaviour<GameDataManager>.Instance.battleMode != GameDataManager.BattleMode.Arena)
+		{
+			UpdateDropGoldExpValue();
+		}
 	}
 
 	public void UpdateDropGoldExpValue()
