@@ -249,12 +249,12 @@ public class BtlUnitAi : MonoBehaviour
                 // Lv1 starts every player's memory at zero, so it assumes no resistance until one
                 // is observed. Lv2 copies the players' real resistances up front.
                 InitResistMemory();
-                attackSkillCallback = AttackAiLv2;
+                attackSkillCallback = AttackAiLv1;
                 healSkillCallback = HealAi;
                 healAbnormalSkillCallback = AbnormalHealAi;
                 healHpAbnormalSkillCallback = HpAbnormalHealAi;
                 buffSkillCallback = BuffAi;
-                debuffSkillCallback = DeBuffAiLv2;
+                debuffSkillCallback = DeBuffAiLv1;
                 absorptionSkillCallback = AbsorptionAi;
                 scapegortSkillCallback = ScapegortAi;
                 nonSpCallback = NonSpLv1;
@@ -600,7 +600,7 @@ public class BtlUnitAi : MonoBehaviour
 		{
 			// 移行用スキルセット取得
 			enemeySkillList = MasterDataManager.Instance.GetEnemySkill(unitId, movedAbiSetList.moved_status_id);
-			if (enemeySkillList != null) {
+			if (enemeySkillList != null && enemeySkillList.Count > 0) {
 				Debug.Log("移行型時のスキルセット取得 list " + enemeySkillList.Count);
 				foreach (MasterEnemySkills.Param enemySkill in enemeySkillList)
 				{
