@@ -108,16 +108,16 @@ public class BtlUnitAnimation : MonoBehaviour
 
             }
             // An end event is appended at the clip's full length so the model's callback fires
-            // when the clip finishes. Clips belong to the shared controller, so calling SetAnim
-            // again on a model with the same controller adds a second copy of the event.
-            if (clip.name == "Damage")
+            // when the clip finishes. Clips belong to the shared controller, so the event is only
+            // added when the clip does not already have it.
+            if (clip.name == "Damage" && !HasEvent(clip, "OnDamageEnd"))
 			{
 				AnimationEvent ev = new AnimationEvent();
 				ev.functionName = "OnDamageEnd";
 				ev.time = clip.length;
 				clip.AddEvent(ev);
 			}
-			if (clip.name == "Death")
+			if (clip.name == "Death" && !HasEvent(clip, "OnDeathEnd"))
 			{
                 Debug.Log("死亡終了コールバックを仕込む");
 				AnimationEvent ev = new AnimationEvent();
@@ -125,7 +125,7 @@ public class BtlUnitAnimation : MonoBehaviour
 				ev.time = clip.length;
 				clip.AddEvent(ev);
 			}
-			if(clip.name == "Bless")
+			if(clip.name == "Bless" && !HasEvent(clip, "OnBlessEnd"))
 			{
                 Debug.Log("ブレス終了コールバックを仕込む");
 				AnimationEvent ev = new AnimationEvent();
@@ -133,7 +133,7 @@ public class BtlUnitAnimation : MonoBehaviour
 				ev.time = clip.length;
 				clip.AddEvent(ev);
 			}
-			if(clip.name == "Burst")
+			if(clip.name == "Burst" && !HasEvent(clip, "OnBurstEnd"))
 			{
                 Debug.Log("バースト終了コールバックを仕込む");
 				AnimationEvent ev = new AnimationEvent();
@@ -213,6 +213,15 @@ public class BtlUnitAnimation : MonoBehaviour
     }
     public void Win() {
         anim.CrossFadeInFixedTime("Win1", Transition);
+    }
+
+    private bool HasEvent(AnimationClip clip, string functionName) {
+        foreach (AnimationEvent ev in clip.events) {
+            if (ev.functionName == functionName) {
+                return true;
+            }
+        }
+        return false;
     }
 
     public Transform GetChildTransform(GameObject _model, string _name) {
