@@ -90,6 +90,8 @@ public class BtlUnitControl: MonoBehaviour
 
     public bool isDeathAlpha = false;
 
+    private bool isDeathHandled = false;//死亡時処理済み
+
     public bool isReload = false;//差し替え対象かどうか
 
     // =======================================================
@@ -117,6 +119,7 @@ public class BtlUnitControl: MonoBehaviour
         actionData   = new BtlActionData();
         isActionEnd  = false;
         isNextTurnOk = false;
+        isDeathHandled = false;
         status.Initialize();
         isActive = true;
     }
@@ -668,10 +671,8 @@ public class BtlUnitControl: MonoBehaviour
         data.itemId        = 0;
         //敵味方どちらにするか
         int rand = UnityEngine.Random.Range(0, 100);
-        // This random choice is always replaced by the next line.
+        // Either group is chosen with equal chance.
         data.groupType = (rand < 50) ? BattleTypes.GroupType.Player : BattleTypes.GroupType.Enemy;
-        // テスト用
-        data.groupType = BattleTypes.GroupType.Player;
         // Hitting its own group marks the attack as friendly fire, which Attack handles
         // separately.
         actionResult.isFriendlyFire = (data.groupType == groupType);
@@ -1129,6 +1130,7 @@ public class BtlUnitControl: MonoBehaviour
             damageLblCtrl.ShowPopRecovery(ressuscitationValue, type);
             Debug.Log(unitData.name + " Heal : " + ressuscitationValue);
             status.now.Resuscitation(ressuscitationValue);//蘇生
+            isDeathHandled = false;
 
             // Effects are cleared and stats restored before calc is copied from now, so calc never
             // keeps effects from before death.
@@ -1349,6 +1351,7 @@ public class BtlUnitControl: MonoBehaviour
                         {
                             Debug.Log("<color=lime>!!!!! 蘇生 !!!!!</color>");
                             status.now.isDead = false;
+                            isDeathHandled = false;
                             status.now.statusEffects.Clear();//回避ステータス効果削除
                             status.now.RestoreAllStatus();//ステータス異常回復
                             status.calc.Copy(status.now);
@@ -1486,10 +1489,11 @@ public class BtlUnitControl: MonoBehaviour
     /// </summary>
     public void CheckDeath()
     {
-        // Zero or negative HP counts as death; nothing here stops this from running again for a
-        // unit that is already dead.
-        if (status.now.hp <= 0)
+        // Zero or negative HP counts as death; the death handling runs only once until the unit
+        // is revived.
+        if (status.now.hp <= 0 && !isDeathHandled)
         {
+            isDeathHandled = true;
             Debug.Log("<color=red>死亡時処理を行う</color>");
             //味方死亡カウント増加
             if (isPlayer)
@@ -1724,6 +1728,7 @@ public class BtlUnitControl: MonoBehaviour
         status.now.sp = status.now.maxSp;
         //デバフも取り外す。やり方がまずかったら死亡するかもしれない。
         status.now.isDead = false;
+        isDeathHandled = false;
         status.now.statusEffects.Clear();//回避ステータス効果削除
         status.now.RestoreAllStatus();//ステータス異常回復
         status.calc.Copy(status.now);
