@@ -1605,7 +1605,7 @@ public class BtlUnitStatusData
         Debug.Log("今の段階 " + _stage + " 効果で増える段階 " + _bse.stage);
         Debug.Log("重複可能か " + _bse.isOverlap);
         // An overlapping effect always adds its stage. A non-overlapping one adds only while the
-        // current stage is below its own stage, so repeated copies cannot stack upward. The result
+        // current stage has not yet reached its own stage, so repeated copies cannot stack. The result
         // is then clamped to -2..2.
         if (_bse.isOverlap)
         {
@@ -1613,7 +1613,7 @@ public class BtlUnitStatusData
         }
         else
         {
-            if (_stage < _bse.stage)
+            if ((_bse.stage >= 0 && _stage < _bse.stage) || (_bse.stage < 0 && _stage > _bse.stage))
             {
                 _stage += _bse.stage;
             }
@@ -1644,7 +1644,7 @@ public class BtlUnitStatusData
         }
         else
         {
-            if (_stage < _bse.stage)
+            if ((_bse.stage >= 0 && _stage < _bse.stage) || (_bse.stage < 0 && _stage > _bse.stage))
             {
                 _stage += _bse.stage;
             }
@@ -2549,6 +2549,7 @@ public class BtlUnitStatusData
                     ResetStatusStage(UnitTypes.Status.Bless, _isStage);
                     break;
 
+                case BtlStatusEffect.Kind.Darkness:
                 case BtlStatusEffect.Kind.AntiDarkness:     // 暗闇解除
                     Debug.Log("<color=cyan>暗闇解除!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!</color>");
                     Debug.Log("baseAccuracy " + baseAccuracy);
@@ -2620,6 +2621,11 @@ public class BtlUnitStatusData
         }
         foreach (BtlStatusEffect removeData in removeList)
         {
+            // Curing blindness puts accuracy back, as its expiry does in RestoreStatusEffects.
+            if (removeData.kind == BtlStatusEffect.Kind.Darkness && removeData.isAffectedSuccess)
+            {
+                accuracy = baseAccuracy;
+            }
             StatusEffectsRemoveAt(removeData);
         }
     }
