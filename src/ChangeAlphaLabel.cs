@@ -60,11 +60,11 @@ public class ChangeAlphaLabel : MonoBehaviour
         {
             // isChange stays true through the fade-in, so alpha keeps rising until the isIn branch
             // resets it.
-            label.alpha += speed * Time.fixedDeltaTime;
+            label.alpha += speed * Time.deltaTime;
         }
         else
         {
-            wait += Time.fixedDeltaTime;
+            wait += Time.deltaTime;
             // The hold at full alpha restarts each time a fade-in completes.
             if (wait >= WaitTime)
             {
