@@ -56,9 +56,10 @@ public class DropBoxResultEvent : MonoBehaviour
         rare = _rare;
 
         // An event is added at the end of every clip so OnOpenEnd runs when any of them finishes.
-        // The clips are shared assets, so each call to Set adds another event.
+        // The clips are shared assets, so the event is added only once per clip.
         foreach (AnimationClip ac in anim.runtimeAnimatorController.animationClips)
         {
+            if (Array.Exists(ac.events, e => e.functionName == "OnOpenEnd")) continue;
             AnimationEvent aev = new AnimationEvent();
             aev.functionName = "OnOpenEnd";
             aev.time = ac.length;
