@@ -951,6 +951,7 @@ public class FormationWindow : MonoBehaviour
 			//移動中なら何もしない
 			if(isAutoMove)
 			{
+				isButton = false;
 				return;
 			}
 
