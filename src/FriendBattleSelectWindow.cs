@@ -419,7 +419,7 @@ public class FriendBattleSelectWindow : MonoBehaviour
                     UnityEngine.Debug.Log ("ロード成功");
 
                     // The fade and the 0.6 s destroy start only on a successful load. The
-                    // connecting indicator is removed either way, and a failure leaves isBtn set.
+                    // connecting indicator is removed either way, and a failure releases isBtn.
                     fade.FadeOutIn(
                             _duration: 0.4f
                             , _callback: () => {
@@ -434,6 +434,7 @@ public class FriendBattleSelectWindow : MonoBehaviour
                     StartCoroutine(IE_WaitEnd(0.6f));
                 } else {
                     UnityEngine.Debug.Log ("ロード失敗 : " + _error);
+                    isBtn = false;
                 }
                 SingletonMonoBehaviour<ConnectingManager>.Instance.Destroy ();
             }
