@@ -89,6 +89,7 @@ public class GachaResultEffectSceneState : MonoBehaviour
     float lastClickTime;
 
     Coroutine playCoroutine;
+    bool isEffectStarted;
 
     int isPremiumFlag;
 
@@ -183,8 +184,11 @@ public class GachaResultEffectSceneState : MonoBehaviour
 					
         starGrid.repositionNow = true;
 
-        // Items have no element and use their own name label; nothing switches these back for a
-        // later unit result.
+        // Units show the element and the normal name label; items have no element and use their
+        // own name label.
+        imgElement.gameObject.SetActive(true);
+        lblNameAcce.gameObject.SetActive(false);
+        lblName.gameObject.SetActive(true);
         if (data.isItem)
         {
             imgElement.gameObject.SetActive(false);
@@ -209,8 +213,8 @@ public class GachaResultEffectSceneState : MonoBehaviour
 
         SingletonMonoBehaviour<ConnectingManager>.Instance.Draw();
 
-        // Units and items load as separate bundle sets; each success path starts the reveal on its
-        // own, so a draw with both fires it twice.
+        // Units and items load as separate bundle sets; whichever success path finishes first
+        // starts the reveal, and only once.
         if( gdm.gachaUnits.Count > 0 )
         {
             // AssetBundle
@@ -264,6 +268,8 @@ public class GachaResultEffectSceneState : MonoBehaviour
                     movieNames.Add("Movie/egac0000");
                     AssetBundleManager.Instance.DownloadMovie(movieNames,null,()=>{
                         SingletonMonoBehaviour<EffectManager>.Instance.ConstructToBundleLoad(otherEffectNames,()=>{
+                            if(isEffectStarted) return;
+                            isEffectStarted=true;
                             // ロード終了
                             SingletonMonoBehaviour<ConnectingManager>.Instance.Destroy();
 
@@ -276,6 +282,7 @@ public class GachaResultEffectSceneState : MonoBehaviour
                 {
                     Debug.Log( "ロード失敗 : " + _error );
                     SingletonMonoBehaviour<ConnectingManager>.Instance.Destroy();                    
+                    skipButton.SetActive(true);
                 }
             } );
         }
@@ -330,6 +337,8 @@ public class GachaResultEffectSceneState : MonoBehaviour
                             // ロード終了
                             SingletonMonoBehaviour<ConnectingManager>.Instance.Destroy();                
                             //演出開始
+                            if(isEffectStarted) return;
+                            isEffectStarted=true;
                             skipButton.SetActive(true);
                             playCoroutine=StartCoroutine(IE_StartGachaEffect());  
                             });
