@@ -299,11 +299,12 @@ public class GachaSceneState : MonoBehaviour {
 	}
 
 	private void ShowGachaView(GachaListData _listData){
-		// Ticket draws with no ticket return early and leave isBtn set, so banner taps and the
-		// back button stay ignored until the flag is cleared somewhere else.
+		// Ticket draws with no ticket return early and clear isBtn, so banner taps and the
+		// back button keep responding.
 		if (_listData.amount_type == (int)GachaAmountType.Ticket) {
 			ItemData ticketData = SingletonMonoBehaviour<GameDataManager>.Instance.itemBox.GetItemData((int)ItemBoxDefine.ItemType.Ticket, _listData.ticket_id);
 			if (ticketData == null || (ticketData != null && ticketData.count <= 0)) {
+				isBtn = false;
 				return;
 			}
 		}
