@@ -1125,6 +1125,8 @@ public class GameDataManager:SingletonMonoBehaviour<GameDataManager> {
 			if (diffSec >= lpRecoverySecCount)
 			{
 				diffSec = _sec - lpRecoverySecCount;
+				getLp += diffSec / lpRecoverySec;
+				diffSec %= lpRecoverySec;
 				if (lpRecoverySec > diffSec)
 				{
 					diffSec = lpRecoverySec - diffSec;
@@ -1145,9 +1147,10 @@ public class GameDataManager:SingletonMonoBehaviour<GameDataManager> {
         int quotient = diffSec / lpRecoverySec;
         int remainder = diffSec - quotient * lpRecoverySec;
         getLp += quotient;
+        getLp = Math.Min(getLp, user.data.max_lp - user.data.current_lp);
         if (getLp > 0)
         {
-            // The total is not capped at max_lp here. The cast to ushort also wraps on overflow.
+            // The total is capped at max_lp above.
             user.data.current_lp += (ushort)getLp;
             SingletonMonoBehaviour<HeaderFooterManager>.Instance.UpdateLife();
         }
