@@ -120,13 +120,19 @@ public class InformationSceneState : MonoBehaviour
 
 	/// <summary>
 	/// Input is entries split by '@', each "id,readFlag" with "1" meaning read. For example,
-	/// "12,1@15,0" gives id 12 read and id 15 unread. An empty string returns before the three tab
-	/// lists are rebuilt.
+	/// "12,1@15,0" gives id 12 read and id 15 unread. An empty string leaves the three tab lists
+	/// empty.
 	/// </summary>
 	void ConstructInfoData(string _list)
 	{
 		allInfoList = new List<InfoData>();
-		if(_list == string.Empty) return;
+		if(_list == string.Empty)
+		{
+			infoList = new List<InfoListData>();
+			oldInfoList = new List<InfoListData>();
+			eventInfoList = new List<InfoListData>();
+			return;
+		}
 
 		List<string[]>	workInfoList = new List<string[]>();
 		var infoArray = _list.Split('@');
