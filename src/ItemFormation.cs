@@ -534,6 +534,11 @@ public class ItemFormation
     /// </summary>
     public void UpdateFormationItemList()
     {
+        foreach(var old in this.itemList)
+        {
+            old.count = 0;
+        }
+
         // ブキリストから
         List<ItemData> boxItemList = GameDataManager.Instance.itemBox.GetItemList(ItemFormation.BattleItemType);
         foreach(var item in boxItemList)
