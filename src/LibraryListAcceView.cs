@@ -114,9 +114,9 @@ public class LibraryListAcceView : MonoBehaviour
         btnFilter.spriteName = (gdm.sortFilter.FilterFlagGuideAcce.CheckFlagOn()) ? "filter_base_active" : "filter_base";
         btnFilter.GetComponentInParent<UIButton>().normalSprite = btnFilter.spriteName;
 
-        // This checks userGuide itself, not accessoryGuide as the first build does. If
-        // accessoryGuide is null, the sort below would fail.
-        if (gdm.userGuide == null) { yield break; }
+        // This checks userGuide itself as well as accessoryGuide, which the first build also
+        // checks, so the sort below never runs on a null list.
+        if (gdm.userGuide == null || gdm.userGuide.accessoryGuide == null) { yield break; }
 
         List<GuideData> templist = GetAcceGuideList(_sortData.sortType, _sortData.orderType);
         templist = GetAcceListWithFilter(templist, gdm.sortFilter.FilterFlagGuideAcce);
