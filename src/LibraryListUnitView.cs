@@ -218,10 +218,10 @@ public class LibraryListUnitView : MonoBehaviour
 				var masterDataManager = SingletonMonoBehaviour<MasterDataManager>.Instance;
 				var a_unit = masterDataManager.GetUnit(a.item_id);
 				var b_unit = masterDataManager.GetUnit(b.item_id);
-				// Entries with no master unit return -1 whichever side they are on.
+				// Entries with no master unit go after those with one, ordered by guide no.
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -250,7 +250,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -277,7 +277,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -306,7 +306,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -333,7 +333,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -360,7 +360,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -387,7 +387,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -414,7 +414,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
@@ -442,7 +442,7 @@ public class LibraryListUnitView : MonoBehaviour
 				var b_unit = masterDataManager.GetUnit(b.item_id);
 				if(a_unit == null || b_unit == null)
 				{
-					return -1;
+					return (a_unit == null) == (b_unit == null) ? a.no - b.no : (a_unit == null ? 1 : -1);
 				}
 				if(_order == SortOrderType.Ascending) //昇順
 				{
