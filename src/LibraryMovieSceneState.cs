@@ -121,7 +121,7 @@ public class LibraryMovieSceneState : MonoBehaviour
         // Movies are read from the Movie folder under CriWare.installTargetPath.
         string path = CriWare.installTargetPath + "/Movie/" + _fileName;
         Debug.Log("Movie Start : " + _fileName);
-        // movieFade stays up until the player reports Playing, and is removed one frame later.
+        // movieFade stays up until the player reports Playing, is stopped or fails, and is removed one frame later.
         movieFade.SetActive(true);
         movieMat.player.SetFile(null, path);
         movieMat.gameObject.GetComponent<UITexture>().alpha = 1.0f;
@@ -129,8 +129,13 @@ public class LibraryMovieSceneState : MonoBehaviour
         // The skip button does nothing until this is set.
         isMovieStart = true;
 
-        while (movieMat.player.status != CriMana.Player.Status.Playing)
+        while (isMovieStart && movieMat.player.status != CriMana.Player.Status.Playing)
         {
+            if (movieMat.player.status == CriMana.Player.Status.Error)
+            {
+                MovieStop();
+                break;
+            }
             yield return null;
         }
 
@@ -138,7 +143,8 @@ public class LibraryMovieSceneState : MonoBehaviour
 
         movieFade.SetActive(false);
 
-        StartCoroutine(IE_MovieEndWait());
+        if (isMovieStart)
+            StartCoroutine(IE_MovieEndWait());
 
 
         yield return null;

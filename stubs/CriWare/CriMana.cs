@@ -13,7 +13,7 @@ namespace CriMana
 {
 	public class Player
 	{
-		public enum Status { Stop, Playing, PlayEnd }
+		public enum Status { Stop, Playing, PlayEnd, Error }
 		const int MovieFrames = 30;
 		string moviePath;
 		int startFrame;
