@@ -649,6 +649,11 @@ public class LoadSceneState : MonoBehaviour
 			else
 			{
 				Debug.Log( "ロード失敗 : " + _error );
+				SingletonMonoBehaviour<DialogManager>.Instance.OpenSingle( "ダウンロードに失敗しました。\n※通信環境の\nいい場所で実行してください。" , () =>
+				{
+					StartCoroutine( LoadAssetBundleToAtlasIcon() );
+				}
+				);
 			}
 		}
 		);
