@@ -41,10 +41,10 @@ public class MasterUnitLevelMap : ScriptableObject
 			if (param.unit_id == _unitId)
 			{
 				// Rows must be in ascending level order for each unit; the first row whose
-				// experience reaches _exp stops the scan. With rows of 0, 100, 250 and _exp 150,
-				// the result is the level of the 100 row. The result is 0 when no row is below
-				// _exp.
-				if (param.experience < _exp)
+				// experience exceeds _exp stops the scan. With rows of 0, 100, 250 and _exp 150,
+				// the result is the level of the 100 row. The result is 0 when no row is at or
+				// below _exp.
+				if (param.experience <= _exp)
 				{
 					level = param.level;
 				}
