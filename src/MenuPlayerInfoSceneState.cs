@@ -235,6 +235,7 @@ public class MenuPlayerInfoSceneState: MonoBehaviour {
     public void ChgName () {
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE ("button_nomal");
         OnSubmitName ();
+        player_comment = player_comment_origin;
         // Trimming happens before the length check, so surrounding spaces do not count toward the
         // 10-character limit.
         player_name = player_name.Trim();
@@ -265,6 +266,7 @@ public class MenuPlayerInfoSceneState: MonoBehaviour {
     public void ChgCommnet () {
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE ("button_nomal");
         OnSubmitComment ();
+        player_name = player_name_origin;
         // The comment is not trimmed, so surrounding spaces count toward the 35-character limit.
         if (player_comment.Length > 35) {
             SingletonMonoBehaviour<DialogManager>.Instance.OpenSingle ("35文字以上入力されています。35文字以下で入力してください。", () => {});
