@@ -276,7 +276,7 @@ public class MultiMatchingItem : MonoBehaviour
 			setData.userId = gdm.UserId;
 			// Redraws the slot and passes the current callback again, because SetupEquipItem
 			// replaces selectCallback.
-			SetupEquipItem(multiUserId[selectIndex], multiUnitUniqueId[selectIndex], setupIndex, setData, selectCallback);
+			SetupEquipItem(multiUserId[selectIndex], multiUnitUniqueId[selectIndex], selectIndex, setData, selectCallback);
 			OnSelectDialogClose();
 
 			if ( this.selectCallback != null )
@@ -310,7 +310,7 @@ public class MultiMatchingItem : MonoBehaviour
 
 			//	常に自分のプレイヤーだけなのでここで登録
 			setData.userId = gdm.UserId;
-			SetupEquipItem(multiUserId[selectIndex], multiUnitUniqueId[selectIndex], setupIndex, setData, selectCallback);
+			SetupEquipItem(multiUserId[selectIndex], multiUnitUniqueId[selectIndex], selectIndex, setData, selectCallback);
 			OnSelectDialogClose();
 			
 			if ( this.selectCallback != null )
