@@ -360,7 +360,7 @@ public class NetworkManager : SingletonMonoBehaviour<NetworkManager> {
 				// same callbacks, so the caller's success callback fires only after the re-sent
 				// request succeeds. The yield break keeps this coroutine from running any further
 				// handling.
-				if (rs.error.code == 1002) {
+				if (rs.error.code == 1002 && _path != "authenticate/update/") {
 					Debug.Log ("リクエストトークン再発行");
 					ConnectAuthenticateUpdate (
 						()=>{
@@ -432,7 +432,7 @@ public class NetworkManager : SingletonMonoBehaviour<NetworkManager> {
 					});
 				}
 
-				if (rs.error.code == 1002) {
+				if (rs.error.code == 1002 && _path != "authenticate/update/") {
 					Debug.Log ("リクエストトークン再発行");
 					ConnectAuthenticateUpdate (
 						()=>{
@@ -929,8 +929,8 @@ public class NetworkManager : SingletonMonoBehaviour<NetworkManager> {
 	private void ConnectAuthenticateUpdate(System.Action _callback) {
 
 		GameDataManager _gdm = GameDataManager.Instance;
-		// This goes through PostJson, so a 1002 response here would itself trigger another
-		// refresh.
+		// This goes through PostJson, which does not start another refresh when this request
+		// itself answers 1002.
 		NetworkManager.Instance.PostConnect<ResAuthenticateUpdate>("authenticate/update/",
 			() =>
 			{
@@ -1011,7 +1011,9 @@ public class NetworkManager : SingletonMonoBehaviour<NetworkManager> {
 
 		// 称号
 		if (_res.honor != null && _res.honor.Length > 0) {
-			_gdm.playerInfo.honor = _res.honor;
+			if (_gdm.playerInfo != null) {
+				_gdm.playerInfo.honor = _res.honor;
+			}
 			_gdm.user.ConstructHonor (_res.honor);
 		}
 
@@ -1021,8 +1023,8 @@ public class NetworkManager : SingletonMonoBehaviour<NetworkManager> {
 		}
 
 
-		// The notification counts are skipped while playerInfo is null. Honor above writes to
-		// playerInfo without this check.
+		// The notification counts are skipped while playerInfo is null. Honor above also checks
+		// playerInfo before writing to it.
 		if (_gdm.playerInfo != null) {
 			// お知らせ件数
 			if (_res.notification_num_of_info != null && _res.notification_num_of_info.Length > 0) {
