@@ -34,6 +34,7 @@ public class PartyGroup : MonoBehaviour
       return;
     }
 
+    memberIds.Clear();
     for (int i = 0; i < members.Length; i++) {
       if (_formation[i].unique_unit_id != 0)
       {
