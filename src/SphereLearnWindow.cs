@@ -451,6 +451,8 @@ public class SphereLearnWindow : MonoBehaviour
 			// アビリティアイテムの所持数を更新.
 			UpdateHasItem(isAcceFlag);	
 		} else {
+			// ゴールド習得時に必要なアビリティアイテムの所持数を更新.
+			UpdateHasItemToGold(isAcceFlag);
 			// 引き去る.
 			GameDataManager.Instance.user.ConsumptionGold(needGold_G);
 			// 画面の更新.
