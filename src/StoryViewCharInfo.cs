@@ -157,6 +157,7 @@ public class StoryViewCharInfo : MonoBehaviour {
 			// slot position is unchanged for the next Set.
 			tex.mainTexture = null;
 			tex.alpha = 0f;
+			pattern = string.Empty;
 
 			//キャラのポジがずれないために初期位置に戻す
 			tex.transform.localPosition = new Vector3(originX, originY, 0);
@@ -195,9 +196,9 @@ public class StoryViewCharInfo : MonoBehaviour {
 		if (_shakeType == 0f) {
 			// oncomplete is sent by name to the tweened object; the callback is stored in a field
 			// because the message carries no arguments.
-			iTween.PunchPosition(tex.gameObject, iTween.Hash("x", 0.01f,"delay", 0, "time", 2.0f, "oncomplete", "ShakeComplete"));
+			iTween.PunchPosition(tex.gameObject, iTween.Hash("x", 0.01f,"delay", 0, "time", 2.0f, "oncomplete", "ShakeComplete", "oncompletetarget", gameObject));
 		} else {
-			iTween.PunchPosition(tex.gameObject, iTween.Hash("y", 0.01f,"delay", 0, "time", 2.0f, "oncomplete", "ShakeComplete"));
+			iTween.PunchPosition(tex.gameObject, iTween.Hash("y", 0.01f,"delay", 0, "time", 2.0f, "oncomplete", "ShakeComplete", "oncompletetarget", gameObject));
 		}
 	}
 
