@@ -579,7 +579,7 @@ public class StoryWindow : MonoBehaviour
         }
         yield return null;
         movieFade.SetActive(false);
-        StartCoroutine(_IE_MovieEndWait());
+        _movieEndWaitCoroutine = StartCoroutine(_IE_MovieEndWait());
         yield return null;
 	}
 
@@ -593,7 +593,7 @@ public class StoryWindow : MonoBehaviour
         // 通常の会話が動画再生できなくなるためワンフレ待つ
         yield return null;
         // PlayEnd is only looked for from the next frame on, as the existing note says. Skipping
-        // through OnMovieSkipButton does not stop this coroutine.
+        // through OnMovieSkipButton stops this coroutine.
         while (manaMovieMaterial.player.status != CriMana.Player.Status.PlayEnd)
         {
             yield return null;
@@ -1015,7 +1015,7 @@ public class StoryWindow : MonoBehaviour
         // Only one shake callback is kept. The background tween alone names AllShakeComplete, so
         // the row advances when the 2-second background shake ends.
         shakeCallback = _callback;
-        iTween.ShakePosition(texBg.gameObject, iTween.Hash("x", 0.01f, "y", 0.01f, "delay", 0, "time", 2f, "oncomplete", "AllShakeComplete"));
+        iTween.ShakePosition(texBg.gameObject, iTween.Hash("x", 0.01f, "y", 0.01f, "delay", 0, "time", 2f, "oncomplete", "AllShakeComplete", "oncompletetarget", gameObject));
         for (int i = 0; i < viewChars.Length; i++)
         {
             iTween.ShakePosition(viewChars[i].gameObject, iTween.Hash("x", 0.01f, "y", 0.01f, "delay", 0, "time", 2f));
@@ -1994,12 +1994,17 @@ public class StoryWindow : MonoBehaviour
     }
 
     private GameObject Dialog;
+    private Coroutine _movieEndWaitCoroutine;
     public void OnMovieSkipButton()
     {
         if (!isStart) { return; }
         // The handle is kept so MovieStop can close the dialog if the movie ends while it is open.
         Dialog = SingletonMonoBehaviour<DialogManager>.Instance.Open("スキップしますか?", () =>
         {
+            if (_movieEndWaitCoroutine != null) {
+                StopCoroutine(_movieEndWaitCoroutine);
+                _movieEndWaitCoroutine = null;
+            }
             MovieStop();
             ToNextCommand();
         },
