@@ -36,8 +36,7 @@ public static class StringExtensions
 		{
 			string st = mozis[i + 1];
 			int code = Convert.ToInt32(st, 16);
-			char c = Convert.ToChar(code);
-			string du = c.ToString();
+			string du = code > 0xFFFF ? char.ConvertFromUtf32(code) : Convert.ToChar(code).ToString();
 			resultString = resultString + du;
 		}
 		return resultString;
@@ -49,7 +48,7 @@ public static class StringExtensions
 		string result = null;
 		for (int i = 0; i < work.Length; i++)
 		{
-			result = result + (char)(work[i] + 65248);
+			result = result + (work[i] == ' ' ? '\u3000' : (work[i] >= '!' && work[i] <= '~') ? (char)(work[i] + 65248) : work[i]);
 		}
 		return result;
 	}
@@ -60,7 +59,7 @@ public static class StringExtensions
 		string result = null;
 		for (int i = 0; i < work.Length; i++)
 		{
-			result = result + (char)(work[i] - 65248);
+			result = result + (work[i] == '\u3000' ? ' ' : (work[i] >= '\uFF01' && work[i] <= '\uFF5E') ? (char)(work[i] - 65248) : work[i]);
 		}
 		return result;
 	}
