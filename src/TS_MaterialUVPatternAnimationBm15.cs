@@ -33,18 +33,17 @@ public class TS_MaterialUVPatternAnimationBm15 : MonoBehaviour
         if (iPatternFrameCount <= 0)
         {
             iPatternFrameCount = iPatternFrameCountBack;
+            vecOffset.x += 1.0f / vecPatternCount.x;
+            if (vecOffset.x >= 1.0f)
+            {
+                vecOffset.x = 0;
+                vecOffset.y += 1.0f / vecPatternCount.y;
+            }
             foreach (Material tMat in matPatternAnimations)
             {
-                vecOffset.x += 1.0f / vecPatternCount.x;
                 tMat.SetTextureOffset(strShaderTextureName, vecOffset);
                 tMat.SetTextureScale(strShaderTextureName, vecScale);
-
-                if (vecOffset.x >= 1.0f)
-                {
-                    vecOffset.y += 1.0f / vecPatternCount.y;
-                }
             }
-
         }
     }
 
