@@ -254,6 +254,20 @@ public class TitleSceneState : MonoBehaviour {
         this.connectingObj.SetActive(false);
     }
 
+    private static int CompareVersionParts(string[] a, string[] b)
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            int x = int.Parse(a[i]);
+            int y = int.Parse(b[i]);
+            if (x != y)
+            {
+                return x < y ? -1 : 1;
+            }
+        }
+        return 0;
+    }
+
     void GetUserInfo()
     {
         SingletonMonoBehaviour<NetworkManager>.Instance.PostConnect<PlayerInfo>("player/info/",
@@ -339,6 +353,7 @@ public class TitleSceneState : MonoBehaviour {
                     }
                 },
                 (ResStatus _error) => {
+                    this.isBtn = false;
                     this.DestroyConnectingManager();
                 },
                 () => {
@@ -497,8 +512,8 @@ public class TitleSceneState : MonoBehaviour {
                     string _storeVersion = this.gdm.playerInfo.newest_version.Split('\t')[0];
                     string[] tmp = _storeVersion.Split('.');
                     // The three version parts are joined as text and then parsed. For example,
-                    // "1.2.10" becomes 1210 and "1.3.0" becomes 130, so numbers only compare
-                    // correctly when every part has the same digit count. A version with fewer
+                    // "1.2.10" becomes 1210 and "1.3.0" becomes 130; these joined values are only
+                    // logged, and the parts are compared one by one. A version with fewer
                     // than three parts throws.
                     string __storeVersion = tmp[0] + tmp[1] + tmp[2];
                     int storeVersion = int.Parse(__storeVersion);
@@ -512,7 +527,7 @@ public class TitleSceneState : MonoBehaviour {
 
                     // A forced update is requested only when the installed build is older than the
                     // store version. An equal or newer build continues even with the flag set.
-                    if (_userVersion < storeVersion)
+                    if (CompareVersionParts(tmp2, tmp) < 0)
                     {
                         SingletonMonoBehaviour<DialogManager>.Instance.OpenSingle(
                             "アプリアップデートのお知らせ\n\n最新版のアプリが公開されています。\nストアよりアップデートをお願いいたします。",
@@ -675,6 +690,7 @@ public class TitleSceneState : MonoBehaviour {
                 }
             },
             () => {
+                this.isBtn = false;
                 this.DestroyConnectingManager();
             });
     }
