@@ -1267,6 +1267,7 @@ public class UnitData
         this.upDefence = 0;
         this.upIntelligence = 0;
         this.upSpeed = 0;
+        this.upHappiness = 0;
 
         this.upFireResist = 0;
         this.upWaterResist = 0;
