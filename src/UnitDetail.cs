@@ -302,6 +302,9 @@ public class UnitDetail : MonoBehaviour {
 
 		// Random.Range with int arguments excludes the upper bound, so rdm is always a valid index
 		// when Count is greater than zero.
+		if (myArray.Count == 0) {
+			return;
+		}
 		int rdm = UnityEngine.Random.Range(0, myArray.Count);
 		Debug.Log("Start anim : Clip name = [" + myArray[rdm].name + "] number = [" + rdm + "]");
 		// Cross-fades by state name, so each clip needs a matching Animator state name.
