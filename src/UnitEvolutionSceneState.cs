@@ -370,7 +370,7 @@ public class UnitEvolutionSceneState : MonoBehaviour
                     // ポップアップを出す
                     SingletonMonoBehaviour<DialogManager>.Instance.OpenSingle("魔者進化制限", () =>
                     {
-
+                        isBtn = false;
                     });
                 }
                 else
@@ -413,8 +413,8 @@ public class UnitEvolutionSceneState : MonoBehaviour
             },
             (_error) =>
             {
-                // Only errors re-enable the buttons; on success the flag stays set while the scene
-                // changes.
+                // Errors re-enable the buttons here and the evolution limit when its dialog
+                // closes; on success the flag stays set while the scene changes.
                 isBtn = false;
             },
             () =>
