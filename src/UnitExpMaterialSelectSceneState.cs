@@ -345,17 +345,11 @@ public class UnitExpMaterialSelectSceneState : MonoBehaviour
                 {
                     if (data.unitData.groupId != gdm.SelectUnit.groupId)
                     {
-                        foreach (var it in gdm.upgradeMaterials)
+                        var picked = gdm.upgradeMaterials.Find(p => p.item_type == UnitItemType && p.unique_item_id == data.unitData.uniqueId);
+                        if (picked == null)
                         {
-                            if (it.item_type == UnitItemType)
-                            {
-                                if (it.unique_item_id != data.unitData.uniqueId)
-                                {
-                                    data.isDisable = true;
-                                    data.isUpdate = true;
-                                    break;
-                                }
-                            }
+                            data.isDisable = true;
+                            data.isUpdate = true;
                         }
                     }
                 }
