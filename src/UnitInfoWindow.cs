@@ -957,7 +957,7 @@ public class UnitInfoWindow : UnitDetailCommon
 			return;
 		isBtn = true;
 		// isEquipAcceInfo blocks swiping until the detail window's back button clears it.
-		isEquipAcceInfo = true;
+		isEquipAcceInfo = (this.isFriendDetail ? this.unitData.equipAcceId : (this.gdm.isArenaScene ? this.unitData.equipArenaAcceId : this.unitData.equipAcceId)) != 0;
 
 		if(this.isFriendDetail == true)
 		{
@@ -1300,9 +1300,9 @@ public class UnitInfoWindow : UnitDetailCommon
 				{
 					this.SetStatusInfo();
 					this.CreateSkillList();
-					// Slots are refreshed up to abilityFrameCnt, because the picked skill changes
-					// what the slots show.
-					for (int i = 0; i < this.unitData.abilityFrameCnt; i++)
+					// Slots are refreshed up to abilityFrameCnt, capped at four, because the picked
+					// skill changes what the slots show.
+					for (int i = 0; i < this.unitData.abilityFrameCnt && i < 4; i++)
 					{
 						this.equipSkill[i].Set(this.unitData, this.EquipSkillCallback);
 					}
@@ -1572,9 +1572,10 @@ public class UnitInfoWindow : UnitDetailCommon
 				_type = 11;
 			}
 		}
-		// A null trustData is not checked here before ability_id is read. For an unknown type,
+		// A null trustData opens no popup. For an unknown type,
 		// popup type 0 is passed.
-		DialogManager.Instance.OpenLibraryPopup(_type, this.trustData.ability_id);
+		if (this.trustData != null)
+			DialogManager.Instance.OpenLibraryPopup(_type, this.trustData.ability_id);
 	}
 
 	
