@@ -225,8 +225,11 @@ public class UnitListItem : FreeScrollViewCell
         unitData = _data.unitData;
         unitId = unitData.unitId;
         unitUniqueId = unitData.uniqueId;
-        ItemGroup.SetActive(true);
-        RemoveGroup.SetActive(false);
+        if (RemoveGroup != null)
+        {
+            ItemGroup.SetActive(true);
+            RemoveGroup.SetActive(false);
+        }
 
         imgFase.atlas = _atlas;
         imgFase.spriteName = unitId.ToString();
