@@ -59,8 +59,8 @@ public class UnitSellSceneState : MonoBehaviour
 	/// </summary>
 	private int getGold = 0;						// 売却で手に入れ使用するゼニー数
 	/// <summary>
-	/// Gold captured in Awake, before any sale. A rejected or failed sale request writes this value
-	/// back, undoing every local credit made since the scene opened.
+	/// Gold captured in Awake and refreshed after each accepted sale. A rejected or failed sale
+	/// request writes this value back, undoing the local credits not yet accepted.
 	/// </summary>
 	private long nowZeny;		// 現在のゼニー
 
@@ -592,12 +592,14 @@ public class UnitSellSceneState : MonoBehaviour
 							}
 
 							SingletonMonoBehaviour<GameDataManager>.Instance.UpdateAdjust(AdjustTokenType.UnitSale);
+							nowZeny = gdm.user.data.gold;
 						}
 
 						// The request is discarded on both the accepted and the limited path.
 						// Rejected units are not re-queued.
 						gdm.reqSellUnits.units.Clear();
 						gdm.reqSellUnits = null;
+						SceneControl.callback = null;
 
 						_callback();
 					},
