@@ -54,6 +54,7 @@ public class UnitSkillListItem : FreeScrollViewCell
 		}
 		abilityData = setData;
 		if(setData.isRemove){
+			isNoEquipDialog = false;
 			itemGroup.SetActive(false);
 			removeGroup.SetActive(true);
 			return;
@@ -94,7 +95,7 @@ public class UnitSkillListItem : FreeScrollViewCell
 				lblSp.gameObject.SetActive(false);
 				gearLock.SetActive(true);
 			}else{
-				imgLock.gameObject.SetActive(false);
+				imgLock.gameObject.SetActive(true);
 			}
 		}
 		lblName.text = _data.name;
