@@ -184,8 +184,8 @@ public class UserAccessory {
 
     //=================================================================================================
     public bool ISAcceHaveMaxOrver() {
-        // Strictly greater than, so holding exactly the maximum count returns false.
-        var isMaxOrOver = (accessories.Count > SingletonMonoBehaviour<GameDataManager>.Instance.user.data.max_accessory_count);
+        // Greater than or equal, so holding exactly the maximum count returns true.
+        var isMaxOrOver = (accessories.Count >= SingletonMonoBehaviour<GameDataManager>.Instance.user.data.max_accessory_count);
         return isMaxOrOver;
     }
 
