@@ -1348,6 +1348,7 @@ public class WorldSceneState : Photon.MonoBehaviour {
 		MasterEventProgress.Param	progress = gdm.progress.master;
 		
 		if(progress.progress_id == progress.next_progress_id) {
+			isOnBtn = false;
 			return;
 		}
 
