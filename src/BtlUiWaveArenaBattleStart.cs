@@ -131,7 +131,7 @@ public class BtlUiWaveArenaBattleStart : MonoBehaviour
         manaMovie.Play();
         // Waits until the movie is actually playing, then one more frame before showing the
         // texture.
-        while (manaMovie.player.status != CriMana.Player.Status.Playing)
+        while (manaMovie.player.status != CriMana.Player.Status.Playing && manaMovie.player.status != CriMana.Player.Status.Error)
         {
             yield return null;
         }

@@ -394,7 +394,7 @@ public class GachaResultEffectSceneState : MonoBehaviour
         criManaMovieCtrl.Play();
 
         // Waits until the movie really plays, so the sounds and effects below line up with it.
-        while(criManaMovieCtrl.player.status!=CriMana.Player.Status.Playing){
+        while(criManaMovieCtrl.player.status!=CriMana.Player.Status.Playing && criManaMovieCtrl.player.status!=CriMana.Player.Status.Error){
             yield return null;
         }
 

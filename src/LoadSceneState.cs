@@ -931,7 +931,7 @@ public class LoadSceneState : MonoBehaviour
 		manaMovieMaterial.gameObject.GetComponent<UITexture>().alpha = 1.0f;
 		manaMovieMaterial.Play();
 		// プレイヤーステータスを見ます。（アップデートの更新タイミング知ってるの内部関数だけなのでpollingです）
-		while( manaMovieMaterial.player.status != CriMana.Player.Status.Playing )
+		while( manaMovieMaterial.player.status != CriMana.Player.Status.Playing && manaMovieMaterial.player.status != CriMana.Player.Status.Error )
 		{
 			yield return null;
 		}
@@ -947,7 +947,7 @@ public class LoadSceneState : MonoBehaviour
 	private IEnumerator IE_MovieEndWait()
     {
 		yield return null;
-		while( manaMovieMaterial.player.status != CriMana.Player.Status.PlayEnd )
+		while( manaMovieMaterial.player.status != CriMana.Player.Status.PlayEnd && manaMovieMaterial.player.status != CriMana.Player.Status.Error )
 		{
 			yield return null;
 		}

@@ -64,7 +64,7 @@ public class MoviePlaySceneState : MonoBehaviour
 
 		// Waits until the player reports Playing, so the fade does not start while frames are
 		// still loading.
-		while(this.manaMovieMaterial.player.status != CriMana.Player.Status.Playing)
+		while(this.manaMovieMaterial.player.status != CriMana.Player.Status.Playing && this.manaMovieMaterial.player.status != CriMana.Player.Status.Error)
 		{
 			yield return null;
 		}
@@ -88,8 +88,8 @@ public class MoviePlaySceneState : MonoBehaviour
 		// 動画をもう一回再生するとエラー（ストリームが残っているがファイルを開くと怒られる）になるので対策
 		yield return null;
 
-		// Polls every frame until PlayEnd; if that status never comes, the scene never leaves.
-		while(this.manaMovieMaterial.player.status != CriMana.Player.Status.PlayEnd)
+		// Polls every frame until PlayEnd or an error.
+		while(this.manaMovieMaterial.player.status != CriMana.Player.Status.PlayEnd && this.manaMovieMaterial.player.status != CriMana.Player.Status.Error)
 		{
 			yield return null;
 		}

@@ -571,15 +571,22 @@ public class StoryWindow : MonoBehaviour
         // The message group is hidden for the length of the movie and shown again by MovieStop.
         messageGroup.SetActive(false);
         SingletonMonoBehaviour<SoundManager>.Instance.StopBGMFade();
-        // The fade panel stays up until the player reports Playing, so no blank frame shows before
-        // the first video frame.
-        while (manaMovieMaterial.player.status != CriMana.Player.Status.Playing)
+        // The fade panel stays up until the player reports Playing, is stopped or fails, so no
+        // blank frame shows before the first video frame.
+        while (isPlayMovie && manaMovieMaterial.player.status != CriMana.Player.Status.Playing)
         {
+            if (manaMovieMaterial.player.status == CriMana.Player.Status.Error)
+            {
+                MovieStop();
+                ToNextCommand();
+                break;
+            }
             yield return null;
         }
         yield return null;
         movieFade.SetActive(false);
-        _movieEndWaitCoroutine = StartCoroutine(_IE_MovieEndWait());
+        if (isPlayMovie)
+            _movieEndWaitCoroutine = StartCoroutine(_IE_MovieEndWait());
         yield return null;
 	}
 

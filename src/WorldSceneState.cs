@@ -1751,16 +1751,21 @@ public class WorldSceneState : Photon.MonoBehaviour {
 		movieTexture.Play();
 		
 		isMovieStart = true;
-		// The cover stays up until the player reports Playing and one more frame passes, so the
-		// first movie frame is drawn before the cover is removed.
-		while(movieTexture.player.status != CriMana.Player.Status.Playing) {
+		// The cover stays up until the player reports Playing, is stopped or fails, and one more
+		// frame passes, so the first movie frame is drawn before the cover is removed.
+		while(isMovieStart && movieTexture.player.status != CriMana.Player.Status.Playing) {
+			if(movieTexture.player.status == CriMana.Player.Status.Error) {
+				MovieStop();
+				break;
+			}
 			yield return null;
 		}
 		
 		yield return null;
 		this.movieFade.SetActive(false);
 		
-		StartCoroutine(IE_MovieEndWait());
+		if(isMovieStart)
+			StartCoroutine(IE_MovieEndWait());
 		yield return null;
 	}
 	
