@@ -213,6 +213,10 @@ public class UnitDetailCommon : MonoBehaviour
 				acts.Add(clip);
 			}
 		}
+		if (acts.Count == 0)
+		{
+			return;
+		}
 		int btnNum = UnityEngine.Random.Range(0, acts.Count);
 		Debug.Log("Start anim : Clip name = [" + acts[btnNum].name + "] number = [" + btnNum + "]");
 		anim.CrossFadeInFixedTime(acts[btnNum].name, Transition);
