@@ -85,7 +85,7 @@ public class AuthenticateInputWindow : MonoBehaviour
 
         // On success the dialog hides and execute_callback runs; on failure the error handler
         // clears isBtn.
-        NetworkManager.Instance.ConnectTargetHost(() => { AuthenticateChangeExecute(() => { this.isBtn = false; this.gameObject.SetActive(false); if (this.execute_callback != null) this.execute_callback(); }); }, null);
+        NetworkManager.Instance.ConnectTargetHost(() => { AuthenticateChangeExecute(() => { this.isBtn = false; this.gameObject.SetActive(false); if (this.execute_callback != null) this.execute_callback(); }); }, () => { this.isBtn = false; });
     }
 
     public void OnBtnCancel()
