@@ -395,8 +395,15 @@ public class UnitInfoWindow : UnitDetailCommon
         }
 
         // Trust ability types 1 and 10 are active skills, and 2 and 11 are passives. Any other
-        // type leaves the trust icon as it was.
+        // type leaves the trust name, icon and stars empty.
         this.trustData = MasterDataManager.Instance.GetUnitTrustData(this.unitData.unitId);
+        this.lblTrustName.text = "";
+        this.imgTrust.spriteName = "";
+        this.imgTrust.GetComponent<UIButton>().normalSprite = this.imgTrust.spriteName;
+        foreach (var star in this.imgTrustStars)
+        {
+            star.gameObject.SetActive(false);
+        }
         if (this.trustData != null)
         {
 
