@@ -57,6 +57,26 @@ public class GachaTests : PlayerTest
 	}
 
 	[Fact]
+	public void TheTicketGachaDrawsWithItsTicketAndWithoutOneOpensNothingAndLeavesTheListUsable()
+	{
+		ReachHome();
+		Tap("HeaderFooter.OnGachaButton");
+		Assert.True(Engine.RunUntil(() => Shown<GachaListView>() && GameObject.Find("banner1") != null));
+		Tap("banner1");
+		Assert.True(Engine.RunUntil(Shown<GachaView>));
+		Draw("SingleButton");
+		// With no ticket left the way back opens the list, not the ticket gacha.
+		Tap("UnitInfoWindow.BackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.Gacha && GameObject.Find("banner1") != null));
+		Assert.False(Shown<GachaView>());
+		Tap("banner1");
+		Engine.Run(30);
+		Assert.False(Shown<GachaView>());
+		Tap("banner0");
+		Assert.True(Engine.RunUntil(Shown<GachaView>));
+	}
+
+	[Fact]
 	public void TheTenDrawCostsItsOwnValueAndADrawIsRefusedWhenStonesRunShort()
 	{
 		OpenGacha();

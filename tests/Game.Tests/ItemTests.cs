@@ -215,12 +215,30 @@ public class ItemTests : PlayerTest
 	}
 
 	[Fact]
+	public void AnAccessorySaleSentByALongTapIsNotSentAgainOnLeaving()
+	{
+		OpenMenu();
+		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
+		Open("AccessoryListSceneState.OnSaleButton", SceneType.AccessorySale);
+		TapAcce(31);
+		Tap("AccessorySaleSceneState.OnSaleButton");
+		Tap("Dialog.OnOkButton");
+		Tap("Dialog.OnOkButton");
+		TapCell<AccessoryListItem>(c => c.acceListData.acceData.uniqueId == 30, c => c.OnLongTap());
+		Engine.Run(30);
+		Assert.Null(ServerAcce(31));
+		Open("HeaderFooter.OnHomeButton", SceneType.MyPage);
+		Assert.Equal(12500, ServerGold());
+	}
+
+	[Fact]
 	public void AnAccessoryIsLockedFromItsInfoWindow()
 	{
 		OpenMenu();
 		Open("ItemMenuSceneState.OnAccessoryButton", SceneType.AccessoryList);
 		TapAcce(30);
 		Assert.True(Engine.RunUntil(Shown<AccessoryInfo>));
+		Tap("AccessoryInfo.OnBtnTrustIcon");
 		Tap("AccessoryInfo.OnLockBtn");
 		Tap("AccessoryInfo.BackButton");
 		Open("AccessoryListSceneState.OnBackButton", SceneType.ItemMenu);

@@ -450,6 +450,13 @@ public class MenuTests : PlayerTest
 			Assert.Equal(message, Label("lblMessage"));
 			Tap("Dialog.OnOkButton");
 		}
+		Tap("btnNameClose");
+		Tap("btnComment");
+		Program.Type("MenuPlayerInfoSceneState.inputComment", "Hello");
+		Tap("btnCommentOk");
+		Tap("Dialog.OnOkButton");
+		Assert.True(Engine.RunUntil(() => Label("lblMessage") == "ユーザー情報を変更しました"));
+		Tap("Dialog.OnOkButton");
 		Assert.Equal("Alice", Label("lblPlayerName"));
 		Assert.Equal("Alice", (string)Ask("player/info")["user"]["nickname"]);
 	}
@@ -464,6 +471,7 @@ public class MenuTests : PlayerTest
 			("", code, "IDが入力されていません。"),
 			("100001", "", "引き継ぎコードが入力されていません。"),
 			("10000a", code, "IDは数字で入力してください"),
+			("9999999999", code, "IDは数字で入力してください"),
 			("100001", "ab-12", GameUtility.invalidMes),
 			("100002", code, "引き継ぎに失敗しました。\n正しいIDとコードを入力してください。"),
 			("100001", code, "引き継ぎが完了しました。"),

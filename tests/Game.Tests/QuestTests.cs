@@ -93,6 +93,20 @@ public class QuestTests : PlayerTest
 	}
 
 	[Fact]
+	public void TheMapsNextButtonAtTheLastStepLeavesTheMapsButtonsWorking()
+	{
+		GameServer.Server own = GameServer.Server.Start(0, DataWith(player => { player["progress_id"] = 3; player["info"]["user"]["tutorial_status"] = 3; }));
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", own.Url);
+		ReachHome();
+		Tap("MyPageSceneState.OnQuestButton");
+		Assert.True(Engine.RunUntil(Shown<DungeonButton>));
+		Tap("WorldSceneState.OnNextProgress");
+		Tap("WorldSceneState.OnBackButton");
+		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.MyPage));
+		own.Stop();
+	}
+
+	[Fact]
 	public void RetiringFromTheMenuSpendsTheStaminaAndGivesNothing()
 	{
 		// A member tapped twice in the formation: its info, then its full info window, closed again.

@@ -155,6 +155,24 @@ public class UnitTests : PlayerTest
 	}
 
 	[Fact]
+	public void ASaleSentByALongTapIsNotSentAgainOnLeaving()
+	{
+		Home();
+		Tap("OnUnitSellButton");
+		To(SceneType.UnitSell);
+		TapCell(6);
+		Tap("OnSaleOkBtn");
+		Tap("Dialog.OnOkButton");
+		Tap("Dialog.OnOkButton");
+		Cell(8).OnLongTap();
+		Engine.Run(60);
+		Assert.False(ServerUnits().ContainsKey(6));
+		Tap("HeaderFooter.OnHomeButton");
+		To(SceneType.MyPage);
+		Assert.Equal(Gdm.user.data.gold, ServerGold());
+	}
+
+	[Fact]
 	public void TheInfoWindowShowsAUnitAndALockedUnitCannotBeSold()
 	{
 		Home();
@@ -163,6 +181,7 @@ public class UnitTests : PlayerTest
 		TapCell(7);
 		Assert.Equal("ミズハ", Label("lblName"));
 		Assert.Equal("162", Label("lblExp"));
+		Tap("UnitInfoWindow.OnBtnTrustIcon");
 		Tap("UnitInfoWindow.OnLockButton");
 		Tap("UnitInfoWindow.BackButton");
 		Tap("UnitListSceneState.OnSellButton");
@@ -306,6 +325,23 @@ public class UnitTests : PlayerTest
 		Assert.Equal("2", ((string)info["user_unit"]).Split('@').Select(u => u.Split(',')).First(f => f[0] == "1")[7]);
 		Assert.Contains("29,100001,8,1,1", (string)info["item_box_info"]);
 		Assert.DoesNotContain(",8,2,", (string)info["item_box_info"]);
+	}
+
+	[Fact]
+	public void SkillBoardCellsLearnedWithStonesStillSpendTheCoresOfACellThatCostsNoStones()
+	{
+		Home();
+		Tap("OnUnit1");
+		Tap("UnitSettingInfoWindow.OnUnitGearBtn");
+		To(SceneType.SkillBoard);
+		Object.FindObjectsOfType<Sphere>().First(x => x.name == "Sphere_2").OnButton();
+		Engine.Run(30);
+		Tap("SphereLearnWindow.OnGoldLearnButton");
+		Tap("SphereLearnResultWindow.OnLearn");
+		Assert.Equal(2, Gdm.itemBox.GetItemData(8, 1).count);
+		Tap("SkillBoardSceneState.BackButton");
+		To(SceneType.Unit);
+		Assert.Contains("29,100001,8,1,2", (string)ServerPlayer()["item_box_info"]);
 	}
 
 	// The rules the jobs rest on.
