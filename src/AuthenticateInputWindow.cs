@@ -58,9 +58,10 @@ public class AuthenticateInputWindow : MonoBehaviour
             return;
         }
 
-        // The ID must be at most 10 characters and all digits, because it is later read with
+        // The ID must be at most 10 digits and fit in a uint, because it is later read with
         // uint.Parse.
-        if (userId.Length > 10 || !GameUtility.RegularIsNumbers(userId))
+        uint parsedUserId;
+        if (userId.Length > 10 || !GameUtility.RegularIsNumbers(userId) || !uint.TryParse(userId, out parsedUserId))
         {
             DialogManager.Instance.OpenSingle("IDは数字で入力してください", () => this.isBtn = false);
             return;
@@ -84,7 +85,7 @@ public class AuthenticateInputWindow : MonoBehaviour
 
         // On success the dialog hides and execute_callback runs; on failure the error handler
         // clears isBtn.
-        NetworkManager.Instance.ConnectTargetHost(() => { AuthenticateChangeExecute(() => { this.isBtn = false; this.gameObject.SetActive(false); if (this.execute_callback != null) this.execute_callback(); }); }, null);
+        NetworkManager.Instance.ConnectTargetHost(() => { AuthenticateChangeExecute(() => { this.isBtn = false; this.gameObject.SetActive(false); if (this.execute_callback != null) this.execute_callback(); }); }, () => { this.isBtn = false; });
     }
 
     public void OnBtnCancel()

@@ -649,6 +649,11 @@ public class LoadSceneState : MonoBehaviour
 			else
 			{
 				Debug.Log( "ロード失敗 : " + _error );
+				SingletonMonoBehaviour<DialogManager>.Instance.OpenSingle( "ダウンロードに失敗しました。\n※通信環境の\nいい場所で実行してください。" , () =>
+				{
+					StartCoroutine( LoadAssetBundleToAtlasIcon() );
+				}
+				);
 			}
 		}
 		);
@@ -926,7 +931,7 @@ public class LoadSceneState : MonoBehaviour
 		manaMovieMaterial.gameObject.GetComponent<UITexture>().alpha = 1.0f;
 		manaMovieMaterial.Play();
 		// プレイヤーステータスを見ます。（アップデートの更新タイミング知ってるの内部関数だけなのでpollingです）
-		while( manaMovieMaterial.player.status != CriMana.Player.Status.Playing )
+		while( manaMovieMaterial.player.status != CriMana.Player.Status.Playing && manaMovieMaterial.player.status != CriMana.Player.Status.Error )
 		{
 			yield return null;
 		}
@@ -942,7 +947,7 @@ public class LoadSceneState : MonoBehaviour
 	private IEnumerator IE_MovieEndWait()
     {
 		yield return null;
-		while( manaMovieMaterial.player.status != CriMana.Player.Status.PlayEnd )
+		while( manaMovieMaterial.player.status != CriMana.Player.Status.PlayEnd && manaMovieMaterial.player.status != CriMana.Player.Status.Error )
 		{
 			yield return null;
 		}
