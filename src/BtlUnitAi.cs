@@ -127,17 +127,17 @@ public class BtlUnitAi : MonoBehaviour
     /// 2 is &gt;, 3 is &gt;=, 4 is ==. Any other code returns false, which makes
     /// CheckMovedActionSet fall back to the original action set.
     /// </summary>
-    bool IsCheckPer(int _cond, float _nowNer, float _per)
+    bool IsCheckPer(int _cond, float _nowPer, float _per)
     {
         switch (_cond)
         {
-            case 0: return _nowNer < _per;
-            case 1: return _nowNer <= _per;
-            case 2: return _nowNer > _per;
-            case 3: return _nowNer >= _per;
+            case 0: return _nowPer < _per;
+            case 1: return _nowPer <= _per;
+            case 2: return _nowPer > _per;
+            case 3: return _nowPer >= _per;
             // This is an exact float equality. It only matches when the percentage lands exactly
             // on the threshold, e.g. 50 against 50.
-            case 4: return _nowNer == _per;
+            case 4: return _nowPer == _per;
         }
         return false;
     }

@@ -148,10 +148,10 @@ public class SkillBoardSceneState : MonoBehaviour {
 				foreach( var hit in hits ) {
 					GameObject target = hit.collider.gameObject;
 					SphereUnitInfoWindow unitWindow = target.GetComponent<SphereUnitInfoWindow>();
-					SphereLearnWindow hoge1 = target.GetComponent<SphereLearnWindow>();
-					SphereLearnResultWindow hoge2 = target.GetComponent<SphereLearnResultWindow>();
+					SphereLearnWindow learnWindow = target.GetComponent<SphereLearnWindow>();
+					SphereLearnResultWindow learnResultWindow = target.GetComponent<SphereLearnResultWindow>();
 					
-					if( (unitWindow != null) || (hoge1 != null) || (hoge2 != null) ) {
+					if( (unitWindow != null) || (learnWindow != null) || (learnResultWindow != null) ) {
 						return;
 					}
 				}

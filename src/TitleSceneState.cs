@@ -510,24 +510,24 @@ public class TitleSceneState : MonoBehaviour {
                     // newest_version may carry tab-separated extra fields; only the first is the
                     // store version.
                     string _storeVersion = this.gdm.playerInfo.newest_version.Split('\t')[0];
-                    string[] tmp = _storeVersion.Split('.');
+                    string[] storeVersionParts = _storeVersion.Split('.');
                     // The three version parts are joined as text and then parsed. For example,
                     // "1.2.10" becomes 1210 and "1.3.0" becomes 130; these joined values are only
                     // logged, and the parts are compared one by one. A version with fewer
                     // than three parts throws.
-                    string __storeVersion = tmp[0] + tmp[1] + tmp[2];
+                    string __storeVersion = storeVersionParts[0] + storeVersionParts[1] + storeVersionParts[2];
                     int storeVersion = int.Parse(__storeVersion);
                     Debug.Log("++ _storeVersion : " + __storeVersion + ", storeVersion : " + storeVersion);
 
                     string userVersion = Application.version;
-                    string[] tmp2 = userVersion.Split('.');
-                    string __userVersion = tmp2[0] + tmp2[1] + tmp2[2];
+                    string[] userVersionParts = userVersion.Split('.');
+                    string __userVersion = userVersionParts[0] + userVersionParts[1] + userVersionParts[2];
                     int _userVersion = int.Parse(__userVersion);
                     Debug.Log("++ _userVersion : " + __userVersion + ", userVersion : " + _userVersion);
 
                     // A forced update is requested only when the installed build is older than the
                     // store version. An equal or newer build continues even with the flag set.
-                    if (CompareVersionParts(tmp2, tmp) < 0)
+                    if (CompareVersionParts(userVersionParts, storeVersionParts) < 0)
                     {
                         SingletonMonoBehaviour<DialogManager>.Instance.OpenSingle(
                             "アプリアップデートのお知らせ\n\n最新版のアプリが公開されています。\nストアよりアップデートをお願いいたします。",
