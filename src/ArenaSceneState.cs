@@ -732,7 +732,7 @@ public class ArenaSceneState : MonoBehaviour
 	/// <summary>
 	/// Lets other screens or dialogs re-enable this screen's buttons.
 	/// </summary>
-	public void IsButtonFalse()
+	public void EnableButtons()
 	{
 		 isBtn = false; 
 	}

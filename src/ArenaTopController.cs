@@ -553,7 +553,7 @@ public class ArenaTopController : Photon.MonoBehaviour
         }
 
         // FooterのButtonの押下を可能にして、ボタンのテクスチャグレードを戻す
-        this.arenaSceneState.IsButtonFalse();
+        this.arenaSceneState.EnableButtons();
 
         //ルーム退室
         PhotonNetwork.LeaveRoom();

@@ -868,7 +868,7 @@ public class BtlSkillBehavior : MonoBehaviour
         {
         // Invoker-relative types ignore _target entirely.
         case SkillTypes.CreateType.Overhead:
-            return invoker.GetOverHerdPos();
+            return invoker.GetOverHeadPos();
 
         case SkillTypes.CreateType.Head:
             return invoker.GetHeadPos();
@@ -897,7 +897,7 @@ public class BtlSkillBehavior : MonoBehaviour
             return tmpInvGroupPos;
 
         case SkillTypes.CreateType.TargetOverhead:
-            return _target.GetOverHerdPos();
+            return _target.GetOverHeadPos();
 
         case SkillTypes.CreateType.TargetHead:
             return _target.GetHeadPos();

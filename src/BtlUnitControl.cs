@@ -912,7 +912,7 @@ public class BtlUnitControl: MonoBehaviour
         }
         if (effect != string.Empty)
         {
-            BattleEffectManager.Instance.CreateNameSpritEffect(effect, GetOverHerdPos());
+            BattleEffectManager.Instance.CreateNameSpritEffect(effect, GetOverHeadPos());
         }
         BattleUIManager.Instance.ShowSkillName(abname);
         // The skill name shown above is closed when the action ends.
@@ -1379,7 +1379,7 @@ public class BtlUnitControl: MonoBehaviour
                         foreach (string eName in effects)
                         {
                             Debug.Log(eName + "生成");
-                            BattleEffectManager.Instance.CreateEffect(eName, GetOverHerdPos(), null, null, false);
+                            BattleEffectManager.Instance.CreateEffect(eName, GetOverHeadPos(), null, null, false);
                         }
                         statusWindowEffectName = effect.windowEffectName;
                     }
@@ -1793,7 +1793,7 @@ public class BtlUnitControl: MonoBehaviour
     /// <summary>
     /// 頭上部の座標
     /// </summary>
-    public Vector3 GetOverHerdPos()
+    public Vector3 GetOverHeadPos()
     {
         Vector3 pos = Vector3.zero;
         if (overHead != null)

@@ -13,13 +13,13 @@ public class RaidEventQuestList : MonoBehaviour
 
 	void OnEnable()
 	{
-		UpdateRailLife();
+		UpdateRaidLife();
 	}
 
 	/// <summary>
 	/// LPの表示を更新
 	/// </summary>
-	public void UpdateRailLife()
+	public void UpdateRaidLife()
 	{
 		User user = SingletonMonoBehaviour<GameDataManager>.Instance.user;
 		if (user == null || user.data == null) { return; }

@@ -406,7 +406,7 @@ public class WorldSceneState : Photon.MonoBehaviour {
 	}
 
 	public void UpdateRaidLife() {
-		this.raidEventQuestList.UpdateRailLife();
+		this.raidEventQuestList.UpdateRaidLife();
 	}
 
 	private string GetEventAdjustSprite() {
