@@ -979,8 +979,7 @@ public class BattleUnitManager : MonoBehaviour {
 		);
 		Vector3 first = pos[0];
 		Vector3 end = pos[pos.Count-1];
-		Vector3 lerp = Vector3.Lerp(first , end , 0.5f);
-		return lerp;
+		return Vector3.Lerp(first , end , 0.5f);
 	}
 	/// <summary>
 	/// プレイヤー全員にウェーブ中の回復を再開

@@ -369,7 +369,7 @@ public class BtlBurstSkillBehavior : MonoBehaviour
         // name from weNames by index.
         if (skill.element_attribute != 7)
         {
-          targetUnitControl.statusWindowEffectName = weNames[(int)skill.element_attribute];
+          targetUnitControl.statusWindowEffectName = weNames[skill.element_attribute];
         }
         else
         {
@@ -412,7 +412,7 @@ public class BtlBurstSkillBehavior : MonoBehaviour
       {
         if (skill.element_attribute != 7)
         {
-          targetUnitControl.statusWindowEffectName = weNames[(int)skill.element_attribute];
+          targetUnitControl.statusWindowEffectName = weNames[skill.element_attribute];
         }
         else
         {

@@ -264,7 +264,7 @@ public class BtlEnemyData
                     continue;
 
                 MasterSphere.Param value = MasterDataManager.Instance.GetSphere(us.sphere_id);
-                var si = new SkillInfo((int) value.ability_type, (int) value.ability_id);
+                var si = new SkillInfo(value.ability_type, value.ability_id);
                 unitData.masterdSkillInfos.Add(si);
                 if (si.type == (int) SkillInfo.Type.Passive)
                 {
@@ -525,7 +525,7 @@ public class BtlEnemyData
                     continue;
 
                 MasterSphere.Param value = MasterDataManager.Instance.GetSphere(us.sphere_id);
-                var si = new SkillInfo((int) value.ability_type, (int) value.ability_id);
+                var si = new SkillInfo(value.ability_type, value.ability_id);
                 unitData.masterdSkillInfos.Add(si);
                 if (si.type == (int) SkillInfo.Type.Passive)
                 {

@@ -510,7 +510,7 @@ public class BtlResultUnitGroup : MonoBehaviour
         {
             viewExp = endTargetExp;
         }
-        float expPer = (float)viewExp / (float)endExp;
+        float expPer = viewExp / endExp;
         if (expPer < 0f)
         {
             expPer = 0f;

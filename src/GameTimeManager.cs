@@ -38,14 +38,12 @@ public class GameTimeManager : SingletonMonoBehaviour<GameTimeManager> {
     public DateTime GetTime() {
         // Real time, so the clock advances even when game time is scaled or paused.
         float timeDiff = Time.realtimeSinceStartup - startTime;
-        DateTime ret = gameDateTime.AddSeconds(timeDiff);
-        return ret;
+        return gameDateTime.AddSeconds(timeDiff);
     }
 
 
     public long GetTimeToUnixTime() {
-        long ret = DateTimeToUnixTime(GetTime());
-        return ret;
+        return DateTimeToUnixTime(GetTime());
     }
 
 

@@ -64,8 +64,8 @@ public class ItemEquipInfo : MonoBehaviour {
 		imgItem.atlas = SingletonMonoBehaviour<GameDataManager>.Instance.itemListAtlas;
 		imgItem.spriteName = GameDataManager.GetItemSpriteType(_item.itemType) + _item.itemId;
 
-		// For example, count 3 with set_limit_num 5 shows "3/5". The limit is truncated to int.
-		lblCnt.text = _item.count + "/" + (int)_item.set_limit_num;
+		// For example, count 3 with set_limit_num 5 shows "3/5".
+		lblCnt.text = _item.count + "/" + _item.set_limit_num;
 		if(imgSelectIcon != null)
 		{
 			imgSelectIcon.SetActive(false);

@@ -399,8 +399,7 @@ public class LibraryListAcceView : MonoBehaviour
                 // Rarity 1 maps to the first ListFilter value, 0. For example, rarity 3 checks
                 // flag 2. This assumes the rarity flags start the enum.
                 int tempInt = actor.rarity - 1;
-                int tempFlag = (int)tempInt;
-                if (!_filter.IsFlag((ListFilter)tempFlag))
+                if (!_filter.IsFlag((ListFilter)tempInt))
                 {
                     isAdd = false;
                     continue;

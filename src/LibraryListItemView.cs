@@ -291,8 +291,7 @@ public class LibraryListItemView : MonoBehaviour
             {
                 // Rarity 1 maps to the first ListFilter value, 0, as in the accessory filter.
                 int tempInt = giftData.rare - 1;
-                int tempFlag = (int)tempInt;
-                if (!_filter.IsFlag((ListFilter)tempFlag))
+                if (!_filter.IsFlag((ListFilter)tempInt))
                 {
                     isAdd = false;
                     continue;

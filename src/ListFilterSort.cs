@@ -404,7 +404,6 @@ public class ListSortData
 
     public string GetOrderSpriteName()
     {
-        string re = (this.orderType == SortOrderType.Ascending) ? "filter_asc" : "filter_desc";
-        return re;
+        return (this.orderType == SortOrderType.Ascending) ? "filter_asc" : "filter_desc";
     }
 }

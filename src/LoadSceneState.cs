@@ -242,7 +242,7 @@ public class LoadSceneState : MonoBehaviour
 		charGrid.repositionNow = true;
 
 		// The centering spring strength is set to the number of slides.
-		center.springStrength = (int)slideDataList.Count;
+		center.springStrength = slideDataList.Count;
 
 		// デフォルトの情報を書き込む.
 		lblTitle.text = slideDataList[ nowIndex ].name;

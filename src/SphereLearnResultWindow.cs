@@ -60,7 +60,7 @@ public class SphereLearnResultWindow : MonoBehaviour
 					MasterSkill.Param m = SingletonMonoBehaviour<MasterDataManager>.Instance.GetSkill(sp1.sphereData.ability_id);
 					if(m != null) {
 						LearnResultData d = new LearnResultData();
-						d.id = (int)m.skill_id;
+						d.id = m.skill_id;
 						d.type = sp1.sphereData.ability_type;
 						resultDatas.Add(d);
 					}
@@ -69,7 +69,7 @@ public class SphereLearnResultWindow : MonoBehaviour
 					MasterPassiveAbility.Param m = SingletonMonoBehaviour<MasterDataManager>.Instance.GetPassiveAbility(sp1.sphereData.ability_id);
 					if(m != null) {
 						LearnResultData d = new LearnResultData();
-						d.id = (int)m.ability_id;
+						d.id = m.ability_id;
 						d.type = sp1.sphereData.ability_type;
 						resultDatas.Add(d);
 					}
