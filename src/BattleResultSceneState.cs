@@ -309,7 +309,7 @@ public class BattleResultSceneState : MonoBehaviour
 		}
 		else if( gdm.battleFriendDetail == null )
 			BattleResultEnd();
-		else if( gdm.battleFriendDetail.status != 2 )
+		else if( gdm.battleFriendDetail.status != (int)GameDataEnum.FriendState.FRIENDS )
 		{
 			unitLvUpWindow.gameObject.SetActive( false );
 			acceLvUpWindow.gameObject.SetActive( false );

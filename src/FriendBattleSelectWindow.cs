@@ -320,7 +320,7 @@ public class FriendBattleSelectWindow : MonoBehaviour
         foreach(FriendDetailData data in list) {
             // Status 2 friends are moved ahead of all others. Each group keeps the chosen sort
             // order.
-            if(data.status == 2) {
+            if(data.status == (int)GameDataEnum.FriendState.FRIENDS) {
                 listMulti.Add(data);
             }
             else {

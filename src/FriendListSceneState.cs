@@ -1068,7 +1068,7 @@ public class FriendListSceneState : MonoBehaviour {
 		dd.Set(_data);
 
 		// Only status 2 opens the friend layout; every other status uses the registration layout.
-		FriendDetailType type = _data.status == 2 ? FriendDetailType.Friend : FriendDetailType.NoFriend;
+		FriendDetailType type = _data.status == (int)GameDataEnum.FriendState.FRIENDS ? FriendDetailType.Friend : FriendDetailType.NoFriend;
 		friendDetail = obj.GetComponent<FriendDetail>();
 		friendDetail.Set(dd, type, () => {
 				listGroup.SetActive(true);

@@ -367,11 +367,11 @@ public class GachaResultEffectSceneState : MonoBehaviour
         GachaEffUnitData data=gachaEffDatas[gacha_eff_step];
 
         // gacha_type is computed but nothing below reads it.
-        int gacha_type=gdm.selectGacha.amount_type==4 ? 0:1;
+        int gacha_type=gdm.selectGacha.amount_type==(int)MasterGacha.Param.AmountType.SkyGoldAndFreeSkyGold ? 0:1;
 
         // Tier 2 when amount_type is 6, else 0 or 1 by discharge_item_type; this indexes the
         // three-entry effect arrays below.
-        int gacha_get_type=gdm.selectGacha.amount_type==6 ? 2:(gdm.selectGacha.discharge_item_type==1 ? 0 :1);                                                     
+        int gacha_get_type=gdm.selectGacha.amount_type==(int)MasterGacha.Param.AmountType.Zeny ? 2:(gdm.selectGacha.discharge_item_type==(int)MasterGacha.Param.DischargeItemType.Unit ? 0 :1);                                                     
         // Rarity tier: 5 and up gives 2, 3 or 4 gives 1, lower gives 0.
         int get_unit_rare=rare_max>=5 ? 2 : (rare_max>=3 ? 1: 0) ;
 
