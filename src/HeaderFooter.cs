@@ -291,7 +291,7 @@ public class HeaderFooter : MonoBehaviour {
         }
 
         // These early returns skip the move when the button is already at the target position, 140
-        // when hidden or 0 when shown.
+        // when shown or 0 when hidden.
         if(!_isRe) {
             if(backButton.transform.localPosition.x >= 140f)
                 return;

@@ -400,9 +400,9 @@ public class UnitFormation
             removeFormationData.unit_id = 0;
         }
 
-    #region 仕様変更C_#1437_Can't edit formation
+    #region 仕様変更 Can't edit formation
 
-    //[m00264]魔者編成変更仕様変更 20150625 start
+    //魔者編成変更仕様変更 20150625 start
     /// <summary>
     /// 魔者の入れ替えをする
     /// </summary>
@@ -491,7 +491,7 @@ public class UnitFormation
 		public void ChangeFormationEasy()
 		{
 		}
-	//[m00264]魔者編成変更仕様変更 20150625 end
+	//魔者編成変更仕様変更 20150625 end
 
     #endregion
     
