@@ -128,8 +128,8 @@ namespace GameServer
 			}
 			PruneItems();
 			AddGold(-(long)I(a, "level") * I(Row("MasterCompSaleBasePrice", "item_type", AcceMaterialType), "base_price") * materials.Count);
-			JObject row0 = Row("MasterAccessory", "accessory_id", I(a, "accessory_id"));
-			var log = GainExp(a, exp, F(row0, "job_mod"), AccessoryMaxLevel(a, row0));
+			JObject targetRow = Row("MasterAccessory", "accessory_id", I(a, "accessory_id"));
+			var log = GainExp(a, exp, F(targetRow, "job_mod"), AccessoryMaxLevel(a, targetRow));
 			a["current_trust_cost"] = log["to_trust_per"] = Math.Min(100f, trust);
 			log["unique_accessory_id"] = a["accessory_unique_id"];
 			log["accessory_id"] = a["accessory_id"];
