@@ -121,25 +121,7 @@ public class BtlDropBoxResult : MonoBehaviour
         // The texture getter and info setter are chosen here from the first entry; ResetDropView
         // chooses them again for each later entry.
         items = _list;
-        if (items[index].itemData != null)
-        {
-            GetTexture = GetItemTexture;
-            infoSetCallback = SetItemInfo;
-        }
-
-        // The checks are not exclusive, so if several data fields are set the last match wins:
-        // unit over accessory over item.
-        if (items[index].acceData != null)
-        {
-            GetTexture = GetAcceTexture;
-            infoSetCallback = SetAcceInfo;
-        }
-
-        if (items[index].unitData != null)
-        {
-            GetTexture = GetUnitTexture;
-            infoSetCallback = SetUnitInfo;
-        }
+        SelectDelegates(items[index]);
 
         // index is 0 here on the first call, and ResetDropView puts it back to 0 after the last
         // entry, so each call starts from the front of the list.
@@ -335,7 +317,9 @@ public class BtlDropBoxResult : MonoBehaviour
     }
 
     /// <summary>
-    /// Chooses the texture getter and info setter for the given entry.
+    /// Chooses the texture getter and info setter for the given entry. The checks are not
+    /// exclusive, so if several data fields are set the last match wins: unit over accessory over
+    /// item.
     /// </summary>
     /// <param name="_data">ドロップ品情報</param>
     private void SelectDelegates(BtlDropItemData _data)
