@@ -2621,10 +2621,10 @@ public class BtlUnitStatusData
         }
         foreach (BtlStatusEffect removeData in removeList)
         {
-            // Curing blindness puts accuracy back, as its expiry does in RestoreStatusEffects.
-            if (removeData.kind == BtlStatusEffect.Kind.Darkness && removeData.isAffectedSuccess)
+            // Curing blindness puts accuracy back, as its expiry does.
+            if (removeData.kind == BtlStatusEffect.Kind.Darkness)
             {
-                accuracy = baseAccuracy;
+                RestoreStatusEffects(removeData);
             }
             StatusEffectsRemoveAt(removeData);
         }
