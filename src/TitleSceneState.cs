@@ -511,22 +511,16 @@ public class TitleSceneState : MonoBehaviour {
                     // store version.
                     string _storeVersion = this.gdm.playerInfo.newest_version.Split('\t')[0];
                     string[] storeVersionParts = _storeVersion.Split('.');
-                    // The three version parts are joined as text and then parsed. For example,
-                    // "1.2.10" becomes 1210 and "1.3.0" becomes 130; these joined values are only
-                    // logged, and the parts are compared one by one. A version with fewer
-                    // than three parts throws.
-                    string __storeVersion = storeVersionParts[0] + storeVersionParts[1] + storeVersionParts[2];
-                    int storeVersion = int.Parse(__storeVersion);
-                    Debug.Log("++ _storeVersion : " + __storeVersion + ", storeVersion : " + storeVersion);
+                    Debug.Log("++ _storeVersion : " + _storeVersion);
 
                     string userVersion = Application.version;
                     string[] userVersionParts = userVersion.Split('.');
-                    string __userVersion = userVersionParts[0] + userVersionParts[1] + userVersionParts[2];
-                    int _userVersion = int.Parse(__userVersion);
-                    Debug.Log("++ _userVersion : " + __userVersion + ", userVersion : " + _userVersion);
+                    Debug.Log("++ userVersion : " + userVersion);
 
                     // A forced update is requested only when the installed build is older than the
-                    // store version. An equal or newer build continues even with the flag set.
+                    // store version, compared part by part ("1.2.10" is older than "1.3.0"). An
+                    // equal or newer build continues even with the flag set. A version with fewer
+                    // than three parts throws.
                     if (CompareVersionParts(userVersionParts, storeVersionParts) < 0)
                     {
                         SingletonMonoBehaviour<DialogManager>.Instance.OpenSingle(
