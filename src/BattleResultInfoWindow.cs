@@ -274,8 +274,8 @@ public class BattleResultInfoWindow : MonoBehaviour
                             // The connecting indicator is removed on both success and failure.
                             SingletonMonoBehaviour<ConnectingManager>.Instance.Destroy();
 
-                            // SetRewardDrop must run before ResultAction so that dropBoxList is
-                            // filled before PopGetItems goes through it. SetTrustBonusItems can
+                            // SetRewardDrop must run before ResultAction so that trophyBoxList and
+                            // dropBoxList are filled before PopGetItems goes through it. SetTrustBonusItems can
                             // follow StartCoroutine because the coroutine only runs to its first
                             // 0.2 s wait before returning here.
                             SetRewardDrop();
@@ -361,6 +361,21 @@ public class BattleResultInfoWindow : MonoBehaviour
     /// </summary>
     private void SetRewardDrop()
     {
+        // 獲得したトロフィー報酬表示
+        foreach (var reward in trophyGetRewards)
+        {
+            GameObject obj = GameObject.Instantiate(rewardItemOrigin.gameObject, transform.position, Quaternion.identity) as GameObject;
+            obj.transform.parent = bonusGrid.transform;
+            obj.transform.localScale = Vector3.one;
+            obj.transform.localPosition = new Vector3(0, 0, 0);
+
+            BtlResultDropBox rewardBox = obj.GetComponent<BtlResultDropBox>();
+            rewardBox.sceneState = sceneState;
+            rewardBox.Create(reward.item_type, reward.item_id, reward.item_count, rewardScrollView);
+
+            trophyBoxList.Add(rewardBox);
+        }
+
         // ドロップしたアイテム情報表示
         foreach (var item in resultData.drop_item)
         {

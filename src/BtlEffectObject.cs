@@ -230,14 +230,12 @@ public class BtlEffectObject : MonoBehaviour
         string path = effectData.file_path + _name;
         GameObject go = AssetBundleManager.Instance.GetEffectAsset<GameObject>(path, _name);
 
-        // The layer is written to the loaded prefab asset before it is cloned, so the clone takes
-        // it on.
+        effect = Instantiate(go, Vector3.zero, Quaternion.identity) as GameObject;
+        // The layer is set on the clone, so the shared prefab asset keeps its own.
         if(_layer != 0)
         {
-            go.layer = _layer;
+            effect.layer = _layer;
         }
-
-        effect = Instantiate(go, Vector3.zero, Quaternion.identity) as GameObject;
         effect.transform.SetParent(transform);
         effect.transform.localPosition = Vector3.zero;
         effect.transform.localScale = Vector3.one;
@@ -278,12 +276,11 @@ public class BtlEffectObject : MonoBehaviour
         string path = effectData.file_path + _name;
         GameObject go = AssetBundleManager.Instance.GetEffectAsset<GameObject>(path, _name);
 
+        effect = Instantiate(go, Vector3.zero, Quaternion.identity) as GameObject;
         if (_layer != 0)
         {
-            go.layer = _layer;
+            effect.layer = _layer;
         }
-
-        effect = Instantiate(go, Vector3.zero, Quaternion.identity) as GameObject;
         effect.transform.SetParent(transform);
         effect.transform.localPosition = Vector3.zero;
         effect.transform.localScale = Vector3.one;

@@ -377,9 +377,9 @@ public class GachaResultEffectSceneState : MonoBehaviour
 
         int get_unit_rare_one=data.rare>=5 ? 2 : (data.rare>=3 ? 1: 0) ;
 
-        // Selects one of eight element lights: the top tier always uses the last, rare_max 0 uses
-        // index 6, else rare_max-1, e.g. rare_max 3 gives index 2.
-        int get_unit_element=get_unit_rare==2 ? 7 : (rare_max==0 ? 6 : rare_max-1) ;
+        // Selects one of eight element lights by the first result's element: the top tier always uses
+        // the last, element 0 uses index 6, else element-1, e.g. element 3 gives index 2.
+        int get_unit_element=get_unit_rare==2 ? 7 : (first_element==0 ? 6 : first_element-1) ;
 
         bool isGacha10=gachaEffDatas.Count>1;
         

@@ -277,6 +277,16 @@ public class GachaResultSceneState : MonoBehaviour
 				resultsType.Add (2);
 			}
 		}
+		if (gdm.gachaItem != null) {
+			foreach (GachaItem _data in gdm.gachaItem) {
+				GameObject obj = Instantiate (itemOrigin, Vector3.zero, Quaternion.identity);
+				obj.transform.SetParent (grid.transform);
+				obj.transform.localScale = new Vector3 (1f, 1f, 1f);
+				obj.GetComponent<GachaResultItem> ().Set (_data);
+				results.Add (obj);
+				resultsType.Add (3);
+			}
+		}
 		grid.repositionNow = true;
 
 		// Clearing the shared lists afterwards keeps a later visit from showing these results

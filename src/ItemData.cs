@@ -154,9 +154,7 @@ public class ItemData
                 item.name = json_data.name;
                 item.hira_name = json_data.hira_name;
                 item.desc = json_data.desc;
-                // The byte cast keeps only the low 8 bits of item_id, so a ticket id above 255
-                // will not match the id that was asked for.
-                item.itemId = (byte)json_data.item_id;
+                item.itemId = json_data.item_id;
                 item.itemType = (byte)json_data.item_type;
                 item.rarity = json_data.rarity;
                 item.ticket_type = json_data.ticket_type;
@@ -170,8 +168,7 @@ public class ItemData
                 item.name = json_data.name;
                 item.hira_name = json_data.hira_name;
                 item.desc = json_data.long_desc;
-                // Same byte truncation as for tickets: a recovery item id above 255 changes here.
-                item.itemId = (byte)json_data.item_id;
+                item.itemId = json_data.item_id;
                 item.itemType = (byte)json_data.item_type;
                 item.rarity = json_data.rarity;
             }

@@ -84,9 +84,8 @@ public class Sphere : MonoBehaviour
 				string name = "lineEletric" + data.honeycomb_id + "_" + target;
 				Transform linkLine = linkLineParent.FindChild(name);
 
-				dicLinkLine.Add( name, linkLine.GetComponent<SphereLineEffect>() );
-
 				if( linkLine != null ) {
+					dicLinkLine.Add( name, linkLine.GetComponent<SphereLineEffect>() );
 					// The linked node records this node as its parent and this line as its own, so
 					// lighting it later lights the line into it.
 					parent.parentSphere = this;
@@ -175,9 +174,8 @@ public class Sphere : MonoBehaviour
 				string name = "lineEletric" + dataAcce.honeycomb_id + "_" + target;
 				Transform linkLine = linkLineParent.FindChild(name);
 
-				dicLinkLine.Add( name, linkLine.GetComponent<SphereLineEffect>() );
-
 				if( linkLine != null ) {
+					dicLinkLine.Add( name, linkLine.GetComponent<SphereLineEffect>() );
 					parent.parentSphere = this;
 					parent.myLine = linkLine.GetComponent<SphereLineEffect>();
 				}
@@ -262,9 +260,8 @@ public class Sphere : MonoBehaviour
 				string name = "lineEletric" + dataAcce.honeycomb_id + "_" + target;
 				Transform linkLine = linkLineParent.FindChild(name);
 
-				dicLinkLine.Add( name, linkLine.GetComponent<SphereLineEffect>() );
-
 				if( linkLine != null ) {
+					dicLinkLine.Add( name, linkLine.GetComponent<SphereLineEffect>() );
 					parent.parentSphere = this;
 					parent.myLine = linkLine.GetComponent<SphereLineEffect>();
 				}

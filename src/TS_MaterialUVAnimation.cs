@@ -25,8 +25,8 @@ public class TS_MaterialUVAnimation : MonoBehaviour {
         foreach (Material tMat in matUVBases)
         {
             tMat.SetTextureOffset(strTextureOffsetName, vecUV);
-            vecUV += vecUVAdd * fSpeed * Time.deltaTime;
         }
+        vecUV += vecUVAdd * fSpeed * Time.deltaTime;
     }
     /// <summary>
     /// The start offset is restored on quit, because the assets keep runtime changes.

@@ -22,12 +22,17 @@ public class GachaTests : PlayerTest
 		Assert.True(Engine.RunUntil(Shown<GachaView>));
 	}
 
-	/// <summary>The confirmed draw, its reveal skipped, up to the result scene.</summary>
+	/// <summary>
+	/// The confirmed draw, its reveal lit in the drawn unit's element (the draws here are below the top rarity),
+	/// then skipped, up to the result scene.
+	/// </summary>
 	static void Draw(string button)
 	{
 		Tap("GachaView." + button);
 		Tap("GachaConfirmation.OnOkButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.GachaResultEffect && Shown<GachaResultEffectSceneState>()));
+		string light = "egac008" + SingletonMonoBehaviour<MasterDataManager>.Instance.GetUnit(Gdm.gachaUnits[0].unit_id).elements;
+		Assert.True(Engine.RunUntil(() => GameObject.Find(light) != null));
 		Tap("GachaResultEffectSceneState.OnSkipButton");
 		Assert.True(Engine.RunUntil(() => SceneControl.NowScene == SceneType.GachaResult && Shown<GachaResultSceneState>()));
 	}
